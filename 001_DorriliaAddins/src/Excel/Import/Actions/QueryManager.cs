@@ -1,0 +1,7 @@
+namespace Dorrilia.Addins.Excel.Import.Actions
+{
+    /// <summary>
+    /// Update event happened.
+    /// </summary>
+    public delegate void OnSynchroniseCompleteEvent();
+}

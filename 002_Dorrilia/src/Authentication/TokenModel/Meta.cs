@@ -1,0 +1,10 @@
+namespace Dorrilia.Authentication.TokenModel
+{
+    /// <summary>
+    /// Supplies ValidationUrl copied into ClientToken.
+    /// </summary>
+    public class Meta
+    {
+        public string ValidationUrl { get; set; }
+    }
+}

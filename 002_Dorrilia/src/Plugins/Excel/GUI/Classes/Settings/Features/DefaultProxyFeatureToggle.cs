@@ -1,0 +1,19 @@
+using Dorrilia.Integrations.Common.Settings.Features;
+using Dorrilia.Integrations.Common.Settings.Features.BaseClasses;
+
+namespace Dorrilia.Plugins.Excel.GUI.Classes.Settings.Features
+{
+    /// <summary>
+    /// Feature toggle for the default proxy. Its state comes from the provider handed to the base
+    /// class.
+    /// </summary>
+    public class DefaultProxyFeatureToggle : FeatureToggleBase
+    {
+        public DefaultProxyFeatureToggle(ISettingsFeatureToggleValueProvider toggleValueProvider)
+            : base(toggleValueProvider)
+        {
+        }
+
+        public override string FeatureName => "DefaultProxy";
+    }
+}

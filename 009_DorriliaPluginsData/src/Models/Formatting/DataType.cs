@@ -1,0 +1,25 @@
+namespace Dorrilia.Plugins.Data.Models.Formatting
+{
+    using System;
+
+    /// <summary>
+    /// Zero means no type is set. Values are numbered in declaration order, so new members must be
+    /// added at the end.
+    /// </summary>
+    public enum DataType
+    {
+        None = 0,
+        Number,
+        /// <summary>
+        /// Kept so that its numeric value stays reserved. Use List in new code.
+        /// </summary>
+        [Obsolete("Use List")]
+        Entity,
+        List,
+        Date,
+        Datetime,
+        Text,
+        Boolean,
+        Dimension
+    }
+}

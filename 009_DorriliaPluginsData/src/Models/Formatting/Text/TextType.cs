@@ -1,0 +1,13 @@
+namespace Dorrilia.Plugins.Data.Models.Formatting.Text
+{
+    /// <summary>
+    /// How text is treated: plain, a link or an email address. Zero means none is set.
+    /// </summary>
+    public enum TextType
+    {
+        None = 0,
+        Text,
+        Link,
+        Email
+    }
+}

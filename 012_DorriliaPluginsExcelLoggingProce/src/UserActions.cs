@@ -1,0 +1,18 @@
+namespace Dorrilia.Plugins.Excel.Logging.ProcessMetrics
+{
+    /// <summary>
+    /// The values are written into log lines by name, so renaming one changes the log output.
+    /// </summary>
+    public enum UserActions
+    {
+        NotSet,
+        NewConnection,
+        LogIn,
+        LogOut,
+        PivotAndFilter,
+        Refresh,
+        RefreshWorkbook,
+        Clone,
+        VersionCheck
+    }
+}

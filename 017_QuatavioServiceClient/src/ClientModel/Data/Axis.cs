@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace Quatavio.Service.Client.ClientModel.Data
+{
+    /// <summary>
+    /// Dimension ids for one axis and the member tuples along it.
+    /// </summary>
+    public class Axis
+    {
+        [JsonProperty("dimensions")] public List<string> Dimensions { get; set; }
+        [JsonProperty("members")] public List<string[]> Members { get; set; }
+    }
+}

@@ -1,0 +1,92 @@
+namespace Dorrilia.Plugins.Business
+{
+    public enum RefreshProgressState
+    {
+        #region Standard Progress Messages
+
+        Ready,
+
+        CheckingUserAccess,
+
+        SynchingWithWorksheet,
+
+        SynchingWithQUATAVIO,
+
+        CheckingForChanges,
+
+        ReadingCellData,
+
+        RequestingCellData,
+
+        WritingCellData,
+
+        BuildingWritables,
+        
+        SavingWritables,
+
+        SendingMutation,
+
+        RequestingMutationResult,
+
+        PerformingGroupSync,
+
+        AddingNewSheets,
+
+        RepositioningSheets,
+
+        /// <summary>
+        /// Explicit values leave gaps; stored or compared numbers rely on these fixed values, so do
+        /// not renumber.
+        /// </summary>
+        DisconnectingSheet = 18,
+
+        /// <summary>
+        /// States from here on are terminal results rather than in-progress steps.
+        /// </summary>
+        CompletedSuccessfully = 20,
+
+        #endregion
+
+        #region Detected Issues Progress Messages
+
+        /// <summary>
+        /// Implicitly 21, just after CompletedSuccessfully.
+        /// </summary>
+        CompletedWithMessages,
+
+        /// <summary>
+        /// Error states start at 50 and count upward implicitly.
+        /// </summary>
+        Cancelled = 50,
+
+        DimensionalityError,
+
+        ActivePageMemberAccessError,
+
+        PermissionError,
+
+        NamedRangeError,
+
+        UnexpectedError,
+
+        DimensionItemCountError,
+
+        DimensionCellCountError,
+
+        DimensionCountError,
+
+        DuplicateMemberIdError,
+
+        WorksheetLockedError,
+
+        DuplicateAxisError,
+
+        RowLimitExceeded,
+
+        ColumnLimitExceeded,
+
+        CellLimitExceeded,
+
+        #endregion
+    }
+}

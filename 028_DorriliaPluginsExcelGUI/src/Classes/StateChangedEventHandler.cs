@@ -1,0 +1,4 @@
+namespace Dorrilia.Plugins.Excel.GUI.Classes
+{
+    public delegate void StateChangedEventHandler (object sender);
+}

@@ -1,0 +1,7 @@
+namespace Dorrilia.Plugins.Excel.GUI.Interfaces
+{
+    public interface IBaseUriProvider
+    {
+        string BaseUri { get; }
+    }
+}

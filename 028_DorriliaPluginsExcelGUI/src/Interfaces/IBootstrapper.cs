@@ -1,0 +1,10 @@
+using log4net;
+
+namespace Dorrilia.Plugins.Excel.GUI.Interfaces
+{
+    public interface IBootstrapper
+    {
+        void Initialise();
+        void BeginShutdown();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dorrilia.Plugins.Excel.GUI.Interfaces
+{
+    public interface IObsazaUriProvider
+    {
+        string ObsazaUri { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dorrilia.Spreadsheet.Cell
+{
+	/// <summary>
+	/// Base of ICell, so every cell answers HasFormula.
+	/// </summary>
+	public interface IHasFormula
+	{
+		bool HasFormula { get; }
+	}
+}

@@ -1,0 +1,24 @@
+using Dorrilia.Integrations.Common.Interfaces;
+using Dorrilia.Integrations.Common.Settings.Interfaces;
+using Dorrilia.Integrations.Common.UI.Interfaces.Messages;
+using System;
+
+namespace Dorrilia.Integrations.Authentication.UI.Messages
+{
+    /// <summary>
+    /// Request to open the sign-out dialog; Id becomes the dialog's view model id and its close
+    /// key.
+    /// </summary>
+    public class TryUniversalLogoutMessage : ICreateViewMessage
+    {
+        public Guid Id { get; }
+        public IEnvironmentSettings EnvironmentSettings { get; }
+
+        public TryUniversalLogoutMessage(Guid? id, IEnvironmentSettings environmentSettings)
+        {
+            EnvironmentSettings = environmentSettings;
+            // A null id gets a fresh Guid, so every request carries a usable dialog id.
+            Id = id ?? Guid.NewGuid();
+        }
+    }
+}

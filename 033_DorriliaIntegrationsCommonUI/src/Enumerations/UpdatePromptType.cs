@@ -1,0 +1,14 @@
+namespace Dorrilia.Integrations.Common.UI.Enumerations
+{
+  /// <summary>
+  /// Kind of prompt to offer about an add-in update.
+  /// </summary>
+  public enum UpdatePromptType
+  {
+    None,
+
+    Available,
+
+    Deprecated
+  }
+}

@@ -1,0 +1,18 @@
+#region Using Directives
+
+
+using Dorrilia.Integrations.Connection.Models.Legacy;
+using Dorrilia.Integrations.Connection.Models.V1_0;
+
+#endregion
+
+namespace Dorrilia.Integrations.Connection.Interfaces.V1_0
+{
+    internal interface IConnectedWorkbookUpgrader_V1_0
+    {
+        /// <summary>
+        /// tCurrent is meaningful only when the method returns true.
+        /// </summary>
+        bool TryUpgrade(ConnectedWorkbook_Legacy previous, string workbookName, out ConnectedWorkbook_V1_0? tCurrent);
+    }
+}
