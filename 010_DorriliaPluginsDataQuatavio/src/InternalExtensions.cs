@@ -10,6 +10,7 @@ using RestSharp;
 using System.Reactive.Linq;
 using System.Reactive.Disposables;
 using Dorrilia.Plugins.Data.Quatavio.Models;
+using AuthenticationToken = Dorrilia.Plugins.Data.Models.AuthenticationToken;
 
 namespace Dorrilia.Plugins.Data.Quatavio {
     /// <summary>
@@ -119,18 +120,14 @@ namespace Dorrilia.Plugins.Data.Quatavio {
         /// </summary>
         private static void AddAuthenticationHeader(IList<Parameter> parameters,
                                                     AuthenticationToken authenticationToken) {
-            parameters.Add(new Parameter {
-                Name = AuthorisationHeaderName,
-                Value = AuthorisationHeaderPartialValue + authenticationToken.Value,
-                Type = ParameterType.HttpHeader
-            });
+            parameters.Add(new Parameter(AuthorisationHeaderName,
+                AuthorisationHeaderPartialValue + authenticationToken.Value,
+                ParameterType.HttpHeader));
 
             if(!string.IsNullOrEmpty(authenticationToken.CustomerID)) {
-                parameters.Add(new Parameter {
-                    Name = AuthorisationCustomerIDName,
-                    Value = authenticationToken.CustomerID,
-                    Type = ParameterType.Cookie
-                });
+                parameters.Add(new Parameter(AuthorisationCustomerIDName,
+                    authenticationToken.CustomerID,
+                    ParameterType.Cookie));
             }
         }
 

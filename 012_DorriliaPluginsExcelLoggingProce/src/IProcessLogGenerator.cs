@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using log4net;
 
-namespace Dorrilia.Plugins.Excel.Logging.ProcessMetrics
+namespace Dorrilia.Plugins.Logging.ProcessMetrics
 {
     public interface IProcessLogGenerator
     {
@@ -26,5 +26,10 @@ namespace Dorrilia.Plugins.Excel.Logging.ProcessMetrics
         /// </summary>
         string LogHeader { get; }
         void LogAction(ILog log, UserActions refresh, Action fn);
+
+        /// <summary>
+        /// Reads a log4net global property by name; set by the logging proxy.
+        /// </summary>
+        Func<string, string> GetGlobalPropertyFunction { get; set; }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 
-namespace Dorrilia.Plugins.Excel.Logging.ProcessMetrics
+namespace Dorrilia.Plugins.Logging.ProcessMetrics
 {
     /// <summary>
     /// Formats byte counts with binary (1024-based) units; for example 1536 with one decimal place

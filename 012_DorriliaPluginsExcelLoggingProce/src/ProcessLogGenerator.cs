@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Runtime.InteropServices;
-using Dorrilia.Plugins.Excel.Logging.ProcessMetrics.Native;
+using Dorrilia.Plugins.Logging.ProcessMetrics.Native;
 using log4net;
 using log4net.Util;
 
-namespace Dorrilia.Plugins.Excel.Logging.ProcessMetrics
+namespace Dorrilia.Plugins.Logging.ProcessMetrics
 {
     public class ProcessLogGenerator : IProcessLogGenerator
     {
@@ -81,10 +81,10 @@ namespace Dorrilia.Plugins.Excel.Logging.ProcessMetrics
         /// The session id comes from the log4net global context; it is an empty string when nothing
         /// has been set there.
         /// </summary>
-        private static string getSessionId()
+        private string getSessionId()
         {
 
-            var sessionId = GlobalContext.Properties["sessionID"];
+            var sessionId = GetGlobalPropertyFunction != null ? GetGlobalPropertyFunction("sessionID") : GlobalContext.Properties["sessionID"];
 
             return sessionId == null ? string.Empty : sessionId.ToString();
 
@@ -115,6 +115,8 @@ namespace Dorrilia.Plugins.Excel.Logging.ProcessMetrics
         }
 
 
+
+        public Func<string, string> GetGlobalPropertyFunction { get; set; }
 
         public void ClearCustomMetrics()
         {

@@ -1,4 +1,4 @@
-namespace Dorrilia.Plugins.Excel.Logging.ProcessMetrics
+namespace Dorrilia.Plugins.Logging.ProcessMetrics
 {
     /// <summary>
     /// The values are written into log lines by name, so renaming one changes the log output.
@@ -13,6 +13,15 @@ namespace Dorrilia.Plugins.Excel.Logging.ProcessMetrics
         Refresh,
         RefreshWorkbook,
         Clone,
-        VersionCheck
+        VersionCheck,
+        AddConnection,
+        DuplicateConnection,
+        EditConnection,
+        InstallUpdates,
+        Login,
+        Logout,
+        Open,
+        PushToCloud,
+        RefreshConnection
     }
 }

@@ -6,8 +6,16 @@ namespace Dorrilia.Plugins.Data.Models
     /// Sign-in token; Value is secret, and Expiry marks when RefreshID is needed to obtain a new
     /// one.
     /// </summary>
-    public class AuthenticationToken
+    public class AuthenticationToken : IAuthenticationToken
     {
+        public string TokenId => ID;
+
+        public string TokenValue => Value;
+
+        public DateTime ExpiresAt => Expiry;
+
+        public string RefreshTokenId => RefreshID;
+
         /// <summary> Unique Token ID </summary>
         public virtual string ID { get; set; }
 

@@ -5,7 +5,7 @@ namespace Dorrilia.Plugins.Data.Models
     /// <summary>
     /// Raises change notifications, so a bound view sees updates to selection, label or position.
     /// </summary>
-    public interface IDimensionMetaData : INotifyPropertyChanged
+    public interface IDimensionMetaData : IDimensionDataType, INotifyPropertyChanged
     {
         long ID { get; set; }
         bool IsSelected { get; set; }

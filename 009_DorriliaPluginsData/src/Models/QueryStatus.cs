@@ -11,6 +11,10 @@ namespace Dorrilia.Plugins.Data.Models
         /// </summary>
         public virtual long CellDataCount{ get; set; }
         public virtual long CellTotalCount{ get; set; }
+        /// <summary>
+        /// Cells a write-back rejected; their errors are read page by page.
+        /// </summary>
+        public virtual long CellErrorCount{ get; set; }
         public virtual string[]Messages{ get; set; }
     }
 }

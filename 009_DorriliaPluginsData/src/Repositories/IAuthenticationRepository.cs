@@ -23,5 +23,10 @@ namespace Dorrilia.Plugins.Data.Repositories
             AuthenticationToken token,
             CancellationToken cancellationToken = default
         );
+
+        Task<IUserInfo> ValidateAuthentication(
+            AuthenticationToken token,
+            CancellationToken cancellationToken = default
+        );
     }
 }

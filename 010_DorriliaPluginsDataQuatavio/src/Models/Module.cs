@@ -67,7 +67,7 @@ namespace Dorrilia.Plugins.Data.Quatavio.Models
 
         [JsonProperty("dimensions")]
         [JsonConverter(typeof(ChangeTypeConverter), typeof(DimensionInfo[]))]
-        public override DimensionInfo[] Dimensions
+        public override Data.Models.DimensionInfo[] Dimensions
         {
             get => base.Dimensions;
             set => base.Dimensions = value;

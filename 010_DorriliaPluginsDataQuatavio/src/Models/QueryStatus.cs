@@ -36,6 +36,13 @@ namespace Dorrilia.Plugins.Data.Quatavio.Models
         /// <summary>
         /// Messages are read from the JSON "formats" field.
         /// </summary>
+        [JsonProperty("metric.errorCount")]
+        public override long CellErrorCount
+        {
+            get => base.CellErrorCount;
+            set => base.CellErrorCount = value;
+        }
+
         [JsonProperty("formats")]
         public override string[] Messages
         {

@@ -20,7 +20,7 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
         /// Initialises <see cref="AuthenticationRepositoryBasic"/>.
         /// </summary>
         /// <param name="authClient">Used to communicate with Dorrilia authentication end point.</param>
-        public AuthenticationRepositoryBasic(IRestClient authClient) : base (authClient) =>
+        public AuthenticationRepositoryBasic(IRestClient authClient, Action<string> traceLogger = default) : base (authClient, traceLogger) =>
             AuthClient = authClient;
 
         internal const string AuthenticationRelativeUrl = @"token/authenticate";
@@ -35,7 +35,7 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
 
             // Sets the credentials on the shared client, so every later request on it sends them
             // too.
-            AuthClient.Authenticator = new HttpBasicAuthenticator(username, password);
+            AuthClient.Authenticator = new TokenKeepingAuthenticator(new HttpBasicAuthenticator(username, password));
 
             var request = new RestRequest(AuthenticationRelativeUrl, Method.POST);
 
@@ -57,6 +57,20 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
             TokenObserver.OnNext(response.Data.AuthenticationToken);
             
             return true;
+        }
+
+        /// <summary>
+        /// RestSharp 106.15's basic authenticator replaces an Authorization header already on the request
+        /// (106.6 kept it), which would send the credentials instead of the token on refresh.
+        /// </summary>
+        private class TokenKeepingAuthenticator : IAuthenticator
+        {
+            private readonly IAuthenticator Basic;
+            public TokenKeepingAuthenticator(IAuthenticator basic) => Basic = basic;
+            public void Authenticate(IRestClient client, IRestRequest request)
+            {
+                if (!request.Parameters.Exists(p => p.Type == ParameterType.HttpHeader && p.Name == "Authorization")) { Basic.Authenticate(client, request); }
+            }
         }
     }
 }

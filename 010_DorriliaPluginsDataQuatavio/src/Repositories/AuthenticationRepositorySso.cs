@@ -29,7 +29,7 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
         /// Initialises <see cref="AuthenticationRepositorySso"/>.
         /// </summary>
         /// <param name="authClient">Used to communicate with Dorrilia authentication end point.</param>
-        public AuthenticationRepositorySso(IRestClient authClient) =>
+        public AuthenticationRepositorySso(IRestClient authClient, Action<string> traceLogger = default) : base(traceLogger) =>
             _authClient = authClient ?? throw new ArgumentNullException(nameof(authClient));
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
 
                 _authClient.BaseUrl = uri;
                 // The whole URI is the resource, so the request targets exactly the address given.
-                var request = new RestRequest(uri.OriginalString, Method.GET);
+                IRestRequest request = new RestRequest(uri.OriginalString, Method.GET);
                 foreach (var cookie in DeserialiseCookies(cookies))
                 {
                     request = request.AddCookie(cookie.Name, cookie.Value);

@@ -68,12 +68,13 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
         /// the nested token does not carry itself. A response without dorrilia_token or tokenInfo
         /// throws NullReferenceException here.
         /// </summary>
-        private IAuthenticationToken ConvertToTokenInfo(TokenValidationResponse tokenResponse)
+        private AuthenticationToken ConvertToTokenInfo(TokenValidationResponse tokenResponse)
         {
             //Update token expiration time
             tokenResponse.DorriliaToken.TokenInfo.ExpiresAt = ConvertFromEpochTime(tokenResponse.DorriliaToken.TokenInfo.ExpiresAtLong);
             tokenResponse.DorriliaToken.TokenInfo.RefreshTokenId = tokenResponse.RefreshToken;
-            return tokenResponse.DorriliaToken.TokenInfo;
+            var tokenInfo = tokenResponse.DorriliaToken.TokenInfo;
+            return new AuthenticationToken { ID = tokenInfo.TokenId, Value = tokenInfo.TokenValue, Expiry = tokenInfo.ExpiresAt, RefreshID = tokenInfo.RefreshTokenId };
         }
 
         /// <summary>
@@ -90,7 +91,7 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
         /// <summary>
         /// Throws if the client has no base URL, because the token URI cannot be built without it.
         /// </summary>
-        public async Task<bool> RefreshAuthentication(IAuthenticationToken token, CancellationToken cancellationToken = default)
+        public new async Task<bool> RefreshAuthentication(AuthenticationToken token, CancellationToken cancellationToken = default)
         {
             if (_authClient.BaseUrl == null)
             {

@@ -1,5 +1,6 @@
 namespace Dorrilia.Plugins.Data.Quatavio.Repositories {
 	using System;
+	using System.Linq;
 	using System.Net;
 	using System.Reactive.Subjects;
 	using System.Threading;
@@ -18,6 +19,7 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories {
 	/// </summary>
 	public abstract class AuthenticationRepository_Base {
 		internal const string AuthenticationRefreshRelativeUrl = "token/refresh";
+		internal const string AuthenticationValidateRelativeUrl = "token/validate";
 
 		private readonly ReplaySubject<AuthenticationToken> TokenSubject;
 
@@ -40,6 +42,28 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories {
 			// Buffer of one: late subscribers get only the most recent token, never older ones.
 			TokenSubject = new ReplaySubject<AuthenticationToken>(1);
 		}
+
+		public AuthenticationRepository_Base(IRestClient refreshClient, Action<string> traceLogger) : this(refreshClient) {
+			TraceLogger = traceLogger ?? TraceLogger;
+		}
+
+		protected AuthenticationRepository_Base(Action<string> traceLogger) : this() {
+			TraceLogger = traceLogger ?? TraceLogger;
+		}
+
+		/// <summary>
+		/// Receives one line per traced request or response; ignores them by default.
+		/// </summary>
+		protected Action<string> TraceLogger { get; } = _ => { };
+
+		/// <summary>
+		/// Method, address and parameter names of a request; values are left out as they may hold secrets.
+		/// </summary>
+		protected string BuildLog(IRestRequest request) =>
+			$"Request {request.Method} {request.Resource} [{string.Join(", ", request.Parameters.Select(p => $"{p.Type}:{p.Name}"))}]";
+
+		protected string BuildLog(IRestResponse response) =>
+			$"Response {response.ResponseUri} {(int)response.StatusCode} {response.ResponseStatus} {response.ErrorMessage}";
 
 		public IObservable<AuthenticationToken> TokenStream => TokenSubject;
 
@@ -68,6 +92,20 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories {
 			if (response?.Data?.AuthenticationToken?.Value == null) throw new NullReferenceException("AuthenticationToken.Value was null");
 			TokenSubject.OnNext(response.Data.AuthenticationToken);
 			return true;
+		}
+
+		/// <summary>
+		/// Asks the server who the token belongs to; a rejected token gives null.
+		/// </summary>
+		public async Task<IUserInfo> ValidateAuthentication(AuthenticationToken token, CancellationToken cancellationToken = default) {
+			if (token == null) throw new ArgumentNullException(nameof(token));
+			var request = new RestRequest(AuthenticationValidateRelativeUrl, Method.GET);
+			request.Authenticate(token);
+			var response = await RefreshClient.ExecuteTaskAsync<Quatavio.Models.ValidationResult>(request, cancellationToken);
+			if (response.ResponseStatus == ResponseStatus.Completed && response.StatusCode == HttpStatusCode.Unauthorized)
+				return null;
+			if (!response.IsOk(out var exception, HttpStatusCode.OK)) throw exception;
+			return response.Data.UserInfo;
 		}
 
 		#region Nested type: AuthenticationResult

@@ -73,13 +73,13 @@ namespace Dorrilia.Plugins.Data.Quatavio.RestClients {
 		/// </summary>
 		public IRestResponse Execute(IRestRequest request) { return Observe(request).Execute(request); }
 		public IRestResponse Execute(IRestRequest request, Method httpMethod) { return Observe(request).Execute(request, httpMethod); }
-		public IRestResponse<T> Execute<T>(IRestRequest request) where T : new() { return Observe(request).Execute<T>(request); }
-		public IRestResponse<T> Execute<T>(IRestRequest request, Method httpMethod) where T : new() { return Observe(request).Execute<T>(request, httpMethod); }
+		public IRestResponse<T> Execute<T>(IRestRequest request) { return Observe(request).Execute<T>(request); }
+		public IRestResponse<T> Execute<T>(IRestRequest request, Method httpMethod) { return Observe(request).Execute<T>(request, httpMethod); }
 
 		public IRestResponse ExecuteAsGet(IRestRequest request, string httpMethod) { return Observe(request).ExecuteAsGet(request, httpMethod); }
-		public IRestResponse<T> ExecuteAsGet<T>(IRestRequest request, string httpMethod) where T : new() { return Observe(request).ExecuteAsGet<T>(request, httpMethod); }
+		public IRestResponse<T> ExecuteAsGet<T>(IRestRequest request, string httpMethod) { return Observe(request).ExecuteAsGet<T>(request, httpMethod); }
 		public IRestResponse ExecuteAsPost(IRestRequest request, string httpMethod) { return Observe(request).ExecuteAsPost(request, httpMethod); }
-		public IRestResponse<T> ExecuteAsPost<T>(IRestRequest request, string httpMethod) where T : new() { return Observe(request).ExecuteAsPost<T>(request, httpMethod); }
+		public IRestResponse<T> ExecuteAsPost<T>(IRestRequest request, string httpMethod) { return Observe(request).ExecuteAsPost<T>(request, httpMethod); }
 
 		public RestRequestAsyncHandle ExecuteAsync(IRestRequest request, Action<IRestResponse, RestRequestAsyncHandle> callback) { return Observe(request).ExecuteAsync(request, callback); }
 		public RestRequestAsyncHandle ExecuteAsync(IRestRequest request, Action<IRestResponse, RestRequestAsyncHandle> callback, Method httpMethod) { return Observe(request).ExecuteAsync(request, callback, httpMethod); }
@@ -107,6 +107,15 @@ namespace Dorrilia.Plugins.Data.Quatavio.RestClients {
 		public Task<IRestResponse> ExecuteTaskAsync(IRestRequest request, CancellationToken token) { return Observe(request).ExecuteTaskAsync(request, token); }
 		public Task<IRestResponse> ExecuteTaskAsync(IRestRequest request, CancellationToken token, Method httpMethod) { return Observe(request).ExecuteTaskAsync(request, token, httpMethod); }
 		public Task<IRestResponse> ExecuteTaskAsync(IRestRequest request) { return Observe(request).ExecuteTaskAsync(request); }
+
+		public Task<IRestResponse> ExecuteAsync(IRestRequest request, CancellationToken cancellationToken = default) { return Observe(request).ExecuteAsync(request, cancellationToken); }
+		public Task<IRestResponse> ExecuteAsync(IRestRequest request, Method httpMethod, CancellationToken cancellationToken = default) { return Observe(request).ExecuteAsync(request, httpMethod, cancellationToken); }
+		public Task<IRestResponse<T>> ExecuteAsync<T>(IRestRequest request, CancellationToken cancellationToken = default) { return Observe(request).ExecuteAsync<T>(request, cancellationToken); }
+		public Task<IRestResponse<T>> ExecuteAsync<T>(IRestRequest request, Method httpMethod, CancellationToken cancellationToken = default) { return Observe(request).ExecuteAsync<T>(request, httpMethod, cancellationToken); }
+		public Task<IRestResponse> ExecuteGetAsync(IRestRequest request, CancellationToken cancellationToken = default) { return Observe(request).ExecuteGetAsync(request, cancellationToken); }
+		public Task<IRestResponse<T>> ExecuteGetAsync<T>(IRestRequest request, CancellationToken cancellationToken = default) { return Observe(request).ExecuteGetAsync<T>(request, cancellationToken); }
+		public Task<IRestResponse> ExecutePostAsync(IRestRequest request, CancellationToken cancellationToken = default) { return Observe(request).ExecutePostAsync(request, cancellationToken); }
+		public Task<IRestResponse<T>> ExecutePostAsync<T>(IRestRequest request, CancellationToken cancellationToken = default) { return Observe(request).ExecutePostAsync<T>(request, cancellationToken); }
 
 		#region Interface Members
 
@@ -137,6 +146,8 @@ namespace Dorrilia.Plugins.Data.Quatavio.RestClients {
 		public bool FollowRedirects { get => UnderlyingClient.FollowRedirects; set => UnderlyingClient.FollowRedirects = value; }
 		public System.Net.Security.RemoteCertificateValidationCallback RemoteCertificateValidationCallback { get => UnderlyingClient.RemoteCertificateValidationCallback; set => UnderlyingClient.RemoteCertificateValidationCallback = value; }
 		public bool FailOnDeserializationError { get => UnderlyingClient.FailOnDeserializationError; set => UnderlyingClient.FailOnDeserializationError = value; }
+		public bool ThrowOnDeserializationError { get => UnderlyingClient.ThrowOnDeserializationError; set => UnderlyingClient.ThrowOnDeserializationError = value; }
+		public bool ThrowOnAnyError { get => UnderlyingClient.ThrowOnAnyError; set => UnderlyingClient.ThrowOnAnyError = value; }
 
 		public void AddHandler(string contentType, IDeserializer deserializer) { UnderlyingClient.AddHandler(contentType, deserializer); }
 		public Uri BuildUri(IRestRequest request) => UnderlyingClient.BuildUri(request);
@@ -151,6 +162,8 @@ namespace Dorrilia.Plugins.Data.Quatavio.RestClients {
 		/// request and session streams.
 		/// </summary>
 		public IRestClient UseSerializer(IRestSerializer serializer) => UnderlyingClient.UseSerializer(serializer);
+		public IRestClient UseSerializer(Func<IRestSerializer> serializerFactory) => UnderlyingClient.UseSerializer(serializerFactory);
+		public IRestClient UseSerializer<T>() where T : IRestSerializer, new() => UnderlyingClient.UseSerializer<T>();
 		public IRestClient UseUrlEncoder(Func<string, string> encoder) => UnderlyingClient.UseUrlEncoder(encoder);
 		public IRestClient UseQueryEncoder(Func<string, Encoding, string> queryEncoder) => UnderlyingClient.UseQueryEncoder(queryEncoder);
 		public string BuildUriWithoutQueryParameters(IRestRequest request) => UnderlyingClient.BuildUriWithoutQueryParameters(request);

@@ -1,4 +1,4 @@
-namespace Dorrilia.Plugins.Excel.Logging.ProcessMetrics.Native
+namespace Dorrilia.Plugins.Logging.ProcessMetrics.Native
 {
     public enum GuiResourceFlags
     {

@@ -19,7 +19,7 @@ namespace Dorrilia.Plugins.Logging.LoggingProxy.Ninject
         public override void Load()
         {
             Bind<ILoggingProxy>()
-              .ToMethod(p => new LoggingProxy.Classes.LoggingProxy(Kernel.Get<IProcessLogGenerator>(), GetParentType(p)))
+              .ToMethod(p => new Classes.LoggingProxy(Kernel.Get<IProcessLogGenerator>(), GetParentType(p)))
               .InTransientScope();
 
             Bind(typeof(ILoggingProxy<>))

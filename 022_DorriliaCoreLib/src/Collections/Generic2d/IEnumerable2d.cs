@@ -18,6 +18,9 @@ namespace Dorrilia.CoreLib.Collections.Generic2d
     {
         Horizontal = 0,
         Vertical = 1,
+        Row = Horizontal,
+        Column = Vertical,
+        Right2Down = Horizontal,
     }
 
     internal enum IteratorDirection

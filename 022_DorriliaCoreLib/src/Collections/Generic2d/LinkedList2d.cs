@@ -14,7 +14,7 @@ namespace Dorrilia.CoreLib.Collections.Generic2d
 	/// the grid wraps around like a torus. topLeft is the only entry point, and its row and column
 	/// define "first".
 	/// </summary>
-	public class LinkedList2d<T> : IEnumerable2d<T>
+	public class LinkedList2d<T> : IEnumerable2d<T>, IEnumerable<T>
 	{
 		private const int DefaultToStringDistance = 10;
 
@@ -652,6 +652,14 @@ namespace Dorrilia.CoreLib.Collections.Generic2d
             private readonly int originVersion;
             private readonly IteratorOrientation Orientation;
             private readonly Line AnchorLine;
+
+            /// <summary>
+            /// Lines of one orientation are found by walking the other orientation from startingNode.
+            /// </summary>
+            internal LineIterator(LinkedList2d<T> origin, Node startingNode, IteratorOrientation orientation)
+                : this(origin, orientation, new Line(origin, startingNode, orientation == IteratorOrientation.Horizontal ? IteratorOrientation.Vertical : IteratorOrientation.Horizontal))
+            {
+            }
 
             private LineIterator(LinkedList2d<T> origin, IteratorOrientation orientation, Line anchorLine)
             {

@@ -9,7 +9,10 @@ namespace Dorrilia.Integrations.Common.Interfaces
         Singleton,
         ToMethod,
         Factory,
-        WithConstructorParameter
+        WithConstructorParameter,
+        InstanceBound = Constant,
+        MethodBound = ToMethod,
+        Inject = WithConstructorParameter
     }
     
     public interface IDependencyInjectionProxy

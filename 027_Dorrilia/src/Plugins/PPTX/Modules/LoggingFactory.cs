@@ -14,5 +14,11 @@ namespace Dorrilia.Plugins.PPTX.Modules
         /// </summary>
         public ILoggingProxy Create() =>
             new LoggingProxy(new ProcessLogGenerator(),typeof(T));
+
+        Dorrilia.Plugins.Logging.LoggingProxy.Interfaces.ILoggingProxy ILoggingFactory<T>.Create() =>
+            new Dorrilia.Plugins.Logging.LoggingProxy.Classes.LoggingProxy<T>(new ProcessLogGenerator());
+
+        Dorrilia.Plugins.Logging.LoggingProxy.Interfaces.ILoggingProxy ILoggingFactory.Create<TOther>() =>
+            new Dorrilia.Plugins.Logging.LoggingProxy.Classes.LoggingProxy<TOther>(new ProcessLogGenerator());
     }
 }
