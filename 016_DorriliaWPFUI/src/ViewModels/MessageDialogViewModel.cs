@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using Dorrilia.WPF.UI.Classes;
 using Dorrilia.WPF.UI.Commands;
+using Dorrilia.Plugins.Excel.GUI;
 
 namespace Dorrilia.WPF.UI.ViewModels {
     /// <summary>

@@ -8,7 +8,7 @@ using Dorrilia.Plugins.Logging.LoggingProxy.Interfaces;
 
 namespace Dorrilia.Plugins.Logging.LoggingProxy.Classes
 {
-    public partial class LoggingProxy : ILoggingProxy
+    public partial class LoggingProxy : Interfaces.ILoggingProxy, ILoggingProxy
     {
         private readonly ILog _log;
         private readonly IProcessLogGenerator _logGenerator;

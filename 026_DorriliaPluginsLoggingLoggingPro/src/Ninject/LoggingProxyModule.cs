@@ -18,7 +18,7 @@ namespace Dorrilia.Plugins.Logging.LoggingProxy.Ninject
     {
         public override void Load()
         {
-            Bind<ILoggingProxy>()
+            Bind<ILoggingProxy, Interfaces.ILoggingProxy>()
               .ToMethod(p => new Classes.LoggingProxy(Kernel.Get<IProcessLogGenerator>(), GetParentType(p)))
               .InTransientScope();
 

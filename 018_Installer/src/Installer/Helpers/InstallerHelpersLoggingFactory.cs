@@ -13,7 +13,7 @@ namespace Installer.Helpers
         {
             // Each call builds a new proxy tagged with typeof(T), so log entries carry the
             // requesting type.
-            return new LoggingProxy(new ProcessLogGenerator(), typeof(T));
+            return new LoggingProxy<T>(new ProcessLogGenerator());
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using Dorrilia.WPF.UI;
 using Dorrilia.WPF.UI.Classes;
+using Dorrilia.Plugins.Excel.GUI;
 using Installer.Helpers.View;
 using Installer.Helpers.ViewModel;
 using MessageBoxButton = Dorrilia.WPF.UI.MessageBoxButton;

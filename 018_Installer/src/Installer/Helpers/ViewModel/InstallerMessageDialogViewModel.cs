@@ -6,6 +6,7 @@ using Dorrilia.WPF.UI;
 using Dorrilia.WPF.UI.Classes;
 using Dorrilia.WPF.UI.Commands;
 using Dorrilia.WPF.UI.ViewModels;
+using Dorrilia.Plugins.Excel.GUI;
 using MessageBoxButton = Dorrilia.WPF.UI.MessageBoxButton;
 
 namespace Installer.Helpers.ViewModel
@@ -111,7 +112,7 @@ namespace Installer.Helpers.ViewModel
                 _log.Error("MessageDialogViewModel CancelCLicked DialogWindow is null");
                 throw new NullReferenceException("DialogWindow is null");
             }
-            DialogResult = DorriliaDlgResult.CANCEL;
+            DialogResult = DorriliaDlgResult.Cancel;
             // Setting Window.DialogResult closes a window opened with ShowDialog. ShowDialog then
             // returns this value.
             DialogWindow.DialogResult = false;
@@ -124,7 +125,7 @@ namespace Installer.Helpers.ViewModel
                 _log.Error("MessageDialogViewModel NoClicked DialogWindow is null");
                 throw new NullReferenceException("DialogWindow is null");
             }
-            DialogResult = DorriliaDlgResult.NO;
+            DialogResult = DorriliaDlgResult.No;
             DialogWindow.DialogResult = false;
         }
 
@@ -135,7 +136,7 @@ namespace Installer.Helpers.ViewModel
                 _log.Error("MessageDialogViewModel YesClicked DialogWindow is null");
                 throw new NullReferenceException("DialogWindow is null");
             }
-            DialogResult = DorriliaDlgResult.YES;
+            DialogResult = DorriliaDlgResult.Yes;
             DialogWindow.DialogResult = true;
         }
     }
