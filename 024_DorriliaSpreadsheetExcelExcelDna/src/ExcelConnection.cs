@@ -17,7 +17,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
     using System.Threading.Tasks;
     using System.Windows;
 
-    using Dorrilia.CoreLib.Extensions;
+    using Dorrilia.CoreLib;
     using Dorrilia.CoreLib.Linq2d;
     using Dorrilia.CoreLib.Maths2d;
     using Dorrilia.Plugins.Logging.LoggingProxy.Classes;
@@ -1485,22 +1485,22 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
             });
         }
 
-        public virtual async Task<IEnumerable<(long, string)>> GetSheets()
+        public virtual async Task<IEnumerable<(long sheetId, string sheetName)>> GetSheets()
         {
             return await ExcelDnaGetSheets(false);
         }
 
-        public virtual async Task<IEnumerable<(long, string)>> GetSheets(bool filterVeryHiddenSheets)
+        public virtual async Task<IEnumerable<(long sheetId, string sheetName)>> GetSheets(bool filterVeryHiddenSheets)
         {
             return await ExcelDnaGetSheets(filterVeryHiddenSheets);
         }
 
-        public virtual async Task<IEnumerable<(long, string)>> GetSheets(string workbookName)
+        public virtual async Task<IEnumerable<(long sheetId, string sheetName)>> GetSheets(string workbookName)
         {
             return await ExcelDnaGetSheets(false, workbookName);
         }
 
-        public virtual async Task<IEnumerable<(long, string)>> GetSheets(string workbookName, bool filterVeryHiddenSheets)
+        public virtual async Task<IEnumerable<(long sheetId, string sheetName)>> GetSheets(string workbookName, bool filterVeryHiddenSheets)
         {
             return await ExcelDnaGetSheets(filterVeryHiddenSheets, workbookName);
         }

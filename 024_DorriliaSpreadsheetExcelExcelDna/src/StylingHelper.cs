@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Reflection;
-using Dorrilia.CoreLib.Extensions;
+using Dorrilia.CoreLib;
 using Dorrilia.Spreadsheet.Cell.Styling;
 
 namespace Dorrilia.Spreadsheet.Excel.ExcelDna

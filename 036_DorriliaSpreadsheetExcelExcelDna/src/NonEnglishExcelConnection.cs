@@ -20,7 +20,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna_NonEnglish
 
         public override async Task<string[,]> GetCellFormulas(long sheetID, ImmutableRectangle rectangle)
         {
-            var sheetName = (await GetSheets()).FirstOrDefault(x => x.sheetID == sheetID)
+            var sheetName = (await GetSheets()).FirstOrDefault(x => x.sheetId == sheetID)
                     .sheetName;
             // A null name means no sheet has this ID, so callers get null instead of values.
             if (sheetName == null)
@@ -39,7 +39,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna_NonEnglish
 
         public override async Task<bool> SetCellFormulas(long sheetID, PositionedCell[] cells)
         {
-            var sheetName = (await GetSheets()).FirstOrDefault(x => x.sheetID == sheetID)
+            var sheetName = (await GetSheets()).FirstOrDefault(x => x.sheetId == sheetID)
                 .sheetName;
             if (sheetName == null)
                 return false;
@@ -47,7 +47,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna_NonEnglish
             var sheet = Application.ActiveWorkbook.Sheets[sheetName] as Worksheet;
 
             foreach (var c in cells){
-                var cell = sheet.Cells[c.Position.Y + 1, c.Position.X + 1] as Range;
+                var cell = sheet.Cells[c.Position.Y + 1, c.Position.X + 1] as Microsoft.Office.Interop.Excel.Range;
                 cell.Formula = c.Value;
             }
             return true;
@@ -55,7 +55,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna_NonEnglish
 
 		public override async Task<bool> SetCellFormulas(long sheetID, ImmutableRectangle shape, string formula)
         {
-            var sheetName = (await GetSheets()).FirstOrDefault(x => x.sheetID == sheetID)
+            var sheetName = (await GetSheets()).FirstOrDefault(x => x.sheetId == sheetID)
                 .sheetName;
             if (sheetName == null)
                 return false;
@@ -66,20 +66,20 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna_NonEnglish
             // width writes nothing.
             for (var r = shape.Y; r < shape.Y + shape.Height; r++)
             for(var c = shape.X; c < shape.X + shape.Width; c++){
-	            var cell = sheet.Cells[r + 1, c + 1] as Range;
+	            var cell = sheet.Cells[r + 1, c + 1] as Microsoft.Office.Interop.Excel.Range;
 	            cell.Formula = formula;
             }
 
             return true;
         }
 
-        public override async Task<bool> SetCellFormulas(long sheetID, (ImmutableRectangle shape, string formula)[] formulas)
+        public override async Task<bool> SetCellFormulas(long sheetID, (ImmutableRectangle rectangle, string Formula)[] formulas)
         {
             var allSucceeded = true;
             // The non-short-circuit &= keeps writing later shapes after a failure. An empty array
             // returns true.
             foreach (var f in formulas)
-                allSucceeded &= await SetCellFormulas(sheetID, f.shape, f.formula);
+                allSucceeded &= await SetCellFormulas(sheetID, f.rectangle, f.Formula);
             return allSucceeded;
         }
 

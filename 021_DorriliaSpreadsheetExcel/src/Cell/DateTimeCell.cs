@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Dorrilia.CoreLib;
 using Dorrilia.Spreadsheet.Cell;
-using Dorrilia.Spreadsheet.Formatting.ExcelFormat;
 using Dorrilia.Spreadsheet.Sheet;
 using Newtonsoft.Json;
 using Dorrilia.Spreadsheet.Excel.Cell.PeriodCells;

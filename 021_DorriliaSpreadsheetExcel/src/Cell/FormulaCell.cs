@@ -86,6 +86,11 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
     public string Format => _Format;
 
     public override byte GetCellType => (byte)_cellType;
+
+    /// <summary>
+    /// A formula is not a value the server takes (the converter has no Formula entry either).
+    /// </summary>
+    public override object GetDorriliaValue() => throw new NotSupportedException("A formula cell has no value for the server");
     #endregion
   }
 }

@@ -71,7 +71,7 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
                 case TimespanType.Quarter:
                     cell = new PeriodQuarterCell(sheet, parsedValue, isWritable);
                     return true;
-                case TimespanType.Half:
+                case TimespanType.Half_Year:
                     cell = new PeriodHalfYearCell(sheet, parsedValue, isWritable);
                     return true;
                 default:

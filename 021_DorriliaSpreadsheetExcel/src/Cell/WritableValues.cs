@@ -13,10 +13,10 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
   public class WritableValues<T> : IWritableValues<T>
   {
     [JsonProperty("data")]
-    public IEnumerable<(long[] Members, T Value)> Data { get; set; }
+    public IEnumerable<(long[] DimensionMembers, T Value)> Data { get; set; }
 
     [JsonConstructor]
-    public WritableValues(IEnumerable<(long[] Members, T Value)> data)
+    public WritableValues(IEnumerable<(long[] DimensionMembers, T Value)> data)
     {
       Data = data;
     }

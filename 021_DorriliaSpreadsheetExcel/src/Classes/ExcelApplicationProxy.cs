@@ -190,7 +190,7 @@ namespace Dorrilia.Spreadsheet.Excel.Classes
         private void OnWindowActivate(Workbook wb, Microsoft.Office.Interop.Excel.Window wn)
         {
             // Hwnd is an int and is widened to long to match the window id type.
-            var excelWindow = new ExcelWindowProxy((long)wn.Hwnd);
+            var excelWindow = new ExcelWindowProxy(wn.Hwnd);
 
             Task.Run(() => _activeWindowProxyStream.OnNext(excelWindow));
         }

@@ -16,7 +16,7 @@ namespace Dorrilia.Spreadsheet.Excel.Classes
     /// Mirrors the host's workbook cache into bindable collections. Tracks the active workbook and
     /// whether any workbook is open, and keeps the disabled workbooks keyed by name.
     /// </summary>
-    internal class WorkbookProxyRepository : IWorkbookProxyRepository
+    internal class WorkbookProxyRepository : IWorkbookProxyRepository, IWorkbookTracker
     {
         private readonly IExcelApplicationProxy _excelApplicationProxy;
         private readonly IWindowTracker _windowTracker;

@@ -15,7 +15,7 @@ namespace Dorrilia.Spreadsheet.Excel.Classes
     /// Exposes the host's worksheet cache as a bindable collection keyed by sheet id, relays
     /// active-sheet changes, and forwards copy and rename requests.
     /// </summary>
-    internal class WorksheetProxyRepository : IWorksheetProxyRepository
+    internal class WorksheetProxyRepository : IWorksheetProxyRepository, IWorksheetTracker
     {
         private readonly IExcelApplicationProxy _excelApplicationProxy;
         private readonly ITaskScheduler _scheduler;

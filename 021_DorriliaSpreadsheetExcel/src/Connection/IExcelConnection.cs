@@ -173,7 +173,7 @@ namespace Dorrilia.Spreadsheet.Excel.Connection
         /// </summary>
         /// <param name="sheetName">The name of the new sheet.</param>
         /// <returns>The a tuple with flag indicating whether the sheet was added and the id of the new sheet. </returns>
-        Task<(bool, long)> TryAddSheet(string sheetName);
+        Task<(bool added, long SheetID)> TryAddSheet(string sheetName);
         
         /// <summary>
         /// Tries to add a new sheet to the active workbook at the end of the worksheets collection.
@@ -181,7 +181,7 @@ namespace Dorrilia.Spreadsheet.Excel.Connection
         /// <param name="sheetName">The name of the new sheet.</param>
         /// <param name="index">The index of the sheet.</param>
         /// <returns>The a tuple with flag indicating whether the sheet was added and the id of the new sheet. </returns>
-        Task<(bool, long)> TryAddSheet(string sheetName, int? index);
+        Task<(bool added, long SheetID)> TryAddSheet(string sheetName, int? index);
         
         /// <summary>
         /// Moves the sheet with the given name to the given index. The result reports whether the
@@ -193,25 +193,25 @@ namespace Dorrilia.Spreadsheet.Excel.Connection
         /// </summary>
         /// <param name="filterVeryHiddenSheets"><c>True</c> to filterout <see cref="Microsoft.Office.Interop.Excel.XlSheetVisibility.xlSheetVeryHidden"/> sheets.</param>
         /// <returns>The sequence of worksheet update models which contains the unique worksheet and books ids.</returns>
-        Task<IEnumerable<(long, string)>> GetSheets(bool filterVeryHiddenSheets);
+        Task<IEnumerable<(long sheetId, string sheetName)>> GetSheets(bool filterVeryHiddenSheets);
         
         /// <summary>
         /// Gets a sequence of the worksheet ids and their names from all workbooks in the Excel application.
         /// </summary>
-        Task<IEnumerable<(long, string)>> GetSheets();
+        Task<IEnumerable<(long sheetId, string sheetName)>> GetSheets();
         
         /// <summary>
         /// Gets a sequence of the worksheet ids and their names from the specified workbook in the Excel application.
         /// </summary>
         /// <param name="workbookName">The name of the workbook.</param>
-        Task<IEnumerable<(long, string)>> GetSheets(string workbookName);
+        Task<IEnumerable<(long sheetId, string sheetName)>> GetSheets(string workbookName);
         
         /// <summary>
         /// Gets a sequence of the worksheet ids and their names from the specified workbook in the Excel application.
         /// </summary>
         /// <param name="workbookName">The name of the workbook.</param>
         /// <param name="filterVeryHiddenSheets"><c>True</c> to filterout <see cref="Microsoft.Office.Interop.Excel.XlSheetVisibility.xlSheetVeryHidden"/> sheets.</param>
-        Task<IEnumerable<(long, string)>> GetSheets(string workbookName, bool filterVeryHiddenSheets);
+        Task<IEnumerable<(long sheetId, string sheetName)>> GetSheets(string workbookName, bool filterVeryHiddenSheets);
 
         /// <summary>
         /// Gets the name of the currently active worksheet.
@@ -278,7 +278,7 @@ namespace Dorrilia.Spreadsheet.Excel.Connection
         /// </summary>
         /// <param name="name">The name of the range to get a rectangle for.</param>
         /// <returns>A tuple with a result and rectangle, <c>true</c> if the range exists, otherwise <c>false</c></returns>
-        Task<(bool, ImmutableRectangle)> TryGetRangeByName(string name);
+        Task<(bool found, ImmutableRectangle rectangle)> TryGetRangeByName(string name);
 
         /// <summary>
         /// Tries to get the bounds of a named range from the workbook.
@@ -286,7 +286,7 @@ namespace Dorrilia.Spreadsheet.Excel.Connection
         /// <param name="name">The name of the range to get a rectangle for.</param>
         /// <param name="fullWorksheetName">The full name of the worksheet, including book, to get a rectangle for.</param>
         /// <returns>A tuple with a result and rectangle, true if the range exists, otherwise false</returns>
-        Task<(bool, ImmutableRectangle)> TryGetRangeByName(string name, string fullWorksheetName);
+        Task<(bool found, ImmutableRectangle rectangle)> TryGetRangeByName(string name, string fullWorksheetName);
 
         /// <summary>
         /// Creates a named range (with global scope).
@@ -471,7 +471,7 @@ namespace Dorrilia.Spreadsheet.Excel.Connection
         /// <param name="sheetID">The id of the sheet in which to set the cell formulas.</param>
         /// <param name="formulas">The arguments to set formulae with.</param>
         /// <returns><c>true</c> if successful, otherwise <c>false</c> </returns>
-        Task<bool> SetCellFormulas(long sheetID, params (ImmutableRectangle, string)[] formulas);
+        Task<bool> SetCellFormulas(long sheetID, params (ImmutableRectangle rectangle, string Formula)[] formulas);
 
         /// <summary>
         /// Sets the cell formula. 
@@ -608,6 +608,15 @@ namespace Dorrilia.Spreadsheet.Excel.Connection
         /// <param name="sheet">The sheet to check.</param>
         /// <returns>True if the sheet is locked.</returns>
         bool IsSheetLocked(ISheet sheet);
+
+        /// <summary>
+        /// Reads, writes and deletes a custom property of the named sheet of the active workbook.
+        /// </summary>
+        bool TryGetSheetProperty(string sheetName, string propertyName, out object propertyValue);
+
+        bool SetSheetProperty(string sheetName, string propertyName, object propertyValue);
+
+        bool TryDeleteSheetProperty(string sheetName, string propertyName);
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ namespace Dorrilia.Spreadsheet.Excel.Repository
     using System.Threading.Tasks;
 
     using static Dorrilia.Spreadsheet.Linq.Extensions;
-    using NullCell = Cell.NullCell;
+    using NullCell = Dorrilia.Spreadsheet.Cell.NullCell;
 
     /// <summary>
     /// Used to package up all calls needed to integrate with Excel.

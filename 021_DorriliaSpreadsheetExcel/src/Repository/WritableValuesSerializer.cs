@@ -4,6 +4,7 @@ using Dorrilia.Integrations.Common.Interfaces;
 using Dorrilia.Spreadsheet.Cell;
 using Dorrilia.Spreadsheet.Excel.Cell;
 using Dorrilia.Spreadsheet.Interfaces;
+using IEncryptor = Dorrilia.Integrations.Common.Interfaces.IEncryptor;
 using Newtonsoft.Json;
 
 namespace Dorrilia.Spreadsheet.Excel.Repository

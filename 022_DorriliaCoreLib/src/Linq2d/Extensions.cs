@@ -22,6 +22,12 @@ namespace Dorrilia.CoreLib.Linq2d
                 yield return array[row, column];
         }
 
+        /// <summary>
+        /// The rows top to bottom, each as its cells left to right.
+        /// </summary>
+        public static IEnumerable<IEnumerable<T>> GetRowEnumerable<T>(this T[,] array) =>
+            Enumerable.Range(0, array.GetRowCount()).Select(row => array.GetRowEnumerable(row));
+
         public static IEnumerable<T> GetColumnEnumerable<T>(this T[,] array, int column)
         {
             for (var row = 0; row < array.GetLength(0); row++)

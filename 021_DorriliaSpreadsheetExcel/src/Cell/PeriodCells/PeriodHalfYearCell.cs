@@ -8,7 +8,7 @@ namespace Dorrilia.Spreadsheet.Excel.Cell.PeriodCells
         /// The platform value is changed to "period year" form before storing, and changed back by
         /// GetDorriliaValue.
         /// </summary>
-        public PeriodHalfYearCell(ISheet sheet, string value, bool? isWritable = null) : base(sheet, QUATAVIOToExcelPeriodValue(value), Plugins.Data.Models.Formatting.Timespan.TimespanType.Half, isWritable) { }
+        public PeriodHalfYearCell(ISheet sheet, string value, bool? isWritable = null) : base(sheet, QUATAVIOToExcelPeriodValue(value), Plugins.Data.Models.Formatting.Timespan.TimespanType.Half_Year, isWritable) { }
 
         private PeriodHalfYearCell(ISheet sheet, string value, string formula, bool? isWritable = null) : this(sheet, value, isWritable)
         {

@@ -20,7 +20,7 @@ namespace Dorrilia.Spreadsheet.Excel.Cell.PeriodCells
         /// <param name="value">The value to display in the cell e.g. "This is a value".</param>
         /// <param name="isWritable">Whether or not the cell is writable.</param>
         public PeriodQuarterCell(ISheet sheet, string value, bool? isWritable = null)
-            : base(sheet,  QUATAVIOToExcelPeriodValue(value), Dorrilia.Plugins.Data.Models.Formatting.Timespan.TimespanType.QUARTER, isWritable)
+            : base(sheet,  QUATAVIOToExcelPeriodValue(value), Dorrilia.Plugins.Data.Models.Formatting.Timespan.TimespanType.Quarter, isWritable)
         {
 
         }

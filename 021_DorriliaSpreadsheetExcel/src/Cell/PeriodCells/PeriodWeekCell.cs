@@ -20,7 +20,7 @@ namespace Dorrilia.Spreadsheet.Excel.Cell.PeriodCells
         /// <param name="value">The value to display in the cell e.g. "This is a value".</param>
         /// <param name="isWritable">Whether or not the cell is writable.</param>
         public PeriodWeekCell(ISheet sheet, string value, bool? isWritable = null)
-            : base(sheet, QUATAVIOToExcelPeriodValue(value), Dorrilia.Plugins.Data.Models.Formatting.Timespan.TimespanType.WEEK, isWritable)
+            : base(sheet, QUATAVIOToExcelPeriodValue(value), Dorrilia.Plugins.Data.Models.Formatting.Timespan.TimespanType.Week, isWritable)
         {
 
         }
