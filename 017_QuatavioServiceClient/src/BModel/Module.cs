@@ -13,6 +13,10 @@ namespace Quatavio.Service.Client.BModel
 
         public List<LineItem> LineItems { get; set; }
 
+        public int LineItemCount { get; set; }
+
+        public long CellCount { get; set; }
+
         public override string ToString()
         {
             return Name;

@@ -1,4 +1,5 @@
 using Dorrilia.Addins.Excel.Authentication.Actions;
+using Dorrilia.Addins.Excel.Authentication.Login;
 using FenmeLia;
 using Dorrilia.Redux;
 

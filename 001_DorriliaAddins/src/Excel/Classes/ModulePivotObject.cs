@@ -2,7 +2,6 @@ using Dorrilia.UI.ViewModels;
 using Quatavio.Service.Client.BModel;
 using System.Collections.Generic;
 using Dorrilia.Addins.Excel.Interfaces;
-using Dorrilia.Addins.Excel.Tools;
 using System;
 using System.Linq;
 using System.Windows.Input;

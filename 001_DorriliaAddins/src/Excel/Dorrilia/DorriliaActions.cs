@@ -7,7 +7,6 @@ using Dorrilia.Addins.Excel.Dorrilia.Actions;
 using Dorrilia.Addins.Excel.Components.Actions;
 using Dorrilia.Addins.Excel.Connection.Actions;
 using Dorrilia.Addins.Excel.Connection.States;
-using Dorrilia.Addins.Excel.Functions.Actions;
 using Dorrilia.Addins.Excel.States;
 using Quatavio.Service.Client.BModel;
 using Ninject;
@@ -15,6 +14,7 @@ using Quatavio.Service.Client;
 using System.Threading;
 using Dorrilia.Addins.Excel.Connection.Wizard.States;
 using System.Reflection;
+using Module = Quatavio.Service.Client.BModel.Module;
 
 namespace Dorrilia.Addins.Excel.Dorrilia
 {
@@ -198,13 +198,13 @@ namespace Dorrilia.Addins.Excel.Dorrilia
                             // logged and that dimension is left out, while the rest still succeed.
                             if (edResponse.Status == ClientStatus.Success)
                                 dimensions.Add(edResponse.Item);
-                            else if (edResponse.Status != ClientStatus.Aborted)
+                            else if (edResponse.Status != ClientStatus.Canceled)
                                 LogGetDimensionError(wsId, modelId, moduleId, ed, edResponse);
                         }
 
                         dispatch(new GetDimensionsSuccessAction(response.Item, dimensions));
                     }
-                    else if (response.Status != ClientStatus.Aborted)
+                    else if (response.Status != ClientStatus.Canceled)
                     {
                         LogGetDimensionsError(wsId, modelId, moduleId, response);
                         dispatch(new GetDimensionsFailedAction(response.Message));

@@ -827,7 +827,7 @@ namespace Dorrilia.Addins.Excel.Ribbon
 
             var userResponse = Store.NinjectKernel.Get<IQuatavioServiceClient>().GetUser();
             Store.Instance.Dispatch(AuthenticationActions.HideAuthenticate());
-            if (userResponse.Status == ClientStatus.Ok)
+            if (userResponse.Status == ClientStatus.Success)
             {
               Action onAuthExpired = null;
               // Declared before assignment so the handler can unsubscribe itself; it runs once per

@@ -9,7 +9,7 @@ using Dorrilia.UI.Classes;
 
 namespace Dorrilia.Addins.Excel.ViewModels
 {
-    public class NewPageSelectorViewModel : Dorrilia.UI.ViewModels.BaseViewModel
+    public class NewPageSelectorViewModel : global::Dorrilia.UI.ViewModels.BaseViewModel
     {
         public event PageSelectorChangedEvent OnPageSelectorChanged;
 

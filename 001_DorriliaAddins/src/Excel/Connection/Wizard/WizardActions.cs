@@ -12,7 +12,6 @@ using Dorrilia.Addins.Excel.Import.Utils.Api;
 using Dorrilia.Addins.Excel.Interfaces;
 using Dorrilia.Addins.Excel.States;
 using Quatavio.Service.Client.BModel;
-using Quatavio.Service.Client.Utils;
 using Dorrilia.Redux;
 
 namespace Dorrilia.Addins.Excel.Connection.Wizard {

@@ -10,6 +10,7 @@ using Quatavio.Service.Client.BModel;
 using log4net;
 using Ninject;
 using Module = Quatavio.Service.Client.BModel.Module;
+using Dorrilia.Addins.Excel.Connection.Wizard.States;
 
 namespace Dorrilia.Addins.Excel.Dorrilia.Actions {
     public class GetModuleRequestAction : IAction {
@@ -70,13 +71,13 @@ namespace Dorrilia.Addins.Excel.Dorrilia.Actions {
                 try {
                     dispatch(SpinActions.StartSpin(SpinActions.Spinners.Module));
                     dispatch(GetModuleRequestAction());
-                    ActionWizardState wizard = getState().Wizard;
+                    WizardState wizard = getState().Wizard;
 
                     // FetchModule returns null when the call throws. Reading Status then throws
                     // here, and the catch below dispatches a failure.
                     ClientResponse<Module> clientResponse = FetchModule(workspaceId, modelId, moduleId);
 
-                    if (clientResponse.Status == ClientStatus.OK) {
+                    if (clientResponse.Status == ClientStatus.Success) {
                         dispatch(GetModuleSuccessAction(modelId, clientResponse.Item));
                     } else {
                         LogGetModuleError(workspaceId, modelId, clientResponse);
@@ -118,13 +119,13 @@ namespace Dorrilia.Addins.Excel.Dorrilia.Actions {
                         moduleItemResponse = FetchModule(workspaceId, modelId, moduleId);
                     // A module that loads is cached even when access is then denied because it has
                     // no line items or cells.
-                    if (moduleItemResponse.Status == ClientStatus.OK) {
+                    if (moduleItemResponse.Status == ClientStatus.Success) {
                         Store.Instance.Dispatch(GetModuleSuccessAction(modelId, moduleItemResponse.Item));
                     }
 
                     // A null response from FetchModule throws here, and the catch turns that into
                     // no access.
-                    Store.Instance.Dispatch(UserModulePermission(moduleItemResponse.Status == ClientStatus.OK
+                    Store.Instance.Dispatch(UserModulePermission(moduleItemResponse.Status == ClientStatus.Success
                                                                  && moduleItemResponse.Item.LineItemCount > 0
                                                                  && moduleItemResponse.Item.CellCount > 0));
                 }

@@ -40,7 +40,7 @@ namespace Dorrilia.Addins.Excel.Import.Actions
 		{
 			dispatch(new QueryDataFailedAction());
 			dispatch(SynchronizeActions.SynchronizeCancel());
-			if (queryStatus != null && queryStatus.Code == QueryCode.METADATA_STALE)
+			if (queryStatus != null && queryStatus.Code == QueryCode.MetadataStale)
 			{
 				dispatch(QueryActions.QueryDataFailedStaleMetadata(queryStatus));
 			}

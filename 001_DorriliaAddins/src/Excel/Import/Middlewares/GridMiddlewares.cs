@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 
 using Dorrilia.Addins.Excel.Connection.Actions;
-using Dorrilia.Addins.Excel.Connection.Utils;
 using Dorrilia.Addins.Excel.Import.Actions;
-using Dorrilia.Addins.Excel.Import.Management;
 using Dorrilia.Addins.Excel.Import.States;
 using Dorrilia.Addins.Excel.Import.Utils;
 using Dorrilia.Addins.Excel.Import.Utils.Grid;
 using Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges;
-using Dorrilia.Addins.Excel.Shared.Utils;
 using Dorrilia.Addins.Excel.States;
 using Dorrilia.Addins.Excel.TaskPane.ListCell.Actions;
 using Dorrilia.Addins.Excel.TaskPane.PageSelectors.Actions;

@@ -5,7 +5,7 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard.Filter
 
     // Dorrilia Modules
     using Quatavio.Service.Client.BModel;
-    using Dorrilia.Addins.Excel.Connection.Wizard.Filter.Actions;
+    using global::Dorrilia.Addins.Excel.Connection.Wizard.Filter.Actions;
 
     /// <summary>
     /// Filter action carrying the members loaded for one dimension.

@@ -76,7 +76,7 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard.Select
                     showFormula: false,
                     sheets: null);
 
-        public static SelectUiState InitialSelectUiState = new SelectUiState(dragInProgress: false);
+        public static SelectUiState InitialSelectUiState = new SelectUiState(isDragged: false);
 
         public static Reducer<SelectState> SelectReducer = new Reducer<SelectState>((previousState, action) =>
         {
@@ -189,12 +189,12 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard.Select
             {
                 // Drag state is a single flag, so a new start simply sets it again without
                 // nesting.
-                return new SelectUiState(dragInProgress: true);
+                return new SelectUiState(isDragged: true);
             }
             else if (action is DropUiAction)
             {
                 // Reset after dropped
-                return new SelectUiState(dragInProgress: false);
+                return new SelectUiState(isDragged: false);
             }
             else
             {

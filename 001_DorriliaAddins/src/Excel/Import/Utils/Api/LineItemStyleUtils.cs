@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using Quatavio.Service.Client.Response;
 
 namespace Dorrilia.Addins.Excel.Import.Utils.Api
 {

@@ -17,6 +17,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid
     using Connection.States;
     using Microsoft.Office.Interop.Excel;
     using States;
+    using Excel.States;
 
     public static class Importer
     {

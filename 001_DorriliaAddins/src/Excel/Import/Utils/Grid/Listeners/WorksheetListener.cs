@@ -1,5 +1,4 @@
 using Dorrilia.Addins.Excel.Import.Actions;
-using Dorrilia.Addins.Excel.Import.Models;
 using Dorrilia.Addins.Excel.Import.Utils.Grid.Sheet;
 using Dorrilia.Addins.Excel.States;
 using Dorrilia.Redux;

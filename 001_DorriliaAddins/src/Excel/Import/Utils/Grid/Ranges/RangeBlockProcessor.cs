@@ -1,14 +1,12 @@
 using Dorrilia.Addins.Excel.Dorrilia;
 using Dorrilia.Addins.Excel.Connection.States;
 using Dorrilia.Addins.Excel.Connection.Wizard.Filter;
-using Dorrilia.Addins.Excel.Excel;
 using Dorrilia.Addins.Excel.Import.Actions;
 using Dorrilia.Addins.Excel.Import.Middlewares.GridMiddleware;
 using Dorrilia.Addins.Excel.Import.States;
 using Dorrilia.Addins.Excel.Import.Utils.Api;
 using Dorrilia.Addins.Excel.Import.Utils.Grid.Model;
 using Dorrilia.Addins.Excel.Import.Utils.Grid.Sheet;
-using Dorrilia.Addins.Excel.Logs;
 using Dorrilia.Addins.Excel.States;
 using Dorrilia.Addins.Excel.Utils;
 using Dorrilia.Redux;

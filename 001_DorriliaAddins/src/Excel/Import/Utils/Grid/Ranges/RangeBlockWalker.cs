@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Dorrilia.Addins.Excel.Import.Responses;
 using Quatavio.Service.Client;
 using Quatavio.Service.Client.BModel;
 

@@ -23,7 +23,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Style
         /// </summary>
         private static Regex ReferencePattern = new Regex("=CHOOSE\\(2, \\\"\\d+\\\", \\\"[^\\\"]+\\\"\\)", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
-        public static void DrawNestedDimensions(ConnectionWorker conWorker, GridWorker gridWorker, Dorrilia.Redux.IStore<Dorrilia.Addins.Excel.States.AppState> store)
+        public static void DrawNestedDimensions(ConnectionWorker conWorker, GridWorker gridWorker, global::Dorrilia.Redux.IStore<global::Dorrilia.Addins.Excel.States.AppState> store)
         {
             DevMetricsHelper.DispatchStartMetric("RENDER_NESTED_LABELS");
             Worksheet sheet = conWorker.Sheet;

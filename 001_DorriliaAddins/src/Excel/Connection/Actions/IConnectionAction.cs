@@ -1,0 +1,11 @@
+using Dorrilia.Redux;
+
+namespace Dorrilia.Addins.Excel.Connection.Actions
+{
+    /// <summary>
+    /// Marks actions that change the connection list.
+    /// </summary>
+    public interface IConnectionAction : IAction
+    {
+    }
+}
