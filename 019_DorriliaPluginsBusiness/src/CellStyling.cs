@@ -24,7 +24,7 @@ namespace Dorrilia.Plugins.Business
         public static void ApplyHeaderStyling(
             ICellRange range,
             IteratorOrientation iteratorOrientation,
-            BorderLineStyle borderLineStyle = BorderLineStyle.Sweet)
+            BorderLineStyle borderLineStyle = BorderLineStyle.MediumLine)
         {
             if (range == null)
             {
@@ -320,8 +320,8 @@ namespace Dorrilia.Plugins.Business
             // Add Fat Border For Each Data Cell Touching A Boundary
             var outerMostRow =
                 metaData.LastOrDefault(x => x.Item2 == MetaDataPosition.Row).Item1;
-            var topBorderStyle = BorderLineStyle.NoBorder;
-            var bottomBorderStyle = BorderLineStyle.NoBorder;
+            var topBorderStyle = BorderLineStyle.None;
+            var bottomBorderStyle = BorderLineStyle.None;
             switch (outerMostRow)
             {
                 case LineItem lineItem:
@@ -332,12 +332,12 @@ namespace Dorrilia.Plugins.Business
 
                         case Style.TextTime:
                         case Style.ForceCellText:
-                            bottomBorderStyle = BorderLineStyle.Sweet;
+                            bottomBorderStyle = BorderLineStyle.MediumLine;
                             break;
 
                         case Style.Formula:
-                            topBorderStyle = BorderLineStyle.Thick;
-                            bottomBorderStyle = BorderLineStyle.Thick;
+                            topBorderStyle = BorderLineStyle.ThickLine;
+                            bottomBorderStyle = BorderLineStyle.ThickLine;
                             break;
                     }
 
@@ -350,12 +350,12 @@ namespace Dorrilia.Plugins.Business
                     {
                         if (dimensionMember.Depth == 1)
                         {
-                            topBorderStyle = BorderLineStyle.Thick;
-                            bottomBorderStyle = BorderLineStyle.Thick;
+                            topBorderStyle = BorderLineStyle.ThickLine;
+                            bottomBorderStyle = BorderLineStyle.ThickLine;
                         }
                         else
                         {
-                            bottomBorderStyle = BorderLineStyle.Sweet;
+                            bottomBorderStyle = BorderLineStyle.MediumLine;
                         }
                     }
 
@@ -363,15 +363,15 @@ namespace Dorrilia.Plugins.Business
 
                 // With no row metadata the cell gets Sweet borders above and below.
                 case null:
-                    topBorderStyle = BorderLineStyle.Sweet;
-                    bottomBorderStyle = BorderLineStyle.Sweet;
+                    topBorderStyle = BorderLineStyle.MediumLine;
+                    bottomBorderStyle = BorderLineStyle.MediumLine;
                     break;
             }
 
             var outerMostColumn =
                 metaData.LastOrDefault(x => x.Item2 == MetaDataPosition.Column).Item1;
-            var righBorderStyle = BorderLineStyle.NoBorder;
-            var leftBorderStyle = BorderLineStyle.NoBorder;
+            var righBorderStyle = BorderLineStyle.None;
+            var leftBorderStyle = BorderLineStyle.None;
             switch (outerMostColumn)
             {
                 case LineItem lineItem:
@@ -382,12 +382,12 @@ namespace Dorrilia.Plugins.Business
 
                         case Style.TextTime:
                         case Style.ForceCellText:
-                            righBorderStyle = BorderLineStyle.Sweet;
+                            righBorderStyle = BorderLineStyle.MediumLine;
                             break;
 
                         case Style.Formula:
-                            righBorderStyle = BorderLineStyle.Thick;
-                            leftBorderStyle = BorderLineStyle.Thick;
+                            righBorderStyle = BorderLineStyle.ThickLine;
+                            leftBorderStyle = BorderLineStyle.ThickLine;
                             break;
                     }
 
@@ -398,12 +398,12 @@ namespace Dorrilia.Plugins.Business
                     {
                         if (dimensionMember.Depth == 1)
                         {
-                            leftBorderStyle = BorderLineStyle.Thick;
-                            righBorderStyle = BorderLineStyle.Thick;
+                            leftBorderStyle = BorderLineStyle.ThickLine;
+                            righBorderStyle = BorderLineStyle.ThickLine;
                         }
                         else
                         {
-                            righBorderStyle = BorderLineStyle.Sweet;
+                            righBorderStyle = BorderLineStyle.MediumLine;
                         }
                     }
 
@@ -412,7 +412,7 @@ namespace Dorrilia.Plugins.Business
                 // With no column metadata only the right border is set, unlike the row case, which
                 // sets both sides.
                 case null:
-                    righBorderStyle = BorderLineStyle.Sweet;
+                    righBorderStyle = BorderLineStyle.MediumLine;
                     break;
             }
 
@@ -533,7 +533,7 @@ namespace Dorrilia.Plugins.Business
                                 color: null,
                                 leftBorder: null,
                                 topBorder: null,
-                                rightBorder: BorderLineStyle.Thick,
+                                rightBorder: BorderLineStyle.ThickLine,
                                 bottomBorder: null,
                                 leftIndentation: null,
                                 wrapping: null,
@@ -554,7 +554,7 @@ namespace Dorrilia.Plugins.Business
                                 color: null,
                                 leftBorder: null,
                                 topBorder: null,
-                                rightBorder: BorderLineStyle.Sweet,
+                                rightBorder: BorderLineStyle.MediumLine,
                                 bottomBorder: null,
                                 leftIndentation: null,
                                 wrapping: null,
@@ -569,7 +569,7 @@ namespace Dorrilia.Plugins.Business
                                 leftBorder: null,
                                 topBorder: null,
                                 rightBorder: null,
-                                bottomBorder: BorderLineStyle.Sweet,
+                                bottomBorder: BorderLineStyle.MediumLine,
                                 leftIndentation: null,
                                 wrapping: null,
                                 contentAlignment: null);
@@ -592,9 +592,9 @@ namespace Dorrilia.Plugins.Business
                             headerCell.Style,
                             font: null,
                             color: null,
-                            leftBorder: BorderLineStyle.Thick,
+                            leftBorder: BorderLineStyle.ThickLine,
                             topBorder: null,
-                            rightBorder: BorderLineStyle.Thick,
+                            rightBorder: BorderLineStyle.ThickLine,
                             bottomBorder: null,
                             leftIndentation: null,
                             wrapping: null,
@@ -612,7 +612,7 @@ namespace Dorrilia.Plugins.Business
                             leftBorder: null,
                             topBorder: null,
                             rightBorder: null,
-                            bottomBorder: BorderLineStyle.Thick,
+                            bottomBorder: BorderLineStyle.ThickLine,
                             leftIndentation: null,
                             wrapping: null,
                             contentAlignment: null);
@@ -632,7 +632,7 @@ namespace Dorrilia.Plugins.Business
                             color: null,
                             leftBorder: null,
                             topBorder: null,
-                            rightBorder: BorderLineStyle.Sweet,
+                            rightBorder: BorderLineStyle.MediumLine,
                             bottomBorder: null,
                             leftIndentation: null,
                             wrapping: null,

@@ -88,7 +88,7 @@ namespace Dorrilia.Plugins.Business
             IteratorOrientation orientation,
             bool isCartesian,
             ref int dummyRangeStart,
-            BorderLineStyle borderLineStyle = BorderLineStyle.Thin,
+            BorderLineStyle borderLineStyle = BorderLineStyle.ThinLine,
             bool applyStyling = true)
         {
             var valueArray = values.ToArray();

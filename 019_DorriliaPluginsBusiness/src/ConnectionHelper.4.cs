@@ -23,7 +23,6 @@ using Dorrilia.Plugins.Business.Repository;
 using Dorrilia.Plugins.Data;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Data.Repositories;
-using Dorrilia.Plugins.Data.Transform;
 using Dorrilia.Spreadsheet;
 using Dorrilia.Spreadsheet.Cell;
 using Dorrilia.Spreadsheet.Models;

@@ -8,7 +8,6 @@ using Dorrilia.CoreLib.Hashing;
 using Dorrilia.CoreLib.Linq2d;
 using Dorrilia.CoreLib.Maths2d;
 using Dorrilia.Integrations.Connection;
-using Dorrilia.Integrations.Connection.Metadata;
 using Dorrilia.Plugins.Business.Cell;
 using Dorrilia.Plugins.Business.GridShape;
 using Dorrilia.Plugins.Business.Interfaces;
@@ -24,7 +23,6 @@ using Dorrilia.Spreadsheet.Range;
 using Dorrilia.Spreadsheet.Repository;
 using Dorrilia.Spreadsheet.Sheet;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
-using Dorrilia.Plugins.Business.Settings;
 
 namespace Dorrilia.Plugins.Business
 {
@@ -157,11 +155,11 @@ namespace Dorrilia.Plugins.Business
             // May not render if a row and column context wasn't specified.
             //
             if (updatedGridShape.CellDataRectangle.Width > 0)
-                CellStyling.ApplyHeaderStyling(columnRange, IteratorOrientation.Horizontal, BorderLineStyle.Thin);
+                CellStyling.ApplyHeaderStyling(columnRange, IteratorOrientation.Horizontal, BorderLineStyle.ThinLine);
             // A side with zero extent gets no header styling, because an empty rectangle has
             // nothing to style.
             if (updatedGridShape.CellDataRectangle.Height > 0)
-                CellStyling.ApplyHeaderStyling(rowRange, IteratorOrientation.Vertical, BorderLineStyle.Thin);
+                CellStyling.ApplyHeaderStyling(rowRange, IteratorOrientation.Vertical, BorderLineStyle.ThinLine);
 
             // The data block starts where the column headers meet the row headers: X from the
             // column range, Y from the row range. Its size comes from the Excel-side grid shape,

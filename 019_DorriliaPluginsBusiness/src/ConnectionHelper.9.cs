@@ -1,10 +1,7 @@
 using Dorrilia.CoreLib.Collections.Generic;
 using Dorrilia.CoreLib.Collections.Generic2d;
-using Dorrilia.CoreLib.Graph.Hashing;
 using Dorrilia.CoreLib.Hashing;
 using Dorrilia.CoreLib.Maths2d;
-using Dorrilia.Customisation.Core;
-using Dorrilia.Customisation.Core.Model;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Integrations.Connection;
 using Dorrilia.Plugins.Business.GridShape;
@@ -12,11 +9,9 @@ using Dorrilia.Plugins.Business.Interfaces;
 using Dorrilia.Plugins.Business.Models;
 using Dorrilia.Plugins.Business.Repository;
 using Dorrilia.Plugins.Business.Cell;
-using Dorrilia.Plugins.Data.Quatavio.Enums;
 using Dorrilia.Plugins.Data.Quatavio.Models;
 using Dorrilia.Plugins.Data.Models;
-using Dorrilia.Plugins.Data.Models.Dimension;
-using Dorrilia.Plugins.Log;
+using CellData = Dorrilia.Plugins.Data.Models.CellData;
 using Dorrilia.Spreadsheet.Cell;
 using Dorrilia.Spreadsheet.Cell.Styling;
 using Dorrilia.Spreadsheet.Excel.Cell;
@@ -206,7 +201,7 @@ namespace Dorrilia.Plugins.Business
                 IteratorOrientation.Vertically,
                 isDense,
                 ref borderCount,
-                borderLineThickness: BorderLineStyle.Thick,
+                borderLineThickness: BorderLineStyle.ThickLine,
                 outsideBorder: gridShape.CellDataRectangle.Width > 0
             );
 
@@ -218,7 +213,7 @@ namespace Dorrilia.Plugins.Business
                 IteratorOrientation.Horizontally,
                 isDense,
                 ref borderCount,
-                borderLineThickness: BorderLineStyle.Thick,
+                borderLineThickness: BorderLineStyle.ThickLine,
                 outsideBorder: gridShape.CellDataRectangle.Height > 0
             );
 

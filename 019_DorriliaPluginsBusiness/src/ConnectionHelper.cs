@@ -11,8 +11,6 @@ namespace Dorrilia.Plugins.Business
 	using CoreLib.Maths2d;
 	using CoreLib.Reactive;
 	using Data.Models;
-	using Data.Models.Exceptions;
-	using Data.Models.Filters;
 	using GridShape;
 	using Integrations.Common.Settings.Interfaces;
 	using Integrations.Connection;
@@ -27,7 +25,6 @@ namespace Dorrilia.Plugins.Business
 	using CoreLib.Collections.Generic2d;
 	using Exceptions;
 	using Spreadsheet.Cell;
-	using Array = CoreLib.Collections.Generic2d.Array;
 
 	public static partial class ConnectionHelper
 	{

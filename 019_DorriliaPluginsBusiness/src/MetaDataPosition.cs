@@ -8,6 +8,10 @@ namespace Dorrilia.Plugins.Business {
         /// </summary>
         Pages = 0,
         Rows,
-        Columns
+        Columns,
+        // Singular names used by the grid shapes and styling.
+        Page = Pages,
+        Row = Rows,
+        Column = Columns
     }
 }

@@ -62,5 +62,19 @@ namespace Dorrilia.Integrations.Connection
         ColumnInserted = 8193, // 0x00002001
         ColumnOrderingChanged = 24576, // 0x00006000
         ColumnMemberOrderingChanged = 25600, // 0x00006400
+        MemberRemoved = Member | IsRemoved,
+        MemberHasBeenRemoved = MemberRemoved,
+        MemberAdded = Member | IsAdded,
+        MemberInserted = MemberIsNewAndNotSelected,
+        MemberMoved = MemberHasBeenMoved,
+        MemberFilteredOut = MemberUnavailable,
+        PageMemberUnavailable = PageMember | IsUnavailable,
+        SelectedPageMemberRemoved = PageMember | IsSelected | IsRemoved,
+        RowMemberAdded = Row | Member | IsAdded,
+        RowMemberRemoved = Row | Member | IsRemoved,
+        RowMemberListChanged = Row | Member | IsChanged,
+        ColumnMemberAdded = Column | Member | IsAdded,
+        ColumnMemberRemoved = Column | Member | IsRemoved,
+        ColumnMemberListChanged = Column | Member | IsChanged,
     }
 }

@@ -8,5 +8,6 @@ namespace Dorrilia.Integrations.Connection
         None,
         Row,
         Column,
+        Page,
     }
 }

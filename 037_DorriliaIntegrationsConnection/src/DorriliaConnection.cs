@@ -12,7 +12,7 @@ using Dorrilia.Integrations.Connection.Interfaces;
 using Dorrilia.Integrations.Connection.Persistence;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Data.Models.Formatting;
-using Dorrilia.Spreadsheet.Extensions;
+using Dorrilia.Spreadsheet;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using TextType = Dorrilia.Plugins.Data.Models.Formatting.Text.TextType;

@@ -115,15 +115,24 @@ namespace Dorrilia.Integrations.Connection
             switch (format.DataType)
             {
                 case DataType.Number: return (long?)format.NumberType;
-                case DataType.Timespan: return (long?)format.TimespanType;
+                case DataType.Datetime: return (long?)format.TimespanType;
                 // Dates share the timespan subtype field.
                 case DataType.Date: return (long?)format.TimespanType;
                 case DataType.Text: return (long?)format.TextType;
                 // For this data type the subtype is the DimensionAid, not an enum.
-                case DataType.Modules: return format.DimensionAid;
+                case DataType.Dimension: return format.DimensionAid;
 
                 default: return null;
             }
+        }
+
+        /// <summary>
+        /// Splits a dimension entry into the dimension's id and its member list.
+        /// </summary>
+        public static void Deconstruct(this KeyValuePair<IPivotable, IList<IDimensionMetaData>> entry, out long id, out IList<IDimensionMetaData> members)
+        {
+            id = entry.Key.ID;
+            members = entry.Value;
         }
     }
 }

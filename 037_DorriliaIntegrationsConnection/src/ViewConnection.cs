@@ -762,14 +762,14 @@ namespace Dorrilia.Integrations.Connection
                     {
                         if (activeSelMemberId == -1)
                         {
-                            changes.Add(new ConnectionChange(Guid, ChangeType.SelectedPageMemberUnavailable, dimId: pgDimId,
-                                dimName: dimDictionary.ContainsKey(pgDimId) ? dimDictionary[pgDimId] : "Unknown Dimension", memberId: activeSelMemberId,
+                            changes.Add(new ConnectionChange(Guid, ChangeType.SelectedPageMemberUnavailable, pivotableID: pgDimId,
+                                pivotableName: dimDictionary.ContainsKey(pgDimId) ? dimDictionary[pgDimId] : "Unknown Dimension", memberID: activeSelMemberId,
                                 member: new DimensionMember { ID = activeSelMemberId, Name = memberDictionary.ContainsKey(activeSelMemberId) ? memberDictionary[activeSelMemberId] : "Unknown Dimension Member" }));
                         }
                         else
                         {
-                            changes.Add(new ConnectionChange(Guid, ChangeType.SelectedPageMemberChanged, dimId: pgDimId,
-                                dimName: dimDictionary.ContainsKey(pgDimId) ? dimDictionary[pgDimId] : "Unknown Dimension", memberId: activeSelMemberId,
+                            changes.Add(new ConnectionChange(Guid, ChangeType.SelectedPageMemberChanged, pivotableID: pgDimId,
+                                pivotableName: dimDictionary.ContainsKey(pgDimId) ? dimDictionary[pgDimId] : "Unknown Dimension", memberID: activeSelMemberId,
                                 member: new DimensionMember { ID = activeSelMemberId, Name = memberDictionary.ContainsKey(activeSelMemberId) ? memberDictionary[activeSelMemberId] : "Unknown Dimension Member" }));
                         }
                     }

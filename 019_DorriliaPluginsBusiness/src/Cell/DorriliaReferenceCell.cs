@@ -21,7 +21,7 @@ namespace Dorrilia.Plugins.Business.Cell
         /// </summary>
         internal static Regex ReferencePattern = new Regex(@"^=CHOOSE\(2, ""-?\d+"",", RegexOptions.Compiled | RegexOptions.IgnoreCase);
         const string _Format = @"General";
-        const CellType _cellType = CellType.DorriliaReferenceCell;
+        const CellType _cellType = CellType.Reference;
 
         public static bool TryParse(ISheet sheet, object value, string format, IDictionary<long, IDimensionMetaData> validIDs, out DorriliaReferenceCell cell)
         {

@@ -80,7 +80,7 @@ namespace Dorrilia.Plugins.Business.GridShape
         /// Takes a position relative to the cell area and returns one member per row level, then
         /// one per column level, then every page member. Outside the area it returns nothing.
         /// </summary>
-        public IEnumerable<(T value, MetaDataPosition position)> GetMetaData(ImmutableVector relativePosition)
+        public IEnumerable<(T, MetaDataPosition)> GetMetaData(ImmutableVector relativePosition)
         {
             if (!CellDataRectangle.Contains(relativePosition + CellDataRectangle.Offset))
             {
@@ -114,7 +114,7 @@ namespace Dorrilia.Plugins.Business.GridShape
             }
         }
 
-        public IEnumerable<(T value, MetaDataPosition position)> GetMetaData(MetaDataPosition axis, ImmutableVector relativePosition)
+        public IEnumerable<(T, MetaDataPosition)> GetMetaData(MetaDataPosition axis, ImmutableVector relativePosition)
         {
             // Page members do not depend on position, so they are returned even for positions
             // outside the cell area.
@@ -157,7 +157,7 @@ namespace Dorrilia.Plugins.Business.GridShape
         /// This is the inverse of GetMetaData. It yields exactly one position when every row and
         /// column level has a known member, and nothing otherwise. Page entries are ignored.
         /// </summary>
-        public IEnumerable<ImmutableVector> GetPositions(IEnumerable<(T value, MetaDataPosition position)> metaData)
+        public IEnumerable<ImmutableVector> GetPositions(IEnumerable<(T, MetaDataPosition)> metaData)
         {
             if (metaData == null)
             {
@@ -170,8 +170,8 @@ namespace Dorrilia.Plugins.Business.GridShape
                 throw new ArgumentException("Not enough metaData provided");
             }
 
-            var columnMemberMetaData = metaData.Where(x => x.position == MetaDataPosition.Columns && _colPositions.Value.ContainsKey(x.value)).Select(x => _colPositions.Value[x.value]).ToArray();
-            var rowMemberMetaData = metaData.Where(x => x.position == MetaDataPosition.Rows && _rowPositions.Value.ContainsKey(x.value)).Select(x => _rowPositions.Value[x.value]).ToArray();
+            var columnMemberMetaData = metaData.Where(x => x.Item2 == MetaDataPosition.Columns && _colPositions.Value.ContainsKey(x.Item1)).Select(x => _colPositions.Value[x.Item1]).ToArray();
+            var rowMemberMetaData = metaData.Where(x => x.Item2 == MetaDataPosition.Rows && _rowPositions.Value.ContainsKey(x.Item1)).Select(x => _rowPositions.Value[x.Item1]).ToArray();
 
             if (columnMemberMetaData.Length != _columnMetaData.Count() || rowMemberMetaData.Length != _rowMetaData.Count())
             {

@@ -57,7 +57,7 @@ namespace Dorrilia.Plugins.Business.GridShape
 
 		public ImmutableRectangle CellDataRectangle { get; }
 
-		public IEnumerable<(T item, MetaDataPosition axis)> GetMetaData(ImmutableVector position)
+		public IEnumerable<(T, MetaDataPosition)> GetMetaData(ImmutableVector position)
 		{
 			// Position is relative to the cell area, so it is shifted by the offset before the
 			// bounds test; positions outside the area yield nothing.
@@ -82,7 +82,7 @@ namespace Dorrilia.Plugins.Business.GridShape
 			}
 		}
 
-		public IEnumerable<(T item, MetaDataPosition axis)> GetMetaData(MetaDataPosition axis, ImmutableVector position)
+		public IEnumerable<(T, MetaDataPosition)> GetMetaData(MetaDataPosition axis, ImmutableVector position)
 		{
 			// Page labels are the same for every cell, so they are returned even for a position
 			// outside the cell area.
@@ -117,7 +117,7 @@ namespace Dorrilia.Plugins.Business.GridShape
 			}
 		}
 
-		public IEnumerable<ImmutableVector> GetPositions(IEnumerable<(T item, MetaDataPosition axis)> metaData)
+		public IEnumerable<ImmutableVector> GetPositions(IEnumerable<(T, MetaDataPosition)> metaData)
 		{
 			if (metaData == null)
 			{
@@ -126,7 +126,7 @@ namespace Dorrilia.Plugins.Business.GridShape
 
 			// Page labels apply to every cell, so they are removed before matching; the labels are
 			// sorted so the SequenceEqual check in the pair filter compares like with like.
-			T[] distinctMetaData = metaData.Select(x => x.item).Distinct().Except(PageMetaData).OrderBy(x => x).ToArray();
+			T[] distinctMetaData = metaData.Select(x => x.Item1).Distinct().Except(PageMetaData).OrderBy(x => x).ToArray();
 
 			IEnumerable<TreeMap.PartialPath> rowPaths = rowMap.GetPartialPaths(distinctMetaData);
 			IEnumerable<TreeMap.PartialPath> colPaths = colMap.GetPartialPaths(distinctMetaData);
@@ -438,7 +438,7 @@ namespace Dorrilia.Plugins.Business.GridShape
 		}
 		public static IEnumerable<T> GetMetaDataFromQuatavioIndex<T>(this IGridShape<T> gridShape, uint cellIndex)
 		{
-			return gridShape.GetMetaData(gridShape.GetPositionFromQuatavioIndex(cellIndex)).Select(x => x.item);
+			return gridShape.GetMetaData(gridShape.GetPositionFromQuatavioIndex(cellIndex)).Select(x => x.Item1);
 		}
 	}
 }

@@ -72,7 +72,7 @@ namespace Dorrilia.Plugins.Business.Repository
             var taskSource = new TaskCompletionSource<(bool, CellError[])>();
 
             //Get subscription read request
-            var subscription = cellDataRepo.ReadParallel(retryCount: 600, cancellationToken: cancellationToken);
+            var subscription = cellDataRepo.ReadParallel(recursionCounter: 600, cancellationToken: cancellationToken);
             var cellDataReadRequest = await subscription;
 
             if (cancellationToken.IsCancellationRequested)
@@ -87,11 +87,11 @@ namespace Dorrilia.Plugins.Business.Repository
             var index = 0;
             // Progress is reported about 25 times in all. For 1000 cells that is every 40th item,
             // and with 25 or fewer cells it is every item.
-            var notificationInterval = cellDataReadRequest.totalCellCount <= 25 ? 1 : cellDataReadRequest.totalCellCount / 25;
+            var notificationInterval = cellDataReadRequest.cellTotalCount <= 25 ? 1 : cellDataReadRequest.cellTotalCount / 25;
 
             if (cellDataReadRequest.QueryCode != QueryCode.MutationResultAvailable)
             {
-                cellDataReadRequest.observeableSource.ParallelSubscribeSafe(Observer.Create<CellError>(cellData =>
+                cellDataReadRequest.data.ParallelSubscribeSafe(Observer.Create<CellError>(cellData =>
                         {
                             // The subscription is parallel, so the counter is incremented
                             // atomically.

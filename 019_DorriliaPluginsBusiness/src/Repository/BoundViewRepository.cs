@@ -29,8 +29,8 @@ namespace Dorrilia.Plugins.Business.Repository
             this.connection = connection;
         }
 
-        public Task<ViewDefinition> GetInfo(CancellationToken cancellationToken = default(CancellationToken)) => viewRepository.GetInfo(connection.WorkspaceID, connection.ModelID, connection.ModuleID, connection.ViewID, pageMembersSelected: connection.ToViewRequest().PageMembersSelected, cancellationToken: cancellationToken);
-        public Task<ViewDefinition> Read(CancellationToken cancellationToken = default(CancellationToken)) => viewRepository.Read(connection.WorkspaceID, connection.ModelID, connection.ModuleID, connection.ViewID, pageMembersSelected: connection.ToViewRequest().PageMembersSelected, cancellationToken: cancellationToken);
+        public Task<ViewDefinition> GetInfo(CancellationToken cancellationToken = default(CancellationToken)) => viewRepository.GetInfo(connection.WorkspaceID, connection.ModelID, connection.ModuleID, connection.ViewID, selectedPageMemberIDs: connection.ToViewRequest().PageMembersSelected, cancellationToken: cancellationToken);
+        public Task<ViewDefinition> Read(CancellationToken cancellationToken = default(CancellationToken)) => viewRepository.Read(connection.WorkspaceID, connection.ModelID, connection.ModuleID, connection.ViewID, selectedPageMemberIDs: connection.ToViewRequest().PageMembersSelected, cancellationToken: cancellationToken);
         /// <summary>
         /// The query sends the IDs of the active page members together with the full view request
         /// built from the connection.

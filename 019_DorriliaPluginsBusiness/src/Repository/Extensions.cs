@@ -15,6 +15,14 @@ namespace Dorrilia.Plugins.Business.Repository
     public static class Extensions
     {
         /// <summary>
+        /// Finds one dimension of the module by its id (null when the module has no such dimension).
+        /// </summary>
+        public static Task<Dimension> GetDimensionById(this IDimensionRepository dimensionRepo, Guid workspaceID, Guid modelID, long moduleID, long dimensionId, CancellationToken cancellationToken)
+        {
+            return System.Reactive.Threading.Tasks.TaskObservableExtensions.ToTask(System.Reactive.Linq.Observable.FirstOrDefaultAsync(dimensionRepo.Read(workspaceID, modelID, moduleID, cancellationToken), dimension => dimension.ID == dimensionId), cancellationToken);
+        }
+
+        /// <summary>
         /// Return a new BoundModelRepository based off this IModelRepository
         /// </summary>
         /// <param name="modelRepo"></param>

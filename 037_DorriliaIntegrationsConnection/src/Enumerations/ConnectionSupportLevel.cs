@@ -8,6 +8,13 @@ namespace Dorrilia.Integrations.Connection.Enumerations
         Unknown = default,
         Legacy26Connection = 1,
         Legacy30Connection,
-        Supported
+        Supported,
+        // Names of the generation the provider and detector use: the newest identifiers found on a
+        // sheet, and Error (= SheetNotSupported) for a sheet with none of them or a failed read.
+        Dorrilia26 = Legacy26Connection,
+        Dorrilia30 = Legacy30Connection,
+        Dorrilia31 = Supported,
+        Error,
+        SheetNotSupported = Error
     }
 }

@@ -27,5 +27,7 @@ namespace Dorrilia.Integrations.Connection.Exceptions
             // keys, so a lazy sequence is walked twice.
             Dimension = keys.ToArray();
         }
+
+        public NoDimensionMemberSelectedException(IPivotable key) : this(new[] { key }) { }
     }
 }

@@ -19,6 +19,6 @@ namespace Dorrilia.Integrations.Connection.Models
         /// <summary>
         /// Keyed by Guid; each entry holds writable cell values as a type byte plus a boxed value.
         /// </summary>
-        public Dictionary<Guid, IWritableValues<(byte type, object value)>> LardValues { get; set; }
+        public Dictionary<Guid, IWritableValues<(byte cellType, object value)>> LardValues { get; set; }
     }
 }

@@ -5,6 +5,7 @@ using Dorrilia.Integrations.Connection.Interfaces.Legacy;
 using Dorrilia.Integrations.Connection.Models.Legacy;
 using Dorrilia.Spreadsheet.Interfaces;
 using Newtonsoft.Json;
+using IEncryptor = Dorrilia.Integrations.Common.Interfaces.IEncryptor;
 
 namespace Dorrilia.Integrations.Connection.Classes.Legacy
 {

@@ -177,7 +177,7 @@ namespace Dorrilia.Integrations.Connection.Classes.V1_0
                         .TryReadPropertyAsync(
                             sheetId,
                             DorriliaConnectionDataPropertyName_V1_0))
-                        .TryGetValue(ref value))
+                        .TryGetValue(out value))
                 {
                     // The stored value is an object, so ToString is what turns it back into the
                     // JSON text that the serializer wrote.
@@ -202,7 +202,7 @@ namespace Dorrilia.Integrations.Connection.Classes.V1_0
                         .TryReadPropertyAsync(
                             sheetId,
                             SheetMetadataPropertyName_V1_0))
-                        .TryGetValue(ref value))
+                        .TryGetValue(out value))
                 {
                     return _metadataDeserializer(
                         value.ToString());
@@ -225,7 +225,7 @@ namespace Dorrilia.Integrations.Connection.Classes.V1_0
                         .TryReadPropertyAsync(
                             sheetId,
                             LardPropertyName_V1_0))
-                        .TryGetValue(ref value))
+                        .TryGetValue(out value))
                 {
                     return _lardDeserializer(
                         value.ToString());

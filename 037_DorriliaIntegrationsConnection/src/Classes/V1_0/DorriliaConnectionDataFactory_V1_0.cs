@@ -1,8 +1,8 @@
 using Dorrilia.Integrations.Connection.Interfaces;
 using Dorrilia.Integrations.Connection.Interfaces.V1_0;
 using Dorrilia.Integrations.Connection.Models.V1_0;
-using MultiViewConnection_V1_0 = Dorrilia.Integrations.Connection.Classes.V1_0.ViewConnection;
-using QueryConnection_1_0 = Dorrilia.Integrations.Connection.Classes.V1_0.QueryConnection;
+using MultiViewConnection_V1_0 = Dorrilia.Integrations.Connection.ViewConnection;
+using QueryConnection_1_0 = Dorrilia.Integrations.Connection.QueryConnection;
 
 namespace Dorrilia.Integrations.Connection.Classes.V1_0
 {

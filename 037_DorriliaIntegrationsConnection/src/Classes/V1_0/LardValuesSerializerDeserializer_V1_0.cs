@@ -6,6 +6,7 @@ using Dorrilia.Integrations.Connection.Interfaces.V1_0;
 using Dorrilia.Integrations.Connection.Models.V1_0;
 using Dorrilia.Spreadsheet.Interfaces;
 using Newtonsoft.Json;
+using IEncryptor = Dorrilia.Integrations.Common.Interfaces.IEncryptor;
 
 namespace Dorrilia.Integrations.Connection.Classes.V1_0
 {
