@@ -34,7 +34,6 @@ using Dorrilia.Plugins.Business.Messages;
 using Dorrilia.Plugins.Data;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Excel.GUI.Extensions;
-using Dorrilia.Plugins.Excel.GUI.Helpers;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
 using Dorrilia.Plugins.Excel.GUI.Messages;
 using Dorrilia.Plugins.Excel.GUI.Modules;
@@ -45,16 +44,11 @@ using Dorrilia.Plugins.Logging.ProcessMetrics;
 using Dorrilia.Spreadsheet.Excel.Connection;
 using Dorrilia.Spreadsheet.Repository;
 using Dorrilia.Spreadsheet.Sheet;
-using Dorrilia.Spreadsheet.Synchronization.Changes;
-using Dorrilia.Spreadsheet.Workbook;
 using ExcelDna.Integration;
 using log4net;
 using Ninject.Extensions.Logging;
 using ReactiveUI;
 using Application = Microsoft.Office.Interop.Excel.Application;
-using Extensions = Dorrilia.CoreLib.Metrics.Extensions;
-using ModelActions = Dorrilia.Plugins.Logging.ProcessMetrics.Actions.ModelOperationsActions;
-using ModelObjs = Dorrilia.Plugins.Logging.ProcessMetrics.Objects.ModelOperationsObjects;
 
 namespace Dorrilia.Plugins.Excel.GUI
 {

@@ -1,12 +1,9 @@
 using System;
-using Dorrilia.CoreLib.DialogueBox.MsgBox;
 using Dorrilia.CoreLib.Threading.Tasks;
 using Dorrilia.Spreadsheet.Sheet;
 using Dorrilia.Integrations.Connection.Exceptions;
 using Dorrilia.Integrations.Connection.Interfaces;
-using Dorrilia.Plugins.Excel.GUI.Enums;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
-using Dorrilia.Plugins.Excel.GUI.UIText;
 
 namespace Dorrilia.Plugins.Excel.GUI
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Dorrilia.Plugins.Excel.GUI.Annotations
 {

@@ -467,7 +467,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
 
         internal virtual void SetErrorWarningStatus(
             CellValueChangeViewModel cellValueChange, 
-            Data.Models.CellError error)
+            Plugins.Data.Models.CellError error)
         {
             cellValueChange.ErrorCode = error.Code;
             // A cell that is not writable counts as a warning, and every other code counts as an

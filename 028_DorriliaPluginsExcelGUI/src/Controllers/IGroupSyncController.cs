@@ -11,12 +11,8 @@ using Dorrilia.Plugins.Data.Repositories;
 using Dorrilia.Plugins.Excel.GUI.Classes;
 using Dorrilia.Plugins.Excel.GUI.ViewModels;
 using Dorrilia.CoreLib.Maths2d;
-using Dorrilia.Plugins.Excel.GUI.Helper;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
-using Dorrilia.Spreadsheet.Location;
 using Dorrilia.Spreadsheet.Sheet;
-using Dorrilia.Spreadsheet.Bounds;
-using Dorrilia.Spreadsheet.Shapes;
 using DynamicData;
 using ReactiveUI;
 

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Dorrilia.CoreLib.Hashing;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.CoreLib.Maths2d;
-using Dorrilia.Integrations.Common.UI.Controllers.BaseClasses;
+using Dorrilia.Integrations.Common.UI.Interfaces;
 using Dorrilia.Integrations.Common.UI.Messages;
 using Dorrilia.Integrations.Excel.Common.Interfaces;
 using Dorrilia.Integrations.Excel.Common.Models;
@@ -30,7 +30,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
     /// with the cache, and reacts to send-and-refresh and regenerate messages for its own
     /// connection only.
     /// </summary>
-    public class WriteBackViewModelController : ViewModelControllerBase<WriteBackViewModel>
+    public class WriteBackViewModelController : IViewModelController<WriteBackViewModel>
     {
         private readonly IScheduler _scheduler;
         private readonly ISheetRepository _sheetRepository;
@@ -53,7 +53,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
         /// Every message subscription here filters on the view model's connection ID, so several
         /// panes can share one message queue without acting on each other's results.
         /// </summary>
-        public override void Initialise(WriteBackViewModel viewModel)
+        public void Initialise(WriteBackViewModel viewModel)
         {
             // Set the busy flag when the working flags are set
             viewModel.WhenAny(vm => vm.IsSubmittingChanges,
@@ -202,7 +202,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
         /// <summary>
         /// Nothing to load beyond what Initialise wires up, so this always reports success.
         /// </summary>
-        public override async Task<bool> PopulateDataAsync(WriteBackViewModel writeBackViewModel)
+        public async Task<bool> PopulateDataAsync(WriteBackViewModel writeBackViewModel)
         {
             // There isn't any extra data to look up
             return await Task.FromResult(true);

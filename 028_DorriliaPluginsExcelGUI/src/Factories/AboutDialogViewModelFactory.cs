@@ -19,10 +19,8 @@ using Dorrilia.Plugins.Excel.GUI.Interfaces;
 using Dorrilia.Plugins.Excel.GUI.Interfaces.Factories;
 using Dorrilia.Plugins.Excel.GUI.Messages;
 using Dorrilia.Plugins.Excel.GUI.Models;
-using Dorrilia.Plugins.Excel.GUI.Properties;
 using Dorrilia.Plugins.Excel.GUI.ViewModels;
 using Dorrilia.Plugins.Logging.LoggingProxy.Interfaces;
-using Microsoft.Expression.Interactivity.Core;
 using ReactiveUI;
 
 namespace Dorrilia.Plugins.Excel.GUI.Factories

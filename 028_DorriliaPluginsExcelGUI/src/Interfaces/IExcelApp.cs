@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Dorrilia.CoreLib.Interfaces.Maths1d;
 
 namespace Dorrilia.Plugins.Excel.GUI.Interfaces
 {

@@ -1,21 +1,16 @@
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.Extensions.ProxyResolver.Interfaces;
-using Dorrilia.Installer.Helpers.Settings;
 using Dorrilia.Integrations.Common.UI.Interfaces;
 using Dorrilia.Plugins.Business;
 using Dorrilia.Plugins.Business.Interfaces;
-using Dorrilia.Plugins.Data.QUATAVIO.Services.Interfaces;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Data.Repositories;
-using Dorrilia.Plugins.Excel.GUI.ApiAccessors.Interfaces;
-using Dorrilia.Plugins.Excel.GUI.Classes.Connection;
 using Dorrilia.Plugins.Excel.GUI.Classes.Settings.Features;
 using Dorrilia.Plugins.Excel.GUI.Controllers;
 using Dorrilia.Plugins.Excel.GUI.Data;
 using Dorrilia.Plugins.Excel.GUI.ViewModels;
 using Dorrilia.Plugins.GUI.Interfaces;
 using Dorrilia.Spreadsheet.Repository;
-using Dorrilia.Spreadsheet.Settings;
 using System;
 using System.Reactive.Subjects;
 

@@ -171,6 +171,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Models
             _ribbonAdapter.RegisterControl("refreshWorksheetBtn2", _refreshWorksheetButtonViewModelFactory.Create());
             _ribbonAdapter.RegisterControl("refreshAllWorksheetsBtn", _refreshWorkbookButtonViewModelFactory.Create());
             _ribbonAdapter.RegisterControl("helpBtn", _helpCommandViewModelFactory.Create());
+            _ribbonAdapter.RegisterControl("emailSupportBtn", _emailSupportButtonViewModelFactory.Create());
             _ribbonAdapter.RegisterControl("updatesBtn", _checkForUpdateButtonViewModelFactory.Create());
 
             var viewModel = _loginButtonsViewModelFactory.Create();

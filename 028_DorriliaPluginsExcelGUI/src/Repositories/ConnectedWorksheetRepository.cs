@@ -87,7 +87,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Repositories
             }
         }
 
-        public void SaveWorksheetConnectionLardData(long worksheetId, System.Guid connectionId, IWritableValues<( byte Type,  object Value)> connectionData)
+        public void SaveWorksheetConnectionLardData(long worksheetId, System.Guid connectionId, IWritableValues<(byte dataType, object value)> connectionData)
         {
             if (TryGetConnectedWorksheet(worksheetId, out var connectedWorksheet))
             {

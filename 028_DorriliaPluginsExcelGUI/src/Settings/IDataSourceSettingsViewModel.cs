@@ -8,7 +8,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Settings
     /// Editable data source settings; Name and AuthServer hide the read-only base members to allow
     /// setting them.
     /// </summary>
-    public interface IDataSourceSettingsViewModel : INotifyPropertyChanged, IEquatable<IDataSourceSettingsViewModel>, IDataSourceSettings
+    public interface IDataSourceSettingsViewModel : INotifyPropertyChanged, IEquatable<IDataSourceSettingsViewModel>, Integrations.Common.Settings.Interfaces.IDataSourceSettings
     {
         new string Name { get; set; }
         new string AuthServer { get; set; }

@@ -18,6 +18,7 @@ using Dorrilia.Plugins.Excel.GUI.Messages;
 using Dorrilia.Plugins.Excel.GUI.Settings;
 using DynamicData.Binding;
 using RestSharp;
+using DataSourceSettingsViewModel = Dorrilia.Plugins.Excel.GUI.Classes.Settings.DataSourceSettingsViewModel;
 
 namespace Dorrilia.Plugins.Excel.GUI.ViewModels
 {

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Dorrilia.Plugins.Business;
 using Dorrilia.Plugins.Business.Connections;
+using Dorrilia.Integrations.Connection;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
 using Dorrilia.Spreadsheet.Excel.Connection;
 using Dorrilia.Core.WPF.UI.Commands;

@@ -14,7 +14,6 @@ using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Data.Repositories;
 using Dorrilia.Plugins.Excel.GUI.Classes.Settings;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
-using Dorrilia.Plugins.Excel.GUI.SSO;
 using Dorrilia.Plugins.Logging.LoggingProxy.Interfaces;
 using ReactiveUI;
 

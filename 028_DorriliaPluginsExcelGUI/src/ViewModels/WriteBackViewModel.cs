@@ -1,6 +1,7 @@
 using System;
 using Dorrilia.Integrations.Common.UI.Interfaces;
 using Dorrilia.Plugins.Business.Connections;
+using Dorrilia.Integrations.Connection;
 using Dorrilia.Plugins.Excel.GUI.Interfaces.ViewModels;
 using DynamicData;
 using DynamicData.Binding;

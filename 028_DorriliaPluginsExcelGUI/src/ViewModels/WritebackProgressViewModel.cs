@@ -1,5 +1,6 @@
 using Dorrilia.Plugins.Business;
 using Dorrilia.Plugins.Business.Connections;
+using Dorrilia.Integrations.Connection;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
 using Dorrilia.Spreadsheet.Excel.Connection;
 using System;

@@ -4,8 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Navigation;
 
-using Dorrilia.Addins.Excel.Utils;
+using Dorrilia.WPF.UI.Classes;
 using Dorrilia.Plugins.Excel.GUI.ViewModels;
+using Dorrilia.Authentication.ViewModels;
 
 namespace Dorrilia.Plugins.Excel.GUI.Views
 {

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Navigation;
-using Dorrilia.Addins.Excel.Utils;
+using Dorrilia.WPF.UI.Classes;
 using Dorrilia.Plugins.Excel.GUI.ViewModels;
 
 namespace Dorrilia.Plugins.Excel.GUI.Views

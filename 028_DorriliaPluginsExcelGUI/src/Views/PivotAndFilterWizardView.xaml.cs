@@ -5,7 +5,7 @@ using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using Dorrilia.Addins.Excel.Utils;
+using Dorrilia.WPF.UI.Classes;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.Plugins.Excel.GUI.Messages;
 using Dorrilia.Plugins.Excel.GUI.Modules;

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Navigation;
-using Dorrilia.Addins.Excel.Utils;
+using Dorrilia.WPF.UI.Classes;
 using Dorrilia.Plugins.Business;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
 using ReactiveUI;

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Dorrilia.Addins.Excel.Utils;
+using Dorrilia.WPF.UI.Classes;
 using Dorrilia.Core.WPF.UI.Interfaces;
 using Dorrilia.Plugins.Excel.GUI.ViewModels;
 using Dorrilia.Plugins.Logging.LoggingProxy.Interfaces;

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Dorrilia.Addins.Excel.Utils;
+using Dorrilia.WPF.UI.Classes;
 using Dorrilia.Plugins.Excel.GUI.ViewModels;
 using Dorrilia.Plugins.Excel.GUI.Modules;
 using Microsoft.Toolkit.Wpf.UI.Controls;

@@ -3,6 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using Dorrilia.Plugins.Business;
 using Dorrilia.Plugins.Excel.GUI.Settings;
+using SettingChangedEventHandler = Dorrilia.Plugins.Business.SettingChangedEventHandler;
 
 // ReSharper disable NonReadonlyMemberInGetHashCode
 

@@ -14,13 +14,13 @@ namespace Dorrilia.Plugins.Excel.GUI.Interfaces.Controllers
         /// The tuple flag says whether the connection has a cache at all, so a missing cache is not
         /// mistaken for an empty one.
         /// </summary>
-        void UpdateSourceCache(Guid connectionId, (bool HasCache, SourceCache<CellValueChangeViewModel, int> SourceCache) updatedValue);
+        void UpdateSourceCache(Guid connectionId, (bool requiresRefresh, SourceCache<CellValueChangeViewModel, int> cellValueChange) updatedValue);
 
-        (bool HasCache, SourceCache<CellValueChangeViewModel, int> SourceCache) GetSourceCache(Guid connectionId);
+        (bool requiresRefresh, SourceCache<CellValueChangeViewModel, int> cellValueChange) GetSourceCache(Guid connectionId);
 
         /// <summary>
         /// Returns the caches of every connection in the given group.
         /// </summary>
-        IEnumerable<(bool HasCache, SourceCache<CellValueChangeViewModel, int> SourceCache)> GetSourceCaches(Guid groupId);
+        IEnumerable<(bool requiresRefresh, SourceCache<CellValueChangeViewModel, int> cellValueChange)> GetSourceCaches(Guid groupId);
     }
 }

@@ -1,6 +1,7 @@
 using Dorrilia.CoreLib;
 using Dorrilia.Integrations.Common.UI.Interfaces;
 using Dorrilia.Plugins.Business.Connections;
+using Dorrilia.Integrations.Connection;
 using Dorrilia.Plugins.Excel.GUI.ViewModels;
 using DynamicData.Binding;
 using ReactiveUI;

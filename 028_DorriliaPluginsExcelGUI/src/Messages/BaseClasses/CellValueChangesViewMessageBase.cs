@@ -16,5 +16,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Messages.BaseClasses
     public static Guid ControlGuid = new Guid("2b19364a-de87-42f1-b16f-9f316e48d5d8");
 
     public Guid Guid => ControlGuid;
+
+    public Guid Id => ControlGuid;
   }
 }

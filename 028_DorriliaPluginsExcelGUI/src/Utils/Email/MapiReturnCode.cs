@@ -10,6 +10,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Utils.Email
 	public enum MapiReturnCode
 	{
 		OK = 0,
+		SUCCESS = OK,
 		USER_ABORTED = 1,
 		GENERAL_MAPI_FAILURE = 2,
 		MAPI_LOGIN_FAILURE = 3,

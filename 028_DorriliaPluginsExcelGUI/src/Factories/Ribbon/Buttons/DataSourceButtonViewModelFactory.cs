@@ -6,7 +6,6 @@ using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Dorrilia.CoreLib.AsyncHelpers;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;

@@ -5,7 +5,6 @@ using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Dorrilia.CoreLib.AsyncHelpers;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
 using Dorrilia.Plugins.Excel.GUI.Messages;

@@ -4,7 +4,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Factories.Ribbon.Buttons
     using System.Reactive.Subjects;
     using System.Threading.Tasks;
     using CoreLib.Interfaces;
-    using Data.Models;
+    using Plugins.Data.Models;
     using Interfaces;
     using Messages;
     using ReactiveUI;

@@ -4,7 +4,6 @@ using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Dorrilia.CoreLib.AsyncHelpers;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.Integrations.Connection.Interfaces;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;

@@ -1,0 +1,6 @@
+namespace Dorrilia.Plugins.Excel.GUI.Interfaces.Ribbon
+{
+    public interface IRibbonTab : IRibbonControl, IHasLabel
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Dorrilia.Plugins.Excel.GUI.Interfaces;
+
+namespace Dorrilia.Plugins.Excel.GUI.Messages
+{
+    public struct ShowDataSourcesDialogMessage : IRibbonMessage
+    {
+    }
+}
