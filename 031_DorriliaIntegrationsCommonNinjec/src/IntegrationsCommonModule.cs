@@ -8,6 +8,7 @@ using Dorrilia.Plugins.Business.Compression;
 using Dorrilia.Spreadsheet.Interfaces;
 
 using Ninject.Modules;
+using IEncryptor = Dorrilia.Integrations.Common.Interfaces.IEncryptor;
 
 namespace Dorrilia.Integrations.Common.Ninject
 {

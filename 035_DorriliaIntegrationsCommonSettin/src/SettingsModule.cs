@@ -5,6 +5,7 @@ using Dorrilia.Integrations.Common.Settings.Classes;
 using Dorrilia.Integrations.Common.Settings.Classes.Current.Factories;
 using Dorrilia.Integrations.Common.Settings.Classes.Legacy;
 using Dorrilia.Integrations.Common.Settings.Classes.V1_0;
+using Dorrilia.Integrations.Common.Settings.Classes.V1_0.Factories;
 using Dorrilia.Integrations.Common.Settings.Classes.V1_1;
 using Dorrilia.Integrations.Common.Settings.Features;
 using Dorrilia.Integrations.Common.Settings.Interfaces;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
-using Dorrilia.CoreLib.Extensions;
+using static Dorrilia.CoreLib.Extensions;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.Integrations.Common.UI.Controllers.BaseClasses;
 using Dorrilia.Integrations.Common.UI.Interfaces.Messages.DialogMessages;

@@ -45,6 +45,8 @@ namespace Dorrilia.Integrations.Common.UI.Enumerations
     ///   Defines a message that indicates that a condition exists that has completed successfully. Applies a
     ///   success icon
     /// </summary>
-    Success
+    Success,
+
+    NonBlockingError
   }
 }

@@ -5,6 +5,7 @@ using Dorrilia.Integrations.Common.UI.Interfaces;
 using Dorrilia.Integrations.Common.UI.Interfaces.Messages.DialogMessages;
 using Dorrilia.Integrations.Common.UI.Interfaces.Messages;
 using Dorrilia.Integrations.Common.UI.ViewModels;
+using Dorrilia.Integrations.Common.UI.Enumerations;
 using DynamicData;
 
 namespace Dorrilia.Integrations.Common.UI.Messages
@@ -29,5 +30,12 @@ namespace Dorrilia.Integrations.Common.UI.Messages
         /// latest one.
         /// </summary>
         public SourceCache<IUiMessage, string> Messages { get; set; } = new SourceCache<IUiMessage, string>(pm => pm.Message);
+
+        public Guid Id => Guid;
+        public SourceCache<IUiMessage, string> MessagesSourceCache => Messages;
+        public SourceCache<ICommandOptions, int> CommandsSourceCache { get; } = new SourceCache<ICommandOptions, int>(c => c.SortOrder);
+        public ISubject<UiMessageType> MessageTypeStream { get; } = new BehaviorSubject<UiMessageType>(UiMessageType.Information);
+        public ISubject<string> TitleStream => CurrentTitle;
+        public ISubject<string> SubtitleStream { get; } = new BehaviorSubject<string>(string.Empty);
     }
 }

@@ -3,7 +3,6 @@ using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Integrations.Common.Settings.Interfaces.Current;
 using Dorrilia.Integrations.Common.Settings.Interfaces.V1_1;
 using Dorrilia.Integrations.Common.Settings.Models.V1_1;
-using Dorrilia.Plugins.Data.LegacyData.Interfaces;
 using Dorrilia.Plugins.Logging.LoggingProxy.Interfaces;
 using Newtonsoft.Json;
 

@@ -6,7 +6,7 @@ using RestSharp;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Data.Repositories;
 using Dorrilia.Plugins.Data.Quatavio;
-using Dorrilia.Plugins.Logging.LoggingProxy;
+using Dorrilia.Plugins.Logging.LoggingProxy.Interfaces;
 using System.Reactive.Linq;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Integrations.Common.Classes;

@@ -131,7 +131,7 @@ namespace Dorrilia.Authentication.ViewModels {
 			_workspaceRepo = workspaceRepo;
 			// Windows versions below 10 get the Internet Explorer control; 10 and above get
 			// Chromium.
-			EmbeddedWebBrowser = System.Environment.OSVersion.Version.Major < 10 ? EmbeddedWebBrowser.InternetExplorer : EmbeddedWebBrowser.Chromium;
+			EmbeddedWebBrowser = System.Environment.OSVersion.Version.Major < 10 ? EmbeddedWebBrowser.InternetExplorer : EmbeddedWebBrowser.EdgeChromium;
 			_log.Info($"{nameof(SsoAuthViewModel)} {nameof(EmbeddedWebBrowser)} = {EmbeddedWebBrowser}");
 
 			FrontDoor = DataSourceSettingsViewModel.BuildFrontDoor(connectionSettings.IsSso, connectionSettings.AuthServer, connectionSettings.AuthSsoServer);

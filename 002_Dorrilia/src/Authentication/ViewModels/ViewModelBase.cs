@@ -9,6 +9,7 @@ namespace Dorrilia.Authentication.ViewModels
     using Dorrilia.Integrations.Common.Interfaces;
     using Dorrilia.Integrations.Common.UI.Interfaces;
     using Dorrilia.Integrations.Common.UI.Models;
+    using Dorrilia.Integrations.Common.UI.Enumerations;
     using ReactiveUI;
 
     /// <summary>

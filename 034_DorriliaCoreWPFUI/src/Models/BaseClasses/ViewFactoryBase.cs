@@ -21,6 +21,7 @@ using Dorrilia.Integrations.Common.UI.Messages;
 using Dorrilia.Integrations.Common.UI.ViewModels;
 using Dorrilia.Integrations.Common.UI.ViewModels.BaseClasses;
 using Dorrilia.Plugins.Excel.GUI.Views;
+using IViewModelFactoryFacade = Dorrilia.Core.WPF.UI.Interfaces.IViewModelFactoryFacade;
 
 namespace Dorrilia.Core.WPF.UI.Models.BaseClasses
 {

@@ -10,7 +10,7 @@ using Dorrilia.Integrations.Common.Extensions;
 using Dorrilia.Integrations.Common.Interfaces;
 using Dorrilia.Integrations.Common.Settings.Interfaces.Legacy;
 using Dorrilia.Integrations.Common.Settings.Models.Legacy;
-using Dorrilia.Plugins.Logging.LoggingProxy;
+using Dorrilia.Plugins.Logging.LoggingProxy.Interfaces;
 
 namespace Dorrilia.Integrations.Common.Settings.Classes.Legacy
 {

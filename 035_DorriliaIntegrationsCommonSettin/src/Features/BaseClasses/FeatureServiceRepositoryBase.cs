@@ -79,7 +79,7 @@ namespace Dorrilia.Integrations.Common.Settings.Features.BaseClasses
             _tokenSubscription = authRepoFactory().TokenStream.Subscribe(token => { Task.Run(async () => await OnTokenChanged(token)); });
         }
 
-        protected virtual async Task OnTokenChanged(Plugins.Data.Models.IAuthenticationToken token)
+        protected virtual async Task OnTokenChanged(Plugins.Data.Models.AuthenticationToken token)
         {
             try
             {

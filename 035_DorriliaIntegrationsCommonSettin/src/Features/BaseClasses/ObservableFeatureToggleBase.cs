@@ -15,7 +15,7 @@ namespace Dorrilia.Integrations.Common.Settings.Features.BaseClasses
     /// ReevaluateFeatureToggleMessage with a matching FeatureName arrives. Until then FeatureValue
     /// holds the seeded value.
     /// </summary>
-    public abstract class ObservableFeatureToggleBase<T> : IObservableFeatureToggle<T>
+    public abstract class ObservableFeatureToggleBase<T> : IObservableFeatureToggle<T>, IFeatureToggle<T>
     {
         private readonly BehaviorSubject<T> _featureValueStream = new BehaviorSubject<T>(default(T));
 

@@ -5,6 +5,9 @@ using Dorrilia.Integrations.Common.Settings.Models.V1_1;
 using System.Collections.Generic;
 using System.Linq;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
+using WorkbookSettingsFactory = Dorrilia.Integrations.Common.Settings.Classes.V1_0.Factories.WorkbookSettingsFactory_V1_0;
+using FeatureSettingsFactory = Dorrilia.Integrations.Common.Settings.Classes.V1_0.Factories.FeatureSettingsFactory_V1_0;
+using ProxySettingsFactory = Dorrilia.Integrations.Common.Settings.Classes.V1_0.Factories.ProxySettingsFactory_V1_0;
 
 namespace Dorrilia.Integrations.Common.Settings.Classes.Current.Factories
 {

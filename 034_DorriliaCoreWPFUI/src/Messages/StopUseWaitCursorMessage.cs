@@ -1,0 +1,9 @@
+namespace Dorrilia.Core.WPF.UI.Messages
+{
+    /// <summary>
+    /// Ends one UseWaitCursorMessage.
+    /// </summary>
+    public class StopUseWaitCursorMessage
+    {
+    }
+}
