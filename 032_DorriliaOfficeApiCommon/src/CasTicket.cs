@@ -22,6 +22,7 @@ namespace Dorrilia.Office.Api.Common
 	public enum TicketStatus
 	{
 		FAILURE,
-		SUCCESS
+		SUCCESS,
+		Expired
 	}
 }

@@ -12,6 +12,13 @@ namespace Dorrilia.Office.ClientLibrary.Enums
         Warning,
         Error,
         Success,
-        Info
+        Info,
+        Information,
+        ERROR,
+        OK,
+        NormalProgress,
+        Complete,
+        Popup,
+        Information_Dark
     }
 }

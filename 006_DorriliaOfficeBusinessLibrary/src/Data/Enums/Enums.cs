@@ -75,7 +75,11 @@ namespace Dorrilia.Office.BusinessLibrary.Data.Enums
         /// <summary>
         /// Office version 2016
         /// </summary>
-        Office2016
+        Office2016,
+
+        PowerPoint2013 = Office2013,
+
+        PowerPoint2016 = Office2016
     }
 
     /// <summary>
@@ -123,6 +127,8 @@ namespace Dorrilia.Office.BusinessLibrary.Data.Enums
         /// <summary>
         /// The PowerPoint add-in
         /// </summary>
-        PowerPointAddIn
+        PowerPointAddIn,
+
+        PowerPoint = PowerPointAddIn
     }
 }

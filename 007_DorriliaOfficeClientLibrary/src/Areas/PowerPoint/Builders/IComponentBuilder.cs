@@ -29,7 +29,12 @@ namespace Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders
         RadarChart,
         Table,
         Text,
-        UnsupportedChart
+        UnsupportedChart,
+        // Short names used by the chart picker and wizards.
+        Line = LineChart, Bar = BarChart, Column = ColumnChart, Pie = PieChart, Area = AreaChart, XyScatter = XyScatterChart,
+        Stock = StockChart, Surface = SurfaceChart, Doughnut = DoughnutChart, Bubble = BubbleChart, Radar = RadarChart,
+        TextBox = Text, Unsupported = UnsupportedChart,
+        UnsupportedDorriliaObject
     }
 
     /// <summary>
