@@ -22,7 +22,7 @@ namespace Dorrilia.Plugins.Business
         /// is the Sweet line style. A null range throws.
         /// </summary>
         public static void ApplyHeaderStyling(
-            ICellRange range,
+            this ICellRange range,
             IteratorOrientation iteratorOrientation,
             BorderLineStyle borderLineStyle = BorderLineStyle.MediumLine)
         {
@@ -63,14 +63,14 @@ namespace Dorrilia.Plugins.Business
                         style = new CellStyle(
                             style,
                             font: new Font(CellStyle.Default.Font, FontStyle.Bold),
-                            color: null,
-                            leftBorder: null,
-                            topBorder: null,
-                            rightBorder: null,
-                            bottomBorder: null,
-                            leftIndentation: null,
-                            wrapping: null,
-                            contentAlignment: null);
+                            fontColour: null,
+                            borderLeft: null,
+                            borderTop: null,
+                            borderRight: null,
+                            borderBottom: null,
+                            textIndent: null,
+                            isTextWrapped: null,
+                            textAlignment: null);
                     }
                     else
                     {
@@ -84,14 +84,14 @@ namespace Dorrilia.Plugins.Business
                                 style = new CellStyle(
                                     style,
                                     font: null,
-                                    color: null,
-                                    leftBorder: null,
-                                    topBorder: null,
-                                    rightBorder: null,
-                                    bottomBorder: null,
-                                    leftIndentation: dimensionMember.Depth - 1,
-                                    wrapping: null,
-                                    contentAlignment: null);
+                                    fontColour: null,
+                                    borderLeft: null,
+                                    borderTop: null,
+                                    borderRight: null,
+                                    borderBottom: null,
+                                    textIndent: dimensionMember.Depth - 1,
+                                    isTextWrapped: null,
+                                    textAlignment: null);
                             }
 
                             // This runs after the indentation step and builds on its result, so a
@@ -102,14 +102,14 @@ namespace Dorrilia.Plugins.Business
                                 style = new CellStyle(
                                     style,
                                     font: new Font(CellStyle.Default.Font, FontStyle.Bold),
-                                    color: null,
-                                    leftBorder: null,
-                                    topBorder: null,
-                                    rightBorder: null,
-                                    bottomBorder: null,
-                                    leftIndentation: null,
-                                    wrapping: null,
-                                    contentAlignment: null);
+                                    fontColour: null,
+                                    borderLeft: null,
+                                    borderTop: null,
+                                    borderRight: null,
+                                    borderBottom: null,
+                                    textIndent: null,
+                                    isTextWrapped: null,
+                                    textAlignment: null);
                             }
                         }
 
@@ -127,14 +127,14 @@ namespace Dorrilia.Plugins.Business
                                         style = new CellStyle(
                                             style,
                                             font: null,
-                                            color: null,
-                                            leftBorder: null,
-                                            topBorder: null,
-                                            rightBorder: null,
-                                            bottomBorder: null,
-                                            leftIndentation: 2,
-                                            wrapping: null,
-                                            contentAlignment: null);
+                                            fontColour: null,
+                                            borderLeft: null,
+                                            borderTop: null,
+                                            borderRight: null,
+                                            borderBottom: null,
+                                            textIndent: 2,
+                                            isTextWrapped: null,
+                                            textAlignment: null);
 
                                         break;
 
@@ -142,14 +142,14 @@ namespace Dorrilia.Plugins.Business
                                         style = new CellStyle(
                                             style,
                                             font: new Font(CellStyle.Default.Font, FontStyle.Bold),
-                                            color: null,
-                                            leftBorder: null,
-                                            topBorder: null,
-                                            rightBorder: null,
-                                            bottomBorder: null,
-                                            leftIndentation: null,
-                                            wrapping: null,
-                                            contentAlignment: null);
+                                            fontColour: null,
+                                            borderLeft: null,
+                                            borderTop: null,
+                                            borderRight: null,
+                                            borderBottom: null,
+                                            textIndent: null,
+                                            isTextWrapped: null,
+                                            textAlignment: null);
 
                                         break;
 
@@ -158,14 +158,14 @@ namespace Dorrilia.Plugins.Business
                                         style = new CellStyle(
                                             style,
                                             font: null,
-                                            color: null,
-                                            leftBorder: null,
-                                            topBorder: null,
-                                            rightBorder: null,
-                                            bottomBorder: null,
-                                            leftIndentation: 1,
-                                            wrapping: null,
-                                            contentAlignment: null);
+                                            fontColour: null,
+                                            borderLeft: null,
+                                            borderTop: null,
+                                            borderRight: null,
+                                            borderBottom: null,
+                                            textIndent: 1,
+                                            isTextWrapped: null,
+                                            textAlignment: null);
 
                                         break;
 
@@ -174,14 +174,14 @@ namespace Dorrilia.Plugins.Business
                                         style = new CellStyle(
                                             style,
                                             font: null,
-                                            color: null,
-                                            leftBorder: null,
-                                            topBorder: null,
-                                            rightBorder: null,
-                                            bottomBorder: null,
-                                            leftIndentation: 2,
-                                            wrapping: null,
-                                            contentAlignment: null);
+                                            fontColour: null,
+                                            borderLeft: null,
+                                            borderTop: null,
+                                            borderRight: null,
+                                            borderBottom: null,
+                                            textIndent: 2,
+                                            isTextWrapped: null,
+                                            textAlignment: null);
 
                                         break;
                                 }
@@ -201,14 +201,14 @@ namespace Dorrilia.Plugins.Business
                                     style = new CellStyle(
                                         style,
                                         font: new Font(CellStyle.Default.Font, FontStyle.Bold),
-                                        color: null,
-                                        leftBorder: null,
-                                        topBorder: null,
-                                        rightBorder: null,
-                                        bottomBorder: null,
-                                        leftIndentation: null,
-                                        wrapping: null,
-                                        contentAlignment: null);
+                                        fontColour: null,
+                                        borderLeft: null,
+                                        borderTop: null,
+                                        borderRight: null,
+                                        borderBottom: null,
+                                        textIndent: null,
+                                        isTextWrapped: null,
+                                        textAlignment: null);
 
                                     break;
 
@@ -216,14 +216,14 @@ namespace Dorrilia.Plugins.Business
                                     style = new CellStyle(
                                         style,
                                         font: new Font(CellStyle.Default.Font, FontStyle.Italic),
-                                        color: null,
-                                        leftBorder: null,
-                                        topBorder: null,
-                                        rightBorder: null,
-                                        bottomBorder: null,
-                                        leftIndentation: null,
-                                        wrapping: null,
-                                        contentAlignment: null);
+                                        fontColour: null,
+                                        borderLeft: null,
+                                        borderTop: null,
+                                        borderRight: null,
+                                        borderBottom: null,
+                                        textIndent: null,
+                                        isTextWrapped: null,
+                                        textAlignment: null);
 
                                     break;
                             }
@@ -282,14 +282,14 @@ namespace Dorrilia.Plugins.Business
                         positionedCell.Style = new CellStyle(
                             style,
                             font: null,
-                            color: Color.White,
-                            leftBorder: null,
-                            topBorder: null,
-                            rightBorder: null,
-                            bottomBorder: null,
-                            leftIndentation: null,
-                            wrapping: null,
-                            contentAlignment: null);
+                            fontColour: Color.White,
+                            borderLeft: null,
+                            borderTop: null,
+                            borderRight: null,
+                            borderBottom: null,
+                            textIndent: null,
+                            isTextWrapped: null,
+                            textAlignment: null);
                     }
                 }
             }
@@ -421,11 +421,11 @@ namespace Dorrilia.Plugins.Business
             styledCell.Style = new CellStyle(
                 styledCell.Style,
                 font: null,
-                color: null,
-                leftBorder: leftBorderStyle,
-                topBorder: topBorderStyle,
-                rightBorder: righBorderStyle,
-                bottomBorder: bottomBorderStyle);
+                fontColour: null,
+                borderLeft: leftBorderStyle,
+                borderTop: topBorderStyle,
+                borderRight: righBorderStyle,
+                borderBottom: bottomBorderStyle);
         }
 
         /// <summary>
@@ -436,16 +436,16 @@ namespace Dorrilia.Plugins.Business
             styledCell.Style = new CellStyle(
                 styledCell.Style,
                 font: null,
-                color: isWritable
+                fontColour: isWritable
                     ? CellStyle.ColorWritable
                     : CellStyle.ColorNonWritable,
-                leftBorder: null,
-                topBorder: null,
-                rightBorder: null,
-                bottomBorder: null,
-                leftIndentation: null,
-                wrapping: null,
-                contentAlignment: null);
+                borderLeft: null,
+                borderTop: null,
+                borderRight: null,
+                borderBottom: null,
+                textIndent: null,
+                isTextWrapped: null,
+                textAlignment: null);
         }
 
         /// <summary>
@@ -530,14 +530,14 @@ namespace Dorrilia.Plugins.Business
                             headerCell.Style = new CellStyle(
                                 headerCell.Style,
                                 font: null,
-                                color: null,
-                                leftBorder: null,
-                                topBorder: null,
-                                rightBorder: BorderLineStyle.ThickLine,
-                                bottomBorder: null,
-                                leftIndentation: null,
-                                wrapping: null,
-                                contentAlignment: null);
+                                fontColour: null,
+                                borderLeft: null,
+                                borderTop: null,
+                                borderRight: BorderLineStyle.ThickLine,
+                                borderBottom: null,
+                                textIndent: null,
+                                isTextWrapped: null,
+                                textAlignment: null);
                         }
 
                         break;
@@ -551,28 +551,28 @@ namespace Dorrilia.Plugins.Business
                             headerCell.Style = new CellStyle(
                                 headerCell.Style,
                                 font: null,
-                                color: null,
-                                leftBorder: null,
-                                topBorder: null,
-                                rightBorder: BorderLineStyle.MediumLine,
-                                bottomBorder: null,
-                                leftIndentation: null,
-                                wrapping: null,
-                                contentAlignment: null);
+                                fontColour: null,
+                                borderLeft: null,
+                                borderTop: null,
+                                borderRight: BorderLineStyle.MediumLine,
+                                borderBottom: null,
+                                textIndent: null,
+                                isTextWrapped: null,
+                                textAlignment: null);
                         }
                         else
                         {
                             headerCell.Style = new CellStyle(
                                 headerCell.Style,
                                 font: null,
-                                color: null,
-                                leftBorder: null,
-                                topBorder: null,
-                                rightBorder: null,
-                                bottomBorder: BorderLineStyle.MediumLine,
-                                leftIndentation: null,
-                                wrapping: null,
-                                contentAlignment: null);
+                                fontColour: null,
+                                borderLeft: null,
+                                borderTop: null,
+                                borderRight: null,
+                                borderBottom: BorderLineStyle.MediumLine,
+                                textIndent: null,
+                                isTextWrapped: null,
+                                textAlignment: null);
                         }
 
                         break;
@@ -591,14 +591,14 @@ namespace Dorrilia.Plugins.Business
                         headerCell.Style = new CellStyle(
                             headerCell.Style,
                             font: null,
-                            color: null,
-                            leftBorder: BorderLineStyle.ThickLine,
-                            topBorder: null,
-                            rightBorder: BorderLineStyle.ThickLine,
-                            bottomBorder: null,
-                            leftIndentation: null,
-                            wrapping: null,
-                            contentAlignment: null);
+                            fontColour: null,
+                            borderLeft: BorderLineStyle.ThickLine,
+                            borderTop: null,
+                            borderRight: BorderLineStyle.ThickLine,
+                            borderBottom: null,
+                            textIndent: null,
+                            isTextWrapped: null,
+                            textAlignment: null);
 
                         return;
                     }
@@ -608,14 +608,14 @@ namespace Dorrilia.Plugins.Business
                         headerCell.Style = new CellStyle(
                             headerCell.Style,
                             font: null,
-                            color: null,
-                            leftBorder: null,
-                            topBorder: null,
-                            rightBorder: null,
-                            bottomBorder: BorderLineStyle.ThickLine,
-                            leftIndentation: null,
-                            wrapping: null,
-                            contentAlignment: null);
+                            fontColour: null,
+                            borderLeft: null,
+                            borderTop: null,
+                            borderRight: null,
+                            borderBottom: BorderLineStyle.ThickLine,
+                            textIndent: null,
+                            isTextWrapped: null,
+                            textAlignment: null);
 
                         return;
                     }
@@ -629,14 +629,14 @@ namespace Dorrilia.Plugins.Business
                         headerCell.Style = new CellStyle(
                             headerCell.Style,
                             font: null,
-                            color: null,
-                            leftBorder: null,
-                            topBorder: null,
-                            rightBorder: BorderLineStyle.MediumLine,
-                            bottomBorder: null,
-                            leftIndentation: null,
-                            wrapping: null,
-                            contentAlignment: null);
+                            fontColour: null,
+                            borderLeft: null,
+                            borderTop: null,
+                            borderRight: BorderLineStyle.MediumLine,
+                            borderBottom: null,
+                            textIndent: null,
+                            isTextWrapped: null,
+                            textAlignment: null);
                     }
                 }
             }
@@ -669,11 +669,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: borderLineStyle,
-                        topBorder: borderLineStyle,
-                        rightBorder: null,
-                        bottomBorder: null);
+                        fontColour: null,
+                        borderLeft: borderLineStyle,
+                        borderTop: borderLineStyle,
+                        borderRight: null,
+                        borderBottom: null);
                 }
                 else if (h == cellView.Width - 1)
                 {
@@ -681,11 +681,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: null,
-                        topBorder: borderLineStyle,
-                        rightBorder: borderLineStyle,
-                        bottomBorder: null);
+                        fontColour: null,
+                        borderLeft: null,
+                        borderTop: borderLineStyle,
+                        borderRight: borderLineStyle,
+                        borderBottom: null);
                 }
                 else
                 {
@@ -693,11 +693,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: null,
-                        topBorder: borderLineStyle,
-                        rightBorder: null,
-                        bottomBorder: null);
+                        fontColour: null,
+                        borderLeft: null,
+                        borderTop: borderLineStyle,
+                        borderRight: null,
+                        borderBottom: null);
                 }
             }
 
@@ -718,11 +718,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: borderLineStyle,
-                        topBorder: borderLineStyle,
-                        rightBorder: null,
-                        bottomBorder: null);
+                        fontColour: null,
+                        borderLeft: borderLineStyle,
+                        borderTop: borderLineStyle,
+                        borderRight: null,
+                        borderBottom: null);
                 }
                 else if (v == cellView.Height - 1)
                 {
@@ -730,11 +730,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: borderLineStyle,
-                        topBorder: null,
-                        rightBorder: null,
-                        bottomBorder: borderLineStyle);
+                        fontColour: null,
+                        borderLeft: borderLineStyle,
+                        borderTop: null,
+                        borderRight: null,
+                        borderBottom: borderLineStyle);
                 }
                 else
                 {
@@ -742,11 +742,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: borderLineStyle,
-                        topBorder: null,
-                        rightBorder: null,
-                        bottomBorder: null);
+                        fontColour: null,
+                        borderLeft: borderLineStyle,
+                        borderTop: null,
+                        borderRight: null,
+                        borderBottom: null);
                 }
             }
 
@@ -767,11 +767,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: borderLineStyle,
-                        topBorder: null,
-                        rightBorder: null,
-                        bottomBorder: borderLineStyle);
+                        fontColour: null,
+                        borderLeft: borderLineStyle,
+                        borderTop: null,
+                        borderRight: null,
+                        borderBottom: borderLineStyle);
                 }
                 else if (h == cellView.Width - 1)
                 {
@@ -779,11 +779,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: null,
-                        topBorder: null,
-                        rightBorder: borderLineStyle,
-                        bottomBorder: borderLineStyle);
+                        fontColour: null,
+                        borderLeft: null,
+                        borderTop: null,
+                        borderRight: borderLineStyle,
+                        borderBottom: borderLineStyle);
                 }
                 else
                 {
@@ -791,11 +791,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: null,
-                        topBorder: null,
-                        rightBorder: null,
-                        bottomBorder: borderLineStyle);
+                        fontColour: null,
+                        borderLeft: null,
+                        borderTop: null,
+                        borderRight: null,
+                        borderBottom: borderLineStyle);
                 }
             }
 
@@ -816,11 +816,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: null,
-                        topBorder: borderLineStyle,
-                        rightBorder: borderLineStyle,
-                        bottomBorder: null);
+                        fontColour: null,
+                        borderLeft: null,
+                        borderTop: borderLineStyle,
+                        borderRight: borderLineStyle,
+                        borderBottom: null);
                 }
                 else if (v == cellView.Height - 1)
                 {
@@ -828,11 +828,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: null,
-                        topBorder: null,
-                        rightBorder: borderLineStyle,
-                        bottomBorder: borderLineStyle);
+                        fontColour: null,
+                        borderLeft: null,
+                        borderTop: null,
+                        borderRight: borderLineStyle,
+                        borderBottom: borderLineStyle);
                 }
                 else
                 {
@@ -840,11 +840,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        color: null,
-                        leftBorder: null,
-                        topBorder: null,
-                        rightBorder: borderLineStyle,
-                        bottomBorder: null);
+                        fontColour: null,
+                        borderLeft: null,
+                        borderTop: null,
+                        borderRight: borderLineStyle,
+                        borderBottom: null);
                 }
             }
         }

@@ -59,7 +59,7 @@ namespace Dorrilia.Plugins.Business
                 return null;
             }
             // Find the top left and bottom right cells to define a rectangle around the entire export
-            var rowRange = rowRangeResults.range;
+            var rowRange = rowRangeResults.shape;
 
             // The combined rectangle starts at the row headers' left edge and the column headers'
             // top edge, and spans both header widths and heights, so it covers the corner, both

@@ -111,13 +111,13 @@ namespace Dorrilia.Plugins.Business
       }
       // Deletes are yielded before inserts, and rows before columns, in each group.
       foreach (ImmutableRectangle shape in removed1)
-        yield return sheet => sheet.Delete(shape, ModificationDirection.Rows);
+        yield return sheet => sheet.Delete(shape, ModificationDirection.EntireRows);
       foreach (ImmutableRectangle shape in removed2)
-        yield return sheet => sheet.Delete(shape, ModificationDirection.Columns);
+        yield return sheet => sheet.Delete(shape, ModificationDirection.EntireColumns);
       foreach (ImmutableRectangle shape in shapes1)
-        yield return sheet => sheet.Insert(shape, ModificationDirection.Rows);
+        yield return sheet => sheet.Insert(shape, ModificationDirection.EntireRows);
       foreach (ImmutableRectangle shape in inserted1)
-        yield return sheet => sheet.Insert(shape, ModificationDirection.Columns);
+        yield return sheet => sheet.Insert(shape, ModificationDirection.EntireColumns);
     }
   }
 }

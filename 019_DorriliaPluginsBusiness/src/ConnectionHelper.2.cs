@@ -78,7 +78,7 @@ namespace Dorrilia.Plugins.Business
                     if (descriptionShape.X == rowRangeResult.Item2.X && descriptionShape.Y + descriptionShape.Height == colRangeResult.Item2.Y)
                     {
                         sheet.Delete(new ImmutableRectangle(descriptionShape.X, descriptionShape.Y + descriptionHeight, descriptionWidth,
-                            descriptionRangeResult.Item2.Height - descriptionHeight), ModificationDirection.Up);
+                            descriptionRangeResult.Item2.Height - descriptionHeight), ModificationDirection.Vertical);
                         await sheetRepo.Update(sheet);
                         // The shift is negative here. For example, shrinking from 7 rows to 5
                         // gives (0, -2).
@@ -96,7 +96,7 @@ namespace Dorrilia.Plugins.Business
                 {
                     //create rows to insert description text
                     sheet.Insert(new ImmutableRectangle(descriptionShape.X, descriptionShape.Y + descriptionShape.Height, descriptionWidth,
-                            descriptionHeight - descriptionRangeResult.Item2.Height), ModificationDirection.Up);
+                            descriptionHeight - descriptionRangeResult.Item2.Height), ModificationDirection.Vertical);
                     await sheetRepo.Update(sheet);
                     insertionVector = new ImmutableVector(0, descriptionHeight - descriptionShape.Height);
                 }
@@ -111,7 +111,7 @@ namespace Dorrilia.Plugins.Business
                 // else at the row range's column and the column range's top row. Inserting it
                 // pushes the table down by the full height.
                 descriptionShape = new ImmutableRectangle(startingCell?.X ?? rowRangeResult.Item2.X, startingCell?.Y ?? colRangeResult.Item2.Y, descriptionWidth, descriptionHeight);
-                sheet.Insert(descriptionShape, ModificationDirection.Up);
+                sheet.Insert(descriptionShape, ModificationDirection.Vertical);
                 await sheetRepo.Update(sheet);
                 insertionVector = new ImmutableVector(0, descriptionHeight);
             }
@@ -152,7 +152,7 @@ namespace Dorrilia.Plugins.Business
 
             // Cells are buffered by SetCell and written here in one call. Formatting is
             // overwritten unless the workbook is set to preserve it.
-            await cellrepo.Write(descriptionRange, settings.ApplyDorriliaStyling, !settings.PreserveExcelFormatting);
+            await cellrepo.Write(descriptionRange, settings.ApplyDorriliaStyling, !settings.PreserveExcelFormatting, true);
 
             return (descriptionRange, insertionVector);
         }
@@ -225,7 +225,7 @@ namespace Dorrilia.Plugins.Business
                     if (descriptionShape.X == rowRangeResult.Item2.X && descriptionShape.Y + descriptionShape.Height == colRangeResult.Item2.Y)
                     {
                         sheet.Delete(new ImmutableRectangle(descriptionShape.X, descriptionShape.Y + descriptionHeight, descriptionWidth,
-                            descriptionRangeResult.Item2.Height - descriptionHeight), ModificationDirection.Up);
+                            descriptionRangeResult.Item2.Height - descriptionHeight), ModificationDirection.Vertical);
                         await sheetRepo.Update(sheet);
                         insertionVector = new ImmutableVector(0, descriptionHeight - descriptionRangeResult.Item2.Height);
                     }
@@ -239,7 +239,7 @@ namespace Dorrilia.Plugins.Business
                 {
                     //create rows to insert description text
                     sheet.Insert(new ImmutableRectangle(descriptionShape.X, descriptionShape.Y + descriptionShape.Height, descriptionWidth,
-                            descriptionHeight - descriptionRangeResult.Item2.Height), ModificationDirection.Up);
+                            descriptionHeight - descriptionRangeResult.Item2.Height), ModificationDirection.Vertical);
                     await sheetRepo.Update(sheet);
                     insertionVector = new ImmutableVector(0, descriptionHeight - descriptionShape.Height);
                 }
@@ -249,7 +249,7 @@ namespace Dorrilia.Plugins.Business
             else
             {
                 descriptionShape = new ImmutableRectangle(startingCell?.X ?? rowRangeResult.Item2.X, startingCell?.Y ?? colRangeResult.Item2.Y, descriptionWidth, descriptionHeight);
-                sheet.Insert(descriptionShape, ModificationDirection.Up);
+                sheet.Insert(descriptionShape, ModificationDirection.Vertical);
                 await sheetRepo.Update(sheet);
                 insertionVector = new ImmutableVector(0, descriptionHeight);
             }
@@ -308,7 +308,7 @@ namespace Dorrilia.Plugins.Business
                 action($"{shiftPageMemberAndPageDimension}{pageDimension} - {pageItem}", new ImmutableVector(0, writePosition));
             }
 
-            await cellrepo.Write(descriptionRange, settings.ApplyDorriliaStyling, !settings.PreserveExcelFormatting);
+            await cellrepo.Write(descriptionRange, settings.ApplyDorriliaStyling, !settings.PreserveExcelFormatting, true);
 
             return (descriptionRange, insertionVector);
         }
@@ -352,7 +352,7 @@ namespace Dorrilia.Plugins.Business
             // table in its column can have its rows deleted.
             if (descriptionShape.X == rowRangeResult.Item2.X && descriptionShape.Y + descriptionShape.Height == colRangeResult.Item2.Y)
             {
-                sheet.Delete(descriptionShape, ModificationDirection.Up);
+                sheet.Delete(descriptionShape, ModificationDirection.Vertical);
                 await sheetRepo.Update(sheet);
                 // The value is positive here and means rows were removed. The write methods use a
                 // negative shift for the same kind of removal.

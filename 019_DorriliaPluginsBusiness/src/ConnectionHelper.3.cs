@@ -311,8 +311,8 @@ namespace Dorrilia.Plugins.Business
 
                 var members = prg.Select(x => new DimensionMember
                 {
-                    ID = x.MemberId,
-                    IsSelected = x.IsSelected
+                    ID = x.dim,
+                    IsSelected = x.selected
                 }).ToArray();
 
                 SetDimenensionMemberIsSelectedStates(members, prg, false);
@@ -325,8 +325,8 @@ namespace Dorrilia.Plugins.Business
                 var d = new Dimension { ID = pcg.Key };
                 var members = pcg.Select(x => new DimensionMember
                 {
-                    ID = x.MemberId,
-                    IsSelected = x.IsSelected
+                    ID = x.dim,
+                    IsSelected = x.selected
                 }).ToArray();
                 SetDimenensionMemberIsSelectedStates(members, pcg, false);
                 columnDimensions.Add(d, members);

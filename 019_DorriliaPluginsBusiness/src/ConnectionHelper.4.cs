@@ -228,11 +228,7 @@ namespace Dorrilia.Plugins.Business
             using (cellFactory.RegisterParser(
                 new Try<ISheet, object, string, bool?, DorriliaReferenceCell>((ISheet s, object o, string arg3, bool? arg4, out DorriliaReferenceCell cell) =>
                 {
-                    cell = new DorriliaReferenceCell(s,
-                                                    new ExcelMetaData(o, fakeMetaDatas),
-                                                    arg3,
-                                                    arg4.GetValueOrDefault());
-                    return true;
+                    return DorriliaReferenceCell.TryParse(s, o, arg3, fakeMetaDatas, out cell);
                 })))
 
             {

@@ -399,9 +399,9 @@ namespace Dorrilia.Plugins.Business
 
             // Members whose parent is "ROOT", or which are flagged IsChildIndependent, start their
             // own subtree in the output. They are flattened in their original list order.
-            var rootMembers = tmpMembers.Where(x => x.Parent == "ROOT" || x.IsChildIndependent).ToList();
+            var rootMembers = tmpMembers.Where(x => x.ParentID == null).ToList();
 
-            tmpMembers.RemoveAll(x => x.Parent == "ROOT" || x.IsChildIndependent);
+            tmpMembers.RemoveAll(x => x.ParentID == null);
 
             var flatList = new List<IDimensionMetaData>();
 

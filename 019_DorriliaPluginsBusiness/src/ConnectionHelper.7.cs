@@ -119,11 +119,11 @@ namespace Dorrilia.Plugins.Business
             // no column context and rows start at 0. The same rule applies to rows for the column
             // start index. Otherwise the index is left null.
             var updatedGridShape = new HashedGridShape<IDimensionMetaData>(
-                                        rowMembersOnGrid: rowHeadersMetadataNonCartesian,
-                                        colMembersOnGrid: colHeadersMetadataNonCartesian,
-                                        pageMembersOnGrid: pagesMetatdataNonCartesian,
-                                        rowStartIndex: connection.ColumnDimensions.Any(c => c.Value == null || !c.Value.Any(d => d.IsSelected)) ? 0 : (int?)null,
-                                        colStartIndex: connection.RowDimensions.Any(r => r.Value == null || !r.Value.Any(d => d.IsSelected)) ? 0 : (int?)null);
+                                        rowMetaData: rowHeadersMetadataNonCartesian,
+                                        columnMetaData: colHeadersMetadataNonCartesian,
+                                        pageMetaData: pagesMetatdataNonCartesian,
+                                        columnDimensionCount: connection.ColumnDimensions.Any(c => c.Value == null || !c.Value.Any(d => d.IsSelected)) ? 0 : (int?)null,
+                                        rowDimensionCount: connection.RowDimensions.Any(r => r.Value == null || !r.Value.Any(d => d.IsSelected)) ? 0 : (int?)null);
 
             var excelRowDimensionMemberIDs = ((MutableShapeRange)rowRange).GetRowEnumerable()
                                                                           .OfType2d<DorriliaReferenceCell>()
@@ -138,18 +138,18 @@ namespace Dorrilia.Plugins.Business
             var excelIDsGridShape = new CompositeGridShape<IDimensionDataType>(
                 // Best case scenario, that the pivot tables are the same as excel, we treat it like a typical IGridShape.
                 new Lazy<IGridShape<IDimensionDataType>>(() => new HashedGridShape<IDimensionDataType>(
-                                                                    rowMembersOnGrid: excelRowDimensionMemberIDs,
-                                                                    colMembersOnGrid: excelColDimensionMemberIDs,
-                                                                    pageMembersOnGrid: pageDimensionIDs,
-                                                                    rowStartIndex: connection.ColumnDimensions.Any(c => c.Value == null || !c.Value.Any(d => d.IsSelected)) ? 0 : (int?)null,
-                                                                    colStartIndex: connection.RowDimensions.Any(r => r.Value == null || !r.Value.Any(d => d.IsSelected)) ? 0 : (int?)null)),
+                                                                    rowMetaData: excelRowDimensionMemberIDs,
+                                                                    columnMetaData: excelColDimensionMemberIDs,
+                                                                    pageMetaData: pageDimensionIDs,
+                                                                    columnDimensionCount: connection.ColumnDimensions.Any(c => c.Value == null || !c.Value.Any(d => d.IsSelected)) ? 0 : (int?)null,
+                                                                    rowDimensionCount: connection.RowDimensions.Any(r => r.Value == null || !r.Value.Any(d => d.IsSelected)) ? 0 : (int?)null)),
                 // Worst case scenario, that the pivot tables are completely different to excel, we treat it like a special type of IGridShape,
                 //                       one that's gauranteed to end up with the same shape as the pivot table even at the cost of data lost.
                 new Lazy<IGridShape<IDimensionDataType>>(() => new TreeMapGridShape<IDimensionDataType>(
-                                                                    rowMembersOnGrid: excelRowDimensionMemberIDs,
-                                                                    colMembersOnGrid: excelColDimensionMemberIDs,
-                                                                    pageMembersOnGrid: pageDimensionIDs,
-                                                                    removedRootMemberID: new RemovedMetaData(long.MinValue))));
+                                                                    rowMetaData: excelRowDimensionMemberIDs,
+                                                                    columnMetaData: excelColDimensionMemberIDs,
+                                                                    pageMetaData: pageDimensionIDs,
+                                                                    emptySetKey: new RemovedMetaData(long.MinValue))));
 
             //
             // May not render if a row and column context wasn't specified.
@@ -245,13 +245,13 @@ namespace Dorrilia.Plugins.Business
         {
             var persistentRowData = connection.PersistentRowData.SelectMany(x => x)
                                                                 .Where(x => x.selected)
-                                                                .Select(x => (x.metaDataID, x.totalMemberCount, x.clientContextMemberID));
+                                                                .Select(x => (x.dim, x.format, x.subFormat));
 
             var rowMemberIdsOnSheet = await FindAllMetaDataIDsWithinSpecifiedRange(sheet, cellDataRepo, namedRangeRepo, cellFactory, connection.GetRowRangeName(), persistentRowData);
 
             var persistentColumnData = connection.PersistentColumnData.SelectMany(x => x)
                                                                       .Where(x => x.selected)
-                                                                      .Select(x => (x.metaDataID, x.totalMemberCount, x.clientContextMemberID));
+                                                                      .Select(x => (x.dim, x.format, x.subFormat));
 
             var colMemberIdsOnSheet = await FindAllMetaDataIDsWithinSpecifiedRange(sheet, cellDataRepo, namedRangeRepo, cellFactory, connection.GetColumnRangeName(), persistentColumnData);
 

@@ -108,11 +108,11 @@ namespace Dorrilia.Plugins.Business
                 sheet.Delete(
                     rowRange.RemoveMetaData(IteratorOrientation.Horizontal,
                         removedMetaData.Select(item => new SeedFactorHash<long>(item))),
-                    ModificationDirection.Up);
+                    ModificationDirection.Vertical);
                 sheet.Delete(
                     columnRange.RemoveMetaData(IteratorOrientation.Vertical,
                         removedMetaData.Select(item => new SeedFactorHash<long>(item))),
-                    ModificationDirection.Left);
+                    ModificationDirection.Horizontal);
             };
         }
 
@@ -232,16 +232,16 @@ namespace Dorrilia.Plugins.Business
             // Deletions are yielded before insertions, so the cells are removed before the new
             // ones are inserted in their place.
             foreach (var shape in rowMemberRemovalShapes)
-                yield return sheet => sheet.Delete(shape, ModificationDirection.Up);
+                yield return sheet => sheet.Delete(shape, ModificationDirection.Vertical);
 
             foreach (var shape in columnRemovalShapes)
-                yield return sheet => sheet.Delete(shape, ModificationDirection.Left);
+                yield return sheet => sheet.Delete(shape, ModificationDirection.Horizontal);
 
             foreach (var shape in rowInsertionShapes)
-                yield return sheet => sheet.Insert(shape, ModificationDirection.Up);
+                yield return sheet => sheet.Insert(shape, ModificationDirection.Vertical);
 
             foreach (var shape in columnInsertionShapes)
-                yield return sheet => sheet.Insert(shape, ModificationDirection.Left);
+                yield return sheet => sheet.Insert(shape, ModificationDirection.Horizontal);
         }
     }
 }

@@ -215,9 +215,9 @@ namespace Dorrilia.Plugins.Business
 			var completed = 0;
 			// With 25 or fewer chunks, progress is reported on every cell; above that, about 25
 			// times in total, e.g. 100 chunks gives an interval of 4.
-			var notificationInterval = pageData.Chunks <= 25 ? 1 : pageData.Chunks / 25;
+			var notificationInterval = pageData.cellCount <= 25 ? 1 : pageData.cellCount / 25;
 
-			pageData.Observable.ParallelSubscribeSafeIndexedInsertMissing
+			pageData.data.ParallelSubscribeSafeIndexedInsertMissing
 			(
 				Observer.Create<CellData>
 				(
@@ -360,7 +360,7 @@ namespace Dorrilia.Plugins.Business
 
 						if (descriptionRange != null)
 						{
-							if (!await cellRepo.Write(descriptionRange, applyDorriliaStyling, applyDorriliaFormatting))
+							if (!await cellRepo.Write(descriptionRange, applyDorriliaStyling, applyDorriliaFormatting, true))
 							{
 								throw new Exception("Could not write description data");
 							}
@@ -368,12 +368,12 @@ namespace Dorrilia.Plugins.Business
 
 						// Heading cells always get formatting applied, regardless of
 						// applyDorriliaFormatting.
-						if (!await cellRepo.Write(rowRange, applyDorriliaStyling, true))
+						if (!await cellRepo.Write(rowRange, applyDorriliaStyling, true, true))
 						{
 							throw new Exception("Could not write row heading data");
 						}
 
-						if (!await cellRepo.Write(columnRange, applyDorriliaStyling, true))
+						if (!await cellRepo.Write(columnRange, applyDorriliaStyling, true, true))
 						{
 							throw new Exception("Could not write column heading data");
 						}

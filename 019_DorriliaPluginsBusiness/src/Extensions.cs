@@ -592,7 +592,7 @@ namespace Dorrilia.Plugins.Business
                 case DataType.Number:
                     return format.NumberType == null ? null : (long?)format.NumberType;
                 case DataType.Date:
-                case DataType.DateTime:
+                case DataType.Datetime:
                     return format.TimespanType == null ? null : (long?)format.TimespanType;
                 case DataType.Text:
                     return format.TextType == null ? null : (long?)format.TextType;
@@ -622,7 +622,7 @@ namespace Dorrilia.Plugins.Business
                     return ToExcelFormat_Date(lineItemFormat);
                 case DataType.Boolean:
                     return ToExcelFormat_Boolean(lineItemFormat);
-                case DataType.DateTime:
+                case DataType.Datetime:
                     return ToExcelFormat_DateTime(lineItemFormat);
                 default:
                     return ToExcelFormat_Text(lineItemFormat);
@@ -645,7 +645,7 @@ namespace Dorrilia.Plugins.Business
                 case TextType.Email:
                     return "__EMAIL__";
 
-                case TextType.Url:
+                case TextType.Link:
                     return "__URL__";
             }
 
@@ -697,7 +697,7 @@ namespace Dorrilia.Plugins.Business
                             // None.
                             var (currency, customSymbol) = GetSupportCurrency(lineItemFormat.CurrencyCode.Value);
 
-                            if (lineItemFormat.NumberDisplayType == DisplayType.Numeral && currency != NumberCell.SupportedCurrencies.None)
+                            if (lineItemFormat.NumberDisplayType == DisplayType.CurrencySymbol && currency != NumberCell.SupportedCurrencies.None)
                             {
                                 if (customSymbol is null)
                                 {
@@ -725,7 +725,7 @@ namespace Dorrilia.Plugins.Business
                 }
             }
 
-            if (lineItemFormat.NumberDisplayType != null && lineItemFormat.NumberDisplayType == DisplayType.Prefix)
+            if (lineItemFormat.NumberDisplayType != null && lineItemFormat.NumberDisplayType == DisplayType.CustomPrefix)
             {
                 // CustomUnits must be non-null here because Trim is called on it. Double quotes
                 // are swapped for single quotes, which keeps the literal from ending the quoted
@@ -733,7 +733,7 @@ namespace Dorrilia.Plugins.Business
                 formatBuilder = formatBuilder.Prefix($"{WebUtility.HtmlDecode(lineItemFormat.CustomUnits.Trim()).Replace("\"", "'")} ");
             }
 
-            if (lineItemFormat.NumberDisplayType != null && lineItemFormat.NumberDisplayType == DisplayType.Units)
+            if (lineItemFormat.NumberDisplayType != null && lineItemFormat.NumberDisplayType == DisplayType.CustomSuffix)
             {
                 formatBuilder = formatBuilder.Suffix($" {WebUtility.HtmlDecode(lineItemFormat.CustomUnits.Trim()).Replace("\"", "'")}");
             }
@@ -742,7 +742,7 @@ namespace Dorrilia.Plugins.Business
             {
                 switch (lineItemFormat.NegativeMarker)
                 {
-                    case NegativeMarker.ShowMinus:
+                    case NegativeMarker.Minus_Sign:
                         // Copies the positive section as a second section, so negatives get the
                         // same digits with their own sign style.
                         formatBuilder = formatBuilder.NewSectionAsClone()
@@ -758,7 +758,7 @@ namespace Dorrilia.Plugins.Business
             // A non-default zero display needs a negative section first, so the zero rule lands in
             // the third section. One is added only when no negative marker already added it.
             if (lineItemFormat.ZeroDisplay != null
-                && lineItemFormat.ZeroDisplay != ZeroDisplay.AsZero
+                && lineItemFormat.ZeroDisplay != ZeroDisplay.Zero
                 && !(lineItemFormat.NegativeMarker != null && lineItemFormat.NegativeMarker != NegativeMarker.None))
             {
                 formatBuilder = formatBuilder.NewSectionAsClone().Negative(NumberCell.FormatBuilder.NegativeSectionType.Minus);
@@ -768,12 +768,12 @@ namespace Dorrilia.Plugins.Business
             {
                 switch (lineItemFormat.ZeroDisplay.Value)
                 {
-                    case ZeroDisplay.AsDash:
+                    case ZeroDisplay.Hyphen:
                         // Adds the zero section, as the third section.
                         formatBuilder = formatBuilder.NewSection()
                             .Negative(NumberCell.FormatBuilder.NegativeSectionType.Minus);
                         break;
-                    case ZeroDisplay.AsZeroWithoutSign:
+                    case ZeroDisplay.Blank:
                         formatBuilder = formatBuilder.NewSection();
                         break;
                 }
@@ -787,21 +787,21 @@ namespace Dorrilia.Plugins.Business
             switch (currencyCode)
             {
                 case CurrencyCode.USD:
-                    return Tuple.Create(NumberCell.SupportedCurrencies.USD, (string)null);
+                    return Tuple.Create(NumberCell.SupportedCurrencies.Dollar, (string)null);
                 case CurrencyCode.EUR:
-                    return Tuple.Create(NumberCell.SupportedCurrencies.EUR, (string)null);
+                    return Tuple.Create(NumberCell.SupportedCurrencies.Euro, (string)null);
                 case CurrencyCode.GBP:
-                    return Tuple.Create(NumberCell.SupportedCurrencies.GBP, (string)null);
+                    return Tuple.Create(NumberCell.SupportedCurrencies.Sterling, (string)null);
                 case CurrencyCode.JPY:
-                    return Tuple.Create(NumberCell.SupportedCurrencies.JPY, (string)null);
+                    return Tuple.Create(NumberCell.SupportedCurrencies.Yen, (string)null);
                 case CurrencyCode.AUD:
-                    return Tuple.Create(NumberCell.SupportedCurrencies.USD, "AU");
+                    return Tuple.Create(NumberCell.SupportedCurrencies.Dollar, "AU");
                 case CurrencyCode.CAD:
-                    return Tuple.Create(NumberCell.SupportedCurrencies.USD, "CA");
+                    return Tuple.Create(NumberCell.SupportedCurrencies.Dollar, "CA");
                 case CurrencyCode.CNY:
-                    return Tuple.Create(NumberCell.SupportedCurrencies.JPY, "CN");
+                    return Tuple.Create(NumberCell.SupportedCurrencies.Yen, "CN");
                 case CurrencyCode.HKD:
-                    return Tuple.Create(NumberCell.SupportedCurrencies.JPY, "HK");
+                    return Tuple.Create(NumberCell.SupportedCurrencies.Yen, "HK");
                 default:
                     return Tuple.Create(NumberCell.SupportedCurrencies.None, string.Empty);
             }

@@ -8,6 +8,8 @@ using Dorrilia.Integrations.Connection.Classes.Legacy;
 using Dorrilia.Integrations.Connection.Classes.V1_0;
 using Dorrilia.Integrations.Connection.Models.V1_0;
 using Dorrilia.Plugins.Business.GridShape;
+using Dorrilia.Plugins.Data.Models.Formatting;
+using Dorrilia.Plugins.Data.Models.Formatting.Number;
 using Dorrilia.Plugins.Logging.LoggingProxy.Interfaces;
 using Dorrilia.Spreadsheet.Repository;
 using Xunit;
@@ -81,6 +83,19 @@ namespace Dorrilia.Business.Tests
             var shape = new TreeMapGridShape<long>(new[] { new[] { 1L }, new[] { 2L } }, new[] { new[] { 10L }, new[] { 11L }, new[] { 12L } }, 0L);
 
             Assert.Equal(new[] { 2L, 11L }, shape.GetMetaDataFromQuatavioIndex(4).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void LineItemNumberFormatBecomesExcelFormat()
+        {
+            // Euro shown as symbol, 2 decimals, grouped thousands, negatives in parentheses.
+            var format = new Plugins.Data.Models.LineItemFormat
+            {
+                DataType = DataType.Number, DecimalPlaces = 2, ThousandsMarker = ThousandsMarker.Comma, NumberType = NumberType.Currency,
+                CurrencyCode = CurrencyCode.EUR, NumberDisplayType = DisplayType.CurrencySymbol, NegativeMarker = NegativeMarker.Parentheses
+            };
+
+            Assert.Equal("€ #,##0.00;(€ #,##0.00)", Plugins.Business.Extensions.ToExcelFormat(format));
         }
     }
 }

@@ -21,6 +21,8 @@ namespace Dorrilia.Plugins.Data.Models
         public virtual TextType? TextType { get; set; }
         public virtual TimespanType? TimespanType { get; set; }
         public virtual string CustomUnits { get; set; }
+        /// <summary>List line items: include all items even with selective access (019/028 pass it to the member request).</summary>
+        public virtual bool? ShowAll { get; set; }
         /// <summary>
         /// The dimension a Dimension-typed line item takes its values from.
         /// </summary>

@@ -11,6 +11,8 @@ namespace Dorrilia.Plugins.Data.Models
         Heading3,
         Summary1,
         Summary2,
-        Summary3
+        Summary3,
+        // Names 019 CellStyling uses (another version; mapping by font size/borders, a guess).
+        Bold = Heading1, Time = Heading2, Italic = Heading3, Formula = Summary1, TextTime = Summary2, ForceCellText = Summary3
     }
 }

@@ -1,3 +1,4 @@
+using Dorrilia.Integrations.Common.Extensions;
 using Dorrilia.Spreadsheet.Interfaces;
 
 namespace Dorrilia.Plugins.Business.Encryption

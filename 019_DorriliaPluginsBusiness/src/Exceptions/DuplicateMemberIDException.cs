@@ -14,5 +14,11 @@ namespace Dorrilia.Plugins.Business.Exceptions
         /// </summary>
         public IPivotable Dimension { get; private set; }
         public string MemberIDs { get; private set; }
+
+        public DuplicateMemberIDException(IPivotable dimension, string memberIDs) : base($"Duplicate member IDs: {memberIDs}")
+        {
+            Dimension = dimension;
+            MemberIDs = memberIDs;
+        }
     }
 }

@@ -21,7 +21,7 @@ namespace Dorrilia.Plugins.Business.Repository
             this.connection = connection;
         }
 
-		public async Task<Dimension> GetDimensionById(long dimensionId, CancellationToken cancellationToken)
+		public async Task<Dimension> GetDimensionById(long dimensionId, CancellationToken cancellationToken = default)
 		{ 
 			return await dimensionRepo.GetDimensionById(connection.WorkspaceID, connection.ModelID, connection.ModuleID,dimensionId, cancellationToken);
 		}

@@ -20,6 +20,8 @@ namespace Dorrilia.Plugins.Data.Models.Formatting
         Datetime,
         Text,
         Boolean,
-        Dimension
+        Dimension,
+        // Names 019 LineItemFormatConverter decodes persisted formats with (another version).
+        Time_Period, Line_Item_Subset, Time = Datetime, Undefined = None
     }
 }

@@ -21,6 +21,7 @@ namespace Dorrilia.CoreLib.Collections.Generic2d
         Row = Horizontal,
         Column = Vertical,
         Right2Down = Horizontal,
+        Horizontally = Horizontal, Vertically = Vertical,
     }
 
     internal enum IteratorDirection

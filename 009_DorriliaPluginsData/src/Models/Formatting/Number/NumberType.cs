@@ -8,6 +8,8 @@ namespace Dorrilia.Plugins.Data.Models.Formatting.Number
         None = 0,
         Currency,
         Percentage,
-        Custom
+        Custom,
+        // Names 019 LineItemFormatConverter decodes persisted formats with (another version).
+        Integer, Date_Day_or_Time_Span_D, General = None
     }
 }

@@ -8,6 +8,8 @@ namespace Dorrilia.Plugins.Data.Models.Formatting.Text
         None = 0,
         Text,
         Link,
-        Email
+        Email,
+        // Names 019 LineItemFormatConverter decodes persisted formats with (another version).
+        HTML, Dorrilia_Formula, Combination, Plain = Text
     }
 }

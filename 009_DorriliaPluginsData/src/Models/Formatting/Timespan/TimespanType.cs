@@ -15,6 +15,8 @@ namespace Dorrilia.Plugins.Data.Models.Formatting.Timespan
         [StringValue("__MONTH__")] Month,
         [StringValue("__QUARTER__")] Quarter,
         [StringValue("__HALFYEAR__")] Half_Year,
-        [StringValue("__YEAR__")] Year
+        [StringValue("__YEAR__")] Year,
+        // Names 019 LineItemFormatConverter decodes persisted formats with (another version).
+        Hour_Minute, Hour_Minute_Second, Decimal_Hours, Decimal_Minutes, Decimal_Seconds, Custom
     }
 }
