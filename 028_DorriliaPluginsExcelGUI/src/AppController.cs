@@ -43,6 +43,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reflection;
 using System.Security.Principal;
+using System.DirectoryServices.AccountManagement;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,6 +1,5 @@
 using Dorrilia.Authentication;
 using Dorrilia.Extensions.ProxyResolver.Interfaces;
-using Dorrilia.Extensions.ProxyResolver.Resolver;
 using Dorrilia.Extensions.ProxyResolver.Settings;
 using Dorrilia.Logging.AddinLogger;
 using Dorrilia.Office.Addin.Classes.Settings.Features;

@@ -1,5 +1,8 @@
 using System.Diagnostics.CodeAnalysis;
 using Dorrilia.Office.AddIn.ViewModels;
+using Dorrilia.Plugins.Excel.GUI;
+using Dorrilia.WPF.UI;
+using Dorrilia.WPF.UI.ViewModels;
 using Dorrilia.Office.AddIn.Views;
 using System.Windows;
 

@@ -9,6 +9,7 @@ using Dorrilia.Office.AddIn.Interfaces;
 using Dorrilia.Office.BusinessLibrary.Data.Services;
 using Dorrilia.Plugins.Data.Models;
 using Customer = Dorrilia.Office.Api.Common.Customer;
+using User = Dorrilia.Office.Api.Common.User;
 using Workspace = Dorrilia.Office.Api.Common.Workspace;
 using Model = Dorrilia.Office.Api.Common.Model;
 using Module = Dorrilia.Office.Api.Common.Module;

@@ -7,6 +7,7 @@ namespace Dorrilia.Office.AddIn.Data
         /// NONE is 0, the value an unset field holds.
         /// </summary>
         NONE = 0,
+        None = NONE,
         Single = 1,
         Double = 2
     }
@@ -18,6 +19,7 @@ namespace Dorrilia.Office.AddIn.Data
         /// NONE (0) means no dropdown was named.
         /// </summary>
         NONE = 0,
+        None = NONE,
         Customer = 1,
         Model = 2,
         Module = 3,
@@ -31,6 +33,7 @@ namespace Dorrilia.Office.AddIn.Data
         /// NONE is 0, so an unassigned value reads as no message.
         /// </summary>
         NONE = 0,
+        None = NONE,
         ViewTooLarge = 1,
         PageSelectionPrompt = 2,
         FilterInPlace = 3,
@@ -57,6 +60,7 @@ namespace Dorrilia.Office.AddIn.Data
         /// NONE is 0, the value an unset result holds.
         /// </summary>
         NONE = 0,
+        None = NONE,
         // This check may result in an exception from the server if the view/worksheet is large.
         CouldFail = 1,
         // This is an anticipated failure due to the view/worksheet size.

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Dorrilia.Office.AddIn.Classes;
-using Dorrilia.Office.AddIn.Enumerations;
 using Dorrilia.Office.BusinessLibrary.Data.Models;
 using Dorrilia.Office.ClientLibrary.Data;
 using Dorrilia.Plugins.Data.Models;

@@ -10,6 +10,7 @@ using Dorrilia.Office.AddIn.Interfaces;
 using Dorrilia.Office.AddIn.UI.WPF.ViewModels;
 using Dorrilia.Office.Addin.Interfaces.Providers;
 using Dorrilia.Plugins.Data.Models;
+using IApplicationSettings = Dorrilia.Office.AddIn.Interfaces.IApplicationSettings;
 
 namespace Dorrilia.Office.AddIn.ViewModels
 {

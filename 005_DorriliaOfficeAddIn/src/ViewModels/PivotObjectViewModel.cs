@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Dorrilia.Office.AddIn.Classes;
 using Dorrilia.Office.AddIn.Interfaces;
 using Dorrilia.Plugins.Data.Models;
+using Dorrilia.Plugins.Excel.GUI;
 using Dorrilia.WPF.UI.Commands;
 using Dorrilia.WPF.UI.ViewModels;
 

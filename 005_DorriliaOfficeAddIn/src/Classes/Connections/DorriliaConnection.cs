@@ -6,7 +6,6 @@ using Dorrilia.Plugins.Data;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Logging.LoggingProxy;
 using Dorrilia.Plugins.PPTX.Modules;
-using Dorrilia.Plugins.Data.Quatavio.Models.ViewDefinition;
 using Newtonsoft.Json;
 
 namespace Dorrilia.Office.AddIn.Classes.Connections

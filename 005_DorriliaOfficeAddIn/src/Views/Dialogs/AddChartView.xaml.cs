@@ -17,6 +17,7 @@ namespace Dorrilia.Office.AddIn.Views.Dialogs
     using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders;
     using Dorrilia.Office.AddIn.Interfaces;
     using Dorrilia.Integrations.Common.Settings.Interfaces;
+    using IApplicationSettings = Dorrilia.Integrations.Common.Settings.Interfaces.IApplicationSettings;
 
 #pragma warning disable SA1600 // Elements should be documented
     public partial class AddChartView : DorriliaWindow

@@ -12,8 +12,8 @@ namespace Dorrilia.Office.AddIn.Views.Dialogs
   using ClientLibrary.Enums;
   using Interfaces;
   using UI.WPF.ViewModels.AddComponent;
-  using Utilities.DragDrop;
   using WPF.UI.Views;
+  using IApplicationSettings = Dorrilia.Integrations.Common.Settings.Interfaces.IApplicationSettings;
 
   #endregion
 

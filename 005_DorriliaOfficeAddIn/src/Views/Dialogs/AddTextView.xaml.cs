@@ -5,7 +5,6 @@ namespace Dorrilia.Office.AddIn.Views.Dialogs
   using System.Diagnostics.CodeAnalysis;
   using UI.WPF.ViewModels.AddComponent;
   using Utilities;
-  using Utilities.DragDrop;
   using WPF.UI.Classes;
   using WPF.UI.Views;
 

@@ -5,7 +5,6 @@ namespace Dorrilia.Office.AddIn.Views.Dialogs
   using System.Windows.Controls;
   using System.Windows.Input;
   using ClientLibrary.Enums;
-  using UI.WPF.Controls.Connection.Pivot;
   using ViewModels;
   using Views;
   using WPF.UI.Classes;

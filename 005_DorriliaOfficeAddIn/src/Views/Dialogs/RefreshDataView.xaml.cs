@@ -4,7 +4,6 @@ namespace Dorrilia.Office.AddIn.Views.Dialogs
   using ClientLibrary.Areas.PowerPoint.Data;
   using UI.WPF.Controls;
   using UI.WPF.ViewModels.Refresh;
-  using Utilities.DragDrop;
   using WPF.UI.Views;
 
   /// <summary>

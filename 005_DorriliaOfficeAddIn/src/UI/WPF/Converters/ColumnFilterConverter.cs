@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Data;
 using System.Windows.Media;
 
-using Dorrilia.Office.AddIn.UI.WPF.ViewModels.VMItems;
 
 using DataGridTextColumn = System.Windows.Controls.DataGridTextColumn;
 

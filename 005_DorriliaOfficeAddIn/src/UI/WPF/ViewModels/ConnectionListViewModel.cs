@@ -4,10 +4,7 @@ using Dorrilia.Office.AddIn.Interfaces;
 using Dorrilia.Office.AddIn.UI.WPF.Dialogs;
 using Dorrilia.Office.AddIn.ViewModels;
 using Dorrilia.Office.AddIn.Views.Dialogs;
-using Dorrilia.Office.ClientLibrary.Areas.Excel.Business.Managers.Documents;
 using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Data;
-using Dorrilia.Office.ClientLibrary.Commands;
-using Dorrilia.Office.ClientLibrary.UI.Commands;
 using Dorrilia.Office.BusinessLibrary.Data.Models;
 using Dorrilia.Office.Resources;
 using System;
@@ -19,9 +16,10 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using Dorrilia.Office.BusinessLibrary.Managers;
 using Dorrilia.Office.Api.Common;
 using Dorrilia.WPF.UI.Classes;
+using Dorrilia.Plugins.Excel.GUI;
+using Dorrilia.WPF.UI;
 
 namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
 {

@@ -1,8 +1,6 @@
 using Dorrilia.Office.Api.Common;
-using Dorrilia.Office.Api.Common.Common;
 using Dorrilia.Office.Api.Common.Exceptions;
 using Dorrilia.Office.AddIn.Data;
-using Dorrilia.Office.AddIn.Data.FormData;
 using Dorrilia.Office.AddIn.UI.WPF.Controls;
 using Dorrilia.Office.AddIn.UI.WPF.Entities;
 using Dorrilia.Office.AddIn.UI.WPF.Events;

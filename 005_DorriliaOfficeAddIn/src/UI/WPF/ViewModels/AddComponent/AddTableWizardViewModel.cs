@@ -1,7 +1,4 @@
 using Dorrilia.Integrations.Common.Settings.Interfaces;
-using Dorrilia.Office.AddIn.Constants;
-using Dorrilia.Office.AddIn.UI.WPF.ViewModels.Connection;
-using Dorrilia.Office.AddIn.UI.WPF.ViewModels.Selections;
 using Dorrilia.Office.BusinessLibrary.Data.Models;
 using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders;
 using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Data;

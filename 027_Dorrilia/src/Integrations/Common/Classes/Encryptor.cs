@@ -1,5 +1,3 @@
-// TEMP: Encryptor belongs with 019's Plugins.Business.Encryption.Encryptor (031 binds IEncryptor to an Encryptor);
-// it sits here only until 019's Encryptor builds. Delete this file then.
 namespace Dorrilia.Integrations.Common.Classes
 {
     using Dorrilia.Integrations.Common.Extensions;
