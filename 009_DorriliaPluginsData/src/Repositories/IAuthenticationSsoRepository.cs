@@ -18,5 +18,10 @@ namespace Dorrilia.Plugins.Data.Repositories
             string cookies,
             CancellationToken cancellationToken = default
         );
+
+        /// <summary>
+        /// Reads the token from the final sign-in page; returns false when the page holds none.
+        /// </summary>
+        bool TryInitialiseTokenFromResponse(string content);
     }
 }

@@ -112,31 +112,39 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
 
                 if (cancellationToken.IsCancellationRequested) { return false; }
 
-                if (TryGetAuthenticationToken(response.Content, out var authToken, out var RefreshURL))
-                {
-                    // Register for updates from this point onwards.
-                    if (TryGetCustomerIDFromCookies(_authClient, out var customerID))
-                    {
-                        authToken.CustomerID = customerID;
-                    }
-
-                    // The refresh client points at the host taken from the validation URL and
-                    // starts with an empty cookie container.
-                    this.RefreshClient = new RestClient(RefreshURL);
-                    this.RefreshClient.AddHandler("application/json", NewtonsoftJsonSerializer.Instance);
-                    this.RefreshClient.CookieContainer = new CookieContainer();
-
-                    TokenObserver.OnNext(authToken);
-
-                    return true;
-                }
-
-                return false;
+                return TryInitialiseTokenFromResponse(response.Content);
             }
             finally
             {
                 ServicePointManager.ServerCertificateValidationCallback -= RequireValidCertificate;
             }
+        }
+
+        /// <summary>
+        /// Reads the token from the final sign-in page (as fetched here or shown by the browser) and publishes it.
+        /// </summary>
+        public Boolean TryInitialiseTokenFromResponse(String content)
+        {
+            if (TryGetAuthenticationToken(content, out var authToken, out var RefreshURL))
+            {
+                // Register for updates from this point onwards.
+                if (TryGetCustomerIDFromCookies(_authClient, out var customerID))
+                {
+                    authToken.CustomerID = customerID;
+                }
+
+                // The refresh client points at the host taken from the validation URL and
+                // starts with an empty cookie container.
+                this.RefreshClient = new RestClient(RefreshURL);
+                this.RefreshClient.AddHandler("application/json", NewtonsoftJsonSerializer.Instance);
+                this.RefreshClient.CookieContainer = new CookieContainer();
+
+                TokenObserver.OnNext(authToken);
+
+                return true;
+            }
+
+            return false;
         }
 
         /// <summary>
