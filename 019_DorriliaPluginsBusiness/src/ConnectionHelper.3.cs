@@ -12,6 +12,7 @@ using Module = Dorrilia.Plugins.Data.Models.Module;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -173,7 +174,7 @@ namespace Dorrilia.Plugins.Business
 
             if (moduleID != 0)
             {
-                var dimensionsInModule = await dimRepo.GetDimensionsInModule(workspaceID, modelID, moduleID, cts?.Token);
+                var dimensionsInModule = await dimRepo.Read(workspaceID, modelID, moduleID, cts?.Token ?? default).ToList();
 
                 dimensionsAndMembers = new Dictionary<IPivotable, IList<IDimensionMetaData>>();
                 // List dimensions are loaded first and the time, tag and bool ones after, so the
@@ -181,21 +182,21 @@ namespace Dorrilia.Plugins.Business
                 // Members are fetched one dimension at a time, awaiting each call.
                 foreach (var dim in dimensionsInModule.Where(d => d.Type == DimensionType.List))
                 {
-                    var tmp = await memberRepo.GetMembersInDimension(workspaceID, modelID, dim.ID, cts?.Token);
+                    var tmp = await memberRepo.Read(workspaceID, modelID, moduleID, dim.ID, cts?.Token ?? default).ToList();
                     dimensionsAndMembers.Add(dim, new List<IDimensionMetaData>(tmp));
                 }
                 foreach (var dim in dimensionsInModule.Where(d => d.Type == DimensionType.Time
                 || d.Type == DimensionType.Tag
                 || d.Type == DimensionType.Bool))
                 {
-                    var tmp = await memberRepo.GetMembersInDimension(workspaceID, modelID, dim.ID, cts?.Token);
+                    var tmp = await memberRepo.Read(workspaceID, modelID, moduleID, dim.ID, cts?.Token ?? default).ToList();
                     dimensionsAndMembers.Add(dim, new List<IDimensionMetaData>(tmp));
                 }
 
                 // Line items become the members of the module itself, which is added as its own
                 // dimension. That is how the module's ID matches a dimension key in
                 // PivotAccordingToDimensionsType and lands on rows.
-                var lineItems = await GetLineItemsWithOwnAxiWorkaroundAsync(workspaceID, modelID, moduleID, module?.AppliesTo, lineItemsRepo, cts);
+                var lineItems = await GetLineItemsWithOwnAxiWorkaroundAsync(workspaceID, modelID, moduleID, module?.Dimensions, lineItemsRepo, cts);
                 var tmp2 = lineItems.Select(x => new LineItemsDimension(x) as IDimensionMetaData);
                 dimensionsAndMembers.Add(module, tmp2.ToList());
             }
@@ -203,18 +204,18 @@ namespace Dorrilia.Plugins.Business
             {
                 // Asks for the view with the given page selection first. A null
                 // selectedPageMembers throws here, because the List constructor rejects null.
-                dimensionsAndMembers = await dimRepo.GetDimensionAndMembersInView(workspaceID,
+                dimensionsAndMembers = await GetDimensionAndMembersInView(workspaceID,
                                                                             modelID,
                                                                             moduleID,
                                                                             viewID,
                                                                             new Dictionary<long, long>(),
                                                                             new List<long>(selectedPageMembers),
-                                                                            cts);
+                                                                            cts?.Token ?? default, module, dimRepo, memberRepo, lineItemsRepo);
                 // If the call with the selection returns null, the view is fetched again using
                 // only the view ID.
                 if (dimensionsAndMembers == null)
                 {
-                    dimensionsAndMembers = await dimRepo.GetDimensionAndMembersInView(workspaceID, modelID, moduleID, viewID);
+                    dimensionsAndMembers = await GetDimensionAndMembersInView(workspaceID, modelID, moduleID, viewID, null, new List<long>(), default, module, dimRepo, memberRepo, lineItemsRepo);
                 }
             }
 

@@ -201,7 +201,8 @@ namespace Dorrilia.Plugins.Business
                                    settings.PreserveExcelFormulas, 
                                    rowRange, 
                                    columnRange, 
-                                   dataRange);
+                                   dataRange,
+                                   null);
             connection.LastRefreshed = DateTime.Now;
             // The details block is written a second time after LastRefreshed changes, so the
             // displayed details include the new refresh time. This is skipped when cancellation
@@ -217,7 +218,7 @@ namespace Dorrilia.Plugins.Business
             // cellData is non-null only on this writable path, which lets the read-only dictionary
             // wrap it here.
             if(connection.IsWritable)
-                MessageQueueSingleton.Queue.Publish(new ActiveWorksheetOnRefreshedMessage(connection.Guid, connection, new System.Collections.ObjectModel.ReadOnlyDictionary<SeedFactorHash<long>, (ImmutableVector VectorFromOrigin, byte Operation, object Value)>(cellData)));
+                MessageQueueSingleton.Queue.Publish(new ActiveWorksheetOnRefreshedMessage(connection.Guid, connection, new System.Collections.ObjectModel.ReadOnlyDictionary<SeedFactorHash<long>, (ImmutableVector VectorFromOrigin, byte Operation, object Value)>(cellData), null, true));
         }
 
         /// <summary>
@@ -264,7 +265,7 @@ namespace Dorrilia.Plugins.Business
                     queryConnection.SyncConnectionWithAvailableSheetMembers(rowMemberIdsOnSheet, colMemberIdsOnSheet);
                     break;
                 case ViewConnection viewConnection:
-                    var viewDefinition = await GeneratePersistentViewDefinition(sheet, viewConnection, namedRangeRepo, cellDataRepo, cellFactory, rowMemberIdsOnSheet, colMemberIdsOnSheet);
+                    var viewDefinition = await GeneratePersistentViewDefinition(sheet, viewConnection, namedRangeRepo, cellDataRepo, cellFactory, rowMemberIdsOnSheet, colMemberIdsOnSheet, CancellationToken.None);
                     viewConnection.PersistentViewDefinition = viewDefinition;
                     break;
             }

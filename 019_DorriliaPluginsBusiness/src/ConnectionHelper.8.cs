@@ -28,7 +28,7 @@ namespace Dorrilia.Plugins.Business
             // header cells that still point at them can be resolved; an ID already present keeps
             // its existing entry.
             foreach (var item in changeReport
-                .Where(x => x.Change == ChangeType.AddedToSelectedView || x.Change == ChangeType.RemovedFromLevelEntirely)
+                .Where(x => x.Change == ChangeType.MemberAdded || x.Change == ChangeType.MemberUnavailable)
                 .Select(x => new RemovedMetaData(x.MemberID)))
                 if (!idMetaDataMap.ContainsKey(item.ID))
                     idMetaDataMap.Add(item.ID, item);
@@ -45,7 +45,7 @@ namespace Dorrilia.Plugins.Business
             var idMetaDataMap =
                 selectedRows.Concat(selectedCols).ToDictionary(k => k.Key, v => v.Value);
             foreach (var item in changeReport
-                .Where(x => x.Change == ChangeType.AddedToSelectedView || x.Change == ChangeType.RemovedFromLevelEntirely)
+                .Where(x => x.Change == ChangeType.MemberAdded || x.Change == ChangeType.MemberUnavailable)
                 .Select(x => new RemovedMetaData(x.MemberID)))
                 if (!idMetaDataMap.ContainsKey(item.ID))
                     idMetaDataMap.Add(item.ID, item);
@@ -65,7 +65,7 @@ namespace Dorrilia.Plugins.Business
                 // A cell whose dimension ID is not in validDimensionIDs yields false and no
                 // reference cell.
                 cell = validDimensionIDs.ContainsKey(d.ID)
-                    ? new Cell.DorriliaReferenceCell(s, d, validDimensionIDs)
+                    ? new Cell.DorriliaReferenceCell(s, validDimensionIDs[d.ID])
                     : null;
                 return cell != null;
             }))
@@ -101,18 +101,18 @@ namespace Dorrilia.Plugins.Business
             // invoked.
             yield return sheet =>
             {
-                rowRange.UpdateCell(0, 0, addedMetaData
-                    .Select(metaData => new Cell.DorriliaReferenceCell(sheet, metaData, metaDataMap)));
-                columnRange.UpdateCell(0, 0, addedMetaData
-                    .Select(metaData => new Cell.DorriliaReferenceCell(sheet, metaData, metaDataMap)));
-                sheet.Delete(
+                foreach (var shape in rowRange.InsertMetaData(IteratorOrientation.Vertical, rowDimensions.Values, addedMetaData).ToList())
+                    sheet.Insert(shape, ModificationDirection.Vertical);
+                foreach (var shape in columnRange.InsertMetaData(IteratorOrientation.Horizontal, colDimensions.Values, addedMetaData).ToList())
+                    sheet.Insert(shape, ModificationDirection.Horizontal);
+                foreach (var shape in
                     rowRange.RemoveMetaData(IteratorOrientation.Horizontal,
-                        removedMetaData.Select(item => new SeedFactorHash<long>(item))),
-                    ModificationDirection.Vertical);
-                sheet.Delete(
+                        removedMetaData).ToList())
+                    sheet.Delete(shape, ModificationDirection.Vertical);
+                foreach (var shape in
                     columnRange.RemoveMetaData(IteratorOrientation.Vertical,
-                        removedMetaData.Select(item => new SeedFactorHash<long>(item))),
-                    ModificationDirection.Horizontal);
+                        removedMetaData).ToList())
+                    sheet.Delete(shape, ModificationDirection.Horizontal);
             };
         }
 
@@ -175,34 +175,34 @@ namespace Dorrilia.Plugins.Business
             // RowsChanged, so a change flagged as both is treated as a column change.
             foreach (var change in changeReport)
             {
-                if(change.Change.HasFlag(ChangeType.AddedToSelectedView)||
-                   change.Change.HasFlag(ChangeType.RemovedFromLevelEntirely)||
-                   change.Change.HasFlag(ChangeType.MovedWithinSelectedView)||
-                   change.Change.HasFlag(ChangeType.RemovedFromSelectedView)||
-                   change.Change.HasFlag(ChangeType.RemovedFromLevel))
+                if(change.Change.HasFlag(ChangeType.MemberAdded)||
+                   change.Change.HasFlag(ChangeType.MemberUnavailable)||
+                   change.Change.HasFlag(ChangeType.MemberMoved)||
+                   change.Change.HasFlag(ChangeType.MemberHasBeenDeselected)||
+                   change.Change.HasFlag(ChangeType.MemberFilteredOut))
                     {
-                        if (change.Change.HasFlag(ChangeType.ColumnsChanged))
+                        if (change.Change.HasFlag(ChangeType.Column))
                         {
                             addedColumnMembers.AddLast(change.MemberIds);
                         }
 
-                        else if (change.Change.HasFlag(ChangeType.RowsChanged))
+                        else if (change.Change.HasFlag(ChangeType.Row))
                         {
                             addedRowMembers.AddLast(change.MemberIds);
                         }
                     }
 
-                if(change.Change.HasFlag(ChangeType.ChessboardChangeCellValue) ||
-                   change.Change.HasFlag(ChangeType.ChessboardChangedCellValueNoLaunch) ||
-                   change.Change.HasFlag(ChangeType.MovedWithinSelectedView)||
-                   change.Change.HasFlag(ChangeType.SelectionChanged))
+                if(change.Change.HasFlag(ChangeType.MemberRemoved) ||
+                   change.Change.HasFlag(ChangeType.MemberHasBeenRemoved) ||
+                   change.Change.HasFlag(ChangeType.MemberMoved)||
+                   change.Change.HasFlag(ChangeType.MemberHasBeenSelected))
                 {
-                    if (change.Change.HasFlag(ChangeType.ColumnsChanged))
+                    if (change.Change.HasFlag(ChangeType.Column))
                     {
                         removedColumnMembers.AddLast(change.MemberIds);
                     }
 
-                    else if (change.Change.HasFlag(ChangeType.RowsChanged))
+                    else if (change.Change.HasFlag(ChangeType.Row))
                     {
                         removedRowMembers.AddLast(change.MemberIds);
                     }

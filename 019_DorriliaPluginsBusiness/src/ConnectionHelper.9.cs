@@ -12,6 +12,7 @@ using Dorrilia.Plugins.Business.Cell;
 using Dorrilia.Plugins.Data.Quatavio.Models;
 using Dorrilia.Plugins.Data.Models;
 using CellData = Dorrilia.Plugins.Data.Models.CellData;
+using DimensionMember = Dorrilia.Plugins.Data.Models.DimensionMember;
 using Dorrilia.Spreadsheet.Cell;
 using Dorrilia.Spreadsheet.Cell.Styling;
 using Dorrilia.Spreadsheet.Excel.Cell;
@@ -201,8 +202,7 @@ namespace Dorrilia.Plugins.Business
                 IteratorOrientation.Vertically,
                 isDense,
                 ref borderCount,
-                borderLineThickness: BorderLineStyle.ThickLine,
-                outsideBorder: gridShape.CellDataRectangle.Width > 0
+                borderLineStyle: BorderLineStyle.ThickLine
             );
 
             NamedMutableShapeRange rowHeaderRange = CreateRangeFromConnection(
@@ -213,8 +213,7 @@ namespace Dorrilia.Plugins.Business
                 IteratorOrientation.Horizontally,
                 isDense,
                 ref borderCount,
-                borderLineThickness: BorderLineStyle.ThickLine,
-                outsideBorder: gridShape.CellDataRectangle.Height > 0
+                borderLineStyle: BorderLineStyle.ThickLine
             );
 
             ImmutableVector cellStartingPosition = gridShape.CellDataRectangle.Offset + startingCell;
@@ -231,7 +230,7 @@ namespace Dorrilia.Plugins.Business
             // grid has nothing to fetch.
             if (gridShape.CellDataRectangle.Width > 0 && gridShape.CellDataRectangle.Height > 0)
             {
-                await PopulateCellDataRange(cellRange, gridShape, sheet, cellDataRepo, cellFactory, cancellationToken, progress: reportProgress, isWriteable: connection.IsWritable);
+                await PopulateCellDataRange(cellRange, gridShape, sheet, cellDataRepo, cellFactory, cancellationToken, reportProgress: reportProgress, isConnectionWritable: connection.IsWritable);
             }
 
             if (cancellationToken.IsCancellationRequested)
@@ -259,8 +258,8 @@ namespace Dorrilia.Plugins.Business
             reportProgress?.Report(RefreshProgressState.WritingCellData);
 
             await WriteDataToExcel(excelConnection, sheetRepo, rangeRepo, cellRepo, sheet,
-                writeHeaders: true,
-                writeCells: true,
+                applyDorriliaStyling: true,
+                applyDorriliaFormatting: true,
                 false,
                 rowHeaderRange,
                 colHeaderRange,
