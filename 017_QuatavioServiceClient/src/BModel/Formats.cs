@@ -46,7 +46,10 @@ namespace Quatavio.Service.Client.BModel
         Month,
         Quarter,
         Half_Year,
-        Year
+        Year,
+        // Older period names 001 reads: None leaves the value as is, Date is a full date.
+        None,
+        Date
     }
 
     [JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
@@ -119,6 +122,11 @@ namespace Quatavio.Service.Client.BModel
         /// </summary>
         Link,
 
-        Email
+        Email,
+
+        // Text kinds 001 leaves as they are (not turned into links).
+        Formula,
+        Color,
+        Image
     }
 }

@@ -34,6 +34,12 @@ namespace Microsoft.Office.Interop.Excel
         dynamic ClearOutline();
         dynamic Delete(object Shift = null);
         dynamic Insert(object Shift = null, object CopyOrigin = null);
+        /// <summary>Setting defines a workbook-level name for the range; reading gives that name's text (or null).</summary>
+        dynamic Name { get; set; }
+        /// <summary>Address[...]: A1 text, as AddressLocal (PowerPoint/ChartDataExcel.cs).</summary>
+        RangeAddress Address { get; }
+        dynamic AutoFit();
+        dynamic Copy(object Destination = null);
     }
 
     public partial interface Worksheet
@@ -41,10 +47,17 @@ namespace Microsoft.Office.Interop.Excel
         Names Names { get; }
         Range Columns { get; }
         Range Rows { get; }
+        /// <summary>Raised when the sheet's cells change / when a range of it is selected.</summary>
+        event DocEvents_ChangeEventHandler Change;
+        event DocEvents_SelectionChangeEventHandler SelectionChange;
+        /// <summary>The sheet after this one, or null for the last.</summary>
+        dynamic Next { get; }
     }
 
     public partial interface Application
     {
+        /// <summary>The active workbook's worksheets.</summary>
+        Sheets Worksheets { get; }
         XlCalculation Calculation { get; set; }
         bool EnableEvents { get; set; }
         void Undo();
@@ -150,6 +163,29 @@ namespace Microsoft.Office.Interop.Excel
         public Range EntireRow => new RangeClass(Sheet, RowFirst, RowLast, 1, 16384);
         public Range EntireColumn => new RangeClass(Sheet, 1, 1048576, ColumnFirst, ColumnLast);
         public RangeResizer Resize => new RangeResizer(this);
+        public RangeAddress Address => new RangeAddress(this);
+        /// <summary>Column widths are not measured in the stand-in.</summary>
+        public dynamic AutoFit() => true;
+
+        public dynamic Name
+        {
+            get => Sheet.Workbook.DefinedNames.FirstOrDefault(n => n.Value == (Sheet, RowFirst - 1, RowLast - 1, ColumnFirst - 1, ColumnLast - 1)).Key;
+            set => Sheet.Workbook.DefinedNames[(string)value] = (Sheet, RowFirst - 1, RowLast - 1, ColumnFirst - 1, ColumnLast - 1);
+        }
+
+        /// <summary>Copies the cells to Destination's top-left cell; without a Destination nothing is kept (no clipboard).</summary>
+        public dynamic Copy(object Destination = null)
+        {
+            if (!(Destination is RangeClass target)) return true;
+            for (var r = RowFirst; r <= RowLast; r++)
+                for (var c = ColumnFirst; c <= ColumnLast; c++)
+                {
+                    var cell = Sheet.GetCell(r, c)?.Clone();
+                    target.Sheet.SetCell(target.RowFirst + r - RowFirst, target.ColumnFirst + c - ColumnFirst, t => { t.Value = cell?.Value; t.Formula = cell?.Formula; t.NumberFormat = cell?.NumberFormat ?? "General"; t.Styles = cell?.Styles ?? new Dictionary<string, object>(); });
+                }
+            target.Sheet.Changed(target);
+            return true;
+        }
 
         public dynamic Clear()
         {
@@ -203,12 +239,18 @@ namespace Microsoft.Office.Interop.Excel
         public Names Names { get; } = new Names();
         public Range Columns => ((RangeClass)Cells).Columns;
         public Range Rows => ((RangeClass)Cells).Rows;
+        public event DocEvents_ChangeEventHandler Change;
+        public event DocEvents_SelectionChangeEventHandler SelectionChange;
+        internal void OnChange(Range target) => Change?.Invoke(target);
+        internal void OnSelectionChange(Range target) => SelectionChange?.Invoke(target);
+        public dynamic Next => Index < _workbook.SheetList.Count ? _workbook.SheetList[Index] : null;
     }
 
     public partial class ApplicationClass
     {
         public XlCalculation Calculation { get; set; } = XlCalculation.xlCalculationAutomatic;
         public bool EnableEvents { get; set; } = true;
+        public Sheets Worksheets => ActiveWorkbook?.Worksheets;
         /// <summary>Nothing is recorded for undo in the stand-in.</summary>
         public void Undo() { }
     }

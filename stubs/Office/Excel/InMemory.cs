@@ -375,7 +375,11 @@ namespace Microsoft.Office.Interop.Excel
             if (cell.IsEmpty) CellMap.Remove((row, column));
         }
 
-        internal void Changed(Range target) => _workbook.Changed(this, target);
+        internal void Changed(Range target)
+        {
+            OnChange(target);
+            _workbook.Changed(this, target);
+        }
 
         /// <summary>Inserts (or deletes) the cells of a range, shifting the others: 1 = sideways, 2 = vertically, 3 = whole rows, 4 = whole columns.</summary>
         internal void Shift(RangeClass range, int direction, bool insert)
@@ -569,6 +573,7 @@ namespace Microsoft.Office.Interop.Excel
         {
             Sheet.Activate();
             Sheet.Selection = this;
+            Sheet.OnSelectionChange(this);
             return true;
         }
 
@@ -623,6 +628,7 @@ namespace Microsoft.Office.Interop.Excel
         internal WindowClass(WorkbookClass workbook) { _workbook = workbook; }
         public dynamic Caption { get => _caption ?? _workbook.Name; set => _caption = value; }
         public int Hwnd { get; } = ApplicationClass.NextHwnd();
+        public void Activate() => _workbook.Activate();
     }
 
     public class WindowsClass : Windows

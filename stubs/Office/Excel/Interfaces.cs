@@ -152,6 +152,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         dynamic Caption { get; set; }
         int Hwnd { get; }
+        void Activate();
     }
 
     public interface Windows : IEnumerable

@@ -17,7 +17,8 @@ namespace Dorrilia.Addins.Excel.States
             var property = changes?.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
             if (property == null) return old;
             var value = property.GetValue(changes, null);
-            if (value == null || value is T) return (T)value;
+            if (value == null) return default(T) == null ? default(T) : old;
+            if (value is T) return (T)value;
             return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
         }
     }

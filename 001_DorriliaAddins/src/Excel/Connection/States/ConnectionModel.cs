@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using Dorrilia.Addins.Excel.Import.Utils;
 using Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges;
 using Dorrilia.Addins.Excel.Utils;
+using Dorrilia.Addins.Excel.States;
 
 namespace Dorrilia.Addins.Excel.Connection.States
 {
@@ -137,6 +138,31 @@ namespace Dorrilia.Addins.Excel.Connection.States
             DeletedRowLabels = deletedRowLabels;
             DeletedColumnLabels = deletedColumnLabels;
             ServerUrl = serverUrl;
+        }
+
+        /// <summary>
+        /// A copy of previous with the members named in changes replaced (Stales sets Stale); a null previous gives an empty model.
+        /// </summary>
+        public ConnectionModel(ConnectionModel previous, object changes)
+        {
+            if (previous == null) return;
+            Id = previous.Id; Name = previous.Name; WorkspaceId = previous.WorkspaceId; ModelId = previous.ModelId; ModuleId = previous.ModuleId;
+            ServerUrl = previous.ServerUrl; Sheets = previous.Sheets; NewRowLabels = previous.NewRowLabels; NewColumnLabels = previous.NewColumnLabels;
+            DeletedRowLabels = previous.DeletedRowLabels; DeletedColumnLabels = previous.DeletedColumnLabels;
+            RowDimensions = previous.RowDimensions; ColumnDimensions = previous.ColumnDimensions; PageDimensions = previous.PageDimensions;
+            RowDimensionIds = previous.RowDimensionIds; ColumnDimensionIds = previous.ColumnDimensionIds; PageDimensionIds = previous.PageDimensionIds;
+            MembersByDimensionId = StateChanges.Pick(changes, nameof(MembersByDimensionId), previous.MembersByDimensionId);
+            SelectedMembersByDimensionId = StateChanges.Pick(changes, nameof(SelectedMembersByDimensionId), previous.SelectedMembersByDimensionId);
+            SelectedMemberIdsByDimensionId = SelectedMembersByDimensionId == previous.SelectedMembersByDimensionId ? previous.SelectedMemberIdsByDimensionId
+                : SelectedMembersByDimensionId?.ToDictionary(g => g.Key, g => g.Value.Select(x => x.Id).ToList());
+            SelectedPagesMemberByDimensionId = StateChanges.Pick(changes, nameof(SelectedPagesMemberByDimensionId), previous.SelectedPagesMemberByDimensionId);
+            SelectedPagesMemberIdsByDimensionId = SelectedPagesMemberByDimensionId == previous.SelectedPagesMemberByDimensionId ? previous.SelectedPagesMemberIdsByDimensionId
+                : SelectedPagesMemberByDimensionId?.ToDictionary(g => g.Key, g => g.Value.Id);
+            NeedsSynchronize = StateChanges.Pick(changes, nameof(NeedsSynchronize), previous.NeedsSynchronize);
+            DisplayState = StateChanges.Pick(changes, nameof(DisplayState), previous.DisplayState);
+            StartingCell = StateChanges.Pick(changes, nameof(StartingCell), previous.StartingCell);
+            Conflicts = StateChanges.Pick(changes, nameof(Conflicts), previous.Conflicts);
+            Stale = StateChanges.Pick(changes, "Stales", previous.Stale);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Dorrilia.Addins.Excel.States;
 
 namespace Dorrilia.Addins.Excel.Connection.States
 {
@@ -32,6 +33,15 @@ namespace Dorrilia.Addins.Excel.Connection.States
 			CurrentSheetPageMembers = currentSheetPageMembers;
 			Format = format;
 			Formula = formula;
+		}
+
+		public DisplayState(DisplayState previous, object changes)
+		{
+			Sheets = StateChanges.Pick(changes, nameof(Sheets), previous.Sheets);
+			Ranges = StateChanges.Pick(changes, nameof(Ranges), previous.Ranges);
+			CurrentSheetPageMembers = StateChanges.Pick(changes, nameof(CurrentSheetPageMembers), previous.CurrentSheetPageMembers);
+			Format = StateChanges.Pick(changes, nameof(Format), previous.Format);
+			Formula = StateChanges.Pick(changes, nameof(Formula), previous.Formula);
 		}
 
 		public List<string> Sheets { get; private set; }

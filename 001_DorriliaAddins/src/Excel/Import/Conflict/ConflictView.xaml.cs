@@ -3,6 +3,7 @@ using System.Reactive.Linq;
 using System.Windows;
 using Dorrilia.Addins.Excel.Selectors;
 using Dorrilia.Addins.Excel.Utils;
+using DialogHelper = Dorrilia.WPF.UI.Classes.DialogHelper;
 
 namespace Dorrilia.Addins.Excel.Import.Conflict
 {

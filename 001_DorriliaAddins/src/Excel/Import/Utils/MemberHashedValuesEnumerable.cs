@@ -26,6 +26,10 @@ namespace Dorrilia.Addins.Excel.Import.Utils
             Hash = ComputeHash(members);
         }
 
+        public MemberHashedValuesEnumerable(IEnumerable<DimensionMember> members) : this(members.ToList())
+        {
+        }
+
         private int ComputeHash(IEnumerable<DimensionMember> members)
         {
             // Sorting by Id makes the same members in any order give the same hash.

@@ -4,6 +4,7 @@ using Dorrilia.Addins.Excel;
 using Dorrilia.Addins.Excel.Connection.Wizard;
 using Dorrilia.Addins.Excel.Import.Actions;
 using Dorrilia.Addins.Excel.Utils;
+using DialogHelper = Dorrilia.WPF.UI.Classes.DialogHelper;
 
 namespace Dorrilia.Addins.UI.Connection.Dialogs
 {

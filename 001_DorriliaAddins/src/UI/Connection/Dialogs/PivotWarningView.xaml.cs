@@ -3,6 +3,7 @@ using System.Windows.Input;
 using Dorrilia.Addins.Excel;
 using Dorrilia.Addins.Excel.Connection.Wizard;
 using Dorrilia.Addins.Excel.Utils;
+using DialogHelper = Dorrilia.WPF.UI.Classes.DialogHelper;
 
 namespace Dorrilia.Addins.UI.Connection.Dialogs
 {

@@ -9,6 +9,7 @@ using Dorrilia.Addins.Excel.Connection.Wizard;
 using Dorrilia.Addins.Excel.Connection.Wizard.Filter;
 using Dorrilia.Addins.Excel.States;
 using Dorrilia.Addins.Excel.Utils;
+using DialogHelper = Dorrilia.WPF.UI.Classes.DialogHelper;
 
 namespace Dorrilia.Addins.UI.Connection.Wizard
 {

@@ -10,6 +10,7 @@ using Dorrilia.Addins.Excel;
 using Dorrilia.Addins.Excel.Ribbon;
 using Dorrilia.Addins.Excel.Ribbon.About;
 using Dorrilia.Addins.Excel.Utils;
+using DialogHelper = Dorrilia.WPF.UI.Classes.DialogHelper;
 
 #endregion
 

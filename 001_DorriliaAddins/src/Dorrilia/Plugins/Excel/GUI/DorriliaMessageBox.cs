@@ -13,7 +13,7 @@ namespace Dorrilia.Plugins.Excel.GUI
         /// </summary>
         public static void Show(Window owner, string message)
         {
-            var viewModel = new MessageDialogViewModel("Dorrilia", message, MessageBoxButton.OK);
+            var viewModel = new MessageDialogViewModel("Dorrilia", message, ViewModels.MessageBoxButton.OK);
             var messageDialogView = new MessageDialogView {DataContext = viewModel, Owner = owner};
 
             var dialogResult = messageDialogView.ShowDialog();
@@ -21,7 +21,7 @@ namespace Dorrilia.Plugins.Excel.GUI
 
         public static DialogResult Show(Window owner, string title, string message)
         {
-            var viewModel = new MessageDialogViewModel(title, message, MessageBoxButton.OK);
+            var viewModel = new MessageDialogViewModel(title, message, ViewModels.MessageBoxButton.OK);
             var messageDialogView = new MessageDialogView { DataContext = viewModel, Owner = owner };
 
             var dialogResult = messageDialogView.ShowDialog();
@@ -33,7 +33,7 @@ namespace Dorrilia.Plugins.Excel.GUI
                 : DialogResult.Cancel;
         }
 
-        public static DialogResult Show(Window owner, string title, string message, MessageBoxButton buttons)
+        public static DialogResult Show(Window owner, string title, string message, ViewModels.MessageBoxButton buttons)
         {
             var viewModel = new MessageDialogViewModel(title, message, buttons);
             var messageDialogView = new MessageDialogView { DataContext = viewModel, Owner = owner };
@@ -49,7 +49,7 @@ namespace Dorrilia.Plugins.Excel.GUI
         /// Unlike the other overloads, the result comes from the view model, so buttons beyond OK
         /// and Cancel can report their own DialogResult.
         /// </summary>
-        public static DialogResult Show(Window owner, string title, string message1, string message2, MessageBoxButton buttons)
+        public static DialogResult Show(Window owner, string title, string message1, string message2, ViewModels.MessageBoxButton buttons)
         {
             var viewModel = new MessageDialogViewModel(title, message1, message2, buttons);
             var messageDialogView = new MessageDialogView { DataContext = viewModel, Owner = owner };

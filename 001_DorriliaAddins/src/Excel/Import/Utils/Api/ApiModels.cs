@@ -55,7 +55,17 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Api
         /// <summary>
         /// Writeable cell styling
         /// </summary>
-        Writeable
+        Writeable,
+
+        /// <summary>
+        /// Header styling switched off (no formatting)
+        /// </summary>
+        Unchecked,
+
+        /// <summary>
+        /// Banded rows (left unstyled)
+        /// </summary>
+        Banded
     }
 
 

@@ -198,7 +198,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Api
             {
                 // Formula text is returned as is; other text types are turned into link or mail
                 // values.
-                if (lineItemFormat.TextType == TextType.FORMULA)
+                if (lineItemFormat.TextType == TextType.Formula)
                 {
                     return cellValue;
                 }
@@ -273,9 +273,9 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Api
                 
                 switch (periodType)
                 {
-                    case PeriodType.NONE:
+                    case PeriodType.None:
                         return value;
-                    case PeriodType.DATE:
+                    case PeriodType.Date:
                         // Dashed values are full dates and are shown as a short month and year in
                         // UK English. Other values are read as year followed by month, for example
                         // "202403" becomes "03 2024".
@@ -288,15 +288,15 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Api
                         var yearD = value.Substring(0, 4);
                         var monthD = value.Substring(4, 2);
                         return $"{monthD} {yearD}";
-                    case PeriodType.MONTH:
+                    case PeriodType.Month:
                         var year = value.Substring(0, 4);
                         var month = value.Substring(4,2);
                         return $"{month} {year}";
-                    case PeriodType.QUARTER:
+                    case PeriodType.Quarter:
                         var yearQ = value.Substring(0, 4);
                         var monthQ = value.Substring(4, 2);
                         return $"{monthQ} {yearQ}";
-                    case PeriodType.YEAR:
+                    case PeriodType.Year:
                         return value;
                 }
             }

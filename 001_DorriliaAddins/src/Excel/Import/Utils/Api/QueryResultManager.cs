@@ -1,3 +1,4 @@
+using Dorrilia.CoreLib.Linq2d;
 using System.Collections.Generic;
 using System.Linq;
 using Dorrilia.Addins.Excel.Connection.States;
@@ -101,12 +102,12 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Api
 
         public static bool IsQueryResultOnError(this QueryCode status)
         {
-            return status == QueryCode.NOSELECTEDMEMBERS ||
-                   status == QueryCode.MORETHANRANGELIMIT ||
-                   status == QueryCode.TOOMANYDIMENSIONS ||
-                   status == QueryCode.TOOMANYMEMBERS ||
-                   status == QueryCode.INVALIDTIMEDIMENSION ||
-                   status == QueryCode.NEWLINEITEMS;
+            return status == QueryCode.QueryInvalid ||
+                   status == QueryCode.Failure ||
+                   status == QueryCode.Timeout ||
+                   status == QueryCode.ResourceNotRecognised ||
+                   status == QueryCode.ModelUnavailable ||
+                   status == QueryCode.AccessDenied;
         }
 
         /// <summary>
@@ -120,9 +121,9 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Api
                 return true;
             }
             
-            if (response.Status == ClientStatus.ERROR ||
-                response.Status == ClientStatus.EXCEPTION ||
-                response.Status == ClientStatus.VALIDATIONERROR)
+            if (response.Status == ClientStatus.ServerFailure ||
+                response.Status == ClientStatus.UnknownFailure ||
+                response.Status == ClientStatus.Gone)
             {
                 return true;
             }

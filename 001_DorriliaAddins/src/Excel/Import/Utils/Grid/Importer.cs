@@ -298,7 +298,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid
                     columnLength,
                     rowLength,
                     conWorker.RowLabels,
-                    namedRange: rowLabelName);
+                    rangeName: rowLabelName);
 
                 SheetManager.FillRangeWithCellsProperty(
                     currentSheet,
@@ -307,7 +307,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid
                     colLabelColumnLength,
                     colLabelRowLength,
                     conWorker.ColumnLabels,
-                    namedRange: columnLabelName);
+                    rangeName: columnLabelName);
 
                 store.Dispatch(DevToolsActions.ReportMetricStart("FORMAT_VISIBLE_ROW_AND_COL"));
                 // The (bool) cast throws when DisplayState is null, because the ?. yields a null
@@ -319,7 +319,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid
                         conWorker.RowOffset + 1,
                         colLabelColumnLength,
                         colLabelRowLength,
-                        lineItemStyle: LineItemStyle.Heading1);
+                        style: LineItemStyle.Heading1);
                 }
                 else
                 {
@@ -331,14 +331,14 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid
                         conWorker.RowOffset + 1,
                         colLabelColumnLength,
                         colLabelRowLength,
-                        lineItemStyle: style);
+                        style: style);
 
                     SheetManager.FillRange(currentSheet,
                         conWorker.ColumnOffset + 1,
                         conWorker.RowOffset + colLabelRowLength + 1,
                         columnLength,
                         rowLength,
-                        lineItemStyle: style);
+                        style: style);
                 }
                 store.Dispatch(DevToolsActions.ReportMetricEnd("FORMAT_VISIBLE_ROW_AND_COL"));
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Quatavio.Service.Client.BModel;
+using Dorrilia.Addins.Excel.States;
 
 namespace Dorrilia.Addins.Excel.Connection.Wizard.Select.States {
     /// <summary>
@@ -27,13 +28,22 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard.Select.States {
         /// Formula to false.
         /// </summary>
         public SelectState(List<Dimension> rowDimensions = null, List<Dimension> columnDimensions = null,
-            List<Dimension> pageDimensions = null, bool format = true, bool formula = false, List<string> sheets = null) {
+            List<Dimension> pageDimensions = null, bool showFormat = true, bool showFormula = false, List<string> sheets = null) {
             RowDimensions = rowDimensions;
             ColumnDimensions = columnDimensions;
             PageDimensions = pageDimensions;
-            Format = format;
-            Formula = formula;
+            Format = showFormat;
+            Formula = showFormula;
             Sheets = sheets;
+        }
+
+        public SelectState(SelectState previous, object changes) : this(
+            StateChanges.Pick(changes, nameof(RowDimensions), previous.RowDimensions),
+            StateChanges.Pick(changes, nameof(ColumnDimensions), previous.ColumnDimensions),
+            StateChanges.Pick(changes, nameof(PageDimensions), previous.PageDimensions),
+            StateChanges.Pick(changes, "showFormat", previous.Format),
+            StateChanges.Pick(changes, "showFormula", previous.Formula),
+            StateChanges.Pick(changes, nameof(Sheets), previous.Sheets)) {
         }
 
         public override bool Equals(object obj) {

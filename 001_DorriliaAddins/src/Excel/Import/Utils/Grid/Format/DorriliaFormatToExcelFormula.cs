@@ -17,7 +17,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Format
             string linkRef = "";
             string title = "";
            
-            var isMailFormat = textType.Equals(TextType.EMAIL);
+            var isMailFormat = textType.Equals(TextType.Email);
 
             // split the string on '[' and ']'
             var containsText = cellValue.IndexOf('[') == 0 ;

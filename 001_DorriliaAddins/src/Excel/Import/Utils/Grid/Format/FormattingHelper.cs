@@ -83,10 +83,10 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Format
             var outputFormat = "";
             // Dorrilia best-fit.  Chosen, because fast parse times and 15 SDs are probably surplus to requirements
             if (numberFormat.MinimumSignificantDigits > -1 
-                && numberFormat.GroupingSeparator == GroupingSeparator.THOUSANDS
-                && numberFormat.UnitsDisplayType == UnitsDisplayType.NONE
-                && numberFormat.NegativeNumberNotation == NegativeNumberNotation.NEGATIVE_SIGN
-                && numberFormat.ZeroFormat == ZeroFormat.NUMBER)
+                && numberFormat.GroupingSeparator == GroupingSeparator.None
+                && numberFormat.UnitsDisplayType == UnitsDisplayType.None
+                && numberFormat.NegativeNumberNotation == NegativeNumberNotation.MinusSign
+                && numberFormat.ZeroFormat == ZeroFormat.Zero)
             {
                 outputFormat = "General";
             }
@@ -108,10 +108,10 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Format
 
                 switch (numberFormat.UnitsDisplayType)
                 {
-                    case UnitsDisplayType.ISO_CODE:
+                    case UnitsDisplayType.CurrencyCode:
                         units += "\"" + numberFormat.CurrencyCode + "\" ";
                         break;
-                    case UnitsDisplayType.SYMBOL:
+                    case UnitsDisplayType.CurrencySymbol:
                         // A backslash makes Excel show the next character literally. For example,
                         // USD gives \$ and AUD gives "AU"\$.
                         string slash = "\\";
@@ -147,16 +147,16 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Format
                         }
                         units += " ";
                         break;
-                    case UnitsDisplayType.TEXT:
+                    case UnitsDisplayType.CustomPrefix:
                         units += "\"" + customUnitsString + "\" ";
                         break;
-                    case UnitsDisplayType.POST_TEXT:
+                    case UnitsDisplayType.CustomSuffix:
                         postunits +=  " \"" +customUnitsString+"\"";
                         break;
-                    case UnitsDisplayType.POST_PERCENTAGE:
+                    case UnitsDisplayType.PercentageSuffix:
                         postunits += '%';
                         break;
-                    case UnitsDisplayType.NONE:
+                    case UnitsDisplayType.None:
                         break;
                 }
 
@@ -179,20 +179,20 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Format
                 // An empty zero section makes Excel show nothing for zero.
                 switch (numberFormat.ZeroFormat)
                 {
-                    case ZeroFormat.NONE:
+                    case ZeroFormat.Blank:
                         zeroSection = "";
                         break;
-                    case ZeroFormat.DASH:
+                    case ZeroFormat.Hyphen:
                         zeroSection = "-";
                         break;
-                    case ZeroFormat.NUMBER:
+                    case ZeroFormat.Zero:
                         zeroSection = units + "0" + decimalPlaces +  postunits;
                         break;
                 }
 
                 // The comma is added only when the separator is not THOUSANDS. With the comma the
                 // mask is "#,##0"; without it, "###0".
-                if (numberFormat.GroupingSeparator != GroupingSeparator.THOUSANDS)
+                if (numberFormat.GroupingSeparator != GroupingSeparator.None)
                 {
                     grouping = "," ;
                 }
@@ -200,10 +200,10 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Format
                 // Any other notation value leaves the output empty, which means no number format.
                 switch (numberFormat.NegativeNumberNotation)
                 {
-                    case NegativeNumberNotation.NEGATIVE_SIGN:
+                    case NegativeNumberNotation.MinusSign:
                         outputFormat = positiveNumberNotation + ";-" + positiveNumberNotation + ";" + zeroSection;
                         break;
-                    case NegativeNumberNotation.PARENTHESES:
+                    case NegativeNumberNotation.Parentheses:
                         outputFormat = positiveNumberNotation + ";(" + positiveNumberNotation + ");" + zeroSection;
                         break;
                 }
@@ -218,10 +218,10 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Format
             {
                
                     var textFormat = (TextFormat)format;
-                    return textFormat.TextType == TextType.FORMULA || 
-                           textFormat.TextType == TextType.COLOR || 
-                           textFormat.TextType == TextType.IMAGE || 
-                           textFormat.TextType == TextType.EMAIL;
+                    return textFormat.TextType == TextType.Formula || 
+                           textFormat.TextType == TextType.Color || 
+                           textFormat.TextType == TextType.Image || 
+                           textFormat.TextType == TextType.Email;
               
             }
             return false;

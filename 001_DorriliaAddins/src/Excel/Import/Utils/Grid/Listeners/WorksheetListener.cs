@@ -9,6 +9,17 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Listeners
 {
     public static class WorksheetListener
     {
+        /// <summary>
+        /// Hooks the sheet's change and selection events to the handlers below (once per sheet).
+        /// </summary>
+        public static void AddWorksheetListeners(Microsoft.Office.Interop.Excel.Worksheet sheet)
+        {
+            sheet.SelectionChange -= Worksheet_SelectionChange;
+            sheet.SelectionChange += Worksheet_SelectionChange;
+            sheet.Change -= Worksheet_Change;
+            sheet.Change += Worksheet_Change;
+        }
+
         public static void Worksheet_SelectionChange(Range target)
         {
             // Selection changes are forwarded without checking the listener flag.

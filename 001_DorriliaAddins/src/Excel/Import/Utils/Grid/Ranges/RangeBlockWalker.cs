@@ -102,7 +102,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges
           Cell end = new Cell(columnLabelHeight, index1);
           // Each match covers the label rows of a single column, for example rows 1 to 3 of column
           // 7 when columnLabelHeight is 3.
-          RangeProperty range = new RangeProperty(start, end, (CellProperty) null, (CellUpdate) null, (Dimension) null, false, 1);
+          RangeProperty range = new RangeProperty(start, end, null, null, null, false, 1);
           int length2 = range.RangeEnd.Row - range.RangeStart.Row + 1;
           int length3 = range.RangeEnd.Column - range.RangeStart.Column + 1;
           range.Value = new object[length2, length3];

@@ -11,7 +11,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges
         /// Draws only the outer edges so the range looks like one merged cell without actually
         /// merging it.
         /// </summary>
-        public static void ApplyVisualMergeRange(Range range, XlLineStyle borderStyle = XlLineStyle.xlContinuous)
+        public static void ApplyVisualMergeRange(this Range range, XlLineStyle borderStyle = XlLineStyle.xlContinuous)
         {
             // Every border is reset first, so no earlier inner lines stay visible.
             range.Borders.LineStyle = XlLineStyle.xlLineStyleNone;
