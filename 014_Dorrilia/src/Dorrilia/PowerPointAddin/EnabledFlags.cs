@@ -47,7 +47,8 @@ namespace Dorrilia.PowerPointAddIn
         /// <summary>
         /// Developer Mode is Enabled
         /// </summary>
-        DeveloperMode = 256
+        DeveloperMode = 256,
+        Custom1 = 512
     }
 
 
@@ -92,6 +93,8 @@ namespace Dorrilia.PowerPointAddIn
         /// <summary>
         /// Developer Mode is Enabled
         /// </summary>
-        DeveloperMode = 128
+        DeveloperMode = 128,
+        HasConnection = 256,
+        HasActiveConnection = 512
     }
 }

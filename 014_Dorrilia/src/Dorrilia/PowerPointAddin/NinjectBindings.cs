@@ -7,6 +7,7 @@ using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
 using Ninject.Extensions.Factory;
 using Ninject.Modules;
+using ISessionManager = Dorrilia.Authentication.Interfaces.ISessionManager;
 
 namespace Dorrilia.PowerPointAddIn
 {

@@ -40,7 +40,7 @@ namespace Dorrilia.PowerPointAddIn.UI.Ribbon
     /// Supplies the ribbon callback values (label, tips, image, enabled) by control id. It caches
     /// one RibbonButton per id in the state manager's button container.
     /// </summary>
-    public class RibbonHelper
+    public partial class RibbonHelper
     {
         private static ILoggingProxy _log
             = new LoggingFactory<RibbonHelper>().Create();

@@ -16,6 +16,6 @@ namespace Dorrilia.Plugins.Excel.GUI.Interfaces
         [Obsolete("only used for legacy code")]
         IReactiveMessageQueue MessageQueue { get; }
 
-        IBootstrapper Bootstrapper { get; }
+        Plugins.PPTX.BindingModels.Interfaces.IBootstrapper Bootstrapper { get; }
     }
 }

@@ -10,10 +10,11 @@ namespace Dorrilia.Plugins.Excel.GUI.Models
     {
         public SingletonsProvider(IScheduler uiScheduler, 
             IReactiveMessageQueue messageQueue, 
-            IBootstrapper bootstrapper)
+            Plugins.PPTX.BindingModels.Interfaces.IBootstrapper bootstrapper)
         {
             UiScheduler = uiScheduler;
             MessageQueue = messageQueue;
+            Business.Models.MessageQueueSingleton.Queue = messageQueue;
             Bootstrapper = bootstrapper;
         }
 
@@ -43,6 +44,6 @@ namespace Dorrilia.Plugins.Excel.GUI.Models
 
         public IReactiveMessageQueue MessageQueue { get; }
 
-        public IBootstrapper Bootstrapper { get; }
+        public Plugins.PPTX.BindingModels.Interfaces.IBootstrapper Bootstrapper { get; }
     }
 }

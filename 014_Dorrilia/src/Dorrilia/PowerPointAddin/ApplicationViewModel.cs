@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reactive.Subjects;
+using System.Windows;
+using Dorrilia.Authentication;
+using Dorrilia.Authentication.Interfaces;
+using Dorrilia.Authentication.Views;
+using Dorrilia.Integrations.Common.Settings.Interfaces;
+using Dorrilia.Office.AddIn.Classes;
+using Dorrilia.Office.AddIn.UI.WPF.Dialogs;
+using Dorrilia.Office.AddIn.UI.WPF.ViewModels;
+using Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent;
+using Dorrilia.Office.AddIn.UI.WPF.ViewModels.Refresh;
+using Dorrilia.Office.AddIn.Views.Dialogs;
+using Dorrilia.Office.BusinessLibrary.Product;
+using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders;
+using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Data;
+using Dorrilia.Plugins.Data.Models;
+using Dorrilia.Plugins.Excel.GUI.Interfaces;
+using Dorrilia.PowerPointAddIn.BL.Helpers;
+using Dorrilia.WPF.UI.Views;
+using Microsoft.Office.Core;
+using Ninject;
+using IDorriliaDataSource = Dorrilia.Office.AddIn.Interfaces.IDorriliaDataSource;
+using ISessionManager = Dorrilia.Authentication.Interfaces.ISessionManager;
+
+namespace Dorrilia.PowerPointAddIn
+{
+    /// <summary>
+    /// Holds the signed-in user and the session ids, and does the job behind every ribbon button.
+    /// </summary>
+    public class ApplicationViewModel : ISessionManager, IDisposable
+    {
+        private readonly ISubject<User> _userSubject;
+        private readonly IHelpUriProvider _helpUris;
+        private readonly IObsazaUriProvider _obsazaUris;
+        private readonly IFeedbackUriProvider _feedbackUris;
+        private readonly IEmailSupportAddressProvider _emailSupport;
+        private readonly ILatestVersionInfoProvider _latestVersionInfo;
+        private readonly HashSet<string> _sessionIds = new HashSet<string>();
+        private StandardKernel _kernel;
+
+        public event OnStateChanged StateChanged;
+
+        public User User { get; private set; }
+
+        public ApplicationViewModel(ISubject<User> userSubject, IHelpUriProvider helpUris, IObsazaUriProvider obsazaUris,
+            IFeedbackUriProvider feedbackUris, IEmailSupportAddressProvider emailSupport, ILatestVersionInfoProvider latestVersionInfo)
+        {
+            _userSubject = userSubject;
+            _helpUris = helpUris;
+            _obsazaUris = obsazaUris;
+            _feedbackUris = feedbackUris;
+            _emailSupport = emailSupport;
+            _latestVersionInfo = latestVersionInfo;
+        }
+
+        /// <summary>The kernel the handlers resolve per-data-source services from (they are rebound on data source change).</summary>
+        public void SetFilthMerchant(StandardKernel kernel)
+        {
+            _kernel = kernel;
+        }
+
+        public IEnumerable<string> GetSessionIds() => _sessionIds;
+
+        public void AddSessionId(string sessionId) => _sessionIds.Add(sessionId);
+
+        private IApplicationSettings Settings => _kernel.Get<IApplicationSettings>();
+
+        private object ActiveSlide => Globals.PowerPointAddin.Application.ActiveWindow.View.Slide;
+
+        /// <summary>LoginState.LoggedIn drives the older RibbonStateManager, which PowerPointRibbon refreshes on StateChanged.</summary>
+        private void RaiseStateChanged()
+        {
+            Office.BusinessLibrary.Security.LoginState.LoggedIn = User != null;
+            StateChanged?.Invoke(this);
+        }
+
+        public void ProcessLogin()
+        {
+            var authenticator = _kernel.Get<IAuthenticator>();
+            var settings = Settings;
+            var dataSource = settings.DataSources.FirstOrDefault(d => d.Name == settings.SelectedDataSourceName) as IDataSourceSettingsViewModel;
+
+            if (authenticator.Authenticate(_kernel.Get<IAuthenticationView>() as DorriliaWindow, dataSource))
+            {
+                User = authenticator.User;
+                _userSubject.OnNext(User);
+            }
+
+            RaiseStateChanged();
+        }
+
+        public void ProcessLogOut()
+        {
+            _kernel.Get<IAuthenticator>().Logout();
+            User = null;
+            _userSubject.OnNext(null);
+            RaiseStateChanged();
+        }
+
+        public void ShowDataSources()
+        {
+            new ConnectionManagerDialog().ShowDialog();
+            RaiseStateChanged();
+        }
+
+        public void ManageConnections()
+        {
+            new ConnectionManagerDialog().ShowDialog();
+            PowerPointAddin.DocumentModel.CommitChanges();
+            RaiseStateChanged();
+        }
+
+        public void AddTable() => ShowComponentView(ComponentType.Table, null);
+
+        public void AddChart() => ShowComponentView(ComponentType.Bar, null);
+
+        public void AddText() => ShowComponentView(ComponentType.TextBox, null);
+
+        /// <summary>Reopens the wizard of the selected component's kind, in edit mode.</summary>
+        public void EditComponent()
+        {
+            var shape = Globals.PowerPointAddin.Application.ActiveWindow.Selection.ShapeRange[1];
+            var selected = PresentationHelper.GetAllDorriliaObjects().FirstOrDefault(o => o.ShapeName == shape.Name);
+
+            if (selected == null)
+            {
+                return;
+            }
+
+            ShowComponentView(selected.ObjectType == MsoShapeType.msoTable ? ComponentType.Table
+                : selected.ObjectType == MsoShapeType.msoChart ? ComponentType.Bar : ComponentType.TextBox, selected);
+        }
+
+        private void ShowComponentView(ComponentType componentType, DorriliaObject selectedObject)
+        {
+            var dataSource = _kernel.Get<IDorriliaDataSource>();
+            var documentCache = PowerPointAddin.DocumentModel.DataModel;
+
+            switch (componentType)
+            {
+                case ComponentType.Table:
+                    new AddTableView(ActiveSlide, documentCache, new Rect(0, 0, 400, 300), selectedObject, dataSource, Settings).ShowDialog();
+                    break;
+                case ComponentType.TextBox:
+                    new AddTextView(new AddTextWizardViewModel(ActiveSlide, documentCache, selectedObject, componentType, dataSource, Settings)).ShowDialog();
+                    break;
+                default:
+                    new AddChartView(ActiveSlide, documentCache, componentType, selectedObject, XlChartType.xlColumnClustered, dataSource, Settings).ShowDialog();
+                    break;
+            }
+
+            PowerPointAddin.DocumentModel.CommitChanges();
+            RaiseStateChanged();
+        }
+
+        public void Refresh()
+        {
+            new RefreshDataView(_kernel.Get<RefreshDataViewModel>()).ShowDialog();
+            PowerPointAddin.DocumentModel.CommitChanges();
+            RaiseStateChanged();
+        }
+
+        public void ShowHelp() => OpenUri(_helpUris.HelpUri);
+
+        public void ShowObsaza() => OpenUri(_obsazaUris.ObsazaUri);
+
+        public void ContactSupport() => OpenUri(string.Format(_emailSupport.MailtoAddress, ProductHelper.ProductDetails.ProductVersionDescription, string.Empty));
+
+        public void TalktoGuru() => OpenUri(_feedbackUris.ShareFeedbackUri);
+
+        public void ClickUpdates() => OpenUri(_latestVersionInfo.LatestVersionInfoUri);
+
+        public void ShowAbout()
+        {
+            var about = new AboutDialogViewModel(ProductHelper.ProductDetails, _sessionIds);
+            DorriliaMessageBox.Show($"{about.AddinTitle}{Environment.NewLine}{about.Copyrights}{Environment.NewLine}{about.MultiLineSessionIDs}", about.DialogTitle);
+        }
+
+        /// <summary>Developer-mode button: redraws the ribbon from the current state.</summary>
+        public void Test() => RaiseStateChanged();
+
+        private static void OpenUri(string uri) => Process.Start(uri);
+
+        public void Dispose()
+        {
+            _userSubject.OnCompleted();
+        }
+    }
+}
