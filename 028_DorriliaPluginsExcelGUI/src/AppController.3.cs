@@ -1,3 +1,4 @@
+using BasicAuthViewModel = Dorrilia.Authentication.ViewModels.BasicAuthViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -644,7 +645,7 @@ namespace Dorrilia.Plugins.Excel.GUI
                     {
                         // Group sync is requested only for multi-sheet connections whose group is
                         // not yet synchronized.
-                        SyncSheetWithQUATAVIO(syncView: true, syncGroup: ActiveConnection.IsMultiSheet && !ActiveConnection.IsGroupSynchronized);
+                        SyncSheetWithQUATAVIO(true, ActiveConnection.IsMultiSheet && !ActiveConnection.IsGroupSynchronized);
                     }
                     catch (DuplicateMemberIDException ex)
                     {

@@ -61,7 +61,7 @@ namespace Dorrilia.Plugins.Excel.GUI
             // expected to call back with isUniversalLogout set, which takes the normal path below.
             if (_currentDataSource == null && _currentEnvironmentSettings is object && !isUniversalLogout)
             {
-                _messageQueue.Publish(new TryUniversalLogoutMessage(environmentSettings: _currentEnvironmentSettings));
+                _messageQueue.Publish(new TryUniversalLogoutMessage(null, environmentSettings: _currentEnvironmentSettings));
                 return;
             }
             _log.SetContext(UserActions.Logout);
@@ -342,7 +342,7 @@ namespace Dorrilia.Plugins.Excel.GUI
                     var sheets = await _kernelFacade.SheetRepository.Read().ContinueOnCurrentThread();
                     // The new sheet's name is based on "Sheet" and is unique among the existing
                     // sheet names.
-                    var validName = sheets.Select(x => x.Name).GetValidSheetName("Sheet");
+                    var validName = ExcelHelper.GetValidSheetName(sheets.Select(x => x.Name), "Sheet");
 
                     var workbookSettings = FetchDefaultOrSavedWorkbookSettings(workbookName);
 
@@ -430,7 +430,7 @@ namespace Dorrilia.Plugins.Excel.GUI
                             // The name is checked only against the sheets read before this loop,
                             // so sheets created in earlier iterations are not among the names
                             // compared.
-                            sheet = new Sheet(sheets.Select(x => x.Name).GetValidSheetName(vm.Name), workbookName);
+                            sheet = new Sheet(ExcelHelper.GetValidSheetName(sheets.Select(x => x.Name), vm.Name), workbookName);
                             var addSheetResult = await _kernelFacade.SheetRepository.Create(sheet).ContinueOnCurrentThread();
                             if (!addSheetResult)
                             {

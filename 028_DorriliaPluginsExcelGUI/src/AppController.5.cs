@@ -1,5 +1,6 @@
 #region Using
 
+using Dorrilia.Authentication.Classes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -209,7 +210,7 @@ namespace Dorrilia.Plugins.Excel.GUI
                 // are saved back to the workbook.
                 if (ActiveConnection.IsMultiSheet)
                 {
-                    _connectionTracker.RemoveGroupConnection(ActiveConnection);
+                    _connectionTracker.TryRemoveConnectionFromGroup(ActiveConnection);
                     PersistConnectionGroups(sheet.WorkbookName, GetGroups());
                 }
                 // Pushes the stored selected data source back onto the stream before the dialog
@@ -413,7 +414,7 @@ namespace Dorrilia.Plugins.Excel.GUI
                     DorriliaMessageBox.Show(null, messageBoxHeader, messageBoxMessage);
                     // On a failed permission or size check the connection's dimension and member
                     // data is cleared.
-                    ActiveConnection.ClearDimensionAndMemberData();
+                    ActiveConnection.ClearDimensionAndMemberData(true);
                     return false;
                 }
 

@@ -1,3 +1,4 @@
+using Dorrilia.Authentication.Classes;
 using Dorrilia.Core.WPF.UI;
 using Dorrilia.Core.WPF.UI.Interfaces;
 using Dorrilia.CoreLib;

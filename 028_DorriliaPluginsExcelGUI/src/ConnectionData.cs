@@ -26,7 +26,7 @@ namespace Dorrilia.Plugins.Excel.GUI
             Connection = connection;
             ProgressType = progressType;
             Changes = changes ?? new List<string>();
-            if (connection != null && sheetTracker != null && sheetTracker.TryGetSheetMetaData(connection.Id, out var metaData))
+            if (connection != null && sheetTracker != null && sheetTracker.TryGetSheetMetaData(connection.Guid, out var metaData))
             {
                 SheetPrefix = metaData.SheetTabPrefix;
             }

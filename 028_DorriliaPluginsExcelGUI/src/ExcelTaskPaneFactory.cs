@@ -1,3 +1,4 @@
+using Dorrilia.Plugins.Excel.GUI.Models;
 using System;
 using System.Reactive.Concurrency;
 using Dorrilia.CoreLib.Interfaces;

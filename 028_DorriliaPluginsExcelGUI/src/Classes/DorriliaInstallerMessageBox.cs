@@ -1,3 +1,4 @@
+using Installer.Helpers.View;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Input;

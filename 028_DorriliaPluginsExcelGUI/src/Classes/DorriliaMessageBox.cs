@@ -10,9 +10,9 @@ namespace Dorrilia.Plugins.Excel.GUI
     /// </summary>
     public static class DorriliaMessageBox
     {
-        public static DorriliaDlgResult Show(Window owner, string message, bool ShowErrorIcon = true)
+        public static DorriliaDlgResult Show(Window owner, string caption, bool ShowErrorIcon = true)
         {
-            return Show(owner, "Dorrilia", message, string.Empty, MessageBoxButton.OK, ShowErrorIcon);
+            return Show(owner, "Dorrilia", caption, string.Empty, MessageBoxButton.OK, ShowErrorIcon);
         }
 
         public static DorriliaDlgResult Show(Window owner, string title, string message)

@@ -62,7 +62,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             }
 
             var connections = (await _excelConnection.GetSheets())
-                .Select(s => _connectionSheetTracker.GetConnection(s.id))
+                .Select(s => _connectionSheetTracker.GetConnection(s.sheetId))
                 .Where(c => c != null)
                 .ToList();
 

@@ -236,7 +236,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Factories
       if (viewModel.CreateBackup)
       {
         // backupFilePath is filled in by the creator only when it succeeds.
-        backupSucceeded = _backupCreator.TryCreateBackup(workbookProxy.FullFilePath, ref backupFilePath);
+        backupSucceeded = _backupCreator.TryCreateBackup(workbookProxy.FullFilePath, out backupFilePath);
 
         if (!backupSucceeded)
         {
@@ -250,7 +250,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Factories
           try
           {
             // Show Save File Dialog
-            isSaveDialogShown = _excelConnection.TryShowBackUpSaveAsFileDialog(_backupCreator.AppendDefaultSuffixToFileName(workbookProxy.FullFilePath), ref destinationBackupFilePath);
+            isSaveDialogShown = _excelConnection.TryShowBackUpSaveAsFileDialog(_backupCreator.AppendDefaultSuffixToFileName(workbookProxy.FullFilePath), out destinationBackupFilePath);
           }
           catch (Exception)
           {

@@ -15,7 +15,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Models;
 /// Keeps two maps in step: connections keyed by sheet id, and sheet metadata keyed by connection
 /// guid. Each sheet holds at most one connection.
 /// </summary>
-public class ConnectionSheetTracker : IConnectionSheetTracker
+public class ConnectionSheetTracker : IConnectionGroupTracker, IConnectionMetadataProvider
 {
     private readonly ConcurrentDictionary<long, DorriliaConnection> _connections = new();
     private readonly ConcurrentDictionary<Guid, ISheetMetadata> _connectionMetadata = new();
@@ -141,7 +141,7 @@ public class ConnectionSheetTracker : IConnectionSheetTracker
     /// Only members whose sheet is in the available-sheet set are returned. With an empty set, a
     /// group that exists comes back with no connections.
     /// </summary>
-    public (IMultiSheetGrouping? group, IEnumerable<DorriliaConnection>? connections) GetGroupedConnectionsById(Guid groupId)
+    public (IMultiSheetGrouping? connectionGroup, IEnumerable<DorriliaConnection>? connections) GetGroupedConnectionsById(Guid groupId)
     {
         if (_groups.TryGetValue(groupId, out var group) && _groupsAndConnections.TryGetValue(group.Id, out var connections))
             return (group, connections
@@ -151,7 +151,7 @@ public class ConnectionSheetTracker : IConnectionSheetTracker
         return (null, null);
     }
 
-    public (IMultiSheetGrouping? group, IEnumerable<DorriliaConnection>? connections) GetGroupedConnectionsByConnection(DorriliaConnection connection)
+    public (IMultiSheetGrouping? connectionGroup, IEnumerable<DorriliaConnection>? connections) GetGroupedConnectionsByConnection(DorriliaConnection connection)
     {
         if (!connection.GroupId.HasValue) return (null, null);
 

@@ -172,7 +172,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Modules
             _loggingProxy.TrySetProperty("LogKey", null);
 
             // Ensure singleton responsible for authenticating for session timeouts is updated at the same time as the QUATAVIO client
-            var refresher = new AuthenticationRefresher(authenticationRepo, allRequestsSubject, Kernel.Get<IAuthenticationTimeoutValueProvider>(), Kernel.Get<IReactiveMessageQueue>());
+            var timeouts = Kernel.Get<Dorrilia.Integrations.Common.Settings.Interfaces.IAuthenticationTimeoutValueProvider>();
+            var refresher = new AuthenticationRefresher(authenticationRepo, allRequestsSubject, Kernel.Get<IReactiveMessageQueue>(), timeouts.GetQuatavioTimeout, timeouts.GetRefreshWindow);
             // A new refresher is bound with each data source change, so timeout handling always
             // applies to the current auth repository and request stream.
             Kernel.Rebind<AuthenticationRefresher>().ToConstant<AuthenticationRefresher>(refresher)

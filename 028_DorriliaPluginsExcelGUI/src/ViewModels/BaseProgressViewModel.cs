@@ -1,3 +1,4 @@
+using Dorrilia.Authentication.Classes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +27,7 @@ using Dorrilia.Plugins.Excel.GUI.Classes.Settings.Features;
 using Dorrilia.Plugins.Excel.GUI.Controllers;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
 using Dorrilia.Plugins.Excel.GUI.Modules;
+using Module = Dorrilia.Plugins.Data.Models.Module;
 using Dorrilia.Plugins.GUI.Interfaces;
 using Dorrilia.Plugins.Logging.LoggingProxy.Interfaces;
 using Dorrilia.Spreadsheet.Excel.Connection;

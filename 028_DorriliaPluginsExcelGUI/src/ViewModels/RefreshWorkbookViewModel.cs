@@ -86,7 +86,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         {
             _cts = new CancellationTokenSource();
             InProgress = true;
-            var state = RefreshProgressState.Complete;
+            var state = RefreshProgressState.CompletedSuccessfully;
             try
             {
                 using (await _excelConnection.WithActiveWorkbook())
@@ -100,7 +100,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
                         await PerformRefresh(data, KernelFacade.NamedRangeRepository, KernelFacade.CellRepository, KernelFacade.SheetRepository,
                             KernelFacade.CellFactory, ConnectedWorksheetRepository, _cts.Token, _cts, _workspaceAccessProvider, changes,
                             _removeAutoFilterOnRefresh);
-                        if (data.State != RefreshProgressState.Complete) state = data.State;
+                        if (data.State != RefreshProgressState.CompletedSuccessfully) state = data.State;
                     }
                 }
             }
@@ -111,7 +111,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
             }
             catch (Exception ex)
             {
-                state = RefreshProgressState.GeneralError;
+                state = RefreshProgressState.UnexpectedError;
                 _log.Error("RefreshWorkbookViewModel.Start Exception: " + ex.Message);
             }
             finally

@@ -1,3 +1,4 @@
+using Dorrilia.Authentication.Classes;
 using System;
 using System.Linq;
 using System.Reactive.Linq;
