@@ -24,7 +24,7 @@ namespace Dorrilia.Plugins.Business
         public static void ApplyHeaderStyling(
             this ICellRange range,
             IteratorOrientation iteratorOrientation,
-            BorderLineStyle borderLineStyle = BorderLineStyle.MediumLine)
+            BorderLineStyle borderLineStyle = BorderLineStyle.Sweet)
         {
             if (range == null)
             {
@@ -63,14 +63,14 @@ namespace Dorrilia.Plugins.Business
                         style = new CellStyle(
                             style,
                             font: new Font(CellStyle.Default.Font, FontStyle.Bold),
-                            fontColour: null,
-                            borderLeft: null,
-                            borderTop: null,
-                            borderRight: null,
-                            borderBottom: null,
-                            textIndent: null,
-                            isTextWrapped: null,
-                            textAlignment: null);
+                            color: null,
+                            leftBorder: null,
+                            topBorder: null,
+                            rightBorder: null,
+                            bottomBorder: null,
+                            leftIndentation: null,
+                            wrapping: null,
+                            contentAlignment: null);
                     }
                     else
                     {
@@ -84,14 +84,14 @@ namespace Dorrilia.Plugins.Business
                                 style = new CellStyle(
                                     style,
                                     font: null,
-                                    fontColour: null,
-                                    borderLeft: null,
-                                    borderTop: null,
-                                    borderRight: null,
-                                    borderBottom: null,
-                                    textIndent: dimensionMember.Depth - 1,
-                                    isTextWrapped: null,
-                                    textAlignment: null);
+                                    color: null,
+                                    leftBorder: null,
+                                    topBorder: null,
+                                    rightBorder: null,
+                                    bottomBorder: null,
+                                    leftIndentation: dimensionMember.Depth - 1,
+                                    wrapping: null,
+                                    contentAlignment: null);
                             }
 
                             // This runs after the indentation step and builds on its result, so a
@@ -102,14 +102,14 @@ namespace Dorrilia.Plugins.Business
                                 style = new CellStyle(
                                     style,
                                     font: new Font(CellStyle.Default.Font, FontStyle.Bold),
-                                    fontColour: null,
-                                    borderLeft: null,
-                                    borderTop: null,
-                                    borderRight: null,
-                                    borderBottom: null,
-                                    textIndent: null,
-                                    isTextWrapped: null,
-                                    textAlignment: null);
+                                    color: null,
+                                    leftBorder: null,
+                                    topBorder: null,
+                                    rightBorder: null,
+                                    bottomBorder: null,
+                                    leftIndentation: null,
+                                    wrapping: null,
+                                    contentAlignment: null);
                             }
                         }
 
@@ -127,14 +127,14 @@ namespace Dorrilia.Plugins.Business
                                         style = new CellStyle(
                                             style,
                                             font: null,
-                                            fontColour: null,
-                                            borderLeft: null,
-                                            borderTop: null,
-                                            borderRight: null,
-                                            borderBottom: null,
-                                            textIndent: 2,
-                                            isTextWrapped: null,
-                                            textAlignment: null);
+                                            color: null,
+                                            leftBorder: null,
+                                            topBorder: null,
+                                            rightBorder: null,
+                                            bottomBorder: null,
+                                            leftIndentation: 2,
+                                            wrapping: null,
+                                            contentAlignment: null);
 
                                         break;
 
@@ -142,14 +142,14 @@ namespace Dorrilia.Plugins.Business
                                         style = new CellStyle(
                                             style,
                                             font: new Font(CellStyle.Default.Font, FontStyle.Bold),
-                                            fontColour: null,
-                                            borderLeft: null,
-                                            borderTop: null,
-                                            borderRight: null,
-                                            borderBottom: null,
-                                            textIndent: null,
-                                            isTextWrapped: null,
-                                            textAlignment: null);
+                                            color: null,
+                                            leftBorder: null,
+                                            topBorder: null,
+                                            rightBorder: null,
+                                            bottomBorder: null,
+                                            leftIndentation: null,
+                                            wrapping: null,
+                                            contentAlignment: null);
 
                                         break;
 
@@ -158,14 +158,14 @@ namespace Dorrilia.Plugins.Business
                                         style = new CellStyle(
                                             style,
                                             font: null,
-                                            fontColour: null,
-                                            borderLeft: null,
-                                            borderTop: null,
-                                            borderRight: null,
-                                            borderBottom: null,
-                                            textIndent: 1,
-                                            isTextWrapped: null,
-                                            textAlignment: null);
+                                            color: null,
+                                            leftBorder: null,
+                                            topBorder: null,
+                                            rightBorder: null,
+                                            bottomBorder: null,
+                                            leftIndentation: 1,
+                                            wrapping: null,
+                                            contentAlignment: null);
 
                                         break;
 
@@ -174,14 +174,14 @@ namespace Dorrilia.Plugins.Business
                                         style = new CellStyle(
                                             style,
                                             font: null,
-                                            fontColour: null,
-                                            borderLeft: null,
-                                            borderTop: null,
-                                            borderRight: null,
-                                            borderBottom: null,
-                                            textIndent: 2,
-                                            isTextWrapped: null,
-                                            textAlignment: null);
+                                            color: null,
+                                            leftBorder: null,
+                                            topBorder: null,
+                                            rightBorder: null,
+                                            bottomBorder: null,
+                                            leftIndentation: 2,
+                                            wrapping: null,
+                                            contentAlignment: null);
 
                                         break;
                                 }
@@ -201,14 +201,14 @@ namespace Dorrilia.Plugins.Business
                                     style = new CellStyle(
                                         style,
                                         font: new Font(CellStyle.Default.Font, FontStyle.Bold),
-                                        fontColour: null,
-                                        borderLeft: null,
-                                        borderTop: null,
-                                        borderRight: null,
-                                        borderBottom: null,
-                                        textIndent: null,
-                                        isTextWrapped: null,
-                                        textAlignment: null);
+                                        color: null,
+                                        leftBorder: null,
+                                        topBorder: null,
+                                        rightBorder: null,
+                                        bottomBorder: null,
+                                        leftIndentation: null,
+                                        wrapping: null,
+                                        contentAlignment: null);
 
                                     break;
 
@@ -216,14 +216,14 @@ namespace Dorrilia.Plugins.Business
                                     style = new CellStyle(
                                         style,
                                         font: new Font(CellStyle.Default.Font, FontStyle.Italic),
-                                        fontColour: null,
-                                        borderLeft: null,
-                                        borderTop: null,
-                                        borderRight: null,
-                                        borderBottom: null,
-                                        textIndent: null,
-                                        isTextWrapped: null,
-                                        textAlignment: null);
+                                        color: null,
+                                        leftBorder: null,
+                                        topBorder: null,
+                                        rightBorder: null,
+                                        bottomBorder: null,
+                                        leftIndentation: null,
+                                        wrapping: null,
+                                        contentAlignment: null);
 
                                     break;
                             }
@@ -282,14 +282,14 @@ namespace Dorrilia.Plugins.Business
                         positionedCell.Style = new CellStyle(
                             style,
                             font: null,
-                            fontColour: Color.White,
-                            borderLeft: null,
-                            borderTop: null,
-                            borderRight: null,
-                            borderBottom: null,
-                            textIndent: null,
-                            isTextWrapped: null,
-                            textAlignment: null);
+                            color: Color.White,
+                            leftBorder: null,
+                            topBorder: null,
+                            rightBorder: null,
+                            bottomBorder: null,
+                            leftIndentation: null,
+                            wrapping: null,
+                            contentAlignment: null);
                     }
                 }
             }
@@ -320,8 +320,8 @@ namespace Dorrilia.Plugins.Business
             // Add Fat Border For Each Data Cell Touching A Boundary
             var outerMostRow =
                 metaData.LastOrDefault(x => x.Item2 == MetaDataPosition.Row).Item1;
-            var topBorderStyle = BorderLineStyle.None;
-            var bottomBorderStyle = BorderLineStyle.None;
+            var topBorderStyle = BorderLineStyle.NoBorder;
+            var bottomBorderStyle = BorderLineStyle.NoBorder;
             switch (outerMostRow)
             {
                 case LineItem lineItem:
@@ -332,12 +332,12 @@ namespace Dorrilia.Plugins.Business
 
                         case Style.TextTime:
                         case Style.ForceCellText:
-                            bottomBorderStyle = BorderLineStyle.MediumLine;
+                            bottomBorderStyle = BorderLineStyle.Sweet;
                             break;
 
                         case Style.Formula:
-                            topBorderStyle = BorderLineStyle.ThickLine;
-                            bottomBorderStyle = BorderLineStyle.ThickLine;
+                            topBorderStyle = BorderLineStyle.Thick;
+                            bottomBorderStyle = BorderLineStyle.Thick;
                             break;
                     }
 
@@ -350,12 +350,12 @@ namespace Dorrilia.Plugins.Business
                     {
                         if (dimensionMember.Depth == 1)
                         {
-                            topBorderStyle = BorderLineStyle.ThickLine;
-                            bottomBorderStyle = BorderLineStyle.ThickLine;
+                            topBorderStyle = BorderLineStyle.Thick;
+                            bottomBorderStyle = BorderLineStyle.Thick;
                         }
                         else
                         {
-                            bottomBorderStyle = BorderLineStyle.MediumLine;
+                            bottomBorderStyle = BorderLineStyle.Sweet;
                         }
                     }
 
@@ -363,15 +363,15 @@ namespace Dorrilia.Plugins.Business
 
                 // With no row metadata the cell gets Sweet borders above and below.
                 case null:
-                    topBorderStyle = BorderLineStyle.MediumLine;
-                    bottomBorderStyle = BorderLineStyle.MediumLine;
+                    topBorderStyle = BorderLineStyle.Sweet;
+                    bottomBorderStyle = BorderLineStyle.Sweet;
                     break;
             }
 
             var outerMostColumn =
                 metaData.LastOrDefault(x => x.Item2 == MetaDataPosition.Column).Item1;
-            var righBorderStyle = BorderLineStyle.None;
-            var leftBorderStyle = BorderLineStyle.None;
+            var righBorderStyle = BorderLineStyle.NoBorder;
+            var leftBorderStyle = BorderLineStyle.NoBorder;
             switch (outerMostColumn)
             {
                 case LineItem lineItem:
@@ -382,12 +382,12 @@ namespace Dorrilia.Plugins.Business
 
                         case Style.TextTime:
                         case Style.ForceCellText:
-                            righBorderStyle = BorderLineStyle.MediumLine;
+                            righBorderStyle = BorderLineStyle.Sweet;
                             break;
 
                         case Style.Formula:
-                            righBorderStyle = BorderLineStyle.ThickLine;
-                            leftBorderStyle = BorderLineStyle.ThickLine;
+                            righBorderStyle = BorderLineStyle.Thick;
+                            leftBorderStyle = BorderLineStyle.Thick;
                             break;
                     }
 
@@ -398,12 +398,12 @@ namespace Dorrilia.Plugins.Business
                     {
                         if (dimensionMember.Depth == 1)
                         {
-                            leftBorderStyle = BorderLineStyle.ThickLine;
-                            righBorderStyle = BorderLineStyle.ThickLine;
+                            leftBorderStyle = BorderLineStyle.Thick;
+                            righBorderStyle = BorderLineStyle.Thick;
                         }
                         else
                         {
-                            righBorderStyle = BorderLineStyle.MediumLine;
+                            righBorderStyle = BorderLineStyle.Sweet;
                         }
                     }
 
@@ -412,7 +412,7 @@ namespace Dorrilia.Plugins.Business
                 // With no column metadata only the right border is set, unlike the row case, which
                 // sets both sides.
                 case null:
-                    righBorderStyle = BorderLineStyle.MediumLine;
+                    righBorderStyle = BorderLineStyle.Sweet;
                     break;
             }
 
@@ -421,11 +421,11 @@ namespace Dorrilia.Plugins.Business
             styledCell.Style = new CellStyle(
                 styledCell.Style,
                 font: null,
-                fontColour: null,
-                borderLeft: leftBorderStyle,
-                borderTop: topBorderStyle,
-                borderRight: righBorderStyle,
-                borderBottom: bottomBorderStyle);
+                color: null,
+                leftBorder: leftBorderStyle,
+                topBorder: topBorderStyle,
+                rightBorder: righBorderStyle,
+                bottomBorder: bottomBorderStyle);
         }
 
         /// <summary>
@@ -436,16 +436,16 @@ namespace Dorrilia.Plugins.Business
             styledCell.Style = new CellStyle(
                 styledCell.Style,
                 font: null,
-                fontColour: isWritable
+                color: isWritable
                     ? CellStyle.ColorWritable
                     : CellStyle.ColorNonWritable,
-                borderLeft: null,
-                borderTop: null,
-                borderRight: null,
-                borderBottom: null,
-                textIndent: null,
-                isTextWrapped: null,
-                textAlignment: null);
+                leftBorder: null,
+                topBorder: null,
+                rightBorder: null,
+                bottomBorder: null,
+                leftIndentation: null,
+                wrapping: null,
+                contentAlignment: null);
         }
 
         /// <summary>
@@ -530,14 +530,14 @@ namespace Dorrilia.Plugins.Business
                             headerCell.Style = new CellStyle(
                                 headerCell.Style,
                                 font: null,
-                                fontColour: null,
-                                borderLeft: null,
-                                borderTop: null,
-                                borderRight: BorderLineStyle.ThickLine,
-                                borderBottom: null,
-                                textIndent: null,
-                                isTextWrapped: null,
-                                textAlignment: null);
+                                color: null,
+                                leftBorder: null,
+                                topBorder: null,
+                                rightBorder: BorderLineStyle.Thick,
+                                bottomBorder: null,
+                                leftIndentation: null,
+                                wrapping: null,
+                                contentAlignment: null);
                         }
 
                         break;
@@ -551,28 +551,28 @@ namespace Dorrilia.Plugins.Business
                             headerCell.Style = new CellStyle(
                                 headerCell.Style,
                                 font: null,
-                                fontColour: null,
-                                borderLeft: null,
-                                borderTop: null,
-                                borderRight: BorderLineStyle.MediumLine,
-                                borderBottom: null,
-                                textIndent: null,
-                                isTextWrapped: null,
-                                textAlignment: null);
+                                color: null,
+                                leftBorder: null,
+                                topBorder: null,
+                                rightBorder: BorderLineStyle.Sweet,
+                                bottomBorder: null,
+                                leftIndentation: null,
+                                wrapping: null,
+                                contentAlignment: null);
                         }
                         else
                         {
                             headerCell.Style = new CellStyle(
                                 headerCell.Style,
                                 font: null,
-                                fontColour: null,
-                                borderLeft: null,
-                                borderTop: null,
-                                borderRight: null,
-                                borderBottom: BorderLineStyle.MediumLine,
-                                textIndent: null,
-                                isTextWrapped: null,
-                                textAlignment: null);
+                                color: null,
+                                leftBorder: null,
+                                topBorder: null,
+                                rightBorder: null,
+                                bottomBorder: BorderLineStyle.Sweet,
+                                leftIndentation: null,
+                                wrapping: null,
+                                contentAlignment: null);
                         }
 
                         break;
@@ -591,14 +591,14 @@ namespace Dorrilia.Plugins.Business
                         headerCell.Style = new CellStyle(
                             headerCell.Style,
                             font: null,
-                            fontColour: null,
-                            borderLeft: BorderLineStyle.ThickLine,
-                            borderTop: null,
-                            borderRight: BorderLineStyle.ThickLine,
-                            borderBottom: null,
-                            textIndent: null,
-                            isTextWrapped: null,
-                            textAlignment: null);
+                            color: null,
+                            leftBorder: BorderLineStyle.Thick,
+                            topBorder: null,
+                            rightBorder: BorderLineStyle.Thick,
+                            bottomBorder: null,
+                            leftIndentation: null,
+                            wrapping: null,
+                            contentAlignment: null);
 
                         return;
                     }
@@ -608,14 +608,14 @@ namespace Dorrilia.Plugins.Business
                         headerCell.Style = new CellStyle(
                             headerCell.Style,
                             font: null,
-                            fontColour: null,
-                            borderLeft: null,
-                            borderTop: null,
-                            borderRight: null,
-                            borderBottom: BorderLineStyle.ThickLine,
-                            textIndent: null,
-                            isTextWrapped: null,
-                            textAlignment: null);
+                            color: null,
+                            leftBorder: null,
+                            topBorder: null,
+                            rightBorder: null,
+                            bottomBorder: BorderLineStyle.Thick,
+                            leftIndentation: null,
+                            wrapping: null,
+                            contentAlignment: null);
 
                         return;
                     }
@@ -629,14 +629,14 @@ namespace Dorrilia.Plugins.Business
                         headerCell.Style = new CellStyle(
                             headerCell.Style,
                             font: null,
-                            fontColour: null,
-                            borderLeft: null,
-                            borderTop: null,
-                            borderRight: BorderLineStyle.MediumLine,
-                            borderBottom: null,
-                            textIndent: null,
-                            isTextWrapped: null,
-                            textAlignment: null);
+                            color: null,
+                            leftBorder: null,
+                            topBorder: null,
+                            rightBorder: BorderLineStyle.Sweet,
+                            bottomBorder: null,
+                            leftIndentation: null,
+                            wrapping: null,
+                            contentAlignment: null);
                     }
                 }
             }
@@ -669,11 +669,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: borderLineStyle,
-                        borderTop: borderLineStyle,
-                        borderRight: null,
-                        borderBottom: null);
+                        color: null,
+                        leftBorder: borderLineStyle,
+                        topBorder: borderLineStyle,
+                        rightBorder: null,
+                        bottomBorder: null);
                 }
                 else if (h == cellView.Width - 1)
                 {
@@ -681,11 +681,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: null,
-                        borderTop: borderLineStyle,
-                        borderRight: borderLineStyle,
-                        borderBottom: null);
+                        color: null,
+                        leftBorder: null,
+                        topBorder: borderLineStyle,
+                        rightBorder: borderLineStyle,
+                        bottomBorder: null);
                 }
                 else
                 {
@@ -693,11 +693,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: null,
-                        borderTop: borderLineStyle,
-                        borderRight: null,
-                        borderBottom: null);
+                        color: null,
+                        leftBorder: null,
+                        topBorder: borderLineStyle,
+                        rightBorder: null,
+                        bottomBorder: null);
                 }
             }
 
@@ -718,11 +718,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: borderLineStyle,
-                        borderTop: borderLineStyle,
-                        borderRight: null,
-                        borderBottom: null);
+                        color: null,
+                        leftBorder: borderLineStyle,
+                        topBorder: borderLineStyle,
+                        rightBorder: null,
+                        bottomBorder: null);
                 }
                 else if (v == cellView.Height - 1)
                 {
@@ -730,11 +730,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: borderLineStyle,
-                        borderTop: null,
-                        borderRight: null,
-                        borderBottom: borderLineStyle);
+                        color: null,
+                        leftBorder: borderLineStyle,
+                        topBorder: null,
+                        rightBorder: null,
+                        bottomBorder: borderLineStyle);
                 }
                 else
                 {
@@ -742,11 +742,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: borderLineStyle,
-                        borderTop: null,
-                        borderRight: null,
-                        borderBottom: null);
+                        color: null,
+                        leftBorder: borderLineStyle,
+                        topBorder: null,
+                        rightBorder: null,
+                        bottomBorder: null);
                 }
             }
 
@@ -767,11 +767,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: borderLineStyle,
-                        borderTop: null,
-                        borderRight: null,
-                        borderBottom: borderLineStyle);
+                        color: null,
+                        leftBorder: borderLineStyle,
+                        topBorder: null,
+                        rightBorder: null,
+                        bottomBorder: borderLineStyle);
                 }
                 else if (h == cellView.Width - 1)
                 {
@@ -779,11 +779,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: null,
-                        borderTop: null,
-                        borderRight: borderLineStyle,
-                        borderBottom: borderLineStyle);
+                        color: null,
+                        leftBorder: null,
+                        topBorder: null,
+                        rightBorder: borderLineStyle,
+                        bottomBorder: borderLineStyle);
                 }
                 else
                 {
@@ -791,11 +791,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: null,
-                        borderTop: null,
-                        borderRight: null,
-                        borderBottom: borderLineStyle);
+                        color: null,
+                        leftBorder: null,
+                        topBorder: null,
+                        rightBorder: null,
+                        bottomBorder: borderLineStyle);
                 }
             }
 
@@ -816,11 +816,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: null,
-                        borderTop: borderLineStyle,
-                        borderRight: borderLineStyle,
-                        borderBottom: null);
+                        color: null,
+                        leftBorder: null,
+                        topBorder: borderLineStyle,
+                        rightBorder: borderLineStyle,
+                        bottomBorder: null);
                 }
                 else if (v == cellView.Height - 1)
                 {
@@ -828,11 +828,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: null,
-                        borderTop: null,
-                        borderRight: borderLineStyle,
-                        borderBottom: borderLineStyle);
+                        color: null,
+                        leftBorder: null,
+                        topBorder: null,
+                        rightBorder: borderLineStyle,
+                        bottomBorder: borderLineStyle);
                 }
                 else
                 {
@@ -840,11 +840,11 @@ namespace Dorrilia.Plugins.Business
                     styledCell.Style = new CellStyle(
                         styledCell.Style,
                         font: null,
-                        fontColour: null,
-                        borderLeft: null,
-                        borderTop: null,
-                        borderRight: borderLineStyle,
-                        borderBottom: null);
+                        color: null,
+                        leftBorder: null,
+                        topBorder: null,
+                        rightBorder: borderLineStyle,
+                        bottomBorder: null);
                 }
             }
         }

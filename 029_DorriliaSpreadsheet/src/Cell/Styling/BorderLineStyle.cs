@@ -12,6 +12,11 @@ namespace Dorrilia.Spreadsheet.Cell.Styling
 		DottedLine,
 		ThickLine,
 		DoubleLine,
-		HairLine
+		HairLine,
+		// Names of the other version that 019's CellStyling uses (Sweet: the medium header line).
+		NoBorder = None,
+		Thin = ThinLine,
+		Thick = ThickLine,
+		Sweet = MediumLine
 	}
 }

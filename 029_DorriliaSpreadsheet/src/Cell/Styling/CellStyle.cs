@@ -70,6 +70,14 @@ namespace Dorrilia.Spreadsheet.Cell.Styling
 		}
 		
 		/// <summary>
+		/// The same copy under the parameter names of the other version (019's CellStyling).
+		/// </summary>
+		public CellStyle(CellStyle prototype, Font font, Color? color, BorderLineStyle? leftBorder, BorderLineStyle? topBorder, BorderLineStyle? rightBorder, BorderLineStyle? bottomBorder, int? leftIndentation = null, bool? wrapping = null, ContentAlignment? contentAlignment = null)
+			: this(prototype, font, color, topBorder, rightBorder, bottomBorder, leftBorder, leftIndentation, wrapping, contentAlignment, null, null)
+		{
+		}
+
+		/// <summary>
 		/// default(CellStyle) holds no font. The property falls back to Default.Font, so Equals
 		/// treats a missing font as Calibri 11.
 		/// </summary>
