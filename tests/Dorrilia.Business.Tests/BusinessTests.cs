@@ -1,7 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Concurrency;
 using System.Threading.Tasks;
+using Dorrilia.CoreLib;
+using Dorrilia.CoreLib.Interfaces;
+using Dorrilia.Integrations.Connection;
+using Dorrilia.Integrations.Connection.Interfaces.Legacy;
+using Dorrilia.Integrations.Connection.Interfaces.V1_0;
+using Dorrilia.Plugins.Logging.LoggingProxy.Classes;
+using Dorrilia.Plugins.Logging.ProcessMetrics;
+using Dorrilia.Spreadsheet.Excel;
+using ExcelDna.Integration;
+using Microsoft.Office.Interop.Excel;
+using Ninject;
 using Dorrilia.Integrations.Common.Classes;
 using Dorrilia.Integrations.Common.Interfaces;
 using Dorrilia.Integrations.Connection.Classes.Legacy;
@@ -18,62 +30,68 @@ namespace Dorrilia.Business.Tests
 {
     public class BusinessTests
     {
-        private class Properties : IWorkbookPropertyRepository<object>
+        private class Logging<T> : ILoggingFactory<T>
         {
-            public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
-            public Task<ResultWrapper<object>> TryReadPropertyAsync(string workbookName, string propertyName) =>
-                Task.FromResult(Values.TryGetValue(workbookName + "/" + propertyName, out var value) ? new ResultWrapper<object>(true, value) : ResultWrapper<object>.Error);
-            public Task<bool> CreateOrUpdatePropertyAsync(string workbookName, string propertyName, object propertyValue)
-            {
-                Values[workbookName + "/" + propertyName] = propertyValue;
-                return Task.FromResult(true);
-            }
-            public Task<bool> TryDeletePropertyAsync(string workbookName, string propertyName) => Task.FromResult(Values.Remove(workbookName + "/" + propertyName));
+            public ILoggingProxy Create() => new LoggingProxy<T>(new ProcessLogGenerator());
+            public ILoggingProxy Create<TOther>() => new LoggingProxy<TOther>(new ProcessLogGenerator());
         }
 
-        private class NoLogging<T> : ILoggingFactory<T>
+        private class InlineTaskScheduler : LocalScheduler, ITaskScheduler
         {
-            public ILoggingProxy Create() => null;
-            public ILoggingProxy Create<TOther>() => null;
+            public override IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<IScheduler, TState, IDisposable> action) => Scheduler.Immediate.Schedule(state, dueTime, action);
+            public Task InvokeAsync(Action action) { action(); return Task.CompletedTask; }
+            public Task<T> InvokeAsync<T>(Func<T> func) => Task.FromResult(func());
+        }
+
+        // The kernel modules the add-in loads for workbooks, over the in-memory Excel.
+        private static readonly ApplicationClass App = new ApplicationClass();
+
+        private static IKernel Kernel()
+        {
+            ExcelDnaUtil.Application = App;
+            var kernel = new StandardKernel(new ExcelModule(), new CoreLibModule(), new ConnectionModule());
+            kernel.Bind(typeof(ILoggingFactory<>)).To(typeof(Logging<>));
+            kernel.Bind<ITaskScheduler>().To<InlineTaskScheduler>();
+            return kernel;
         }
 
         [Fact]
-        public async Task ConnectedWorkbookIsSerializedAndReadBack()
+        public async Task ConnectedWorkbookIsSavedIntoTheWorkbookAndReadBack()
         {
-            var properties = new Properties();
-            var serializer = new ConnectedWorkbookSerializerDeserializer_V1_0(properties, new NoLogging<ConnectedWorkbookSerializerDeserializer_V1_0>());
+            var kernel = Kernel();
+            var book = App.Workbooks.Add().Name;
             var group = Guid.NewGuid();
-            Assert.True(await serializer.SerializeAsync(new ConnectedWorkbook_V1_0
+            Assert.True(await kernel.Get<IConnectedWorkbookSerializer_V1_0>().SerializeAsync(new ConnectedWorkbook_V1_0
             {
                 WorkbookSettings = new WorkbookSettings_V1_0 { PreserveExcelFormulas = true, InsertNewMembersOnRefresh = true },
                 GroupedConnections = new[] { new MultiSheetGrouping_V1_0 { Id = group, IsSync = true } }
-            }, "Book1"));
+            }, book));
 
-            Assert.True((await serializer.TryDeserializeAsync("Book1")).TryGetValue(out var read));
+            Assert.True((await kernel.Get<IConnectedWorkbookDeserializer_V1_0>().TryDeserializeAsync(book)).TryGetValue(out var read));
             Assert.True(read.WorkbookSettings.PreserveExcelFormulas && read.WorkbookSettings.InsertNewMembersOnRefresh);
             Assert.False(read.WorkbookSettings.ApplyDorriliaStyling);
             Assert.Equal(group, read.GroupedConnections.Single(g => g.IsSync).Id);
-            Assert.Equal("\"1.0.0.0\"", properties.Values["Book1/WorkbookVersion"]);
+            Assert.Equal("\"1.0.0.0\"", (await kernel.Get<IWorkbookPropertyRepository<object>>().TryReadPropertyAsync(book, "WorkbookVersion")).Value);
         }
 
         [Fact]
         public async Task LegacyConnectedWorkbookIsUpgradedToV1_0()
         {
-            var properties = new Properties();
+            var kernel = Kernel();
+            var properties = kernel.Get<IWorkbookPropertyRepository<object>>();
+            var book = App.Workbooks.Add().Name;
             var group = Guid.NewGuid();
-            properties.Values["Old/DorriliaSettings"] = "{\"PreserveExcelFormatting\":true,\"DisplayConnectionDetails\":true}";
-            properties.Values["Old/DorriliaConnectionGroups"] = "[{\"Id\":\"" + group + "\",\"Name\":\"G\",\"IsSync\":true}]";
-            var v1 = new ConnectedWorkbookSerializerDeserializer_V1_0(properties, new NoLogging<ConnectedWorkbookSerializerDeserializer_V1_0>());
+            await properties.CreateOrUpdatePropertyAsync(book, "DorriliaSettings", "{\"PreserveExcelFormatting\":true,\"DisplayConnectionDetails\":true}");
+            await properties.CreateOrUpdatePropertyAsync(book, "DorriliaConnectionGroups", "[{\"Id\":\"" + group + "\",\"Name\":\"G\",\"IsSync\":true}]");
 
-            Assert.True((await new ConnectedWorkbookDeserializer_Legacy(properties, new NoLogging<ConnectedWorkbookDeserializer_Legacy>())
-                .TryDeserializeAsync("Old")).TryGetValue(out var legacy));
-            Assert.True(new ConnectedWorkbookUpgrader_V1_0(v1).TryUpgrade(legacy, "Old", out _));
+            Assert.True((await kernel.Get<IConnectedWorkbookDeserializer_Legacy>().TryDeserializeAsync(book)).TryGetValue(out var legacy));
+            Assert.True(kernel.Get<IConnectedWorkbookUpgrader_V1_0>().TryUpgrade(legacy, book, out _));
 
-            Assert.True((await v1.TryDeserializeAsync("Old")).TryGetValue(out var upgraded));
+            Assert.True((await kernel.Get<IConnectedWorkbookDeserializer_V1_0>().TryDeserializeAsync(book)).TryGetValue(out var upgraded));
             Assert.True(upgraded.WorkbookSettings.PreserveExcelFormatting && upgraded.WorkbookSettings.DisplayConnectionDetails);
             Assert.False(upgraded.WorkbookSettings.PreserveExcelFormulas);
             Assert.Equal(group, upgraded.GroupedConnections.Single(g => g.IsSync).Id);
-            Assert.True(properties.Values.ContainsKey("Old/WorkbookVersion"));
+            Assert.True((await properties.TryReadPropertyAsync(book, "WorkbookVersion")).Success);
         }
 
         [Fact]
