@@ -285,6 +285,7 @@ namespace Dorrilia.Plugins.Excel.GUI
             // The async lambda does not await, so HandleExceptions gets the running task and the
             // subscription returns at once.
             messageQueue.MessageStream<PivotAndFilterMessage>()
+                .Where(m => m.Connection == null)
                 .ObserveOn(_mainThreadScheduler)
                 .Subscribe(async m => HandleExceptions(PivotAndFilterAsync(m.SyncConnectionWithQUATAVIO)));
 

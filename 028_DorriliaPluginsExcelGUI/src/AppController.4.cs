@@ -613,6 +613,12 @@ namespace Dorrilia.Plugins.Excel.GUI
                     return false;
                 }
 
+                if (checkItem.HasFlag(DorriliaCheck.ViewHasUnrefreshedChanges) && connection is { NeedsRefresh: true })
+                {
+                    _log.Info("CanUserContinue returning false early: connection needs a refresh");
+                    return false;
+                }
+
                 if (checkItem.HasFlag(DorriliaCheck.ConnectionAndSheetPaired))
                 {
                     // Passes only when the tracker maps the sheet to the same connection Guid.

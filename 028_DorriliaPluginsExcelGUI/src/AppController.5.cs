@@ -205,7 +205,7 @@ namespace Dorrilia.Plugins.Excel.GUI
                 // The sheet's link is removed and its metadata reset to just the sheet id before
                 // the data source dialog opens, so the sheet starts a new connection.
                 _excelConnection.RemoveConnectionFromWorkBook(sheet.Name);
-                PersistSheetMetaData(sheet, new SheetMetadata(sheet.ID));
+                PersistSheetMetaData(sheet, new SheetMetadata(sheet.ID, null, default, null));
                 // A grouped connection is also taken out of its group, and the remaining groups
                 // are saved back to the workbook.
                 if (ActiveConnection.IsMultiSheet)
@@ -459,7 +459,7 @@ namespace Dorrilia.Plugins.Excel.GUI
                     {
                         // View connections get their row, column and page axes before the dialog
                         // reads them.
-                        if (ActiveConnection.ConnectionType == SpreadsheetConnectionType.View)
+                        if (ActiveConnection is ViewConnection)
                         {
                             ((ViewConnection) ActiveConnection).AppendViewAxis("Rows");
                             ((ViewConnection) ActiveConnection).AppendViewAxis("Columns");

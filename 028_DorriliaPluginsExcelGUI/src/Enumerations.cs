@@ -13,7 +13,14 @@ namespace Dorrilia.Plugins.Excel.GUI
         WorksheetIsEmpty = 0x02,
         HasConnection = 0x04,
         HasSheet = 0x08,
-        ConnectionAndSheetPaired = 0x10
+        ConnectionAndSheetPaired = 0x10,
+        // Names used by newer callers: same checks as HasConnection / ConnectionAndSheetPaired.
+        ActiveConnection = HasConnection,
+        ConnectionMatchesSelectedSheet = ConnectionAndSheetPaired,
+        // Refresh allowed even when the sheet has errors: CanUserContinue checks nothing for it.
+        RefreshWithErrors = 0x80,
+        // Refused while the connection still needs a refresh (pivot and filter).
+        ViewHasUnrefreshedChanges = 0x100
     }
 
     /// <summary>
@@ -24,6 +31,8 @@ namespace Dorrilia.Plugins.Excel.GUI
     {
         UserHasPermission = 0x20,
         DimensionMemberLimit = 0x40,
+        // The module permissions the sync needs: checked as UserHasPermission (workspace access provider).
+        Model_Credentials_GET_Files_GET_File_POST_Files_POST_File_Clusters_POST_Units_POST_Import_POST_Execute_GET_Execute_Task_GET_Module_Metadata_GET_PageView_GET_PageView_Task = UserHasPermission,
     }
 
     public enum DorriliaDlgResult

@@ -144,7 +144,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
                         {
                             updater.AddOrUpdate(UpdateCacheValue(
                                 c, 
-                                m.NewValues.Value.newValues,
+                                m.NewValues.Value.NewValues,
                                 errorDictionary));
                         });
                     }
@@ -473,7 +473,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             // A cell that is not writable counts as a warning, and every other code counts as an
             // error. Only one of the two flags is set at a time. The message is built from the
             // enum name.
-            if (error.Code == CellMutationErrorCode.CellNotWritable)
+            if (error.Code == CellMutationErrorCode.ReadOnlyCell)
 
             {
                 cellValueChange.HasWarning = true;
@@ -513,7 +513,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             var connection = ConnectionGroupTracker.GetConnection(connectionId);
             
             // showAll stays null when the line item is not found or is not a LineItem.
-            var showAll = (connection.LineItemsAsDimension.dimensionDataTypes.FirstOrDefault(
+            var showAll = (connection.LineItemsAsDimension.dimensions.FirstOrDefault(
                         y => y.ID == change.Change.LineItemId) as LineItem)?.Format.ShowAll;
             
             var cacheEntry = GetListSourceCache(connection, change.Change.LineItemId.Value, showAll);

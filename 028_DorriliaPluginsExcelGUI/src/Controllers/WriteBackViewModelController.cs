@@ -165,7 +165,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
                                                                                                 e => e);
                              // Each cached change is updated independently and in parallel;
                              // UpdateCacheValue touches only the one view model passed to it.
-                             Parallel.ForEach(viewModel.Cache.Items, vm => UpdateCacheValue(vm, m.NewValues, errorDictionary));
+                             Parallel.ForEach(viewModel.Cache.Items, vm => UpdateCacheValue(vm, m.NewValues?.NewValues, errorDictionary));
 
                              // Reflect the changes back to the spreadsheet for any row disabled any change fixed, removed error
                              _messageQueue.Publish(new WriteBackChangesUpdatedMessage(m.ConnectionId, null));
@@ -230,7 +230,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
         {
             // Set busy flag
             viewModel.IsSubmittingChanges = true;
-            _messageQueue.Publish(new SendAndRefreshMessage(viewModel.Connection.ID,
+            _messageQueue.Publish(new SendAndRefreshMessage(new[] { viewModel.Connection.ID },
                                                             viewModel.Cache.Items.Select(vm => vm.Change)));
         }
 
@@ -264,7 +264,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
         /// error state is kept.
         /// </summary>
         internal static void UpdateCacheValue(CellValueChangeViewModel cellValueChange,
-                                              IDictionary<SeedFactorHash<long>, (ImmutableVector Position, byte OriginalTypeEnum, object NewValue)> latestValues,
+                                              IReadOnlyDictionary<SeedFactorHash<long>, (ImmutableVector Position, byte OriginalTypeEnum, object NewValue)> latestValues,
                                               Dictionary<SeedFactorHash<long>, CellError> errorCodeDictionary = null)
         {
             // Set the Errors

@@ -173,7 +173,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Factories
             // The base overload sets the title and checkbox and fills in the cancel text. It runs
             // after the toggle lines, so it sets ShowBackupCheckbox and CreateBackup back to true.
             // Both commands must already be in the cache for the cancel text to be found.
-            return await base.PopulateDataAsync(viewModel);
+            return await PopulateDataAsync(viewModel);
         }
 
         /// <summary>

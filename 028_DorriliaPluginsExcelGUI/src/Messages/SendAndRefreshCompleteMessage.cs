@@ -15,6 +15,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Messages
         }
 
         public IEnumerable<Guid> ConnectionIds { get; }
+        public Guid ConnectionId => System.Linq.Enumerable.FirstOrDefault(ConnectionIds ?? new Guid[0]);
         public bool Success { get; }
     }
 }

@@ -13,12 +13,14 @@ namespace Dorrilia.Plugins.Excel.GUI.Messages
     /// </summary>
     public class SendAndRefreshErrorMessage
     {
-        public SendAndRefreshErrorMessage(WriteBackException writeBackException, (Guid connectionId, IReadOnlyDictionary<SeedFactorHash<long>, (ImmutableVector vector, byte editingDataType, object editingValue)> NewValues)? newValues)
+        public SendAndRefreshErrorMessage(WriteBackException writeBackException, (Guid connectionId, IReadOnlyDictionary<SeedFactorHash<long>, (ImmutableVector vector, byte editingDataType, object editingValue)> NewValues)? newValues, Guid? connectionId = null)
         {
             WriteBackException = writeBackException;
             NewValues = newValues;
+            ConnectionId = connectionId ?? newValues?.connectionId ?? Guid.Empty;
         }
 
+        public Guid ConnectionId { get; }
         public WriteBackException WriteBackException { get; }
 
         public (Guid connectionId, IReadOnlyDictionary<SeedFactorHash<long>, (ImmutableVector vector, byte editingDataType, object editingValue)> NewValues)? NewValues { get; }

@@ -12,7 +12,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
     /// One pending cell change of a writable connection, shown in the changes panel. Old value, new
     /// value and position are those of the wrapped change, so edits here are what gets sent.
     /// </summary>
-    public class CellValueChangeViewModel : ViewModelBase
+    public class CellValueChangeViewModel : ViewModelBase, Dorrilia.Spreadsheet.Interfaces.ICellValueChange
     {
         private CellValueChange _change;
         private bool _hasError;
@@ -63,6 +63,8 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         }
 
         public long? LineItemId => Change.LineItemId;
+
+        public object NewFormula => Change.NewFormula;
 
         public bool HasError { get => _hasError; set => this.RaiseAndSetIfChanged(ref _hasError, value); }
 

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Dorrilia.CoreLib.Interfaces;
+using Dorrilia.Plugins.Business.Exceptions;
+using Dorrilia.Plugins.Business.Repository;
+using Dorrilia.Plugins.Data.Repositories;
+using Dorrilia.Plugins.Excel.GUI.Interfaces;
+using Dorrilia.Plugins.Excel.GUI.Interfaces.Controllers;
+using Dorrilia.Plugins.Excel.GUI.Messages;
+using Dorrilia.Spreadsheet.Models;
+
+namespace Dorrilia.Plugins.Excel.GUI.Controllers
+{
+    /// <summary>
+    /// Sends the changes of a SendAndRefreshMessage to each connection's module through the paged write-back, reports the
+    /// outcome per connection (SendAndRefreshError/CompleteMessage) and then asks for a refresh of the worksheet.
+    /// </summary>
+    public class WriteBackController : IWriteBackController
+    {
+        private readonly IPagedWritebackRepository _writebackRepository;
+        private readonly IKernelFacade _kernelFacade;
+        private readonly IReactiveMessageQueue _messageQueue;
+
+        public WriteBackController(IPagedWritebackRepository writebackRepository, IKernelFacade kernelFacade, IReactiveMessageQueue messageQueue)
+        {
+            _writebackRepository = writebackRepository;
+            _kernelFacade = kernelFacade;
+            _messageQueue = messageQueue;
+            _messageQueue.MessageStream<SendAndRefreshMessage>().Subscribe(m => _ = SendAndRefreshAsync(m.ConnectionIds, m.Changes));
+        }
+
+        public async Task<bool> SendAndRefreshAsync(IEnumerable<Guid> connectionIds, IEnumerable<CellValueChange> changes)
+        {
+            var success = true;
+            var changeList = changes?.ToList() ?? new List<CellValueChange>();
+            foreach (var connectionId in connectionIds ?? Enumerable.Empty<Guid>())
+            {
+                var connection = _kernelFacade.ConnectionGroupTracker.GetConnection(connectionId);
+                var dimensions = connection.PageDimensions.Concat(connection.RowDimensions).Concat(connection.ColumnDimensions)
+                    .Where(d => d.Key?.ID == connection.ModuleID).SelectMany(d => d.Value).Select(d => d.ID).ToList();
+                var repository = new BoundPagedWritebackRepository(_writebackRepository, connection.WorkspaceID, connection.ModelID, connection.ModuleID, dimensions, changeList);
+                var ok = true;
+                try
+                {
+                    ok = (await repository.WriteBackAsync()).Item1;
+                }
+                catch (WriteBackException ex)
+                {
+                    ok = false;
+                    _messageQueue.Publish(new SendAndRefreshErrorMessage(ex, null, connectionId));
+                }
+                _messageQueue.Publish(new SendAndRefreshCompleteMessage(new[] { connectionId }, ok));
+                success &= ok;
+            }
+            if (success)
+                _messageQueue.Publish(new RefreshWorksheetMessage());
+            return success;
+        }
+    }
+}
