@@ -46,8 +46,8 @@ namespace Ninject
 
         public void Load(params Assembly[] assemblies)
         {
-            Load(assemblies.SelectMany(a => a.GetExportedTypes())
-                           .Where(t => typeof(INinjectModule).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+            Load(assemblies.SelectMany(a => { try { return a.GetExportedTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                           .Where(t => { try { return typeof(INinjectModule).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null; } catch (TypeLoadException) { return false; } })
                            .Select(t => (INinjectModule)Activator.CreateInstance(t)).ToArray());
         }
 

@@ -12,8 +12,8 @@ namespace Dorrilia.Addins.Excel.Properties
         public string EXTENSIONS_API_SERVER { get; set; } = "http://127.0.0.1/";
         public string EXTENSIONS_API_PATH { get; set; } = "extensions/0/1";
         public string AUTHENTICATION_API_SERVER { get; set; } = "http://127.0.0.1/";
-        public string AUTHENTICATION_API_PATH { get; set; } = "token/authenticate";
-        public string AUTHENTICATION_TOKEN_REFRESH_API_PATH { get; set; } = "token/refresh";
+        public string AUTHENTICATION_API_PATH { get; set; } = "/token/authenticate";
+        public string AUTHENTICATION_TOKEN_REFRESH_API_PATH { get; set; } = "/token/refresh";
         public string SSO_AUTHENTICATION_PATH_FORMAT { get; set; } = string.Empty;
         public string SSO_AUTHENTICATION_FRIENDLY_NAME { get; set; } = string.Empty;
         public string SSO_CONFIRMATION_PATH { get; set; } = string.Empty;

@@ -166,6 +166,8 @@ namespace Microsoft.Office.Interop.Excel
         public RangeAddress Address => new RangeAddress(this);
         /// <summary>Column widths are not measured in the stand-in.</summary>
         public dynamic AutoFit() => true;
+        /// <summary>Late-bound calls are not case sensitive in Excel (ConnectionHeader calls Autofit on a dynamic).</summary>
+        public dynamic Autofit() => AutoFit();
 
         public dynamic Name
         {

@@ -517,6 +517,7 @@ namespace Microsoft.Office.Interop.Excel
         {
             get
             {
+                if (ColumnIndex is System.Reflection.Missing) ColumnIndex = null;
                 var row = Convert.ToInt32(RowIndex);
                 if (ColumnIndex == null && _countBy == 'r') return new RangeClass(Sheet, RowFirst + row - 1, RowFirst + row - 1, ColumnFirst, ColumnLast) { _countBy = 'r' };
                 if (ColumnIndex == null && _countBy == 'c') return new RangeClass(Sheet, RowFirst, RowLast, ColumnFirst + row - 1, ColumnFirst + row - 1) { _countBy = 'c' };

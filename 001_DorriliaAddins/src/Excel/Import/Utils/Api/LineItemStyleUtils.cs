@@ -10,7 +10,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Api
             var normalized = string.IsNullOrEmpty(style) ? "None" : style;
             // Whitespace is removed before parsing, so "Page Break" would match PageBreak; unknown
             // names throw.
-            return (LineItemStyle) Enum.Parse(typeof(LineItemStyle), Regex.Replace(normalized, @"\s+", ""));
+            return (LineItemStyle) Enum.Parse(typeof(LineItemStyle), Regex.Replace(normalized, @"\s+", ""), true);
         }
     }
 }

@@ -289,6 +289,8 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Sheet
                 _iterations += requireExtraIteration ? 1 : 0;
             }
 
+            if (!string.IsNullOrEmpty(rangeName)) AddNamedRange(sheet, range, rangeName, FormattingHelper.GetFormulaFormat());
+
             for (var i = 0; i < _iterations; i++)
             {
                 var blockOffset = i * _yDimForExcel;
