@@ -18,6 +18,7 @@ namespace Dorrilia.Office.AddIn.Classes
 
         #region HelpUri
         public string HelpUri => "https://community.vendor.example/t5/Extensions/ct-p/Extensions";
+        public string ConnectionHelpUri => "https://help.vendor.example/4528fc26-1e8b-45db-aa83-622a7aa570b4";
         #endregion
 
         #region ObsazaUri
@@ -76,6 +77,8 @@ namespace Dorrilia.Office.AddIn.Classes
 
         #region DimensionMemberLimit
         public int DimensionMemberLimit => 1_000_000;
+        public int WritableDataCellLimit => 1000000;
+        public long _32bitCellLimit => 1000000;
         #endregion
 
         #region OptimalPerformanceThreshold

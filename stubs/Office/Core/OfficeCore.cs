@@ -22,7 +22,7 @@ namespace Microsoft.Office.Core
     [ComImport, Guid("000C0300-0000-0000-C000-000000000046")]
     public interface _IMsoDispObj { }
 
-    public interface CustomXMLPart { }
+    public partial interface CustomXMLPart { }
 
     public enum MsoDocProperties { msoPropertyTypeNumber = 1, msoPropertyTypeBoolean, msoPropertyTypeDate, msoPropertyTypeString, msoPropertyTypeFloat }
 

@@ -60,6 +60,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         public Slides Slides { get; }
         public PageSetup PageSetup { get; } = new PageSetup();
         public DocumentWindow Window { get; }
+        public Microsoft.Office.Core.CustomXMLParts CustomXMLParts { get; } = new Microsoft.Office.Core.CustomXMLParts();
         internal int NextSlideId = 256;
         public void Close() => Application.Presentations.Remove(this);
     }

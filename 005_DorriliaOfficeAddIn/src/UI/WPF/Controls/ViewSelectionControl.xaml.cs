@@ -94,7 +94,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.Controls
             catch (Exception ex)
             {
                 // Exceptions are swallowed in the designer so the control can still render there.
-                if (!DesignerProperties.GetIsInDesignMode(this)) { ViewManager.HandleException(ex); }
+                if (!DesignerProperties.GetIsInDesignMode(this)) { ViewManager.HandleException(ex, null); }
             }
         }
 

@@ -18,16 +18,18 @@ using System.Windows;
 using System.Windows.Controls;
 using Dorrilia.Office.Api.Common;
 using Dorrilia.WPF.UI.Classes;
+using Dorrilia.WPF.UI.Commands;
 using Dorrilia.Plugins.Excel.GUI;
 using Dorrilia.WPF.UI;
 
 namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
 {
+    using DorriliaMessageBox = Dorrilia.Office.AddIn.Classes.DorriliaMessageBox;
     /// <summary>
     /// Backs the connection manager dialog. It keeps the document cache's connection collection and
     /// the visible ConnectionsList in step on every add, edit and delete.
     /// </summary>
-    public class ConnectionListViewModel : BasicConnectionListViewModel, INotifyPropertyChanged
+    public partial class ConnectionListViewModel : BasicConnectionListViewModel, INotifyPropertyChanged
     {
         public ConnectionListViewModel(IDorriliaDataSource datasource, DocumentCache documentCache, IService serviceDecorator, ICollection<DorriliaObject> dorriliaObjects) : base(documentCache)
         {

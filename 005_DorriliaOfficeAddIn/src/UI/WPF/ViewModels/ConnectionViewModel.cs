@@ -47,6 +47,9 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
         public string ModuleId => DocumentConnection.ModuleId;
         public string ViewId => DocumentConnection.ViewId;
         public string ApiUrl => DocumentConnection.ApiUrl;
+        public List<string> PageAxisSpecifications => DocumentConnection.PageAxisSpecifications;
+        public string ColumnAxisSpecification => DocumentConnection.ColumnAxisSpecification;
+        public string RowAxisSpecification => DocumentConnection.RowAxisSpecification;
         public bool IsAccessible => DocumentConnection.IsAccessible;
 
         /// <summary>

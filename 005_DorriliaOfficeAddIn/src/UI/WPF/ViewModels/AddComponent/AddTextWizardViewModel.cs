@@ -21,7 +21,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
     /// Wizard for adding or editing a slide text component. It adds a text-template step after the
     /// base steps and keeps the data preview grid in step with that template.
     /// </summary>
-    public class AddTextWizardViewModel : AddComponentWizardViewModel
+    public partial class AddTextWizardViewModel : AddComponentWizardViewModel
     {
         public AddTextWizardViewModel(object slide,
             DocumentCache documentCache,

@@ -487,7 +487,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
                     _log.Error(
                         $"The data preview background worker encountered an error: {e.Error.Message}. Consequently, the process failed to get the data preview.",
                         e.Error.InnerException);
-                    DorriliaMessageBox.Show(null, "Data Preview",
+                    Classes.DorriliaMessageBox.Show(null, "Data Preview",
                         $"Failed to generate data preview. {e.Error.Message}");
                     return;
                 }
