@@ -88,5 +88,44 @@ namespace Dorrilia.Plugins.Business
         CellLimitExceeded,
 
         #endregion
+
+        #region Names the GUI (028) uses
+
+        // New states, implicitly 65 upward. Aliases follow them so the implicit numbering is not disturbed.
+        Attemping,
+        AttemptingSuccessful,
+        OpenAppComplete,
+        RefreshComplete,
+        RefreshSuccessful,
+        RefreshError,
+        PageLoaded,
+        SourceUDFNotSupported,
+        ListsProcessed,
+        ValidatingConnection,
+        GeneratingReport,
+        RequestingDorriliaSelectedPageMembers,
+        Unknown,
+        DataIsNotWritable,
+        WriteError,
+
+        Complete = CompletedSuccessfully,
+        Completed = CompletedSuccessfully,
+        CompleteWithWarnings = CompletedWithMessages,
+        Disconnecting = DisconnectingSheet,
+        RepositionSheets = RepositioningSheets,
+        SyncingDorriliaDataWithQUATAVIO = SynchingWithQUATAVIO,
+        CreatingNewSheetsAndWritingData = AddingNewSheets,
+        NamedRangeMissing = NamedRangeError,
+        WorkSheetLocked = WorksheetLockedError,
+        DuplicateMemberID = DuplicateMemberIdError,
+        ViewDuplicateAxisDimensions = DuplicateAxisError,
+        UserDoesNotHaveAccess = PermissionError,
+        FailedToRetrieveDimensionMemberCount = DimensionCountError,
+        ActivePageItemMemberNotFound = ActivePageMemberAccessError,
+        DimensionMembersLimitExceeded = DimensionItemCountError,
+        ExceptionErrorRefreshing = UnexpectedError,
+        GeneralError = UnexpectedError,
+
+        #endregion
     }
 }

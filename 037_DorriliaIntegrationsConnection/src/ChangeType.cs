@@ -76,5 +76,23 @@ namespace Dorrilia.Integrations.Connection
         ColumnMemberAdded = Column | Member | IsAdded,
         ColumnMemberRemoved = Column | Member | IsRemoved,
         ColumnMemberListChanged = Column | Member | IsChanged,
+        // Names the GUI (028) compares ConnectionChange.Change with: the same changes under its names,
+        // then the user's sheet edits that make the data not writable (own bits).
+        UserAppliedRowInsert = RowInserted,
+        UserAppliedColumnInsert = ColumnInserted,
+        UserAppliedRowDelete = RowDeleted,
+        UserAppliedColumnDelete = ColumnDeleted,
+        DimensionMemberAdded = MemberIsNewAndSelected,
+        DimensionMemberNotFound = MemberRemoved,
+        PageDimensionNotFound = PageDimensionRemoved,
+        SelectedPageMemberRemovedFromSystem = SelectedPageMemberUnavailable,
+        SheetRenamedByUser = 0x00008000,
+        GridMemberListAppliedByUser = 0x00010000,
+        UserAppliedMultipleRowDimensionsInView = 0x00020000,
+        UserAppliedMultipleColumnDimensionsInView = 0x00040000,
+        UserAppliedCriteriaGreaterThan1ToDimensionInView = 0x00080000,
+        UserAppliedNonListItemToColumn = 0x00100000,
+        UserAppliedNonListItemToRow = 0x00200000,
+        UserAppliedNonListItemToPage = 0x00400000,
     }
 }

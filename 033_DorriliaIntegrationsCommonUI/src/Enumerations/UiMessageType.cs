@@ -47,6 +47,18 @@ namespace Dorrilia.Integrations.Common.UI.Enumerations
     /// </summary>
     Success,
 
-    NonBlockingError
+    NonBlockingError,
+
+    /// <summary>
+    ///   A prompt whose text carries a hyperlink (the add-in deprecation prompt).
+    /// </summary>
+    Hyperlinked,
+
+    /// <summary>
+    ///   A prompt with plain supporting text and no hyperlink (the update prompts).
+    /// </summary>
+    Supporting,
+
+    GeneralNotification = Information
   }
 }

@@ -9,6 +9,12 @@ namespace Dorrilia.Integrations.Common.UI.Enumerations
 
     Available,
 
-    Deprecated
+    Deprecated,
+
+    // Names the update prompt (028) uses.
+    NoUpdate = None,
+    Normal = Available,
+    UpdateAvailable = Available,
+    UpdateIsDeprecated = Deprecated
   }
 }

@@ -14,6 +14,11 @@ namespace Dorrilia.Integrations.Common.Settings.Interfaces
         IApplicationSettings LoadSettings();
 
         /// <summary>
+        /// Loads the developer options (none are stored, so they are the defaults).
+        /// </summary>
+        IDeveloperSettings LoadDeveloperSettings();
+
+        /// <summary>
         /// Stores all available data sources and selected data source.
         /// </summary>
         void SaveDataSourceSettings(IDataSourceSettings selectedDataSource, IEnumerable<IDataSourceSettings> dataSources, bool useUniversalLogin, IEnvironmentSettings selectedUniversalLoginEnvironment);

@@ -137,6 +137,8 @@ namespace Dorrilia.Integrations.Common.Settings.Repositories
         /// A null dataSources keeps the stored list. A missing selected source is only logged and
         /// still saved as selected; a null selectedDataSource throws.
         /// </summary>
+        public IDeveloperSettings LoadDeveloperSettings() => new DeveloperSettings();
+
         public void SaveDataSourceSettings(
             IDataSourceSettings selectedDataSource,
             IEnumerable<IDataSourceSettings> dataSources,

@@ -15,6 +15,10 @@ namespace Dorrilia.Integrations.Connection.Enumerations
         Dorrilia30 = Legacy30Connection,
         Dorrilia31 = Supported,
         Error,
-        SheetNotSupported = Error
+        SheetNotSupported = Error,
+        // Names the workbook upgrade (028) uses: a 2.6 sheet cannot be upgraded (Warning), a 3.0 sheet
+        // needs the conversion (Unsupported).
+        Warning = Legacy26Connection,
+        Unsupported = Legacy30Connection
     }
 }
