@@ -916,6 +916,13 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
             return true;
         }
 
+        // The property names 037's ConnectedWorksheetSerializer_V1_0 stores a sheet's connections and last values under.
+        public virtual void RemoveConnectionFromWorkBook(string sheetName)
+        {
+            TryDeleteSheetProperty(sheetName, "Dorrilia");
+            TryDeleteSheetProperty(sheetName, "LastRetrievedData");
+        }
+
         public virtual bool TryGetWorkbookProperty(string workbookName, string propertyName, out object propertyValue)
         {
             if (workbookName == null) { throw new ArgumentNullException(nameof(workbookName)); }

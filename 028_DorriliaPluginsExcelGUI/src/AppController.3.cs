@@ -1,4 +1,5 @@
 using BasicAuthViewModel = Dorrilia.Authentication.ViewModels.BasicAuthViewModel;
+using IUserLoginViewModel = Dorrilia.Authentication.Interfaces.IUserLoginViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

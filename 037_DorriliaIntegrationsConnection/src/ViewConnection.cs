@@ -96,6 +96,28 @@ namespace Dorrilia.Integrations.Connection
             return string.Compare(viewName, "default") == 0 ? DefaultViewName : viewName;
         }
 
+        /// <summary>
+        /// Gives the view definition the named axis ("Rows", "Columns" or "Pages") when it has none: an empty axis with the
+        /// connection's version of that axis, so the pivot dialog can read all three. Other names change nothing.
+        /// </summary>
+        public void AppendViewAxis(string axisName)
+        {
+            ViewDefinition ??= new ViewDefinition { ID = ViewID, Name = ViewName, Version = ViewVersion };
+            var definition = ViewDefinition.Definition ??= new ViewDefinition.AxesDefinition();
+            switch (axisName)
+            {
+                case "Rows":
+                    definition.RowAxis ??= new ViewDefinition.Axis { DimensionIDs = new long[0], DimensionMembersIDs = new long[0][], Version = RowVersion };
+                    break;
+                case "Columns":
+                    definition.ColumnAxis ??= new ViewDefinition.Axis { DimensionIDs = new long[0], DimensionMembersIDs = new long[0][], Version = ColumnVersion };
+                    break;
+                case "Pages":
+                    definition.PageAxis ??= new ViewDefinition.PageAxis { Pages = new ViewDefinition.Page[0], Version = PageVersion };
+                    break;
+            }
+        }
+
         public ViewRequest ToViewRequest()
         {
             (IEnumerable<Persistence.PageConnectionGroup> enumerableOfPageSelectedMemberIds, _, _) = GetPageRowColumnDataLists();

@@ -1,4 +1,5 @@
 using Dorrilia.Office.Resources;
+using Dorrilia.Plugins.Excel.GUI.Models;
 using Installer.Helpers;
 using Xunit;
 
@@ -16,6 +17,8 @@ namespace Dorrilia.Resources.Tests
             Assert.Equal("Select All", LocalisedResource.SelectAll);
             Assert.Equal("Refreshing component Chart 1...", string.Format(LocalisedResource.ProgressRefreshingSingleComponent, "Chart 1", 2, 3, 4));
             Assert.Equal("Install Now", InstallerUIStrings.Installer_InstallNow);
+            Assert.Equal("Sign In", new RibbonStringProvider().Ribbon_LoginBtn);
+            Assert.Equal(32, new RibbonIconProvider().Login_32.Width);
         }
     }
 }

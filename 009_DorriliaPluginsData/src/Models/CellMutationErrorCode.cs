@@ -53,5 +53,9 @@ namespace Dorrilia.Plugins.Data.Models
         /// Unknown.
         /// </summary>
         UnknownErrorType = 999,
+        /// <summary>
+        /// Cell value not changed (reported as a warning)
+        /// </summary>
+        CellValueNotChanged = 610,
     }
 }

@@ -617,6 +617,9 @@ namespace Dorrilia.Spreadsheet.Excel.Connection
         bool SetSheetProperty(string sheetName, string propertyName, object propertyValue);
 
         bool TryDeleteSheetProperty(string sheetName, string propertyName);
+
+        /// <summary>Removes the connection stored on the named sheet (its connection list and last retrieved values).</summary>
+        void RemoveConnectionFromWorkBook(string sheetName);
     }
 
     /// <summary>

@@ -30,5 +30,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Interfaces
         /// Skips groups that have no connections left.
         /// </summary>
         IEnumerable<IMultiSheetGrouping> GetNonEmptyGroups();
+        /// <summary>Records the active sheet; false when the tracker knows no such sheet (neither connected nor available).</summary>
+        bool TrySetActiveSheet(long sheetId);
     }
 }

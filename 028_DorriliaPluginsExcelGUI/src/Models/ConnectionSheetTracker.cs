@@ -373,6 +373,13 @@ public class ConnectionSheetTracker : IConnectionGroupTracker, IConnectionMetada
     /// <summary>
     /// Returns the live set, so callers' changes affect the tracker directly.
     /// </summary>
+    public bool TrySetActiveSheet(long sheetId)
+    {
+        if (!_connections.ContainsKey(sheetId) && !_availableSheets.Contains(sheetId)) return false;
+        ConnectionSheetTrackerViewModel.ActiveSheetId = sheetId;
+        return true;
+    }
+
     public HashSet<long> GetAvailableSheets()
     {
         return _availableSheets;

@@ -39,6 +39,7 @@ using Dorrilia.Core.WPF.UI.Commands;
 using Dorrilia.Core.WPF.UI.ViewModels;
 using ExcelDna.Integration;
 using System.Net;
+using ConnectionChangeType = Dorrilia.Integrations.Connection.ChangeType;
 
 namespace Dorrilia.Plugins.Excel.GUI.ViewModels
 {

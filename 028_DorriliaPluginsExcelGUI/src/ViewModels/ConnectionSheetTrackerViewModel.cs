@@ -12,10 +12,13 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         private DorriliaConnection _activeConnection;
         private Guid? _activeConnectionId;
         private int _connectionCount;
+        private long? _activeSheetId;
 
         public DorriliaConnection ActiveConnection { get => _activeConnection; set => this.RaiseAndSetIfChanged(ref _activeConnection, value); }
 
         public Guid? ActiveConnectionId { get => _activeConnectionId; set => this.RaiseAndSetIfChanged(ref _activeConnectionId, value); }
+
+        public long? ActiveSheetId { get => _activeSheetId; set => this.RaiseAndSetIfChanged(ref _activeSheetId, value); }
 
         public int ConnectionCount { get => _connectionCount; set => this.RaiseAndSetIfChanged(ref _connectionCount, value); }
     }

@@ -1,4 +1,5 @@
 using Dorrilia.Authentication.Classes;
+using Dorrilia.Authentication.Interfaces;
 using System;
 using System.Linq;
 using System.Reactive.Linq;
@@ -14,6 +15,7 @@ using Dorrilia.Plugins.Business.Interfaces;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Data.Repositories;
 using Dorrilia.Plugins.Excel.GUI.Classes.Settings;
+using Dorrilia.Plugins.Excel.GUI.Enumerations;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
 using Dorrilia.Plugins.Logging.LoggingProxy.Interfaces;
 using ReactiveUI;
@@ -47,6 +49,10 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels {
             get => _user;
             set => this.RaiseAndSetIfChanged(ref _user, value);
         }
+
+        // The browser control of the login page (as 002's twin): Internet Explorer below Windows 10, else Chromium.
+        public EmbeddedWebBrowser EmbeddedWebBrowser { get; } =
+            System.Environment.OSVersion.Version.Major < 10 ? EmbeddedWebBrowser.InternetExplorer : EmbeddedWebBrowser.EdgeChromium;
 
         public bool HasBeenCancelled
         {

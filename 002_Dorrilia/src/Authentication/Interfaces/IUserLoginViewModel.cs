@@ -3,9 +3,9 @@ using Dorrilia.Plugins.Data.Models;
 namespace Dorrilia.Authentication.Interfaces
 {
     /// <summary>
-    /// Internal to this assembly; it exposes only the user, read-only.
+    /// Exposes only the user, read-only (public: 028's login view models implement it too).
     /// </summary>
-    interface IUserLoginViewModel
+    public interface IUserLoginViewModel
     {
         User User { get; }
     }

@@ -7,6 +7,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Dorrilia.Authentication.Basic;
+using Dorrilia.Authentication.Interfaces;
+using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.CoreLib;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Data.Repositories;
@@ -20,7 +22,7 @@ namespace Dorrilia.Authentication.ViewModels {
 	/// <summary>
 	/// ViewModel to support user basic authentication
 	/// </summary>
-	public class BasicAuthViewModel : BaseViewModel {
+	public class BasicAuthViewModel : BaseViewModel, IUserLoginViewModel {
 		private CancellationTokenSource _ct;
 		private IUserRepository _userRepo;
 		private IWorkspaceRepository _workspaceRepo;
@@ -160,6 +162,21 @@ namespace Dorrilia.Authentication.ViewModels {
 			Username = credential?.UserName;
 		}
 		
+		/// <summary>
+		/// Constructor from a data source (the Excel add-in's login): reset URL and server from its settings, as BasicAuthentication does.
+		/// The other arguments are not needed by basic login.
+		/// </summary>
+		public BasicAuthViewModel(IAuthenticationBasicRepository authRepository, IUserRepository userRepo, IWorkspaceRepository workspaceRepo,
+			IDataSourceSettings dataSource, object limitsValueProvider, IApplicationSettingsRepository applicationSettingsRepository,
+			IDataSourceHelper dataSourceHelper, Dorrilia.Plugins.Business.Interfaces.IWorkspaceAccessProvider workspaceAccessProvider)
+			: this(authRepository, userRepo, workspaceRepo, dataSource.PasswordResetUrl, dataSource.AuthServer, dataSource.AuthServer) {
+		}
+
+		/// <summary>
+		/// Set when the user chose single sign-on instead; the caller then retries the login with SSO.
+		/// </summary>
+		public bool LogInViaSSO { get; set; }
+
 		#region Private Methods
 
 		/// <summary>
