@@ -21,6 +21,16 @@ namespace Dorrilia.Integrations.Common.Settings
 {
     public class SettingsModule : NinjectModule
     {
+        private readonly string applicationName;
+
+        /// <summary>
+        /// The application name picks the settings folder (the PowerPoint add-in passes its own).
+        /// </summary>
+        public SettingsModule(string applicationName = @"ExcelAddIn")
+        {
+            this.applicationName = applicationName;
+        }
+
         public override void Load()
         {
             // Every binding here is transient unless marked InSingletonScope, so each resolve
@@ -44,7 +54,7 @@ namespace Dorrilia.Integrations.Common.Settings
             // constructor arguments, which fixes the folder and file name that settings are read
             // from and written to.
             Bind<IApplicationSettingsVersionDetector>().To<ApplicationSettingsVersionDetector>()
-                .WithConstructorArgument(@"applicationName", @"ExcelAddIn")
+                .WithConstructorArgument(@"applicationName", applicationName)
                 .WithConstructorArgument(@"currentVersion", Assembly.GetExecutingAssembly().GetName().Version);
             // Singleton so every consumer shares one repository; the assembly version passed here
             // picks which settings file is current.

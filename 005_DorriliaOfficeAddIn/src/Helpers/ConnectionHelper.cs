@@ -295,7 +295,7 @@ namespace Dorrilia.Office.AddIn.Helpers
                             formatString = formatString == "General" ? string.Empty : formatString;
                             vdt.ViewFormatStrings[rowNumber, offset + j] = formatString;
 
-                            if (number == 0 && lineItem.Format.ZeroDisplay == ZeroDisplay.SuppressZero)
+                            if (number == 0 && lineItem.Format.ZeroDisplay == ZeroDisplay.Blank)
                             {
                                 row[offset + j] = string.Empty;
                                 continue;
@@ -331,7 +331,7 @@ namespace Dorrilia.Office.AddIn.Helpers
 
                             row[offset + j] = formatted;
                         }
-                        else if (lineItem.Format.DataType == DataType.Text && lineItem.Format.TextType == TextType.WebLink)
+                        else if (lineItem.Format.DataType == DataType.Text && lineItem.Format.TextType == TextType.Link)
                         {
                             if (!value.GetType().FullName.Equals("System.String"))
                             {

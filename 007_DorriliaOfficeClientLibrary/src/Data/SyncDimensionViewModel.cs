@@ -30,6 +30,8 @@ namespace Dorrilia.Office.ClientLibrary.Data
         public event PropertyChangedEventHandler PropertyChanged;
 
         public ModelDimension ModelDimension { get; }
+        /// <summary>The connection whose view the dimension was read from.</summary>
+        public int ConnectionId { get; set; }
         public long Id => ModelDimension.Id;
         public string Name => ModelDimension.Name;
         public ICollection<ModelDimensionListItem> ListItems => ModelDimension.ListItems;

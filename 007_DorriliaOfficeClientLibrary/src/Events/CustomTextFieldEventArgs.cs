@@ -24,5 +24,8 @@ namespace Dorrilia.Office.ClientLibrary.Events
         /// </summary>
         /// <value>The field.</value>
         public ICustomTextField Field { get; private set; }
+
+        /// <summary>The field, under the name handlers read it by.</summary>
+        public ICustomTextField Entity => Field;
     }
 }

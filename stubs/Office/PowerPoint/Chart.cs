@@ -13,7 +13,7 @@ namespace Microsoft.Office.Core
     public enum XlChartType
     {
         xlColumnClustered = 51, xlBarClustered = 57, xlLine = 4, xlLineMarkers = 65, xlPie = -4102, xlArea = 1, xlAreaStacked = 76,
-        xlXYScatter = -4169, xlStockHLC = 88, xlSurface = 83, xlDoughnut = -4120, xlBubble = 15, xlRadar = -4151, xlRadarMarkers = 81, xlRadarFilled = 82
+        xlXYScatter = -4169, xlStockHLC = 88, xlSurface = 83, xlDoughnut = -4120, xlBubble = 15, xlRadar = -4151, xlRadarMarkers = 81, xlRadarFilled = 82, xlTreemap = 117
     }
 
     public class ColorFormat { public int RGB { get; set; } }

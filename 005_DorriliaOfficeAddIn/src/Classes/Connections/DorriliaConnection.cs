@@ -7,6 +7,7 @@ using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Logging.LoggingProxy;
 using Dorrilia.Plugins.PPTX.Modules;
 using Newtonsoft.Json;
+using Page = Dorrilia.Plugins.Data.Models.ViewDefinition.Page;
 
 namespace Dorrilia.Office.AddIn.Classes.Connections
 {

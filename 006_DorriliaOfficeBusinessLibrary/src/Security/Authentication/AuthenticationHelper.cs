@@ -52,6 +52,20 @@ namespace Dorrilia.Office.BusinessLibrary.Security.Authentication
         /// </summary>
         private static ILoggingProxy _log = new LoggingFactory<Dorrilia.Plugins.Logging.LoggingProxy.LoggingProxy>().Create();
 
+        /// <summary>Rebuilds a persisted view's customer/workspace/model/module chain over the logged-in user's service.</summary>
+        public static void SetViewToUseLoggedInUser(ref View view)
+        {
+            var service = LoginState.Service;
+            var workspace = view?.Model?.Workspace;
+            if (service == null || workspace == null || view.Module == null)
+            {
+                return;
+            }
+            var customer = workspace.Customer == null ? null : new Customer(service, workspace.Customer.Id, workspace.Customer.Name);
+            var model = new Model(new Workspace(service, workspace.Id, workspace.Name) { Customer = customer }, view.Model.Id, view.Model.Name);
+            view = new View(model, new Module(model, view.Module.Id, view.Module.Name), view.Id, view.Name);
+        }
+
         /// <summary>
         /// Processes the failed login response.
         /// </summary>

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reactive.Subjects;
+using System.Threading;
+using Dorrilia.Office.AddIn.Views;
+using Dorrilia.Office.Resources;
 using System.Windows;
 using Dorrilia.Authentication;
 using Dorrilia.Authentication.Interfaces;
@@ -157,10 +160,29 @@ namespace Dorrilia.PowerPointAddIn
             RaiseStateChanged();
         }
 
+        /// <summary>
+        /// Lists the presentation's linked shapes by model; on Refresh reads each connection's dimensions once and
+        /// rebuilds the components (ViewModelCommandHelper commits the document on success).
+        /// </summary>
         public void Refresh()
         {
-            new RefreshDataView(_kernel.Get<RefreshDataViewModel>()).ShowDialog();
-            PowerPointAddin.DocumentModel.CommitChanges();
+            var viewModel = new RefreshDataViewModel(PowerPointAddin.DocumentModel.DataModel, PresentationHelper.GetAllDorriliaObjects());
+            if (new RefreshDataView(viewModel).ShowDialog() == true)
+            {
+                var quatavio = new QUATAVIOService(_kernel.Get<IDorriliaDataSource>());
+                var viewData = new Dictionary<int, ExecutedDorriliaConnection>();
+                foreach (var connection in viewModel.Models.SelectMany(m => m.Components).Select(c => c.ConnectionsDetails))
+                {
+                    if (viewData.ContainsKey(connection.Id)) continue;
+                    var dorriliaConnection = connection.ToDorriliaConnection();
+                    viewData[connection.Id] = new ExecutedDorriliaConnection(dorriliaConnection,
+                        quatavio.GetDimensionsAndMembers(dorriliaConnection.WorkspaceId, dorriliaConnection.ModelId, dorriliaConnection.ModuleId, CancellationToken.None), null);
+                }
+                var progressDialog = new ProgressDialog(LocalisedResource.ProgressRefreshData, LocalisedResource.ProgressRefreshingPresentationData);
+                progressDialog.Show();
+                ViewModelCommandHelper.QUATAVIO_RefreshDataOperation(quatavio, viewModel.Models, progressDialog, viewData, quatavio, CancellationToken.None);
+                progressDialog.Close();
+            }
             RaiseStateChanged();
         }
 

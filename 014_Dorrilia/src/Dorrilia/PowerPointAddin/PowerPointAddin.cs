@@ -46,6 +46,7 @@ namespace Dorrilia.PowerPointAddIn
         {
             DocumentModel = new DataModelDecorator(CustomPartsController.RetrieveCustomXMLPart(presentation));
             DocumentModel.OnDataModelChanged += xml => CustomPartsController.AddCustomXmlPartToPresentation(presentation, xml);
+            Office.BusinessLibrary.Helpers.PowerPointConnectionHelper.Instance.DocumentCache = DocumentModel.DataModel;
         }
 
         public void WindowSelectionChanged()

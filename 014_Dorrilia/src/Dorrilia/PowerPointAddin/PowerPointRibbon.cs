@@ -336,7 +336,7 @@ namespace Dorrilia.PowerPointAddIn
                 // it require an editable selection.
                 if ((o.EnabledStates & EnabledFlags.HasActiveComponent) == EnabledFlags.HasActiveComponent)
                 {
-                    enabled = enabled && this._ribbonHelper.IsEditableTypeSelected();
+                    enabled = enabled && RibbonHelper.IsEditableTypeSelected();
                 }
             }
 

@@ -894,7 +894,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
                 return;
             }
 
-            if (!listToAddTo.Any(item => item.ThisObject.Id == itemToAdd.Id))
+            if (!listToAddTo.Any(item => ((dynamic)item.ThisObject).Id == itemToAdd.Id))
             {
                 listToAddTo.Add(editableItem);
             }

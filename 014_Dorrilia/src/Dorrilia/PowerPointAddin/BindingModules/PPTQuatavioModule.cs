@@ -32,6 +32,8 @@ using System.Reactive.Subjects;
 using System.Reactive.Linq;
 using Dorrilia.Plugins.Excel.GUI.Messages;
 using Dorrilia.Plugins.Data.Quatavio.RestClients;
+using AuthenticationRefresher = Dorrilia.Plugins.Business.AuthenticationRefresher;
+using SessionIdRefresher = Dorrilia.Plugins.Business.SessionIdRefresher;
 
 namespace Dorrilia.PowerPointAddIn.BindingModules
 {
@@ -75,6 +77,8 @@ namespace Dorrilia.PowerPointAddIn.BindingModules
                 }
                 return new BasicAuthView();
             });
+            // The add-in's data source reads through whichever repositories the selected data source has bound.
+            Bind<Dorrilia.Office.AddIn.Interfaces.IDorriliaDataSource>().To<Dorrilia.PowerPointAddIn.Data.QuatavioDataSource>();
             
             var settingsRepository = Kernel.Get<IApplicationSettingsRepository>();
             FileInfo fileInfo;
@@ -165,8 +169,9 @@ namespace Dorrilia.PowerPointAddIn.BindingModules
                 var quatavioUri = new Uri(new Uri(dataSourceSettings.QuatavioServer), dataSourceSettings.Endpoint);
                 var endpoint = quatavioUri.AbsoluteUri;
 
+                var timeouts = Kernel.Get<IAuthenticationTimeoutValueProvider>();
                 var refresher = new AuthenticationRefresher(authenticationRepository, allRequestsSubject,
-                    Kernel.Get<IAuthenticationTimeoutValueProvider>(), Kernel.Get<IReactiveMessageQueue>());
+                    Kernel.Get<IReactiveMessageQueue>(), timeouts.GetQuatavioTimeout, timeouts.GetRefreshWindow);
                 Kernel.Rebind<AuthenticationRefresher>().ToConstant(refresher).InSingletonScope();
 
                 // On expiry the clients stop feeding the refresher and a logout is requested

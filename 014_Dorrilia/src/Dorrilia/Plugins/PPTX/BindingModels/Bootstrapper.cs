@@ -14,6 +14,7 @@ using Dorrilia.Plugins.PPTX.BindingModels.Interfaces;
 using Dorrilia.PowerPointAddIn;
 using Dorrilia.PowerPointAddIn.BindingModules;
 using Dorrilia.WPF.UI.Classes;
+using DorriliaMessageBox = Dorrilia.Office.AddIn.Classes.DorriliaMessageBox;
 using log4net;
 using log4net.Config;
 using Ninject;
