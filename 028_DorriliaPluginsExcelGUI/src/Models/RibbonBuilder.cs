@@ -66,6 +66,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Models
             RefreshWorkbookButtonViewModelFactory refreshWorkbookButtonViewModelFactory,
             HelpCommandViewModelFactory helpCommandViewModelFactory,
             CheckForUpdateButtonViewModelFactory checkForUpdateButtonViewModelFactory,
+            EmailSupportButtonViewModelFactory emailSupportButtonViewModelFactory,
             LoginSplitButtonsViewModelFactory loginSplitButtonViewModelFactory,
             LoginButtonsViewModelFactory loginButtonsViewModelFactory,
             LogoutButtonViewModelFactory logoutButtonViewModelFactory,
@@ -104,6 +105,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Models
             _refreshWorkbookButtonViewModelFactory = refreshWorkbookButtonViewModelFactory;
             _helpCommandViewModelFactory = helpCommandViewModelFactory;
             _checkForUpdateButtonViewModelFactory = checkForUpdateButtonViewModelFactory;
+            _emailSupportButtonViewModelFactory = emailSupportButtonViewModelFactory;
             _loginSplitButtonViewModelFactory = loginSplitButtonViewModelFactory;
             _loginButtonsViewModelFactory = loginButtonsViewModelFactory;
             _logoutButtonViewModelFactory = logoutButtonViewModelFactory;
