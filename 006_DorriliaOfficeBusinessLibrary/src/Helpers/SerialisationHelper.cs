@@ -23,6 +23,7 @@ namespace Dorrilia.Office.BusinessLibrary.Helpers
 
         public static T DeserialiseFromString<T>(string xml)
         {
+            if (string.IsNullOrEmpty(xml)) return default(T); // no custom part yet (DataModelDecorator starts an empty cache)
             using (var reader = XmlReader.Create(new StringReader(xml)))
             {
                 return (T)new XmlSerializer(typeof(T)).Deserialize(reader);

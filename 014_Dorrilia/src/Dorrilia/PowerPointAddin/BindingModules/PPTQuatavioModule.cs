@@ -55,6 +55,7 @@ namespace Dorrilia.PowerPointAddIn.BindingModules
 
             // Settings are loaded once here; later changes arrive only through the data source
             // subject.
+            Bind(typeof(ILoggingFactory<>)).To(typeof(LoggingFactory<>));
             var initialSettings = Kernel.Get<IApplicationSettingsRepository>().LoadSettings();
             Kernel.Bind<IApplicationSettings>().ToConstant(initialSettings);
 
@@ -191,6 +192,8 @@ namespace Dorrilia.PowerPointAddIn.BindingModules
                     var restClient = new ObservableRestClient(CreateRestClient(url, s => Kernel.Get<IProxyResolver>().ResolveProxy(s)));
                     var subscription = restClient.RequestSteam.SubscribeSafe(allRequestsSubject);
                     requestSubscriptions.Add(subscription);
+                    // Each client follows the signed-in token (as the Excel add-in's clients do).
+                    requestSubscriptions.Add(authenticationRepository.TokenStream.Subscribe(t => { if (t != null) restClient.Authenticate(t); else restClient.UnAuthenticate(); }));
                     var sessionRefresher = new SessionIdRefresher(restClient);
                     sessionRefresher.SessionIDObserved += (s => { Kernel.Get<ISessionManager>().AddSessionId(s); });
                     return restClient;

@@ -107,6 +107,7 @@ namespace Dorrilia.Plugins.PPTX.BindingModels
         {
             _kernel = new StandardKernel(
                 new CoreLibModule(),
+                new Dorrilia.Plugins.Logging.LoggingProxy.Ninject.LoggingProxyModule(),
                 new SettingsModule("PowerPointAddin"),
                 new IntegrationsCommonModule(),
                 new ProxyResolverModule(),

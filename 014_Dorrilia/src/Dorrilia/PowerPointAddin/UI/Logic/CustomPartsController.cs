@@ -63,12 +63,15 @@ namespace Dorrilia.PowerPointAddIn.UI.Logic
             catch (Exception ex)
             {
                 _log.Error(ex.Message, ex);
-                new OLDMessageDialog(Office.ClientLibrary.Enums.NotificationTypes.Error).Show(ex.ToString());
+                ShowError(ex);
                 return "";
             }
 
             return null;
         }
+
+        // Own method, so a runtime without WPF (Mono) can still compile RetrieveCustomXMLPart.
+        private static void ShowError(Exception ex) => new OLDMessageDialog(Office.ClientLibrary.Enums.NotificationTypes.Error).Show(ex.ToString());
 
 
     }

@@ -1,0 +1,84 @@
+using System;
+using System.Linq;
+using System.Reactive.Subjects;
+using Dorrilia.Office.AddIn.Classes;
+using Dorrilia.Office.AddIn.Classes.Connections;
+using Dorrilia.Office.AddIn.Helpers;
+using Dorrilia.Office.BusinessLibrary.Data.Models;
+using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders;
+using Dorrilia.Office.ClientLibrary.Data;
+using Dorrilia.PowerPointAddIn;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.PowerPoint;
+using Dorrilia.Integrations.Common.Settings.Interfaces;
+using Dorrilia.Plugins.Data.Quatavio;
+using Dorrilia.Plugins.Data.Repositories;
+using Ninject;
+using Xunit;
+
+namespace Dorrilia.Office.Tests
+{
+    /// <summary>The PowerPoint add-in's kernel (modules as 014's Bootstrapper joins them) against the stand-in server.</summary>
+    public class PowerPointJobTests : IDisposable
+    {
+        private class DataSource : IDataSourceSettings
+        {
+            public string Name => "Local"; public bool IsSso { get; set; } public string QuatavioServer { get; set; } public string AuthServer => QuatavioServer;
+            public string AuthSsoServer { get; set; } public string PasswordResetUrl => ""; public string Endpoint => "/extensions/0/3/"; public string FeaturesUrl => "";
+            public string LaunchDarklyMobileKey { get; set; } public string LaunchDarklyRelayProxyUrl { get; set; } public bool IsReadOnly { get; set; }
+        }
+
+        private readonly QuatavioServer.Server server = new QuatavioServer.Server();
+
+        public void Dispose() => server.Stop();
+
+        private StandardKernel Kernel()
+        {
+            var url = server.Start(0).AbsoluteUri.TrimEnd('/');
+            var kernel = new StandardKernel(new Dorrilia.CoreLib.CoreLibModule(), new Dorrilia.Plugins.Logging.LoggingProxy.Ninject.LoggingProxyModule(),
+                new Dorrilia.Integrations.Common.Settings.SettingsModule("PowerPointAddinTests"), new Dorrilia.Integrations.Common.Ninject.IntegrationsCommonModule(),
+                new Dorrilia.Extensions.ProxyResolver.ProxyResolverModule(), new Dorrilia.PowerPointAddIn.BindingModules.PPTQuatavioModule());
+            kernel.Get<ISubject<IDataSourceSettings>>().OnNext(new DataSource { QuatavioServer = url });
+            return kernel;
+        }
+
+        [Fact]
+        public void Basic_sign_in_lets_the_data_clients_read_and_sign_out_stops_them()
+        {
+            var kernel = Kernel();
+
+            Assert.False(kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "wrong").Result);
+            Assert.True(kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1").Result);
+            Assert.Equal("Ada", kernel.Get<IUserRepository>().Read(default).Result.Forename);
+            // Sign out: the module's TryLogoutMessage handler strips the token, so the next read is refused.
+            kernel.Get<Dorrilia.CoreLib.Interfaces.IReactiveMessageQueue>().Publish(default(Dorrilia.Plugins.Excel.GUI.Messages.TryLogoutMessage));
+            Assert.IsType<UnauthorizedAccessException>(Assert.Throws<AggregateException>(() => kernel.Get<IUserRepository>().Read(default).Result).InnerException);
+        }
+
+        [Fact]
+        public void Table_built_from_a_served_view_shows_the_new_value_after_refresh()
+        {
+            var kernel = Kernel();
+            Assert.True(kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1").Result);
+            var quatavio = new QUATAVIOService(kernel.Get<Dorrilia.Office.AddIn.Interfaces.IDorriliaDataSource>());
+            var connection = new DorriliaConnection { Id = 1, WorkspaceId = Guid.Parse("a1b2c3d4e5f60718293a4b5c6d7e8f90"), ModelId = Guid.Parse("C0FFEE00112233445566778899AABBCC"), ModuleId = 102000000001, ViewId = 104000000001 };
+            Func<ViewDataTable> read = () =>
+            {
+                var view = quatavio.GetViewDefinitionAndResult(connection.WorkspaceId, connection.ModelId, connection.ModuleId, connection.ViewId,
+                    v => v.Definition.PageAxis.Pages.Select(p => p.SelectedDimensionMemberID).ToArray(), default);
+                return ConnectionHelper.BuildViewDataTable(view.Item2, quatavio.GetDimensionsAndMembers(connection.WorkspaceId, connection.ModelId, connection.ModuleId, default),
+                    view.Item1, quatavio, default, connection.ToDocConnection());
+            };
+            var slide = new Application().Presentations.Add().Slides.Add(1, PpSlideLayout.ppLayoutBlank);
+            new ComponentTableBuilder(slide).Construct(new BuilderConstructRequest(read(), new SyncDimensionViewModel[0], false, false), null, null);
+            var table = slide.Shapes[1].Table;
+            Func<int, int, string> cell = (r, c) => table.Cell(r, c).Shape.TextFrame.TextRange.Text;
+            Assert.Equal(new[] { "Units", "405", "120" }, new[] { cell(2, 1), cell(2, 2), cell(2, 3) });
+
+            // Refresh as ViewModelCommandHelper.QUATAVIO_UpdateShapeData does it per shape (the path above it takes a WPF ProgressDialog).
+            server.Data.Workspaces[0].Models[0].Modules[0].Cells["Units|North|Jan 24"] = 200;
+            ComponentBuilderFactory.GetBuilder(MsoShapeType.msoTable, slide.Shapes[1], new DocumentCache()).Refresh(new BuilderConstructRequest(read(), new SyncDimensionViewModel[0], false, false));
+            Assert.Equal(new[] { "485", "200", "EUR 1,900.00" }, new[] { cell(2, 2), cell(2, 3), cell(4, 3) });
+        }
+    }
+}
