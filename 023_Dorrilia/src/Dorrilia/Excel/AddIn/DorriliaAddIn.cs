@@ -19,6 +19,7 @@ using System.Reactive.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Interop;
 using System.Windows.Threading;
+using IRibbonControl = ExcelDna.Integration.CustomUI.IRibbonControl;
 
 namespace Dorrilia.Excel.AddIn
 {
