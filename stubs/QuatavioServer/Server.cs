@@ -138,7 +138,11 @@ namespace QuatavioServer
             if (s[0] == "log" && s.Length == 2) {
                 if (method == "GET") return (200, Paged(LogEvents, query));
                 var events = body is JArray array ? array.OfType<JObject>().ToList() : new List<JObject> { (JObject)body };
-                foreach (var e in events) { LogEvents.Add(e); Log?.WriteLine($"log event [{((int?)e["level"] is int l && l >= 0 && l < 5 ? new[] { "ERROR", "WARN", "DEBUG", "INFO", "TRACE" }[l] : (string)e["level"])}] {e["message"]}"); }
+                foreach (var e in events) {
+                    LogEvents.Add(e);
+                    var level = e.GetValue("level", StringComparison.OrdinalIgnoreCase);
+                    Log?.WriteLine($"log event [{((int?)level is int l && l >= 0 && l < 5 ? new[] { "ERROR", "WARN", "DEBUG", "INFO", "TRACE" }[l] : (string)level)}] {e.GetValue("message", StringComparison.OrdinalIgnoreCase)}");
+                }
                 return (200, new { received = events.Count });
             }
             if (s[0] == "a" && s.Length >= 4 && s[1] == "feature-access-control-service" && s[3] == "features") {
