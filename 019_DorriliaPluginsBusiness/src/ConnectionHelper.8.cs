@@ -61,6 +61,7 @@ namespace Dorrilia.Plugins.Business
             using (cellFactory.RegisterParser<Cell.DorriliaReferenceCell>((ISheet s, object v, string _, bool? __,
                 out Cell.DorriliaReferenceCell cell) =>
             {
+                if (!(v is IDimensionMetaData)) return Cell.DorriliaReferenceCell.TryParse(s, v, _, validDimensionIDs, out cell);
                 var d = (IDimensionMetaData) v;
                 // A cell whose dimension ID is not in validDimensionIDs yields false and no
                 // reference cell.

@@ -170,8 +170,8 @@ namespace Dorrilia.Plugins.Business
                 // and 0 when all have a selection.
                 gridShape = new HashedGridShape<IDimensionMetaData>(rows, columns,
                     connection.ActivePageMemberByDimID?.Values,
-                    connection.ColumnDimensions.Any(c => !c.Value.Any(d => d.IsSelected)) ? default(int?) : 0,
-                    connection.RowDimensions.Any(r => !r.Value.Any(d => d.IsSelected)) ? default(int?) : 0
+                    connection.ColumnDimensions.Any(c => !c.Value.Any(d => d.IsSelected)) ? 0 : default(int?),
+                    connection.RowDimensions.Any(r => !r.Value.Any(d => d.IsSelected)) ? 0 : default(int?)
                 );
             }
             else
@@ -184,8 +184,8 @@ namespace Dorrilia.Plugins.Business
                 // null-conditional.
                 gridShape = new PureMathsGridShape<IDimensionMetaData>(rows, columns,
                     connection.ActivePageMemberByDimID.Values,
-                    connection.ColumnDimensions.Any(c => !c.Value.Any(d => d.IsSelected)) ? default(int?) : 0,
-                    connection.RowDimensions.Any(r => !r.Value.Any(d => d.IsSelected)) ? default(int?) : 0
+                    connection.ColumnDimensions.Any(c => !c.Value.Any(d => d.IsSelected)) ? 0 : default(int?),
+                    connection.RowDimensions.Any(r => !r.Value.Any(d => d.IsSelected)) ? 0 : default(int?)
                 );
             }
 

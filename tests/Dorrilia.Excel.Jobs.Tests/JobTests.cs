@@ -30,6 +30,7 @@ using Xunit;
 namespace Dorrilia.Excel.Jobs.Tests
 {
     /// <summary>One test per add-in job whose logic runs below a window, through the kernel 028's Bootstrapper builds.</summary>
+    [Collection("excel")]
     public class JobTests : IClassFixture<KernelFixture>
     {
         private readonly KernelFixture _fixture;

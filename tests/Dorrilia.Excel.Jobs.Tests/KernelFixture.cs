@@ -69,6 +69,7 @@ namespace Dorrilia.Excel.Jobs.Tests
                 Kernel.Rebind<IProxyResolverSettings>().ToConstant(settings.ProxySettings);
                 Kernel.Rebind<IProxyResolver>().To<WebProxyResolver>().InSingletonScope();
             }
+            Dorrilia.Plugins.Business.Models.MessageQueueSingleton.Queue = Kernel.Get<IReactiveMessageQueue>(); // as SingletonsProvider does
             Kernel.Get<ISubject<IDataSourceSettings>>().OnNext(settings.DataSources.FirstOrDefault(d => d.Name == settings.SelectedDataSourceName));
         }
 

@@ -363,7 +363,7 @@ namespace Dorrilia.Spreadsheet.Range
                 // to (1,2)+(5,3) = (6,5).
                 foreach (var node in Line.Select((cell, index) => new{Cell = cell, Index = index}))
                     yield return new PositionedCell(node.Cell.Value,
-                        (Orientation == IteratorOrientation.Vertical ?
+                        (Orientation == IteratorOrientation.Horizontal ?
                             new ImmutableVector(node.Index, Index) :
                             new ImmutableVector(Index, node.Index)) + Range.Offset);
             }

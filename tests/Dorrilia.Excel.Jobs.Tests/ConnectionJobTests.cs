@@ -1,0 +1,127 @@
+using System;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
+using System.Threading;
+using System.Threading.Tasks;
+using Dorrilia.CoreLib.Interfaces;
+using Dorrilia.CoreLib.Maths2d;
+using Dorrilia.Integrations.Common.Interfaces;
+using Dorrilia.Integrations.Connection;
+using Dorrilia.Integrations.Connection.Models;
+using Dorrilia.Plugins.Business;
+using Dorrilia.Plugins.Business.Interfaces;
+using Dorrilia.Spreadsheet.Interfaces;
+using Dorrilia.Spreadsheet.Sheet;
+using Dorrilia.Integrations.Common.Settings.Interfaces;
+using Dorrilia.Plugins.Data.Repositories;
+using Dorrilia.Plugins.Excel.GUI;
+using Dorrilia.Plugins.Excel.GUI.Classes.Settings.Features;
+using Module = QuatavioServer.Module;
+using Dorrilia.Plugins.Excel.GUI.Interfaces;
+using Dorrilia.Plugins.Excel.GUI.Messages;
+using Dorrilia.Plugins.Excel.GUI.Repositories;
+using Dorrilia.Plugins.Excel.GUI.ViewModels;
+using Dorrilia.Spreadsheet.Excel.Connection;
+using Dorrilia.Spreadsheet.Models;
+using ExcelDna.Integration;
+using Microsoft.Office.Interop.Excel;
+using Ninject;
+using Xunit;
+
+namespace Dorrilia.Excel.Jobs.Tests
+{
+    /// <summary>Sign in/out and the connection jobs, below their windows (AppController can't be built under Mono).</summary>
+    [Collection("excel")]
+    public class ConnectionJobTests : IClassFixture<KernelFixture>
+    {
+        private readonly KernelFixture _fixture;
+        private IKernel Kernel => _fixture.Kernel;
+        private IKernelFacade Facade => Kernel.Get<IKernelFacade>();
+
+        public ConnectionJobTests(KernelFixture fixture) => _fixture = fixture;
+
+        private static async Task Until(Func<bool> done)
+        {
+            for (var i = 0; i < 200 && !done(); i++) await Task.Delay(100);
+            Assert.True(done());
+        }
+
+        private static object Cell(int row, int column) => ((Worksheet)((Application)ExcelDnaUtil.Application).ActiveSheet).Cells[row, column].Value2;
+
+        [Fact]
+        public async Task SignInRefusesAWrongPasswordAndSignOutClearsTheClients()
+        {
+            var auth = Kernel.Get<IAuthenticationBasicRepository>();
+            Assert.False(await auth.TryAuthenticate("ada@example.test", "wrong"));
+            Assert.True(await auth.TryAuthenticate("ada@example.test", "ada-pass-1"));
+            Assert.Equal("Ada", (await Kernel.Get<IUserRepository>().Read()).Forename);
+
+            // Workspace clients are rebuilt from the token stream; the shared client (user reads) is unauthenticated.
+            Kernel.Get<IReactiveMessageQueue>().Publish(new TryLogoutMessage());
+            await Assert.ThrowsAnyAsync<Exception>(() => Kernel.Get<IUserRepository>().Read());
+        }
+
+        /// <summary>What AppController.CreateConnectionAsync runs once the CreateConnectionView closes: the wizard's selection,
+        /// CreateProgressViewModel (PerformWrite) into the active sheet, then AddConnectionToSheet.</summary>
+        private async Task<(ISheet Sheet, DorriliaConnection Connection, RefreshProgressState State)> CreateConnection(bool writable)
+        {
+            Assert.True(await Kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1"));
+            // What the login view models do after signing in.
+            Kernel.Get<IWorkspaceAccessProvider>().SetWorkspaces((await Facade.FetchWorkspaceRepository().Read().ToList()).ToArray());
+            ((Application)ExcelDnaUtil.Application).Workbooks.Add();
+            var sheet = await Facade.SheetRepository.GetActiveSheet();
+            var settings = Kernel.Get<IApplicationSettings>().WorkbookSettings;
+            var queue = Kernel.Get<IReactiveMessageQueue>();
+            var vm = new CreateConnectionViewModel(Facade, Facade.QuatavioServer, ImmutableVector.Zero, settings, Kernel.Get<IExcelLimitsProvider>(),
+                Kernel.Get<IHelpUriProvider>(), Kernel.Get<IApplicationHostInformationProvider>(), Kernel.Get<IExcelStringProvider>(), queue,
+                Kernel.Get<IWorkbookTracker>(), sheet.ID) { IsWritable = writable };
+            await Until(() => vm.Workspaces.Count > 0);
+            vm.SelectedWorkspace = vm.Workspaces[0];
+            await Until(() => vm.Models.Count > 0);
+            vm.SelectedModel = vm.Models[0];
+            await Until(() => vm.Modules.Count > 0);
+            vm.SelectedConnectionObject = vm.Modules.First(m => m.Module.Name == "Revenue");
+            await Until(() => vm.Connection != null);
+            // The user ticks every row and column member in the pivot and filter step.
+            foreach (var member in vm.Connection.RowDimensions.Concat(vm.Connection.ColumnDimensions).SelectMany(d => d.Value)) member.IsSelected = true;
+            var time = vm.Connection.PageDimensions.Single();
+            var january = time.Value.First(m => m.Name == "Jan 24");
+            january.IsSelected = true;
+            vm.Connection.ActivePageMemberByDimID[time.Key.ID] = january;
+            Assert.True(vm.PivotAndFilterVM.ValidateConnection(), vm.PivotAndFilterVM.ValidationMessage); // the wizard's OK
+            var create = new CreateProgressViewModel(sheet, vm.Connection, ImmutableVector.Zero, ProgressType.Create, settings, (d, r, c) => Task.FromResult(true),
+                1000, Facade, Kernel.Get<IExcelConnection>(), queue, Kernel.Get<IConnectedWorkbooksRepository>(), Kernel.Get<IConnectedWorksheetRepository>());
+            await create.PerformWrite(create.ConnectionData, ImmutableVector.Zero, default); // Start() can't run under Mono (see notes)
+            if (create.ConnectionData.State == RefreshProgressState.Complete)
+                Facade.ConnectionGroupTracker.TryAdd(new SheetMetadata(sheet.ID, "Revenue", System.Drawing.Color.Green, sheet.Name), vm.Connection);
+            return (sheet, vm.Connection, create.ConnectionData.State);
+        }
+
+        private Module Revenue => _fixture.Server.Data.Workspaces[0].Models[0].Modules[0];
+
+        [Fact]
+        public async Task NewReadOnlyConnectionWritesTheModuleIntoTheSheet()
+        {
+            var (_, connection, state) = await CreateConnection(false);
+            Assert.Equal(RefreshProgressState.Completed, state);
+            Assert.False(connection.IsWritable);
+            Assert.Equal(120.0, Cell(3, 2)); // Units, North, Jan 24
+            Assert.Equal(1140.0, Cell(3, 4)); // Revenue = Units * Price
+        }
+
+        [Fact]
+        public async Task RefreshWorksheetShowsAValueChangedOnTheServer()
+        {
+            var (sheet, connection, _) = await CreateConnection(false);
+            Revenue.Cells["Units|South|Jan 24"] = 90;
+            var refresh = new RefreshProgressViewModel(sheet, connection, ProgressType.Refresh, Kernel.Get<IApplicationSettings>().WorkbookSettings, Facade,
+                Kernel.Get<IExcelConnection>(), Kernel.Get<IReactiveMessageQueue>(), (d, r, c) => Task.FromResult(true), 1000, Kernel.Get<IConnectedWorkbooksRepository>(),
+                Kernel.Get<IConnectedWorksheetRepository>(), Kernel.Get<IWorkspaceAccessProvider>(), null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>());
+            Assert.True(await refresh.PerformRefresh(refresh.ConnectionData, Facade.NamedRangeRepository, Facade.CellRepository, Facade.SheetRepository,
+                Facade.CellFactory, Kernel.Get<IConnectedWorksheetRepository>(), default, new CancellationTokenSource(), Kernel.Get<IWorkspaceAccessProvider>(),
+                null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>()), refresh.ConnectionData.State.ToString());
+            Assert.Equal(90.0, Cell(4, 2));
+        }
+    }
+}
