@@ -94,7 +94,7 @@ namespace Dorrilia.Office.Tests
             return kernel.Get<IDorriliaDataSource>();
         }
 
-        [Fact(Skip = "Passes alone; after the table test in the same run the first workspace read of a new kernel comes back empty (a bug to find: a second read returns the workspace)")]
+        [Fact]
         public void Created_connection_picks_a_served_view_and_is_stored_in_the_presentation()
         {
             var vm = new CreateConnectionViewModel(SignedIn(Kernel()), new ApplicationSettings()) { ConnectionName = "Sales" };
@@ -114,7 +114,7 @@ namespace Dorrilia.Office.Tests
                 new[] { stored.Connection, stored.Workspace, stored.Model, stored.Module, stored.ViewId, stored.View });
         }
 
-        [Fact(Skip = "Passes alone; after the table test in the same run the first workspace read of a new kernel comes back empty (a bug to find: a second read returns the workspace)")]
+        [Fact]
         public void Edited_connection_starts_on_its_stored_view_and_keeps_its_id_with_the_new_view()
         {
             var stored = new DocumentConnection { Id = 3, Connection = "Sales", CustomerId = "6b1f3c2a-9d4e-4f0a-8b7c-5d6e7f809a1b",

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Threading.Tasks;
@@ -78,12 +79,9 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
             // Marks the listing as started so GetWorkspaceClient only triggers it once.
             hasRead = true;
 
-            var retVal = base.Read(skip, take, cancellationToken);
-
-            // A second subscription registers each workspace's data center as it arrives; errors
-            // are ignored here and surface to the caller's own subscription. The observable may
-            // run the request again for each subscriber.
-            retVal.Subscribe(RegisterServer, error => { });
+            // Each workspace's data center is registered as it reaches the caller's subscription; a second
+            // subscription of its own could complete the shared request before the caller subscribed, leaving the caller no items.
+            var retVal = base.Read(skip, take, cancellationToken).Do(RegisterServer);
 
             return retVal;
         }
