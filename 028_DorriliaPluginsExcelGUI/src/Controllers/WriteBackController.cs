@@ -38,8 +38,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             foreach (var connectionId in connectionIds ?? Enumerable.Empty<Guid>())
             {
                 var connection = _kernelFacade.ConnectionGroupTracker.GetConnection(connectionId);
-                var dimensions = connection.PageDimensions.Concat(connection.RowDimensions).Concat(connection.ColumnDimensions)
-                    .Where(d => d.Key?.ID == connection.ModuleID).SelectMany(d => d.Value).Select(d => d.ID).ToList();
+                var all = connection.PageDimensions.Concat(connection.RowDimensions).Concat(connection.ColumnDimensions).ToList();
+                var dimensions = changeList.FirstOrDefault()?.DimensionMembersIds.Set.Select(m => all.First(d => d.Value.Any(v => v.ID == m)).Key.ID).ToList() ?? new List<long>();
                 var repository = new BoundPagedWritebackRepository(_writebackRepository, connection.WorkspaceID, connection.ModelID, connection.ModuleID, dimensions, changeList);
                 var ok = true;
                 try
