@@ -140,7 +140,7 @@ namespace Dorrilia.Excel.Jobs.Tests
             var change = changes.GetSourceCache(connection.Guid).cellValueChange.Items.Single().Change;
             Assert.Equal(9.25, change.NewValue);
             var sent = queue.MessageStream<SendAndRefreshCompleteMessage>().FirstAsync().Timeout(TimeSpan.FromSeconds(15)).ToTask();
-            queue.Publish(new SendAndRefreshMessage(new[] { connection.Guid }, new[] { change }));
+            queue.Publish(new SendAndRefreshMessage(new[] { connection.ID }, new[] { change }));
             Assert.True((await sent).Success);
             Assert.Equal(9.25, Convert.ToDouble(Revenue.Cells["Price|South|Jan 24"]));
         }

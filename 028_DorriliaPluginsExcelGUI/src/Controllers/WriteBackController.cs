@@ -37,7 +37,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             var changeList = changes?.ToList() ?? new List<CellValueChange>();
             foreach (var connectionId in connectionIds ?? Enumerable.Empty<Guid>())
             {
-                var connection = _kernelFacade.ConnectionGroupTracker.GetConnection(connectionId);
+                // The changes panel names its connection by ID (as it matches the Complete/Error messages).
+                var connection = _kernelFacade.ConnectionGroupTracker.Connections.OfType<Dorrilia.Integrations.Connection.DorriliaConnection>().First(c => c.ID == connectionId);
                 var all = connection.PageDimensions.Concat(connection.RowDimensions).Concat(connection.ColumnDimensions).ToList();
                 var dimensions = changeList.FirstOrDefault()?.DimensionMembersIds.Set.Select(m => all.First(d => d.Value.Any(v => v.ID == m)).Key.ID).ToList() ?? new List<long>();
                 var repository = new BoundPagedWritebackRepository(_writebackRepository, connection.WorkspaceID, connection.ModelID, connection.ModuleID, dimensions, changeList);
