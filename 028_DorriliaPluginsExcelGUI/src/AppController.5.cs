@@ -203,9 +203,10 @@ namespace Dorrilia.Plugins.Excel.GUI
             _log.LogAction(UserActions.DuplicateConnection, () =>
             {
                 // The sheet's link is removed and its metadata reset to just the sheet id before
-                // the data source dialog opens, so the sheet starts a new connection.
-                _excelConnection.RemoveConnectionFromWorkBook(sheet.Name);
+                // the data source dialog opens, so the sheet starts a new connection. The metadata
+                // goes first: saving it writes the sheet's cached connection back too.
                 PersistSheetMetaData(sheet, new SheetMetadata(sheet.ID, null, default, null));
+                _excelConnection.RemoveConnectionFromWorkBook(sheet.Name);
                 // A grouped connection is also taken out of its group, and the remaining groups
                 // are saved back to the workbook.
                 if (ActiveConnection.IsMultiSheet)

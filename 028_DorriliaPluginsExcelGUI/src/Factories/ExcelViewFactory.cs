@@ -64,7 +64,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Factories
                     ShowDialog(upgrade, () => new DialogView { DataContext = upgrade });
                     break;
                 case ShowWorkbookBackupMessage m:
-                    var backup = _excelFacade.WorkbookBackupDialogViewModelFactory.Create();
+                    var backup = _excelFacade.WorkbookBackupDialogViewModelFactory.Create(vm => vm.SetGuid(m.Id));
                     _ = _excelFacade.WorkbookBackupDialogViewModelFactory.PopulateDataAsync(backup, m.WorkbookProxy, m.DialogMessage, m.ContinueMessage, m.BackupFailedMessage);
                     ShowDialog(backup, () => new DialogView { DataContext = backup });
                     break;

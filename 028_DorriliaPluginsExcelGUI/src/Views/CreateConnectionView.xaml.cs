@@ -40,7 +40,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Views
                 throw new System.NullReferenceException("ViewModel is null");
             }
 
-            if ( _vm.PivotAndFilterVM.ValidateConnection() )
+            if ( !_vm.PivotAndFilterVM.ValidateConnection() )
             {
                 return;
             }

@@ -10,6 +10,9 @@ using System.Windows;
 using Dorrilia.Authentication;
 using Dorrilia.Authentication.Interfaces;
 using Dorrilia.Authentication.Views;
+using Dorrilia.CoreLib.Interfaces;
+using Dorrilia.Extensions.ProxyResolver.Interfaces;
+using Dorrilia.Integrations.Common.Settings.Extensions;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Office.AddIn.Classes;
 using Dorrilia.Office.AddIn.UI.WPF.Dialogs;
@@ -21,7 +24,10 @@ using Dorrilia.Office.BusinessLibrary.Product;
 using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders;
 using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Data;
 using Dorrilia.Plugins.Data.Models;
+using Dorrilia.Plugins.Excel.GUI.Classes.Settings;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
+using Dorrilia.Plugins.Excel.GUI.ViewModels;
+using DataSourcesView = Dorrilia.Plugins.Excel.GUI.Views.DataSourcesView;
 using Dorrilia.PowerPointAddIn.BL.Helpers;
 using Dorrilia.WPF.UI.Views;
 using Microsoft.Office.Core;
@@ -104,15 +110,42 @@ namespace Dorrilia.PowerPointAddIn
             RaiseStateChanged();
         }
 
+        /// <summary>
+        /// The data sources dialog (as the Excel add-in's ShowDataSources): on OK the chosen data source is published,
+        /// which rebinds the clients to its server, and saved in the add-in's settings.
+        /// </summary>
         public void ShowDataSources()
         {
-            new ConnectionManagerDialog().ShowDialog();
+            var repository = _kernel.Get<IApplicationSettingsRepository>();
+            var settings = repository.LoadSettings();
+            var environment = settings.Environments.FirstOrDefault(e => e.Name == settings.SelectedUniversalLoginEnvironment) ?? settings.Environments.FirstOrDefault();
+            var viewModel = new DataSourcesViewModel(_kernel.Get<IReactiveMessageQueue>(), DataSourceViewModelFactory.Create(settings.GetSelectedDataSourceSettings()),
+                settings.DataSources.Select(DataSourceViewModelFactory.Create), settings.UseUniversalLogin, environment, settings.Environments,
+                _kernel.Get<IProxyResolver>(), _kernel.Get<IDataSourceHelper>(), false);
+
+            if (new DataSourcesView { DataContext = viewModel }.ShowDialog() == true)
+            {
+                if (viewModel.SelectedDataSource != null && !viewModel.UseUniversalLogin)
+                {
+                    _kernel.Get<ISubject<IDataSourceSettings>>().OnNext(viewModel.SelectedDataSource);
+                }
+
+                repository.SaveDataSourceSettings(viewModel.SelectedDataSource, viewModel.DataSources, viewModel.UseUniversalLogin, viewModel.SelectedUniversalLoginEnvironment);
+                // ProcessLogin reads the selected data source from the bound settings.
+                _kernel.Rebind<IApplicationSettings>().ToConstant(repository.LoadSettings());
+            }
+
             RaiseStateChanged();
         }
 
+        /// <summary>The connection manager edits the presentation's connections in its data model, which is then written to the custom XML part.</summary>
         public void ManageConnections()
         {
-            new ConnectionManagerDialog().ShowDialog();
+            var dataSource = _kernel.Get<IDorriliaDataSource>();
+            var viewModel = new ConnectionListViewModel(dataSource, PowerPointAddin.DocumentModel.DataModel, new QUATAVIOService(dataSource), PresentationHelper.GetAllDorriliaObjects());
+            var dialog = new ConnectionManagerDialog(viewModel);
+            viewModel.Parent = dialog;
+            dialog.ShowDialog();
             PowerPointAddin.DocumentModel.CommitChanges();
             RaiseStateChanged();
         }

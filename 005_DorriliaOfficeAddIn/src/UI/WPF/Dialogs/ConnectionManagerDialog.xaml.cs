@@ -72,5 +72,11 @@ namespace Dorrilia.Office.AddIn.UI.WPF.Dialogs
             // DragMove throws unless the left button is down.
             if (e.ButtonState == MouseButtonState.Pressed) DragMove();
         }
+
+        /// <summary>The view model's commands act on the grid's selected rows.</summary>
+        private void ConnectionsGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ConnectionManagerViewModel?.SelectedItemsCommand.Execute(ConnectionsGrid);
+        }
     }
 }

@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Dorrilia.CoreLib.Interfaces;
+using Dorrilia.Integrations.Common.Interfaces;
+using Dorrilia.Integrations.Common.Messages;
+using Dorrilia.Integrations.Connection.Interfaces;
+using Dorrilia.Integrations.Common.Settings.Features;
+using Dorrilia.Integrations.Common.Settings.Interfaces;
+using Dorrilia.Integrations.Common.UI.Enumerations;
+using Dorrilia.Plugins.Data.Repositories;
+using Dorrilia.Plugins.Excel.GUI;
+using Dorrilia.Plugins.Excel.GUI.Factories.Ribbon.Buttons;
+using Dorrilia.Plugins.Excel.GUI.Interfaces;
+using Dorrilia.Plugins.Excel.GUI.Interfaces.Controllers;
+using Dorrilia.Plugins.Excel.GUI.Interfaces.Factories;
+using Dorrilia.Plugins.Excel.GUI.Interfaces.Ribbon;
+using Dorrilia.Plugins.Excel.GUI.Messages;
+using Dorrilia.Plugins.Excel.GUI.Models;
+using Dorrilia.Spreadsheet.Interfaces;
+using Dorrilia.Spreadsheet.Repository;
+using ExcelDna.Integration;
+using Microsoft.Office.Interop.Excel;
+using Newtonsoft.Json.Linq;
+using Ninject;
+using Xunit;
+
+namespace Dorrilia.Excel.Jobs.Tests
+{
+    /// <summary>About, email support, what's new, workbook upgrade/backup, update on close and the help links, below their windows.</summary>
+    [Collection("excel")]
+    public class InfoUpdateJobTests : IClassFixture<KernelFixture>
+    {
+        /// <summary>The session ids AppController (the kernel's ISessionManager, which can't be built under Mono) keeps.</summary>
+        private class SessionIds : List<string>, ISessionManager
+        {
+            public IEnumerable<string> GetSessionIds() => this;
+            public void AddSessionId(string sessionId) => Add(sessionId);
+        }
+
+        private readonly KernelFixture _fixture;
+        private IKernel Kernel => _fixture.Kernel;
+        private IReactiveMessageQueue Queue => Kernel.Get<IReactiveMessageQueue>();
+
+        public InfoUpdateJobTests(KernelFixture fixture)
+        {
+            _fixture = fixture;
+            Kernel.Rebind<ISessionManager>().ToConstant(new SessionIds());
+        }
+
+        private static async Task<T> Within<T>(Task<T> task)
+        {
+            Assert.Same(task, await Task.WhenAny(task, Task.Delay(20000)));
+            return await task;
+        }
+
+        private static async Task Until(Func<bool> done)
+        {
+            for (var i = 0; i < 200 && !done(); i++) await Task.Delay(100);
+            Assert.True(done());
+        }
+
+        private Task<T> Next<T>() => Queue.MessageStream<T>().FirstAsync().ToTask();
+
+        [Fact]
+        public async Task AboutDialogShowsTheAddInAndExcelVersions()
+        {
+            var shown = Next<ShowAboutDialogMessage>();
+            ((ICommand)Kernel.Get<AboutButtonViewModelFactory>().Create().Command).Execute(null);
+            await Within(shown);
+
+            var about = Kernel.Get<IAboutDialogViewModelFactory>().Create();
+
+            var versions = Kernel.Get<IApplicationVersionController>();
+            await Until(() => about.Components[0].IsSupported != null);
+            Assert.Equal(versions.CurrentApplicationVersion().ToString(), about.Components[0].Value);
+            Assert.Contains(about.Components, c => c.Value == "16.0");
+        }
+
+        [Fact]
+        public async Task EmailSupportAddressesSupportWithTheAddInVersionAndFallsBackToMailto()
+        {
+            var requested = Next<EmailSupportMessage>();
+            ((ICommand)Kernel.Get<EmailSupportButtonViewModelFactory>().Create().Command).Execute(null);
+            var m = await Within(requested);
+
+            Assert.Equal("support@vendor.example", m.EmailAddress);
+            Assert.StartsWith($"Excel Add-in {AppController.Version.Major}.{AppController.Version.Minor} (", m.Subject);
+            Assert.Contains("- Add In Version:  " + AppController.VersionString, m.Body);
+            // As AppController.EmailSupport: no MAPI mail client here, so the mail opens as a mailto link.
+            Assert.False(Kernel.Get<IDorriliaEmailSender>().TrySendMail(m.EmailAddress, m.Subject, m.Body, m.AttachmentFileNames));
+            var mailto = new Uri(string.Format(m.MailToAddress, m.Subject, m.Body));
+            Assert.Equal("mailto", mailto.Scheme);
+            Assert.Contains("subject=Excel%20Add-in", mailto.AbsoluteUri);
+        }
+
+        [Fact]
+        public async Task WhatsNewOpensTheNewsAndClearsTheNotificationBadges()
+        {
+            var menu = (Dorrilia.Plugins.Excel.GUI.ViewModels.RibbonMenuViewModel)Kernel.Get<WhatsNewMenuViewModelFactory>().Create();
+            var button = Kernel.Get<WhatsNewButtonViewModelFactory>().Create();
+            Assert.True(menu.HasNotification && menu.HasSubMenuItemNotification2);
+
+            var opened = Next<WhatsNewMessage>();
+            ((ICommand)button.Command).Execute(null);
+            await Within(opened);
+            // As AppController.WhatsNew (after opening LimitsValueProvider.WhatsNewUri).
+            Kernel.Get<IApplicationSettingsRepository>().SaveHasWhatsNewNotificationSettings(false);
+
+            Assert.False(button.HasNotification || menu.HasNotification);
+            Assert.False(Kernel.Get<IApplicationSettingsRepository>().LoadSettings().HasWhatsNewNotification);
+        }
+
+        [Fact]
+        public void EveryHelpAndFeedbackLinkOnTheRibbonOpensItsPage()
+        {
+            Kernel.Get<RibbonBuilder>().Build();
+            var uris = new List<string>();
+            using (Queue.MessageStream<OpenUriMessage>().Subscribe(m => uris.Add(m.Uri)))
+                foreach (var id in new[] { "obsazaBtn", "extensionsInfoBtn", "askTheCommunityBtn", "provideFeedbackBtn", "shareFeedbackBtn", "suggestIdeasBtn", "userResearchBtn" })
+                    Assert.True(Kernel.Get<IRibbonAdapter>().TryOnAction(id));
+
+            var links = new LimitsValueProvider();
+            Assert.Equal(new[] { links.OnlineHelpUri, links.ExtensionsInfoUri, links.AskTheCommunityUri, links.ShareFeedbackUri, links.ShareFeedbackUri, links.SuggestIdeasUri, links.UserResearchUri }, uris);
+        }
+
+        [Fact]
+        public async Task LegacyWorkbookIsBackedUpAndUpgradedByTheUpgradeDialog()
+        {
+            var path = Path.Combine(_fixture.Root, "Legacy.xlsx");
+            File.WriteAllText(path, "legacy workbook");
+            var book = ((Application)ExcelDnaUtil.Application).Workbooks.Open(path).Name;
+            var sheet = Kernel.Get<IWorkbookTracker>().GetCurrentWorkbookProxy().WorksheetProxies.First().Id;
+            var connection = Guid.NewGuid();
+            await Kernel.Get<IWorkbookPropertyRepository<object>>().CreateOrUpdatePropertyAsync(book, "DorriliaSettings", "{\"PreserveExcelFormatting\":true}");
+            await Kernel.Get<IWorksheetPropertyRepository<object>>().TryCreateOrUpdatePropertyAsync(sheet, "Dorrilia", "{\"ID\":\"" + connection + "\"}");
+            var button = Kernel.Get<WorkbookUpdateButtonViewModelFactory>().Create();
+            await Until(() => button.IsVisible);
+            var shown = Next<ShowWorkbookUpgradeMessage>();
+            ((ICommand)button.Command).Execute(null);
+            var m = await Within(shown);
+
+            // The dialog's view model (WorkbookBackupDialogViewModel) names System.Windows.Visibility, which Mono lacks;
+            // its OK action (backup ticked by default), as WorkbookUpgradeViewModelFactory.TryBackupAndUpgradeAsync runs it:
+            Assert.True((await Kernel.Get<IWorkbookVersionDetector>().TryGetVersionAsync(m.WorkbookProxy)).TryGetValue(out var version));
+            Assert.True(Kernel.Get<IBackupCreator>().TryCreateBackup(m.WorkbookProxy.FullFilePath, out var backup));
+            Assert.True((await Kernel.Get<IConnectedWorkbookUpgrader>().TryUpgradeAsync(m.WorkbookProxy, version)).TryGetValue(out var upgraded));
+
+            Assert.Equal(0, version.Major);
+            Assert.Equal("legacy workbook", File.ReadAllText(backup));
+            Assert.Equal(connection, ((Dorrilia.Integrations.Connection.DorriliaConnection)upgraded.ConnectedSheets.Single().Connections.Single()).ID);
+            Assert.True((await Kernel.Get<IWorkbookPropertyRepository<object>>().TryReadPropertyAsync(book, "WorkbookVersion")).Success);
+        }
+
+        [Fact]
+        public async Task EndOfLifeVersionPromptsAnUpdateThatTheUpdaterInstallsWhenExcelCloses()
+        {
+            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            var ini = Path.Combine(bin, "updater.ini");
+            File.WriteAllText(ini, $"[General]\nApplicationName=Dorrilia\nApplicationVersion=4.0.0\nDownloadsFolder={Path.Combine(_fixture.Root, "downloads")}\nURL=Dorrilia.4_1.GA.txt\n");
+            File.WriteAllText(Path.Combine(bin, "Dorrilia.4_1.GA.txt"), "[Update]\nName=Dorrilia\nVersion=4.1.0\nServerFileName=Dorrilia.GA.msi\n");
+            var version = typeof(Dorrilia.Integrations.Common.Ninject.IntegrationsCommonModule).Assembly.GetName().Version;
+            _fixture.Server.Data.Features["excelversionsupport.officeaddin.flag"].Value["eolVersions"] =
+                JArray.FromObject(new[] { new { version = version.ToString(), message = "No longer supported.", expires = "2026-11-30" } });
+            Kernel.Rebind<IFeatureServiceRepository>().To<FeatureServiceRepository>().InSingletonScope(); // the server's feature service (see JobTests)
+            var endOfLife = Next<ApplicationVersionEndOfLifeMessage>();
+            await Kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1");
+            Kernel.Get<IApplicationVersionController>().CheckApplicationVersion();
+            var m = await Within(endOfLife);
+
+            // As AppController.HandleEolMessage and ExcelViewFactory; the user picks "Upgrade" (install when Excel closes).
+            var prompt = Kernel.Get<IUpdateAvailablePromptViewModelFactory>().Create(vm =>
+            {
+                vm.PromptType = UpdatePromptType.Deprecated;
+                vm.DeprecationDate = m.DeprecationDate;
+                vm.CanPerformUpdates = m.CanPerformUpdates;
+            });
+            var onClose = Next<UpdateAddinAfterCloseMessage>();
+            prompt.Commands.Single(c => c.IsDefault).Command.Execute(null);
+            await Within(onClose);
+            var updates = Kernel.Get<IUpdatesController>();
+            updates.SetDownloadUpdatesFlag(); // AppController's handler
+            updates.HandleUpdates(); // Ribbon.OnBeginShutdown
+
+            Assert.Equal(new DateTime(2026, 11, 30), m.DeprecationDate);
+            await Until(() => File.ReadAllText(ini).Contains("ApplicationVersion=4.1.0"));
+            ((Application)ExcelDnaUtil.Application).Workbooks.Add(); // Excel was closed for the install
+        }
+    }
+}
