@@ -286,7 +286,7 @@ namespace Dorrilia.Office.AddIn.Helpers
                     {
                         if (lineItem.Format.DataType == DataType.Number)
                         {
-                            var number = (double)value;
+                            var number = Convert.ToDouble(value);
                             vdt.ViewDataValues[rowNumber, offset + j] = number;
                             // The format string is stored in ViewFormatStrings even when the
                             // display value is blanked below.

@@ -23,6 +23,7 @@ using Dorrilia.Office.AddIn.Views.Dialogs;
 using Dorrilia.Office.BusinessLibrary.Product;
 using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders;
 using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Data;
+using Dorrilia.Office.ClientLibrary.Helpers;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Excel.GUI.Classes.Settings;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
@@ -156,7 +157,7 @@ namespace Dorrilia.PowerPointAddIn
 
         public void AddText() => ShowComponentView(ComponentType.TextBox, null);
 
-        /// <summary>Reopens the wizard of the selected component's kind, in edit mode.</summary>
+        /// <summary>Reopens the wizard of the selected component's kind, in edit mode (a chart keeps its own type).</summary>
         public void EditComponent()
         {
             var shape = Globals.PowerPointAddin.Application.ActiveWindow.Selection.ShapeRange[1];
@@ -167,11 +168,17 @@ namespace Dorrilia.PowerPointAddIn
                 return;
             }
 
-            ShowComponentView(selected.ObjectType == MsoShapeType.msoTable ? ComponentType.Table
-                : selected.ObjectType == MsoShapeType.msoChart ? ComponentType.Bar : ComponentType.TextBox, selected);
+            if (selected.ObjectType == MsoShapeType.msoChart)
+            {
+                var chartType = shape.Chart.ChartType;
+                ShowComponentView(chartType.ToComponentType(), selected, chartType);
+                return;
+            }
+
+            ShowComponentView(selected.ObjectType == MsoShapeType.msoTable ? ComponentType.Table : ComponentType.TextBox, selected);
         }
 
-        private void ShowComponentView(ComponentType componentType, DorriliaObject selectedObject)
+        private void ShowComponentView(ComponentType componentType, DorriliaObject selectedObject, XlChartType chartType = XlChartType.xlColumnClustered)
         {
             var dataSource = _kernel.Get<IDorriliaDataSource>();
             var documentCache = PowerPointAddin.DocumentModel.DataModel;
@@ -185,7 +192,7 @@ namespace Dorrilia.PowerPointAddIn
                     new AddTextView(new AddTextWizardViewModel(ActiveSlide, documentCache, selectedObject, componentType, dataSource, Settings)).ShowDialog();
                     break;
                 default:
-                    new AddChartView(ActiveSlide, documentCache, componentType, selectedObject, XlChartType.xlColumnClustered, dataSource, Settings).ShowDialog();
+                    new AddChartView(ActiveSlide, documentCache, componentType, selectedObject, chartType, dataSource, Settings).ShowDialog();
                     break;
             }
 
@@ -194,23 +201,23 @@ namespace Dorrilia.PowerPointAddIn
         }
 
         /// <summary>
-        /// Lists the presentation's linked shapes by model; on Refresh reads each connection's dimensions once and
+        /// Reads each connection's dimensions once, lists the presentation's linked shapes by model with them; on Refresh
         /// rebuilds the components (ViewModelCommandHelper commits the document on success).
         /// </summary>
         public void Refresh()
         {
-            var viewModel = new RefreshDataViewModel(PowerPointAddin.DocumentModel.DataModel, PresentationHelper.GetAllDorriliaObjects());
+            var quatavio = new QUATAVIOService(_kernel.Get<IDorriliaDataSource>());
+            var viewData = new Dictionary<int, ExecutedDorriliaConnection>();
+            var dorriliaObjects = PresentationHelper.GetAllDorriliaObjects();
+            foreach (var connection in PowerPointAddin.DocumentModel.DataModel.Connections.Where(c => dorriliaObjects.Any(o => o.ConnectionId == c.Id)))
+            {
+                var dorriliaConnection = connection.ToDorriliaConnection();
+                viewData[connection.Id] = new ExecutedDorriliaConnection(dorriliaConnection,
+                    quatavio.GetDimensionsAndMembers(dorriliaConnection.WorkspaceId, dorriliaConnection.ModelId, dorriliaConnection.ModuleId, CancellationToken.None), null);
+            }
+            var viewModel = new RefreshDataViewModel(PowerPointAddin.DocumentModel.DataModel, dorriliaObjects, viewData);
             if (new RefreshDataView(viewModel).ShowDialog() == true)
             {
-                var quatavio = new QUATAVIOService(_kernel.Get<IDorriliaDataSource>());
-                var viewData = new Dictionary<int, ExecutedDorriliaConnection>();
-                foreach (var connection in viewModel.Models.SelectMany(m => m.Components).Select(c => c.ConnectionsDetails))
-                {
-                    if (viewData.ContainsKey(connection.Id)) continue;
-                    var dorriliaConnection = connection.ToDorriliaConnection();
-                    viewData[connection.Id] = new ExecutedDorriliaConnection(dorriliaConnection,
-                        quatavio.GetDimensionsAndMembers(dorriliaConnection.WorkspaceId, dorriliaConnection.ModelId, dorriliaConnection.ModuleId, CancellationToken.None), null);
-                }
                 var progressDialog = new ProgressDialog(LocalisedResource.ProgressRefreshData, LocalisedResource.ProgressRefreshingPresentationData);
                 progressDialog.Show();
                 ViewModelCommandHelper.QUATAVIO_RefreshDataOperation(quatavio, viewModel.Models, progressDialog, viewData, quatavio, CancellationToken.None);

@@ -48,6 +48,7 @@ namespace Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders
 			}
 			// The as cast gives null, not an exception, for a non-slide object.
 			CurrentSlide = slide as PowerPoint.Slide;
+			_chartType = chartType;
 		}
 
 		public ComponentChartBuilder(object shape)

@@ -12,7 +12,8 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
 {
     /// <summary>
     /// Wizard for adding or editing a slide chart. A new chart is drawn on the slide as the chosen chart
-    /// type; an edited one is rebuilt in its own shape, keeping its title settings.
+    /// type; an edited one is rebuilt in its own shape (the builder takes it from the selected object),
+    /// keeping its title settings, and an unsupported type keeps the original chart type.
     /// </summary>
     public class AddChartWizardViewModel : AddComponentWizardViewModel
     {
@@ -23,7 +24,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
             XlChartType originalChartType,
             IDorriliaDataSource dataSource,
             IApplicationSettings settings)
-            : base(selectedObject?.Shape != null ? new ComponentChartBuilder(selectedObject.Shape) : new ComponentChartBuilder(slide, componentType),
+            : base(new ComponentChartBuilder(slide, componentType) { OriginalChartType = originalChartType },
                 documentCache, selectedObject, componentType, dataSource, settings)
         {
             _editMode = selectedObject != null;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Dorrilia.Office.BusinessLibrary.Data.Models;
+using Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent;
 using Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Data;
 using Dorrilia.WPF.UI.Commands;
 
@@ -11,11 +12,11 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.Refresh
 {
     /// <summary>
     /// The refresh dialog: the document's linked shapes grouped by model, each with the pages stored in its
-    /// tag. Refresh closes the dialog with true; the caller then refreshes Models.
+    /// tag, named and listed from the connections' dimensions read beforehand. Refresh closes the dialog with true; the caller then refreshes Models.
     /// </summary>
     public class RefreshDataViewModel : ViewModelBase
     {
-        public RefreshDataViewModel(DocumentCache documentCache, ICollection<DorriliaObject> dorriliaObjects)
+        public RefreshDataViewModel(DocumentCache documentCache, ICollection<DorriliaObject> dorriliaObjects, IDictionary<int, ExecutedDorriliaConnection> viewData)
         {
             var connections = documentCache?.Connections?.ToDictionary(c => c.Id) ?? new Dictionary<int, DocumentConnection>();
 
@@ -35,11 +36,14 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.Refresh
                     var dimension = model.Dimensions.FirstOrDefault(d => d.ListId == page.ListID);
                     if (dimension == null)
                     {
+                        var members = viewData[connection.Id].AllDimensions.TryGetValue(page.ListID, out var listed) ? listed : default;
                         dimension = new DimensionViewModel(new ModelDimension
                         {
                             Id = page.ListID,
+                            Name = members.Item1?.Name,
                             DefaultItemId = page.CurrentPageID,
-                            ListItems = new Collection<ModelDimensionListItem>()
+                            ListItems = new Collection<ModelDimensionListItem>(members.Item2?.Select(m => new ModelDimensionListItem { Key = m.ID, Value = m.Label ?? m.Name }).ToList()
+                                ?? new List<ModelDimensionListItem>())
                         });
                         model.Dimensions.Add(dimension);
                     }
