@@ -12,6 +12,7 @@ using Xunit;
 
 namespace Dorrilia.Office.Tests
 {
+    [Collection("powerpoint")] // one PowerPoint application (Globals) for all
     public class ComponentBuilderTests
     {
         private static Slide NewSlide() => new Application().Presentations.Add().Slides.Add(1, PpSlideLayout.ppLayoutBlank);

@@ -26,6 +26,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 namespace Dorrilia.Office.Tests
 {
     /// <summary>Chart, edit and refresh jobs of the PowerPoint add-in, below their WPF windows, against the stand-in server.</summary>
+    [Collection("powerpoint")] // one PowerPoint application (Globals) for all
     public class PowerPointComponentJobTests : IDisposable
     {
         private class DataSource : IDataSourceSettings
