@@ -1,6 +1,7 @@
 // Stand-in for the Quatavio planning server: a small HTTP server on 127.0.0.1 (HttpListener) that answers
 // the routes the add-in's clients call (010 repositories, 017 service client, 013 log appender, 035 feature
-// service), computed from the planning model in data.json. Usage: QuatavioServer.exe [--port N] [--data path] [--save]
+// service, SSO and universal sign-in pages), computed from the planning model in data.json.
+// Usage: QuatavioServer.exe [--port N] [--data path] [--save]
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -46,6 +47,7 @@ namespace QuatavioServer
         private readonly bool saveChanges;
         private readonly Dictionary<string, Token> tokens = new Dictionary<string, Token>();
         private readonly Dictionary<Guid, Job> jobs = new Dictionary<Guid, Job>();
+        private readonly Dictionary<string, (User User, string Challenge, string Redirect)> codes = new Dictionary<string, (User, string, string)>();
         private HttpListener listener;
 
         public PlanData Data { get; }
@@ -95,20 +97,24 @@ namespace QuatavioServer
             int status; object reply;
             try {
                 var body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
-                lock (gate) (status, reply) = Route(request, body.Length == 0 ? null : JsonConvert.DeserializeObject<JToken>(body, FileSettings));
+                var form = request.ContentType?.StartsWith("application/x-www-form-urlencoded") == true;
+                lock (gate) (status, reply) = Route(request, body.Length == 0 ? null : form ? new JObject(body.Split('&').Select(p => p.Split(new[] { '=' }, 2)).Select(p => new JProperty(Uri.UnescapeDataString(p[0].Replace('+', ' ')), p.Length < 2 ? "" : Uri.UnescapeDataString(p[1].Replace('+', ' '))))) : JsonConvert.DeserializeObject<JToken>(body, FileSettings));
             } catch (HttpError e) { status = e.Status; reply = new { error = e.Message }; }
             catch (Exception e) { status = 500; reply = new { error = e.Message }; }
             Log?.WriteLine($"{request.HttpMethod} {request.Url.PathAndQuery} -> {status}");
             var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
             var response = context.Response;
             response.StatusCode = status;
-            response.ContentType = "application/json";
+            // A Uri reply redirects the browser; a string reply is an HTML page.
+            if (reply is Uri location) response.RedirectLocation = location.ToString();
+            if (reply is string page) bytes = Encoding.UTF8.GetBytes(page);
+            response.ContentType = reply is string ? "text/html" : "application/json";
             response.ContentLength64 = bytes.Length;
             response.OutputStream.Write(bytes, 0, bytes.Length);
             response.Close();
         }
 
-        private static readonly string[] Heads = { "token", "user", "workspaces", "log", "a" };
+        private static readonly string[] Heads = { "token", "user", "workspaces", "log", "a", "sso", "auth", "oauth" };
 
         private (int, object) Route(HttpListenerRequest request, JToken body)
         {
@@ -121,12 +127,26 @@ namespace QuatavioServer
             string method = request.HttpMethod, route = string.Join("/", s);
             var query = request.QueryString;
 
-            if (route == "token/authenticate" && method == "POST") {
-                var basic = request.Headers["Authorization"] ?? "";
-                var pair = basic.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(basic.Substring(6))).Split(new[] { ':' }, 2) : new string[0];
-                var user = Data.Users.FirstOrDefault(u => pair.Length == 2 && string.Equals(u.UserId, pair[0], StringComparison.OrdinalIgnoreCase) && u.Password == pair[1]);
-                if (user == null) throw new HttpError(401, "wrong user name or password");
-                return (201, TokenBody(Issue(user), null));
+            if (route == "token/authenticate" && method == "POST") return (201, TokenBody(Issue(SignedIn(request)), null));
+            // SSO and universal login: the identity provider's sign-in page, here taking the user's credentials as Basic
+            // authorisation. SSO ends on a page holding the token JSON in a <pre>; universal login redirects to redirect_uri
+            // with a code, which /oauth/token exchanges (PKCE S256) for a token.
+            if ((s[0] == "sso" || route == "auth/authorize") && method == "GET") {
+                var user = SignedIn(request);
+                if (s[0] == "sso") return (200, $"<html><body><pre>{JsonConvert.SerializeObject(TokenBody(Issue(user), null))}</pre></body></html>");
+                var code = Guid.NewGuid().ToString("N");
+                codes[code] = (user, query["code_challenge"], query["redirect_uri"]);
+                return (302, new Uri($"{query["redirect_uri"]}?code={code}"));
+            }
+            if (route == "oauth/token" && method == "POST") {
+                string Field(string name) => (string)body?[name];
+                if (Field("grant_type") != "authorization_code" || !codes.TryGetValue(Field("code") ?? "", out var grant)) throw new HttpError(403, "invalid grant");
+                codes.Remove(Field("code"));
+                using (var sha = System.Security.Cryptography.SHA256.Create())
+                    if (Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes(Field("code_verifier") ?? ""))).TrimEnd('=').Replace('+', '-').Replace('/', '_') != grant.Challenge || Field("redirect_uri") != grant.Redirect)
+                        throw new HttpError(403, "invalid grant");
+                var issued = Issue(grant.User);
+                return (200, new { access_token = issued.Value, refresh_token = issued.RefreshId, token_type = "Bearer", expires_in = (int)TokenLifetime.TotalSeconds, dorrilia_token = TokenBody(issued, null) });
             }
             var token = Authorised(request);
             if (route == "token/refresh" && method == "POST") {
@@ -300,6 +320,15 @@ namespace QuatavioServer
         private void Save()
         {
             if (saveChanges) File.WriteAllText(dataPath, JsonConvert.SerializeObject(Data, FileSettings));
+        }
+
+        /// <summary>The user whose name and password come as Basic authorisation.</summary>
+        private User SignedIn(HttpListenerRequest request)
+        {
+            var basic = request.Headers["Authorization"] ?? "";
+            var pair = basic.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(basic.Substring(6))).Split(new[] { ':' }, 2) : new string[0];
+            return Data.Users.FirstOrDefault(u => pair.Length == 2 && string.Equals(u.UserId, pair[0], StringComparison.OrdinalIgnoreCase) && u.Password == pair[1])
+                ?? throw new HttpError(401, "wrong user name or password");
         }
 
         private Token Authorised(HttpListenerRequest request)

@@ -20,7 +20,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Classes.Settings
         public string AuthSsoServer { get => _authSsoServer; set => Set(ref _authSsoServer, value, nameof(AuthSsoServer)); }
         public string PasswordResetUrl { get => _passwordResetUrl; set => Set(ref _passwordResetUrl, value, nameof(PasswordResetUrl)); }
         public string Endpoint { get => _endpoint; set => Set(ref _endpoint, value, nameof(Endpoint)); }
-        public string FeaturesUrl { get => _featuresUrl; set => Set(ref _featuresUrl, value, nameof(FeaturesUrl)); }
+        /// <summary>Unless set, the server's feature service, as the settings upgrade derives it for saved data sources.</summary>
+        public string FeaturesUrl { get => _featuresUrl ?? (string.IsNullOrEmpty(QuatavioServer) ? null : QuatavioServer.TrimEnd('/') + "/a/feature-access-control-service"); set => Set(ref _featuresUrl, value, nameof(FeaturesUrl)); }
         public bool IsSso { get => _isSso; set => Set(ref _isSso, value, nameof(IsSso)); }
         public bool IsMock { get => _isMock; set => Set(ref _isMock, value, nameof(IsMock)); }
         public bool IsReadOnly { get => _isReadOnly; set => Set(ref _isReadOnly, value, nameof(IsReadOnly)); }
@@ -39,11 +40,11 @@ namespace Dorrilia.Plugins.Excel.GUI.Classes.Settings
         }
 
         /// <summary>
-        /// A new basic-authentication data source with empty addresses.
+        /// A new basic-authentication data source with empty addresses and the API path every data source defaults to.
         /// </summary>
         public static DataSourceSettingsViewModel CreateDefaultBasicSettings(string name)
         {
-            return new DataSourceSettingsViewModel { Name = name, QuatavioServer = string.Empty, AuthServer = string.Empty, AuthSsoServer = string.Empty };
+            return new DataSourceSettingsViewModel { Name = name, QuatavioServer = string.Empty, AuthServer = string.Empty, AuthSsoServer = string.Empty, Endpoint = "/extensions/0/3/" };
         }
 
         public bool Equals(IDataSourceSettingsViewModel other)
