@@ -323,7 +323,12 @@ namespace Dorrilia.Plugins.Excel.GUI
             // This subscription also has no ObserveOn, so the remap starts on the publishing
             // thread rather than the UI scheduler.
             messageQueue.MessageStream<RemapConnectionsMessage>()
-                .Subscribe(async m => await TryRemapConnectionAsync(m.Connection.Guid));
+                .Subscribe(async m =>
+                {
+                    // A saved remap disables the dialog row's Remap button (a grouped row is matched by its group id).
+                    if ((await TryRemapConnectionAsync(m.Connection.Guid)).Item1)
+                        _messageQueue.Publish(new OnConnectionsRemappedMessage(m.Connection.GroupId ?? m.Connection.Guid));
+                });
 
             // Throttle waits for 5 seconds with no new version-check request and then runs only
             // the last one, so a burst of requests causes a single check. The check runs on a

@@ -105,7 +105,7 @@ namespace Dorrilia.Office.Tests
             vm.SelectedConnectionObject = vm.Modules.Single(m => m.Module.Name == "Revenue").ViewsUI[104000000001];
             Assert.True(vm.ValidateConnection());
 
-            // Stored as ManageConnections does after the dialog: the data model serialised into the presentation's custom XML part.
+            // The data model serialised into the presentation's custom XML part and read back (the connection built with ToDocConnection).
             var presentation = new Application().Presentations.Add();
             var cache = new DocumentCache();
             cache.Connections.Add(vm.Connection.ToDocConnection());
