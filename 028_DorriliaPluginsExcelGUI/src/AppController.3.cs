@@ -322,6 +322,9 @@ namespace Dorrilia.Plugins.Excel.GUI
             // The connection is looked up again after the sync and sheet-id refresh, and the
             // change is applied on the UI thread.
             ApplyActiveConnection(GetConnection(sht), sht?.ID);
+            // The changes panel follows the active sheet (ChangesViewModelController hides it on a read-only one).
+            var active = GetConnection(sht);
+            _messageQueue.Publish(new Messages.BaseClasses.OnSheetChangedMessage(sht?.ID, active?.Guid, active?.GroupId));
         }
 
         private Nullable<bool> ShowDialogKeepingToolbarInSync(Window dialog, Func<bool> refreshFinished)

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.Plugins.Business.Exceptions;
+using Dorrilia.Plugins.Business.Messages;
 using Dorrilia.Plugins.Business.Repository;
 using Dorrilia.Plugins.Data.Repositories;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
@@ -50,13 +52,15 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
                 catch (WriteBackException ex)
                 {
                     ok = false;
-                    _messageQueue.Publish(new SendAndRefreshErrorMessage(ex, null, connectionId));
+                    // The errors go out with the values the refresh below reads back, which the changes list needs to mark each cell.
+                    var guid = connection.Guid;
+                    _messageQueue.MessageStream<ActiveWorksheetOnRefreshedMessage>().FirstAsync(m => m.Guid == guid)
+                        .Subscribe(m => _messageQueue.Publish(new SendAndRefreshErrorMessage(ex, (guid, m.NewValues), connectionId)));
                 }
                 _messageQueue.Publish(new SendAndRefreshCompleteMessage(new[] { connectionId }, ok));
                 success &= ok;
             }
-            if (success)
-                _messageQueue.Publish(new RefreshWorksheetMessage());
+            _messageQueue.Publish(new RefreshWorksheetMessage());
             return success;
         }
     }

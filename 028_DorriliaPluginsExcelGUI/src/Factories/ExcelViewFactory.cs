@@ -72,7 +72,9 @@ namespace Dorrilia.Plugins.Excel.GUI.Factories
                     ShowChangesPane(m.Id);
                     break;
                 case HideChangesViewMessage m:
-                    _taskPaneFactory.HideTaskPane(ChangesPaneKey(m.Id));
+                    // Only a shown pane is hidden: hiding reports the pane hidden, on which ChangesViewModelController asks for this again.
+                    if (_taskPaneFactory.GetTaskPaneVisibility(ChangesPaneKey(m.Id)) == true)
+                        _taskPaneFactory.HideTaskPane(ChangesPaneKey(m.Id));
                     MessageQueue.Publish(new OnChangesPanelHiddenMessage(m.Id));
                     break;
                 default:

@@ -138,6 +138,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Factories.Ribbon.Buttons
         /// </summary>
         private void SetStatusToHide(RibbonToggleButtonViewModel viewModel, Guid windowGuid)
         {
+            viewModel.IsChecked = true;
             viewModel.Label = _stringProvider.Ribbon_SendAndRefresh;
             viewModel.ScreenTip = _stringProvider.Ribbon_HideChanges_ToolTip;
             viewModel.SuperTip = _stringProvider.Ribbon_SendAndRefresh_ToolTip;
@@ -153,6 +154,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Factories.Ribbon.Buttons
 
         private void SetStatusToShow(RibbonToggleButtonViewModel viewModel, Guid windowGuid)
         {
+            viewModel.IsChecked = false;
             viewModel.Label = _stringProvider.Ribbon_SendAndRefresh;
             viewModel.ScreenTip = _stringProvider.Ribbon_ShowChanges_ToolTip;
             viewModel.SuperTip = _stringProvider.Ribbon_SendAndRefresh_ToolTip;
