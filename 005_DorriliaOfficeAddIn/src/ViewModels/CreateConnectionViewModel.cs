@@ -133,10 +133,14 @@ namespace Dorrilia.Office.AddIn.ViewModels
                 SelectedConnectionObject = null;
                 OnPropertyChanged(nameof(SelectedModel));
                 OnPropertyChanged(nameof(Modules));
+                OnPropertyChanged(nameof(ConnectionObjects));
             }
         }
 
         public List<ModuleUI> Modules => _modules;
+
+        /// <summary>Each module followed by its views: the list the wizard's view picks SelectedConnectionObject from.</summary>
+        public IEnumerable<IConnectionObject> ConnectionObjects => _modules?.SelectMany(m => new IConnectionObject[] { m }.Concat(m.ViewsUI.Values)).ToList();
 
         /// <summary>A module (its default view) or one of its views.</summary>
         public IConnectionObject SelectedConnectionObject

@@ -180,6 +180,8 @@ namespace Dorrilia.PowerPointAddIn
 
         private void ShowComponentView(ComponentType componentType, DorriliaObject selectedObject, XlChartType chartType = XlChartType.xlColumnClustered)
         {
+            // The wizard steps load on Application.Current's dispatcher; PowerPoint hosts no WPF application of its own.
+            if (System.Windows.Application.Current == null) new System.Windows.Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
             var dataSource = _kernel.Get<IDorriliaDataSource>();
             var documentCache = PowerPointAddin.DocumentModel.DataModel;
 
