@@ -139,7 +139,7 @@ namespace Dorrilia.Excel.Jobs.Tests
             await Until(() => cache.Count == 1);
             var complete = Queue.MessageStream<SendAndRefreshCompleteMessage>().FirstAsync().Timeout(TimeSpan.FromSeconds(15)).ToTask();
             var refresh = Queue.MessageStream<RefreshWorksheetMessage>().FirstAsync().Timeout(TimeSpan.FromSeconds(15)).ToTask();
-            Queue.Publish(new SendAndRefreshMessage(new[] { connection.ID }, cache.Items.Select(c => c.Change).ToList()));
+            Queue.Publish(new SendAndRefreshMessage(new[] { connection.Guid }, cache.Items.Select(c => c.Change).ToList()));
             Assert.False((await complete).Success);
             await refresh;
             Assert.Equal(RefreshProgressState.Completed, await Refresh(sheet, connection));

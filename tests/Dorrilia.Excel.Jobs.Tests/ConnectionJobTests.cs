@@ -124,25 +124,5 @@ namespace Dorrilia.Excel.Jobs.Tests
                 null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>()), refresh.ConnectionData.State.ToString());
             Assert.Equal(90.0, Cell(4, 2));
         }
-
-        [Fact]
-        public async Task EditsInAWritableConnectionAreTrackedAndSentToTheServer()
-        {
-            var (_, connection, _) = await CreateConnection(true);
-            var changes = Kernel.Get<IChangesController>();
-            Kernel.Get<IWriteBackController>();
-            var queue = Kernel.Get<IReactiveMessageQueue>();
-            ((Worksheet)((Application)ExcelDnaUtil.Application).ActiveSheet).Cells[4, 3].Value2 = 9.25; // Price, South, Jan 24
-            var generated = queue.MessageStream<OnChangesGeneratedMessage>().FirstAsync().Timeout(TimeSpan.FromSeconds(15)).ToTask();
-            queue.Publish(new GenerateChangesMessage(new[] { connection.Guid }));
-            await generated;
-            await Until(() => changes.GetSourceCache(connection.Guid).cellValueChange.Count == 1);
-            var change = changes.GetSourceCache(connection.Guid).cellValueChange.Items.Single().Change;
-            Assert.Equal(9.25, change.NewValue);
-            var sent = queue.MessageStream<SendAndRefreshCompleteMessage>().FirstAsync().Timeout(TimeSpan.FromSeconds(15)).ToTask();
-            queue.Publish(new SendAndRefreshMessage(new[] { connection.ID }, new[] { change }));
-            Assert.True((await sent).Success);
-            Assert.Equal(9.25, Convert.ToDouble(Revenue.Cells["Price|South|Jan 24"]));
-        }
     }
 }

@@ -11,6 +11,7 @@ using Dorrilia.Plugins.Excel.GUI.Interfaces.Controllers;
 using Dorrilia.Plugins.Excel.GUI.Messages;
 using Dorrilia.Plugins.Excel.GUI.ViewModels;
 using DynamicData;
+using ReactiveUI;
 
 namespace Dorrilia.Plugins.Excel.GUI.Controllers
 {
@@ -40,6 +41,29 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
 
         protected override IEnumerable<IDisposable> InitialiseSubscriptions(ConnectionChangesViewModel viewModel)
         {
+            viewModel.Name = _changesController.ConnectionGroupTracker.TryGetSheetMetaData(viewModel.Id, out var sheet) ? sheet.SheetName : null;
+
+            // Submit sends the changes of this connection (by its Guid); once the send succeeds the changes controller
+            // clears its cache, so the list empties, and the panel closes. On failure it stays with each change's error.
+            viewModel.SubmitChangesCommand = ReactiveCommand.Create(() =>
+                {
+                    viewModel.IsSubmittingChanges = true;
+                    _messageQueue.Publish(new SendAndRefreshMessage(new[] { viewModel.Id }, viewModel.Changes.Select(c => c.Change).ToList()));
+                },
+                viewModel.WhenAny(vm => vm.Changes.Count, vm => vm.IsSubmittingChanges, (count, submitting) => count.Value > 0 && !submitting.Value),
+                _scheduler);
+            yield return viewModel.SubmitChangesCommand;
+
+            yield return _messageQueue.MessageStream<SendAndRefreshCompleteMessage>()
+                .ObserveOn(_scheduler)
+                .Where(m => m.ConnectionIds.Contains(viewModel.Id))
+                .Subscribe(m =>
+                {
+                    viewModel.IsSubmittingChanges = false;
+                    if (m.Success)
+                        _messageQueue.Publish(new HideChangesViewMessage(viewModel.Parent.ParentWindowGuid));
+                });
+
             yield return _changesController.GetSourceCache(viewModel.Id).cellValueChange
                 .Connect()
                 .ObserveOn(_scheduler)

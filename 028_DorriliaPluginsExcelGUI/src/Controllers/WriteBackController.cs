@@ -39,8 +39,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             var changeList = changes?.ToList() ?? new List<CellValueChange>();
             foreach (var connectionId in connectionIds ?? Enumerable.Empty<Guid>())
             {
-                // The changes panel names its connection by ID (as it matches the Complete/Error messages).
-                var connection = _kernelFacade.ConnectionGroupTracker.Connections.OfType<Dorrilia.Integrations.Connection.DorriliaConnection>().First(c => c.ID == connectionId);
+                // The changes panel names its connection by Guid, as the changes controller keys its caches (cleared on the Complete message).
+                var connection = _kernelFacade.ConnectionGroupTracker.GetConnection(connectionId);
                 var all = connection.PageDimensions.Concat(connection.RowDimensions).Concat(connection.ColumnDimensions).ToList();
                 var dimensions = changeList.FirstOrDefault()?.DimensionMembersIds.Set.Select(m => all.First(d => d.Value.Any(v => v.ID == m)).Key.ID).ToList() ?? new List<long>();
                 var repository = new BoundPagedWritebackRepository(_writebackRepository, connection.WorkspaceID, connection.ModelID, connection.ModuleID, dimensions, changeList);

@@ -1,6 +1,8 @@
 using System;
+using System.Reactive;
 using Dorrilia.Integrations.Common.UI.ViewModels.BaseClasses;
 using DynamicData.Binding;
+using ReactiveUI;
 
 namespace Dorrilia.Plugins.Excel.GUI.ViewModels
 {
@@ -9,6 +11,8 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
     /// </summary>
     public class ConnectionChangesViewModel : ViewModelBase
     {
+        private bool _isSubmittingChanges;
+
         public ConnectionChangesViewModel(Guid connectionId, Guid? groupId, ChangesViewModel parent) : base(connectionId)
         {
             GroupId = groupId;
@@ -21,5 +25,12 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
 
         public IObservableCollection<CellValueChangeViewModel> Changes { get; } =
             new ObservableCollectionExtended<CellValueChangeViewModel>();
+
+        /// <summary>The connection's sheet name, shown in the panel's connection picker.</summary>
+        public string Name { get; set; }
+
+        public bool IsSubmittingChanges { get => _isSubmittingChanges; set => this.RaiseAndSetIfChanged(ref _isSubmittingChanges, value); }
+
+        public ReactiveCommand<Unit, Unit> SubmitChangesCommand { get; set; }
     }
 }
