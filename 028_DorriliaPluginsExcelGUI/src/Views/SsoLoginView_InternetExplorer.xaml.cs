@@ -68,6 +68,10 @@ namespace Dorrilia.Plugins.Excel.GUI.Views
             {
                 DialogHelper.Center(this);
             }
+
+            // Sign-in begins at the view model's front door address (WebBrowser.Source cannot be bound).
+            if (_vm != null)
+                webBrowser.Navigate(_vm.FrontDoor);
         }
 
         private void SSOLoginView_OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -50,6 +50,10 @@ namespace Dorrilia.Plugins.Excel.GUI.Views
             {
                 DialogHelper.Center(this);
             }
+
+            // Sign-in begins at the view model's front door address.
+            if (_vm != null)
+                WebView.Navigate(_vm.FrontDoor);
         }
 
         private void SSOLoginView_OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
