@@ -62,12 +62,13 @@ namespace Dorrilia.Plugins.Excel.GUI.Views
 
         private void OK_Click(object sender, RoutedEventArgs e)
         {
-            // Only checks that a refresh view model is bound; when none is, it logs and throws.
+            // Starts the refresh of the listed sheets; when no refresh view model is bound, it logs and throws.
             if (!(DataContext is RefreshWorkbookViewModel viewModel))
             {
                 _log.Error("RefreshWorkbookView.xaml Finish_Click: ViewModel = null");
                 throw new NullReferenceException("ViewModel is null");
             }
+            System.Threading.Tasks.Task.Run(() => viewModel.Start());
         }
 
         private void Cancel_Click(object sender, RoutedEventArgs e)
