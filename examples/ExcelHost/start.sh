@@ -23,4 +23,5 @@ cat >"$XDG_DATA_HOME/Dorrilia/ExcelAddIn/3.4/Settings.xml" <<EOF
   </DataSources>
 </DorriliaExcelAddInSettings>
 EOF
-MONO_IOMAP=all mono -O=-inline examples/ExcelHost/bin/Debug/net48/ExcelHost.exe
+# The Excel stand-in is English; an English culture beside it gives the English connection.
+LANG=en_US.UTF-8 MONO_IOMAP=all mono -O=-inline examples/ExcelHost/bin/Debug/net48/ExcelHost.exe

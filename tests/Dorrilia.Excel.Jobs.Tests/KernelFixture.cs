@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reactive.Concurrency;
@@ -42,7 +43,7 @@ namespace Dorrilia.Excel.Jobs.Tests
         public KernelFixture() : this(@"<ProxySupport><SelectedProxy>Override</SelectedProxy><SelectedOverrideProxyName>Corp</SelectedOverrideProxyName>
   <OverrideProxies><ProxySetting Name=""Corp"" Address=""http://proxy.corp.test"" Port=""3128""><BypassList><string>127\.0\.0\.1</string></BypassList></ProxySetting></OverrideProxies></ProxySupport>") { }
 
-        protected KernelFixture(string proxy)
+        protected KernelFixture(string proxy, string culture = "en-US")
         {
             Url = Server.Start(0);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Root);
@@ -57,9 +58,12 @@ namespace Dorrilia.Excel.Jobs.Tests
                 excel.Workbooks.Add();
             }
 
+            var current = CultureInfo.CurrentCulture; // Module's ctor picks the English connection by it (Mono's LANG=C gives the invariant culture)
+            CultureInfo.CurrentCulture = new CultureInfo(culture);
             Kernel = new StandardKernel(new CoreLibModule(), new ExcelModule(), new ConnectionModule(),
                 new Dorrilia.Plugins.Logging.LoggingProxy.Ninject.LoggingProxyModule(), new SettingsModule(), new Module(),
                 new ProxyResolverModule(), new QuatavioModule(), new Dorrilia.Integrations.Common.Ninject.IntegrationsCommonModule());
+            CultureInfo.CurrentCulture = current;
             Kernel.Bind<IScheduler>().ToConstant(Scheduler.Immediate);
             Kernel.Bind<ITaskScheduler>().ToConstant(new InlineTaskScheduler());
             var settings = Kernel.Get<IApplicationSettingsRepository>().LoadSettings();

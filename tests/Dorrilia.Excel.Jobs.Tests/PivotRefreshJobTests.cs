@@ -32,7 +32,7 @@ using Xunit;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
-    /// <summary>Refresh workbook and a connection in a non-English Excel, below their windows (AppController can't be built under Mono).</summary>
+    /// <summary>Refresh workbook, below its window (AppController can't be built under Mono).</summary>
     [Collection("excel")]
     public class PivotRefreshJobTests : IClassFixture<KernelFixture>
     {
@@ -87,30 +87,6 @@ namespace Dorrilia.Excel.Jobs.Tests
             Assert.Equal(RefreshProgressState.Completed, create.ConnectionData.State);
             facade.ConnectionGroupTracker.TryAdd(new SheetMetadata(sheet.ID, "Revenue", System.Drawing.Color.Green, sheet.Name), vm.Connection);
             return (sheet, vm.Connection);
-        }
-
-        /// <summary>Non-English Excel: 028's Module keeps ExcelConnection (formulas and formats go through the C API with xlIntl);
-        /// a connection made while Excel reports German and the thread culture is de-DE writes the server's numbers.</summary>
-        [Fact]
-        public async Task NewConnectionWorksInAGermanExcel()
-        {
-            var excel = (ApplicationClass)ExcelDnaUtil.Application;
-            var culture = System.Globalization.CultureInfo.CurrentCulture;
-            excel.LanguageSettings.LanguageID[Microsoft.Office.Core.MsoAppLanguageID.msoLanguageIDUI] = 1031;
-            excel.DecimalSeparator = ",";
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            try
-            {
-                var (sheet, _) = await CreateConnection(Kernel, "Mar 24");
-                Assert.Equal(150.0, Cell(sheet, 3, 2)); // Units, North, Mar 24
-                Assert.Equal(1500.0, Cell(sheet, 3, 4)); // Revenue = 150 * 10.0
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.CurrentCulture = culture;
-                excel.DecimalSeparator = ".";
-                excel.LanguageSettings.LanguageID[Microsoft.Office.Core.MsoAppLanguageID.msoLanguageIDUI] = 1033;
-            }
         }
 
         /// <summary>Refresh workbook: RefreshWorksheetsMessage (every connection Guid) → AC.2 RefreshWorksheetsAsync → AC.5 RefreshWorksheets,

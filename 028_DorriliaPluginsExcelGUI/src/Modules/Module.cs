@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reactive.Subjects;
 using ExcelDna.Integration.CustomUI;
 using Dorrilia.Core.WPF.UI.Interfaces;
@@ -34,6 +35,7 @@ using Dorrilia.Plugins.GUI.Interfaces;
 using Dorrilia.Spreadsheet.Excel.Cell;
 using Dorrilia.Spreadsheet.Excel.Connection;
 using Dorrilia.Spreadsheet.Excel.ExcelDna;
+using Dorrilia.Spreadsheet.Excel.ExcelDna_NonEnglish;
 using Dorrilia.Spreadsheet.Excel.Repository;
 using Dorrilia.Spreadsheet.Interfaces;
 using Dorrilia.Spreadsheet.Repository;
@@ -57,7 +59,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Modules
 
         public Module()
         {
-            _excelConnection = ExcelConnection.Instance;
+            // The English connection only when both Excel's language and the thread's culture are English.
+            _excelConnection = ExcelConnection.Culture.Name.StartsWith("en", StringComparison.CurrentCultureIgnoreCase) && CultureInfo.CurrentCulture.Name.StartsWith("en", StringComparison.CurrentCultureIgnoreCase) ? ExcelConnection.Instance : NonEnglishExcelConnection.Instance;
         }
 
         /// <summary>
