@@ -288,6 +288,12 @@ namespace Dorrilia.Plugins.Excel.GUI
                 .Where(m => m.Connection == null)
                 .ObserveOn(_mainThreadScheduler)
                 .Subscribe(async m => HandleExceptions(PivotAndFilterAsync(m.SyncConnectionWithQUATAVIO)));
+            // A grouped connection pivoted in the dialog: its group's sheets are refreshed and synced with the changes.
+            messageQueue.MessageStream<PivotAndFilterMessage>()
+                .Where(m => m.Connection != null)
+                .ObserveOn(_mainThreadScheduler)
+                .Subscribe(async m => HandleExceptions(RefreshAndSyncWorksheets(m.Connection, m.Sheet,
+                    await GetMultiSheetConnectionSheets(_connectionTracker.GetGroupedConnectionsByConnection(m.Connection).Item2), m.Changes)));
 
             // This subscription has no ObserveOn, so CheckForUpdates runs on whatever thread
             // published the message.

@@ -19,6 +19,8 @@ namespace Dorrilia.Plugins.Excel.GUI
         private async Task<bool> GetActionData(DorriliaConnection connection, string title, CellFactory cellFactory, ICellRepository cellRepo, bool syncConnectionWithQUATAVIO)
         {
             _log.Info($"GetActionData for {title}, sync: {syncConnectionWithQUATAVIO}");
+            // Axes rebuilt from the saved data first (members by ID only); the sync then fills them from the model.
+            await ConnectionHelper.PopulatePivotablesInConnection(connection);
             if (syncConnectionWithQUATAVIO)
             {
                 BoundViewRepository viewRepo = connection is ViewConnection view ? _kernelFacade.FetchViewRepository().BindTo(view) : null;
@@ -27,7 +29,6 @@ namespace Dorrilia.Plugins.Excel.GUI
                     _kernelFacade.FetchDimensionRepository().BindTo(connection), _kernelFacade.FetchDimensionMemberRepository().BindTo(connection),
                     _kernelFacade.FetchLineItemRepository().BindTo(connection), viewRepo, false, false, CancellationToken.None);
             }
-            await ConnectionHelper.PopulatePivotablesInConnection(connection);
             return true;
         }
 
@@ -46,10 +47,14 @@ namespace Dorrilia.Plugins.Excel.GUI
             return await PerformRefresh(sheet, connection, ProgressType.Refresh);
         }
 
-        /// <summary>Without a pivot the connection keeps its layout; it is only marked so the following refresh reloads it.</summary>
+        /// <summary>Without a pivot the connection keeps its layout; the dialog's copy becomes the sheet's connection, its selections
+        /// (page member) saved as the refresh reads them, and marked so the following refresh reloads it.</summary>
         private void SyncActionsOnly(DorriliaConnection connection)
         {
             connection.NeedsRefresh = true;
+            connection.SetPersistentData();
+            if (_connectionTracker.TryGetSheetMetaData(ActiveConnection.Guid, out var sheetMetaData)) _connectionTracker.AddOrUpdate(sheetMetaData, connection);
+            ActiveConnection = connection;
         }
     }
 }
