@@ -19,10 +19,11 @@ namespace Dorrilia.Plugins.Excel.GUI
         private async Task<bool> GetActionData(DorriliaConnection connection, string title, CellFactory cellFactory, ICellRepository cellRepo, bool syncConnectionWithQUATAVIO)
         {
             _log.Info($"GetActionData for {title}, sync: {syncConnectionWithQUATAVIO}");
-            // Axes rebuilt from the saved data first (members by ID only); the sync then fills them from the model.
-            await ConnectionHelper.PopulatePivotablesInConnection(connection);
+            // When synced, the axes are rebuilt from the saved data first (members by ID only) and the sync fills them from the
+            // model; otherwise the connection is taken as its last refresh left it.
             if (syncConnectionWithQUATAVIO)
             {
+                await ConnectionHelper.PopulatePivotablesInConnection(connection);
                 BoundViewRepository viewRepo = connection is ViewConnection view ? _kernelFacade.FetchViewRepository().BindTo(view) : null;
                 await ConnectionHelper.SynchroniseConnectionWithQUATAVIO(connection, _kernelFacade.FetchWorkspaceRepository(),
                     _kernelFacade.FetchModelRepository().BindTo(connection), _kernelFacade.FetchModuleRepository().BindTo(connection),

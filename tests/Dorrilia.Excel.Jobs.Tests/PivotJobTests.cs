@@ -38,7 +38,7 @@ namespace Dorrilia.Excel.Jobs.Tests
 
         /// <summary>PivotAndFilterAsync up to its dialog: its own GetActionData and SyncViewHeaders (AC.8, private; an AppController
         /// with only its kernel facade, as its ctor can't run under Mono); returns the start cell and the dialog's clone.</summary>
-        private async Task<(ImmutableVector Start, DorriliaConnection Pivoted)> OpenDialog(ISheet sheet, DorriliaConnection connection)
+        private async Task<(ImmutableVector Start, DorriliaConnection Pivoted)> OpenDialog(ISheet sheet, DorriliaConnection connection, bool sync = true)
         {
             var facade = Kernel.Get<IKernelFacade>();
             var start = await ConnectionHelper.DetermineStartingCellFromHeaders(connection, sheet, Kernel.Get<IExcelConnection>(), facade.NamedRangeRepository);
@@ -46,20 +46,23 @@ namespace Dorrilia.Excel.Jobs.Tests
             const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
             typeof(AppController).GetField("_kernelFacade", flags).SetValue(controller, facade);
             Assert.True(await (Task<bool>)typeof(AppController).GetMethod("GetActionData", flags)
-                .Invoke(controller, new object[] { connection, "Pivot", facade.CellFactory, facade.CellRepository, true }));
+                .Invoke(controller, new object[] { connection, "Pivot", facade.CellFactory, facade.CellRepository, sync }));
             await (Task)typeof(AppController).GetMethod("SyncViewHeaders", flags).Invoke(controller, new object[] { connection, start, facade.CellRepository });
             return (start, connection.CreateClone()); // RefreshPivotProgressViewModel's Connection
         }
 
-        [Fact]
-        public async Task PivotSwapsRowsAndColumnsOnTheSheet()
+        /// <summary>From the ribbon the connection is synced with the model first; from the refresh dialog's Pivot it is taken as refreshed.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task PivotSwapsRowsAndColumnsOnTheSheet(bool sync)
         {
             var (sheet, connection) = await PivotRefreshJobTests.CreateConnection(Kernel, "Mar 24");
             var facade = Kernel.Get<IKernelFacade>();
             var excel = Kernel.Get<IExcelConnection>();
             using (await excel.WithActiveWorkbook())
             {
-                var (start, pivoted) = await OpenDialog(sheet, connection);
+                var (start, pivoted) = await OpenDialog(sheet, connection, sync);
                 (pivoted.RowDimensions, pivoted.ColumnDimensions) = (pivoted.ColumnDimensions, pivoted.RowDimensions); // the user's move
                 var pivot = new PivotAndFilterViewModel(pivoted, new LimitsValueProvider(), true);
                 Assert.True(pivot.ValidateConnection(), pivot.ValidationMessage);
