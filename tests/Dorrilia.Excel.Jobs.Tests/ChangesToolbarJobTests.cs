@@ -33,6 +33,7 @@ using ExcelDna.Integration;
 using Microsoft.Office.Interop.Excel;
 using Ninject;
 using Xunit;
+using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
@@ -47,44 +48,14 @@ namespace Dorrilia.Excel.Jobs.Tests
 
         public ChangesToolbarJobTests(KernelFixture fixture) => _fixture = fixture;
 
-        private static async Task Until(Func<bool> done)
-        {
-            for (var i = 0; i < 200 && !done(); i++) await Task.Delay(100);
-            Assert.True(done());
-        }
-
         private static Range Cells => ((Worksheet)((Application)ExcelDnaUtil.Application).ActiveSheet).Cells;
 
-        /// <summary>The steps of ConnectionJobTests.CreateConnection (AppController.CreateConnectionAsync below its view), for Revenue in Jan 24.</summary>
+        /// <summary>A Revenue connection in Jan 24 (JobSteps.CreateConnection), made active as AppController does once it is made.</summary>
         private async Task<(ISheet Sheet, DorriliaConnection Connection)> CreateConnection(bool writable)
         {
-            Assert.True(await Kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1"));
-            Kernel.Get<IWorkspaceAccessProvider>().SetWorkspaces((await Facade.FetchWorkspaceRepository().Read().ToList()).ToArray());
-            ((Application)ExcelDnaUtil.Application).Workbooks.Add();
-            var sheet = await Facade.SheetRepository.GetActiveSheet();
-            var settings = Kernel.Get<IApplicationSettings>().WorkbookSettings;
-            var vm = new CreateConnectionViewModel(Facade, Facade.QuatavioServer, ImmutableVector.Zero, settings, Kernel.Get<IExcelLimitsProvider>(),
-                Kernel.Get<IHelpUriProvider>(), Kernel.Get<IApplicationHostInformationProvider>(), Kernel.Get<IExcelStringProvider>(), Queue,
-                Kernel.Get<IWorkbookTracker>(), sheet.ID) { IsWritable = writable };
-            await Until(() => vm.Workspaces.Count > 0);
-            vm.SelectedWorkspace = vm.Workspaces[0];
-            await Until(() => vm.Models.Count > 0);
-            vm.SelectedModel = vm.Models[0];
-            await Until(() => vm.Modules.Count > 0);
-            vm.SelectedConnectionObject = vm.Modules.First(m => m.Module.Name == "Revenue");
-            await Until(() => vm.Connection != null);
-            foreach (var member in vm.Connection.RowDimensions.Concat(vm.Connection.ColumnDimensions).SelectMany(d => d.Value)) member.IsSelected = true;
-            var time = vm.Connection.PageDimensions.Single();
-            var january = time.Value.First(m => m.Name == "Jan 24");
-            january.IsSelected = true;
-            vm.Connection.ActivePageMemberByDimID[time.Key.ID] = january;
-            var create = new CreateProgressViewModel(sheet, vm.Connection, ImmutableVector.Zero, ProgressType.Create, settings, (d, r, c) => Task.FromResult(true),
-                1000, Facade, Kernel.Get<IExcelConnection>(), Queue, Kernel.Get<IConnectedWorkbooksRepository>(), Kernel.Get<IConnectedWorksheetRepository>());
-            await create.PerformWrite(create.ConnectionData, ImmutableVector.Zero, default);
-            Assert.Equal(RefreshProgressState.Completed, create.ConnectionData.State);
-            Facade.ConnectionGroupTracker.TryAdd(new SheetMetadata(sheet.ID, "Revenue", System.Drawing.Color.Green, sheet.Name), vm.Connection);
-            Facade.ConnectionGroupTracker.ConnectionSheetTrackerViewModel.ActiveConnection = vm.Connection; // as AppController does once it is made
-            return (sheet, vm.Connection);
+            var created = await JobSteps.CreateConnection(Kernel, writable: writable);
+            Facade.ConnectionGroupTracker.ConnectionSheetTrackerViewModel.ActiveConnection = created.Connection;
+            return created;
         }
 
         /// <summary>What AppController.RefreshWorksheetAsync runs below its progress view (RefreshWorksheetMessage).</summary>

@@ -32,6 +32,7 @@ using ExcelDna.Integration;
 using Microsoft.Office.Interop.Excel;
 using Ninject;
 using Xunit;
+using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
@@ -46,40 +47,7 @@ namespace Dorrilia.Excel.Jobs.Tests
 
         public CloneRemapJobTests(KernelFixture fixture) => _fixture = fixture;
 
-        private static async Task Until(Func<bool> done)
-        {
-            for (var i = 0; i < 200 && !done(); i++) await Task.Delay(100);
-            Assert.True(done());
-        }
-
         private static object Cell(int row, int column) => ((Worksheet)((Application)ExcelDnaUtil.Application).ActiveSheet).Cells[row, column].Value2;
-
-        /// <summary>A read-only Revenue connection in a new workbook's sheet, made as ConnectionJobTests.CreateConnection does.</summary>
-        private async Task<(ISheet Sheet, DorriliaConnection Connection)> CreateConnection()
-        {
-            Assert.True(await Kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1"));
-            Kernel.Get<IWorkspaceAccessProvider>().SetWorkspaces((await Facade.FetchWorkspaceRepository().Read().ToList()).ToArray());
-            ((Application)ExcelDnaUtil.Application).Workbooks.Add();
-            var sheet = await Facade.SheetRepository.GetActiveSheet();
-            var settings = Kernel.Get<IApplicationSettings>().WorkbookSettings;
-            var vm = new CreateConnectionViewModel(Facade, Facade.QuatavioServer, ImmutableVector.Zero, settings, Kernel.Get<IExcelLimitsProvider>(),
-                Kernel.Get<IHelpUriProvider>(), Kernel.Get<IApplicationHostInformationProvider>(), Kernel.Get<IExcelStringProvider>(), Queue,
-                Kernel.Get<IWorkbookTracker>(), sheet.ID);
-            await PickWorkspaceAndModel(vm);
-            vm.SelectedConnectionObject = vm.Modules.First(m => m.Module.Name == "Revenue");
-            await Until(() => vm.Connection != null);
-            foreach (var member in vm.Connection.RowDimensions.Concat(vm.Connection.ColumnDimensions).SelectMany(d => d.Value)) member.IsSelected = true;
-            var time = vm.Connection.PageDimensions.Single();
-            var january = time.Value.First(m => m.Name == "Jan 24");
-            january.IsSelected = true;
-            vm.Connection.ActivePageMemberByDimID[time.Key.ID] = january;
-            var create = new CreateProgressViewModel(sheet, vm.Connection, ImmutableVector.Zero, ProgressType.Create, settings, (d, r, c) => Task.FromResult(true),
-                1000, Facade, Kernel.Get<IExcelConnection>(), Queue, Kernel.Get<IConnectedWorkbooksRepository>(), Kernel.Get<IConnectedWorksheetRepository>());
-            await create.PerformWrite(create.ConnectionData, ImmutableVector.Zero, default);
-            Assert.Equal(RefreshProgressState.Completed, create.ConnectionData.State);
-            Facade.ConnectionGroupTracker.TryAdd(new SheetMetadata(sheet.ID, "Revenue", System.Drawing.Color.Green, sheet.Name), vm.Connection);
-            return (sheet, vm.Connection);
-        }
 
         /// <summary>The user's first two clicks in the wizard.</summary>
         private static async Task PickWorkspaceAndModel(CreateConnectionViewModel vm)
@@ -95,7 +63,7 @@ namespace Dorrilia.Excel.Jobs.Tests
         [Fact]
         public async Task CloneDetachesTheSheetFromItsConnectionAndKeepsItsValues()
         {
-            var (sheet, connection) = await CreateConnection();
+            var (sheet, connection) = await CreateConnection(Kernel);
             var excel = Kernel.Get<IExcelConnection>();
             Assert.True(Facade.ConnectionGroupTracker.TryGetConnection(sheet.ID, out var tracked) && tracked.Guid == connection.Guid); // CanUserContinue
 
@@ -113,7 +81,7 @@ namespace Dorrilia.Excel.Jobs.Tests
         [Fact]
         public async Task AConnectionFromAnotherServerIsOfferedForRemapAndRemappedToTheServedModule()
         {
-            var (sheet, created) = await CreateConnection();
+            var (sheet, created) = await CreateConnection(Kernel);
             var tracker = Facade.ConnectionGroupTracker;
             var foreign = created.Remap(null, Guid.NewGuid(), "Old workspace", Guid.NewGuid(), "Old model", null, null, null, null);
             foreign.SheetId = sheet.ID;

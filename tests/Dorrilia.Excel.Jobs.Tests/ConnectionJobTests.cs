@@ -29,6 +29,7 @@ using ExcelDna.Integration;
 using Microsoft.Office.Interop.Excel;
 using Ninject;
 using Xunit;
+using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
@@ -41,12 +42,6 @@ namespace Dorrilia.Excel.Jobs.Tests
         private IKernelFacade Facade => Kernel.Get<IKernelFacade>();
 
         public ConnectionJobTests(KernelFixture fixture) => _fixture = fixture;
-
-        private static async Task Until(Func<bool> done)
-        {
-            for (var i = 0; i < 200 && !done(); i++) await Task.Delay(100);
-            Assert.True(done());
-        }
 
         private static object Cell(int row, int column) => ((Worksheet)((Application)ExcelDnaUtil.Application).ActiveSheet).Cells[row, column].Value2;
 
@@ -63,49 +58,12 @@ namespace Dorrilia.Excel.Jobs.Tests
             await Assert.ThrowsAnyAsync<Exception>(() => Kernel.Get<IUserRepository>().Read());
         }
 
-        /// <summary>What AppController.CreateConnectionAsync runs once the CreateConnectionView closes: the wizard's selection,
-        /// CreateProgressViewModel (PerformWrite) into the active sheet, then AddConnectionToSheet.</summary>
-        private async Task<(ISheet Sheet, DorriliaConnection Connection, RefreshProgressState State)> CreateConnection(bool writable)
-        {
-            Assert.True(await Kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1"));
-            // What the login view models do after signing in.
-            Kernel.Get<IWorkspaceAccessProvider>().SetWorkspaces((await Facade.FetchWorkspaceRepository().Read().ToList()).ToArray());
-            ((Application)ExcelDnaUtil.Application).Workbooks.Add();
-            var sheet = await Facade.SheetRepository.GetActiveSheet();
-            var settings = Kernel.Get<IApplicationSettings>().WorkbookSettings;
-            var queue = Kernel.Get<IReactiveMessageQueue>();
-            var vm = new CreateConnectionViewModel(Facade, Facade.QuatavioServer, ImmutableVector.Zero, settings, Kernel.Get<IExcelLimitsProvider>(),
-                Kernel.Get<IHelpUriProvider>(), Kernel.Get<IApplicationHostInformationProvider>(), Kernel.Get<IExcelStringProvider>(), queue,
-                Kernel.Get<IWorkbookTracker>(), sheet.ID) { IsWritable = writable };
-            await Until(() => vm.Workspaces.Count > 0);
-            vm.SelectedWorkspace = vm.Workspaces[0];
-            await Until(() => vm.Models.Count > 0);
-            vm.SelectedModel = vm.Models[0];
-            await Until(() => vm.Modules.Count > 0);
-            vm.SelectedConnectionObject = vm.Modules.First(m => m.Module.Name == "Revenue");
-            await Until(() => vm.Connection != null);
-            // The user ticks every row and column member in the pivot and filter step.
-            foreach (var member in vm.Connection.RowDimensions.Concat(vm.Connection.ColumnDimensions).SelectMany(d => d.Value)) member.IsSelected = true;
-            var time = vm.Connection.PageDimensions.Single();
-            var january = time.Value.First(m => m.Name == "Jan 24");
-            january.IsSelected = true;
-            vm.Connection.ActivePageMemberByDimID[time.Key.ID] = january;
-            Assert.True(vm.PivotAndFilterVM.ValidateConnection(), vm.PivotAndFilterVM.ValidationMessage); // the wizard's OK
-            var create = new CreateProgressViewModel(sheet, vm.Connection, ImmutableVector.Zero, ProgressType.Create, settings, (d, r, c) => Task.FromResult(true),
-                1000, Facade, Kernel.Get<IExcelConnection>(), queue, Kernel.Get<IConnectedWorkbooksRepository>(), Kernel.Get<IConnectedWorksheetRepository>());
-            await create.PerformWrite(create.ConnectionData, ImmutableVector.Zero, default); // Start() can't run under Mono (see notes)
-            if (create.ConnectionData.State == RefreshProgressState.Complete)
-                Facade.ConnectionGroupTracker.TryAdd(new SheetMetadata(sheet.ID, "Revenue", System.Drawing.Color.Green, sheet.Name), vm.Connection);
-            return (sheet, vm.Connection, create.ConnectionData.State);
-        }
-
         private Module Revenue => _fixture.Server.Data.Workspaces[0].Models[0].Modules[0];
 
         [Fact]
         public async Task NewReadOnlyConnectionWritesTheModuleIntoTheSheet()
         {
-            var (_, connection, state) = await CreateConnection(false);
-            Assert.Equal(RefreshProgressState.Completed, state);
+            var (_, connection) = await CreateConnection(Kernel); // asserts the write Completed
             Assert.False(connection.IsWritable);
             Assert.Equal(120.0, Cell(3, 2)); // Units, North, Jan 24
             Assert.Equal(1140.0, Cell(3, 4)); // Revenue = Units * Price
@@ -114,7 +72,7 @@ namespace Dorrilia.Excel.Jobs.Tests
         [Fact]
         public async Task RefreshWorksheetShowsAValueChangedOnTheServer()
         {
-            var (sheet, connection, _) = await CreateConnection(false);
+            var (sheet, connection) = await CreateConnection(Kernel);
             Revenue.Cells["Units|South|Jan 24"] = 90;
             var refresh = new RefreshProgressViewModel(sheet, connection, ProgressType.Refresh, Kernel.Get<IApplicationSettings>().WorkbookSettings, Facade,
                 Kernel.Get<IExcelConnection>(), Kernel.Get<IReactiveMessageQueue>(), (d, r, c) => Task.FromResult(true), 1000, Kernel.Get<IConnectedWorkbooksRepository>(),

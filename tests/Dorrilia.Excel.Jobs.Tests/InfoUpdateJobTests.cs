@@ -29,6 +29,7 @@ using Microsoft.Office.Interop.Excel;
 using Newtonsoft.Json.Linq;
 using Ninject;
 using Xunit;
+using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
@@ -57,12 +58,6 @@ namespace Dorrilia.Excel.Jobs.Tests
         {
             Assert.Same(task, await Task.WhenAny(task, Task.Delay(20000)));
             return await task;
-        }
-
-        private static async Task Until(Func<bool> done)
-        {
-            for (var i = 0; i < 200 && !done(); i++) await Task.Delay(100);
-            Assert.True(done());
         }
 
         private Task<T> Next<T>() => Queue.MessageStream<T>().FirstAsync().ToTask();

@@ -7,6 +7,7 @@ using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
 using Ninject;
 using Xunit;
+using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
@@ -36,10 +37,10 @@ namespace Dorrilia.Excel.Jobs.Tests
             try
             {
                 Assert.IsType<NonEnglishExcelConnection>(_fixture.Kernel.Get<IExcelConnection>());
-                var (sheet, _) = await PivotRefreshJobTests.CreateConnection(_fixture.Kernel, "Mar 24");
+                var (sheet, _) = await CreateConnection(_fixture.Kernel, "Mar 24");
                 Assert.Equal("=CHOOSE(2, \"103000000001\", \"Units\")", ((Worksheet)excel.ActiveWorkbook.Sheets[sheet.Name]).Cells[1, 2].Formula); // written cell by cell
-                Assert.Equal(150.0, PivotRefreshJobTests.Cell(sheet, 3, 2)); // Units, North, Mar 24
-                Assert.Equal(1500.0, PivotRefreshJobTests.Cell(sheet, 3, 4)); // Revenue = 150 * 10.0
+                Assert.Equal(150.0, JobSteps.Cell(sheet, 3, 2)); // Units, North, Mar 24
+                Assert.Equal(1500.0, JobSteps.Cell(sheet, 3, 4)); // Revenue = 150 * 10.0
             }
             finally
             {

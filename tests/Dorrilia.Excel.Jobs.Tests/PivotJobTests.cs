@@ -24,6 +24,7 @@ using ExcelDna.Integration;
 using Microsoft.Office.Interop.Excel;
 using Ninject;
 using Xunit;
+using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
@@ -57,7 +58,7 @@ namespace Dorrilia.Excel.Jobs.Tests
         [InlineData(false)]
         public async Task PivotSwapsRowsAndColumnsOnTheSheet(bool sync)
         {
-            var (sheet, connection) = await PivotRefreshJobTests.CreateConnection(Kernel, "Mar 24");
+            var (sheet, connection) = await CreateConnection(Kernel, "Mar 24");
             var facade = Kernel.Get<IKernelFacade>();
             var excel = Kernel.Get<IExcelConnection>();
             using (await excel.WithActiveWorkbook())
@@ -76,14 +77,14 @@ namespace Dorrilia.Excel.Jobs.Tests
                 Assert.Equal(RefreshProgressState.Completed, write.ConnectionData.State);
             }
             Assert.Contains("North", (string)((Range)((Worksheet)((Application)ExcelDnaUtil.Application).ActiveWorkbook.Sheets[sheet.Name]).Cells[1, 3]).Formula);
-            Assert.Equal(150.0, PivotRefreshJobTests.Cell(sheet, 2, 3)); // Units row, North column, Mar 24
+            Assert.Equal(150.0, JobSteps.Cell(sheet, 2, 3)); // Units row, North column, Mar 24
         }
 
         /// <summary>Without a pivot (only the page member changed) the dialog's connection is flagged (SyncActionsOnly) and the sheet refreshed.</summary>
         [Fact]
         public async Task PageMemberChosenInTheDialogIsShownAfterTheRefresh()
         {
-            var (sheet, connection) = await PivotRefreshJobTests.CreateConnection(Kernel, "Jan 24");
+            var (sheet, connection) = await CreateConnection(Kernel, "Jan 24");
             var facade = Kernel.Get<IKernelFacade>();
             var tracker = (IConnectionSheetTracker)facade.ConnectionGroupTracker;
             using (await Kernel.Get<IExcelConnection>().WithActiveWorkbook())
@@ -108,7 +109,7 @@ namespace Dorrilia.Excel.Jobs.Tests
                     Kernel.Get<IConnectedWorksheetRepository>(), default, new CancellationTokenSource(), Kernel.Get<IWorkspaceAccessProvider>(), null,
                     Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>()), vm.ConnectionData.State.ToString()); // Start()'s body
             }
-            Assert.Equal(135.0, PivotRefreshJobTests.Cell(sheet, 3, 2)); // Units, North, Feb 24
+            Assert.Equal(135.0, JobSteps.Cell(sheet, 3, 2)); // Units, North, Feb 24
         }
     }
 }

@@ -29,6 +29,7 @@ using ExcelDna.Integration;
 using Microsoft.Office.Interop.Excel;
 using Ninject;
 using Xunit;
+using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
@@ -43,51 +44,6 @@ namespace Dorrilia.Excel.Jobs.Tests
         private QuatavioServer.Module Revenue => _fixture.Server.Data.Workspaces[0].Models[0].Modules[0];
 
         public PivotRefreshJobTests(KernelFixture fixture) => _fixture = fixture;
-
-        internal static async Task Until(Func<bool> done)
-        {
-            for (var i = 0; i < 200 && !done(); i++) await Task.Delay(100);
-            Assert.True(done());
-        }
-
-        internal static object Cell(ISheet sheet, int row, int column) =>
-            ((Worksheet)((Application)ExcelDnaUtil.Application).ActiveWorkbook.Sheets[sheet.Name]).Cells[row, column].Value2;
-
-        /// <summary>As ConnectionJobTests.CreateConnection (AppController.CreateConnectionAsync below its window): the Revenue module
-        /// with every row and column member and page member <paramref name="month"/>, written into a new sheet (of a new workbook).</summary>
-        internal static async Task<(ISheet Sheet, DorriliaConnection Connection)> CreateConnection(IKernel kernel, string month, bool newWorkbook = true)
-        {
-            var facade = kernel.Get<IKernelFacade>();
-            Assert.True(await kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1"));
-            kernel.Get<IWorkspaceAccessProvider>().SetWorkspaces((await facade.FetchWorkspaceRepository().Read().ToList()).ToArray());
-            var excel = (Application)ExcelDnaUtil.Application;
-            if (newWorkbook) excel.Workbooks.Add(); else excel.ActiveWorkbook.Worksheets.Add();
-            var sheet = await facade.SheetRepository.GetActiveSheet();
-            var settings = kernel.Get<IApplicationSettings>().WorkbookSettings;
-            var queue = kernel.Get<IReactiveMessageQueue>();
-            var vm = new CreateConnectionViewModel(facade, facade.QuatavioServer, ImmutableVector.Zero, settings, kernel.Get<IExcelLimitsProvider>(),
-                kernel.Get<IHelpUriProvider>(), kernel.Get<IApplicationHostInformationProvider>(), kernel.Get<IExcelStringProvider>(), queue,
-                kernel.Get<IWorkbookTracker>(), sheet.ID);
-            await Until(() => vm.Workspaces.Count > 0);
-            vm.SelectedWorkspace = vm.Workspaces[0];
-            await Until(() => vm.Models.Count > 0);
-            vm.SelectedModel = vm.Models[0];
-            await Until(() => vm.Modules.Count > 0);
-            vm.SelectedConnectionObject = vm.Modules.First(m => m.Module.Name == "Revenue");
-            await Until(() => vm.Connection != null);
-            foreach (var member in vm.Connection.RowDimensions.Concat(vm.Connection.ColumnDimensions).SelectMany(d => d.Value)) member.IsSelected = true;
-            var time = vm.Connection.PageDimensions.Single();
-            var page = time.Value.First(m => m.Name == month);
-            page.IsSelected = true;
-            vm.Connection.ActivePageMemberByDimID[time.Key.ID] = page;
-            Assert.True(vm.PivotAndFilterVM.ValidateConnection(), vm.PivotAndFilterVM.ValidationMessage);
-            var create = new CreateProgressViewModel(sheet, vm.Connection, ImmutableVector.Zero, ProgressType.Create, settings, (d, r, c) => Task.FromResult(true),
-                1000, facade, kernel.Get<IExcelConnection>(), queue, kernel.Get<IConnectedWorkbooksRepository>(), kernel.Get<IConnectedWorksheetRepository>());
-            await create.PerformWrite(create.ConnectionData, ImmutableVector.Zero, default);
-            Assert.Equal(RefreshProgressState.Completed, create.ConnectionData.State);
-            facade.ConnectionGroupTracker.TryAdd(new SheetMetadata(sheet.ID, "Revenue", System.Drawing.Color.Green, sheet.Name), vm.Connection);
-            return (sheet, vm.Connection);
-        }
 
         /// <summary>Refresh workbook: RefreshWorksheetsMessage (every connection Guid) → AC.2 RefreshWorksheetsAsync → AC.5 RefreshWorksheets,
         /// whose RefreshWorkbookView starts this view model when the user clicks OK.</summary>

@@ -26,6 +26,7 @@ using ExcelDna.Integration;
 using Microsoft.Office.Interop.Excel;
 using Ninject;
 using Xunit;
+using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
@@ -50,12 +51,6 @@ namespace Dorrilia.Excel.Jobs.Tests
         {
             Assert.Same(task, await Task.WhenAny(task, Task.Delay(20000)));
             return await task;
-        }
-
-        private static async Task Until(Func<bool> done)
-        {
-            for (var i = 0; i < 200 && !done(); i++) await Task.Delay(100);
-            Assert.True(done());
         }
 
         /// <summary>The browser in the sign-in window: the identity provider's page, the user's credentials entered.</summary>

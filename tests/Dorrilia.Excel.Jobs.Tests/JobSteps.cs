@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Dorrilia.CoreLib.Interfaces;
+using Dorrilia.CoreLib.Maths2d;
+using Dorrilia.Integrations.Common.Settings.Interfaces;
+using Dorrilia.Integrations.Connection;
+using Dorrilia.Plugins.Business;
+using Dorrilia.Plugins.Business.Interfaces;
+using Dorrilia.Plugins.Business.Repository;
+using Dorrilia.Integrations.Common.Interfaces;
+using Dorrilia.Integrations.Connection.Models;
+using Dorrilia.Plugins.Excel.GUI;
+using Dorrilia.Spreadsheet.Models;
+using Dorrilia.Spreadsheet.Interfaces;
+using Dorrilia.Plugins.Data.Repositories;
+using Dorrilia.Plugins.Excel.GUI.Classes;
+using Dorrilia.Plugins.Excel.GUI.Classes.Settings.Features;
+using Dorrilia.Plugins.Excel.GUI.Interfaces;
+using Dorrilia.Plugins.Excel.GUI.Models;
+using Dorrilia.Plugins.Excel.GUI.Repositories;
+using Dorrilia.Plugins.Excel.GUI.ViewModels;
+using Dorrilia.Spreadsheet.Excel.Connection;
+using Dorrilia.Spreadsheet.Sheet;
+using ExcelDna.Integration;
+using Microsoft.Office.Interop.Excel;
+using Ninject;
+using Xunit;
+
+namespace Dorrilia.Excel.Jobs.Tests
+{
+    /// <summary>The steps the job tests share.</summary>
+    public static class JobSteps
+    {
+        public static async Task Until(Func<bool> done)
+        {
+            for (var i = 0; i < 200 && !done(); i++) await Task.Delay(100);
+            Assert.True(done());
+        }
+
+        public static object Cell(ISheet sheet, int row, int column) =>
+            ((Worksheet)((Application)ExcelDnaUtil.Application).ActiveWorkbook.Sheets[sheet.Name]).Cells[row, column].Value2;
+
+        /// <summary>What AppController.CreateConnectionAsync runs once the CreateConnectionView closes: the wizard's selection (the Revenue
+        /// module, every row and column member, page member <paramref name="month"/>), CreateProgressViewModel (PerformWrite; Start() can't
+        /// run under Mono) into a new sheet (of a new workbook), then AddConnectionToSheet.</summary>
+        public static async Task<(ISheet Sheet, DorriliaConnection Connection)> CreateConnection(IKernel kernel, string month = "Jan 24", bool newWorkbook = true,
+            bool writable = false)
+        {
+            var facade = kernel.Get<IKernelFacade>();
+            Assert.True(await kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1"));
+            kernel.Get<IWorkspaceAccessProvider>().SetWorkspaces((await facade.FetchWorkspaceRepository().Read().ToList()).ToArray());
+            var excel = (Application)ExcelDnaUtil.Application;
+            if (newWorkbook) excel.Workbooks.Add(); else excel.ActiveWorkbook.Worksheets.Add();
+            var sheet = await facade.SheetRepository.GetActiveSheet();
+            var settings = kernel.Get<IApplicationSettings>().WorkbookSettings;
+            var queue = kernel.Get<IReactiveMessageQueue>();
+            var vm = new CreateConnectionViewModel(facade, facade.QuatavioServer, ImmutableVector.Zero, settings, kernel.Get<IExcelLimitsProvider>(),
+                kernel.Get<IHelpUriProvider>(), kernel.Get<IApplicationHostInformationProvider>(), kernel.Get<IExcelStringProvider>(), queue,
+                kernel.Get<IWorkbookTracker>(), sheet.ID) { IsWritable = writable };
+            await Until(() => vm.Workspaces.Count > 0);
+            vm.SelectedWorkspace = vm.Workspaces[0];
+            await Until(() => vm.Models.Count > 0);
+            vm.SelectedModel = vm.Models[0];
+            await Until(() => vm.Modules.Count > 0);
+            vm.SelectedConnectionObject = vm.Modules.First(m => m.Module.Name == "Revenue");
+            await Until(() => vm.Connection != null);
+            foreach (var member in vm.Connection.RowDimensions.Concat(vm.Connection.ColumnDimensions).SelectMany(d => d.Value)) member.IsSelected = true;
+            var time = vm.Connection.PageDimensions.Single();
+            var page = time.Value.First(m => m.Name == month);
+            page.IsSelected = true;
+            vm.Connection.ActivePageMemberByDimID[time.Key.ID] = page;
+            Assert.True(vm.PivotAndFilterVM.ValidateConnection(), vm.PivotAndFilterVM.ValidationMessage);
+            var create = new CreateProgressViewModel(sheet, vm.Connection, ImmutableVector.Zero, ProgressType.Create, settings, (d, r, c) => Task.FromResult(true),
+                1000, facade, kernel.Get<IExcelConnection>(), queue, kernel.Get<IConnectedWorkbooksRepository>(), kernel.Get<IConnectedWorksheetRepository>());
+            await create.PerformWrite(create.ConnectionData, ImmutableVector.Zero, default);
+            Assert.Equal(RefreshProgressState.Completed, create.ConnectionData.State);
+            facade.ConnectionGroupTracker.TryAdd(new SheetMetadata(sheet.ID, "Revenue", System.Drawing.Color.Green, sheet.Name), vm.Connection);
+            return (sheet, vm.Connection);
+        }
+    }
+}
