@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using Dorrilia.Plugins.Data.Models.Formatting;
 using Dorrilia.Plugins.Data.Models.Formatting.Number;
 using Dorrilia.Plugins.Data.Models.Formatting.Text;
@@ -12,49 +9,17 @@ namespace Dorrilia.Plugins.Data.Models
     /// A line item is a member of the module's line items dimension; its data type comes from its
     /// format. Equality and order are by ID.
     /// </summary>
-    public class LineItem : IDimensionMetaData
+    public class LineItem : DimensionMetaData
     {
-        private long id;
-        private string name;
-        private string label;
-        private long? parentID;
-        private int depth;
-        private bool isSelected;
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        public virtual long ID { get => id; set => Set(ref id, value); }
-        public virtual string Name { get => name; set => Set(ref name, value); }
-        public virtual string Label { get => label; set => Set(ref label, value); }
-        public virtual long? ParentID { get => parentID; set => Set(ref parentID, value); }
-        public virtual int Depth { get => depth; set => Set(ref depth, value); }
-        public virtual bool IsSelected { get => isSelected; set => Set(ref isSelected, value); }
         public virtual long CellCount { get; set; }
         public virtual DimensionInfo[] DimensionInfos { get; set; }
         public virtual LineItemFormat Format { get; set; }
         public virtual Style? Style { get; set; }
 
-        public DataType? DataType => Format?.DataType;
-        public NumberType? NumberType => Format?.NumberType;
-        public TextType? TextType => Format?.TextType;
-        public TimespanType? TimespanType => Format?.TimespanType;
-        public long? DimensionAid => Format?.DimensionAid;
-
-        public int CompareTo(IDimensionDataType other) => other == null ? 1 : ID.CompareTo(other.ID);
-
-        public bool Equals(IDimensionDataType other) => other != null && ID.Equals(other.ID);
-
-        public override bool Equals(object obj) => Equals(obj as IDimensionDataType);
-
-        public override int GetHashCode() => ID.GetHashCode();
-
-        public override string ToString() => Name;
-
-        private void Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(field, value)) return;
-            field = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
+        public override DataType? DataType => Format?.DataType;
+        public override NumberType? NumberType => Format?.NumberType;
+        public override TextType? TextType => Format?.TextType;
+        public override TimespanType? TimespanType => Format?.TimespanType;
+        public override long? DimensionAid => Format?.DimensionAid;
     }
 }
