@@ -471,7 +471,8 @@ namespace Dorrilia.Plugins.Excel.GUI
                         var developerSettings = _applicationSettingsRepository.LoadDeveloperSettings();
                         // This is null when no environment matches the saved selection; unlike the
                         // data source dialog there is no fallback to the first one.
-                        var env = settings.Environments.FirstOrDefault(prop => prop.Name == settings.SelectedUniversalLoginEnvironment);
+                        var applicationSettings = _applicationSettingsRepository.LoadSettings(); // the environments as ShowDataSources saves them
+                        var env = applicationSettings.Environments.FirstOrDefault(prop => prop.Name == applicationSettings.SelectedUniversalLoginEnvironment);
                         var changeLogGenerator = new ChangeLoggerFacade(_kernelFacade);
                         var viewOperationProvider = new ViewOperationProvider(_workspaceAccessProvider);
                         var connectionSheetTrackerViewModel = _connectionTracker.ConnectionSheetTrackerViewModel;
@@ -489,7 +490,7 @@ namespace Dorrilia.Plugins.Excel.GUI
 
                         // Marked in progress only while the embedded browser is initialised.
                         vm.ProgressViewModel.InProgress = true;
-                        vm.InitializeWebBrowser(connectionSheetTrackerViewModel, settings.Environments, developerSettings);
+                        vm.InitializeWebBrowser(connectionSheetTrackerViewModel, applicationSettings.Environments, developerSettings);
                         vm.ProgressViewModel.InProgress = false;
                         vm.ShouldRefreshConnection = false;
 

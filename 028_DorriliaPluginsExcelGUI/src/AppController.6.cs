@@ -140,7 +140,7 @@ namespace Dorrilia.Plugins.Excel.GUI
             new WorkbookSettingsViewModel(connectedWorkbookSettings.PreserveExcelFormatting,
                 connectedWorkbookSettings.PreserveExcelFormulas, connectedWorkbookSettings.ApplyDorriliaStyling,
                 connectedWorkbookSettings.InsertNewMembersOnRefresh,
-                connectedWorkbookSettings.DisplayConnectionDetails), activeWorkbookName);
+                connectedWorkbookSettings.DisplayConnectionDetails, connectedWorkbookSettings), activeWorkbookName);
 
             var settingsView = new SettingsView();
             settingsView.DataContext = settingsViewModel;

@@ -76,6 +76,7 @@ namespace Dorrilia.Excel.Jobs.Tests
                 current.PreserveExcelFormulas, current.ApplyDorriliaStyling, current.InsertNewMembersOnRefresh, current.DisplayConnectionDetails), name);
 
             vm.WorkbookSettings.PreserveExcelFormulas = !current.PreserveExcelFormulas;
+            vm.WorkbookSettings.SuppressZeroes = !current.SuppressZeroes; // a pivot layout switch, saved with the others
             vm.OkCommand.Execute().Subscribe();
             if (vm.DialogResult && workbooks.TryGetConnectedWorkbook(name, out workbook))
                 workbooks.SaveWorkbookSettings(workbook, vm.WorkbookSettings);
@@ -84,6 +85,7 @@ namespace Dorrilia.Excel.Jobs.Tests
             Assert.True(Kernel.Get<IWorkbookProxyProvider>().TryGetWorkbookProxy(name, out var proxy));
             Assert.True((await Kernel.Get<ICurrentConnectedWorkbookFactoryProxy>().TryCreateAsync(proxy)).TryGetValue(out var read));
             Assert.Equal(!current.PreserveExcelFormulas, read.WorkbookSettings.PreserveExcelFormulas);
+            Assert.Equal(!current.SuppressZeroes, read.WorkbookSettings.SuppressZeroes);
         }
 
         /// <summary>AppController.ShowDataSources: a data source added in the dialog, OK: pushed (the kernel's clients follow it) and saved.</summary>

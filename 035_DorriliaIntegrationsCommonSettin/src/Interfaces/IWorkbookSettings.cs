@@ -13,5 +13,25 @@ namespace Dorrilia.Integrations.Common.Settings.Interfaces
         bool ApplyDorriliaStyling { get; }
         bool DisplayConnectionDetails { get; }
         bool InsertNewMembersOnRefresh { get; }
+
+        /// <summary>
+        /// The pivot dialog's layout switches (AppController.PivotAndFilterAsync); off unless saved on.
+        /// </summary>
+        bool UseDefaultModuleFilterSwitches { get; }
+        bool GroupByCode { get; }
+        bool GroupByListName { get; }
+        bool GroupByModuleName { get; }
+        bool GroupByDimensionName { get; }
+        bool SuppressZeroes { get; }
+        bool IgnoreDimensionOrder { get; }
+        bool AscendingOrder { get; }
+        bool EnableColorCoding { get; }
+        bool IdAndNameSelected { get; }
+        bool TreatBlankSortCellsAsZero { get; }
+        bool PushChangesToDorrilia { get; }
+        bool ClearCellBackground { get; }
+        bool ValidateDisabledCells { get; }
+        bool UseKeyColumnDataFormat { get; }
+        bool AggregateDuplicates { get; }
     }
 }

@@ -51,28 +51,80 @@ namespace Dorrilia.Plugins.Excel.GUI.Classes.Settings
             set => this.RaiseAndSetIfChanged(ref _displayConDetails, value);
         }
 
+        /// <summary>The pivot dialog's layout switches: this dialog does not show them and keeps them as they were.</summary>
+        [JsonProperty]
+        public bool UseDefaultModuleFilterSwitches { get; set; }
+        [JsonProperty]
+        public bool GroupByCode { get; set; }
+        [JsonProperty]
+        public bool GroupByListName { get; set; }
+        [JsonProperty]
+        public bool GroupByModuleName { get; set; }
+        [JsonProperty]
+        public bool GroupByDimensionName { get; set; }
+        [JsonProperty]
+        public bool SuppressZeroes { get; set; }
+        [JsonProperty]
+        public bool IgnoreDimensionOrder { get; set; }
+        [JsonProperty]
+        public bool AscendingOrder { get; set; }
+        [JsonProperty]
+        public bool EnableColorCoding { get; set; }
+        [JsonProperty]
+        public bool IdAndNameSelected { get; set; }
+        [JsonProperty]
+        public bool TreatBlankSortCellsAsZero { get; set; }
+        [JsonProperty]
+        public bool PushChangesToDorrilia { get; set; }
+        [JsonProperty]
+        public bool ClearCellBackground { get; set; }
+        [JsonProperty]
+        public bool ValidateDisabledCells { get; set; }
+        [JsonProperty]
+        public bool UseKeyColumnDataFormat { get; set; }
+        [JsonProperty]
+        public bool AggregateDuplicates { get; set; }
+
         /// <summary>
         /// Setters run through the notifying properties, so change notifications fire during
         /// construction for any argument that is true.
         /// </summary>
-        public WorkbookSettingsViewModel(bool preserveExcelFormatting, bool preserveExcelFormulas, bool applyStyling, bool insertNewMembers, bool displayConDetails)
+        public WorkbookSettingsViewModel(bool preserveExcelFormatting, bool preserveExcelFormulas, bool applyStyling, bool insertNewMembers, bool displayConDetails,
+            IWorkbookSettings layoutSwitches = null)
         {
             PreserveExcelFormatting = preserveExcelFormatting;
             PreserveExcelFormulas = preserveExcelFormulas;
             ApplyDorriliaStyling = applyStyling;
             InsertNewMembersOnRefresh = insertNewMembers;
             DisplayConnectionDetails = displayConDetails;
+            if (layoutSwitches == null) return;
+            UseDefaultModuleFilterSwitches = layoutSwitches.UseDefaultModuleFilterSwitches;
+            GroupByCode = layoutSwitches.GroupByCode;
+            GroupByListName = layoutSwitches.GroupByListName;
+            GroupByModuleName = layoutSwitches.GroupByModuleName;
+            GroupByDimensionName = layoutSwitches.GroupByDimensionName;
+            SuppressZeroes = layoutSwitches.SuppressZeroes;
+            IgnoreDimensionOrder = layoutSwitches.IgnoreDimensionOrder;
+            AscendingOrder = layoutSwitches.AscendingOrder;
+            EnableColorCoding = layoutSwitches.EnableColorCoding;
+            IdAndNameSelected = layoutSwitches.IdAndNameSelected;
+            TreatBlankSortCellsAsZero = layoutSwitches.TreatBlankSortCellsAsZero;
+            PushChangesToDorrilia = layoutSwitches.PushChangesToDorrilia;
+            ClearCellBackground = layoutSwitches.ClearCellBackground;
+            ValidateDisabledCells = layoutSwitches.ValidateDisabledCells;
+            UseKeyColumnDataFormat = layoutSwitches.UseKeyColumnDataFormat;
+            AggregateDuplicates = layoutSwitches.AggregateDuplicates;
         }
 
         /// <summary>
-        /// Returns a detached instance with the same five flags; edits to the copy do not reach
+        /// Returns a detached instance with the same flags; edits to the copy do not reach
         /// this object until it is assigned back.
         /// </summary>
         public IWorkbookSettings Copy()
         {
             // Argument order must match the constructor's parameter order, since all five are bool
             // and a swap still compiles.
-            return new WorkbookSettingsViewModel(PreserveExcelFormatting, PreserveExcelFormulas, ApplyDorriliaStyling, InsertNewMembersOnRefresh, DisplayConnectionDetails);
+            return new WorkbookSettingsViewModel(PreserveExcelFormatting, PreserveExcelFormulas, ApplyDorriliaStyling, InsertNewMembersOnRefresh, DisplayConnectionDetails, this);
         }
         
         private bool _preserveExcelFormatting;

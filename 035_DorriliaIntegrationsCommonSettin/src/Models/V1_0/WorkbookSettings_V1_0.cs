@@ -25,5 +25,53 @@ namespace Dorrilia.Integrations.Common.Settings.Models.V1_0
 
         [XmlAttribute(nameof(InsertNewMembersOnRefresh))]
         public bool InsertNewMembersOnRefresh { get; set; }
+
+        [XmlAttribute(nameof(UseDefaultModuleFilterSwitches))]
+        public bool UseDefaultModuleFilterSwitches { get; set; }
+
+        [XmlAttribute(nameof(GroupByCode))]
+        public bool GroupByCode { get; set; }
+
+        [XmlAttribute(nameof(GroupByListName))]
+        public bool GroupByListName { get; set; }
+
+        [XmlAttribute(nameof(GroupByModuleName))]
+        public bool GroupByModuleName { get; set; }
+
+        [XmlAttribute(nameof(GroupByDimensionName))]
+        public bool GroupByDimensionName { get; set; }
+
+        [XmlAttribute(nameof(SuppressZeroes))]
+        public bool SuppressZeroes { get; set; }
+
+        [XmlAttribute(nameof(IgnoreDimensionOrder))]
+        public bool IgnoreDimensionOrder { get; set; }
+
+        [XmlAttribute(nameof(AscendingOrder))]
+        public bool AscendingOrder { get; set; }
+
+        [XmlAttribute(nameof(EnableColorCoding))]
+        public bool EnableColorCoding { get; set; }
+
+        [XmlAttribute(nameof(IdAndNameSelected))]
+        public bool IdAndNameSelected { get; set; }
+
+        [XmlAttribute(nameof(TreatBlankSortCellsAsZero))]
+        public bool TreatBlankSortCellsAsZero { get; set; }
+
+        [XmlAttribute(nameof(PushChangesToDorrilia))]
+        public bool PushChangesToDorrilia { get; set; }
+
+        [XmlAttribute(nameof(ClearCellBackground))]
+        public bool ClearCellBackground { get; set; }
+
+        [XmlAttribute(nameof(ValidateDisabledCells))]
+        public bool ValidateDisabledCells { get; set; }
+
+        [XmlAttribute(nameof(UseKeyColumnDataFormat))]
+        public bool UseKeyColumnDataFormat { get; set; }
+
+        [XmlAttribute(nameof(AggregateDuplicates))]
+        public bool AggregateDuplicates { get; set; }
     }
 }

@@ -27,7 +27,23 @@ namespace Dorrilia.Integrations.Connection.Classes.V1_0
                 DisplayConnectionDetails =
                     workbookSettings.DisplayConnectionDetails,
                 InsertNewMembersOnRefresh =
-                    workbookSettings.InsertNewMembersOnRefresh
+                    workbookSettings.InsertNewMembersOnRefresh,
+                UseDefaultModuleFilterSwitches = workbookSettings.UseDefaultModuleFilterSwitches,
+                GroupByCode = workbookSettings.GroupByCode,
+                GroupByListName = workbookSettings.GroupByListName,
+                GroupByModuleName = workbookSettings.GroupByModuleName,
+                GroupByDimensionName = workbookSettings.GroupByDimensionName,
+                SuppressZeroes = workbookSettings.SuppressZeroes,
+                IgnoreDimensionOrder = workbookSettings.IgnoreDimensionOrder,
+                AscendingOrder = workbookSettings.AscendingOrder,
+                EnableColorCoding = workbookSettings.EnableColorCoding,
+                IdAndNameSelected = workbookSettings.IdAndNameSelected,
+                TreatBlankSortCellsAsZero = workbookSettings.TreatBlankSortCellsAsZero,
+                PushChangesToDorrilia = workbookSettings.PushChangesToDorrilia,
+                ClearCellBackground = workbookSettings.ClearCellBackground,
+                ValidateDisabledCells = workbookSettings.ValidateDisabledCells,
+                UseKeyColumnDataFormat = workbookSettings.UseKeyColumnDataFormat,
+                AggregateDuplicates = workbookSettings.AggregateDuplicates
             };
         }
 
@@ -45,7 +61,23 @@ namespace Dorrilia.Integrations.Connection.Classes.V1_0
                 DisplayConnectionDetails =
                     workbookSettings.DisplayConnectionDetails,
                 InsertNewMembersOnRefresh =
-                    workbookSettings.InsertNewMembersOnRefresh
+                    workbookSettings.InsertNewMembersOnRefresh,
+                UseDefaultModuleFilterSwitches = workbookSettings.UseDefaultModuleFilterSwitches,
+                GroupByCode = workbookSettings.GroupByCode,
+                GroupByListName = workbookSettings.GroupByListName,
+                GroupByModuleName = workbookSettings.GroupByModuleName,
+                GroupByDimensionName = workbookSettings.GroupByDimensionName,
+                SuppressZeroes = workbookSettings.SuppressZeroes,
+                IgnoreDimensionOrder = workbookSettings.IgnoreDimensionOrder,
+                AscendingOrder = workbookSettings.AscendingOrder,
+                EnableColorCoding = workbookSettings.EnableColorCoding,
+                IdAndNameSelected = workbookSettings.IdAndNameSelected,
+                TreatBlankSortCellsAsZero = workbookSettings.TreatBlankSortCellsAsZero,
+                PushChangesToDorrilia = workbookSettings.PushChangesToDorrilia,
+                ClearCellBackground = workbookSettings.ClearCellBackground,
+                ValidateDisabledCells = workbookSettings.ValidateDisabledCells,
+                UseKeyColumnDataFormat = workbookSettings.UseKeyColumnDataFormat,
+                AggregateDuplicates = workbookSettings.AggregateDuplicates
             };
         }
     }

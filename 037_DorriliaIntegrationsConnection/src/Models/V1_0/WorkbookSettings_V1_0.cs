@@ -28,5 +28,53 @@ namespace Dorrilia.Integrations.Connection.Models.V1_0
 
         [JsonProperty]
         public bool InsertNewMembersOnRefresh { get; set; }
+
+        [JsonProperty]
+        public bool UseDefaultModuleFilterSwitches { get; set; }
+
+        [JsonProperty]
+        public bool GroupByCode { get; set; }
+
+        [JsonProperty]
+        public bool GroupByListName { get; set; }
+
+        [JsonProperty]
+        public bool GroupByModuleName { get; set; }
+
+        [JsonProperty]
+        public bool GroupByDimensionName { get; set; }
+
+        [JsonProperty]
+        public bool SuppressZeroes { get; set; }
+
+        [JsonProperty]
+        public bool IgnoreDimensionOrder { get; set; }
+
+        [JsonProperty]
+        public bool AscendingOrder { get; set; }
+
+        [JsonProperty]
+        public bool EnableColorCoding { get; set; }
+
+        [JsonProperty]
+        public bool IdAndNameSelected { get; set; }
+
+        [JsonProperty]
+        public bool TreatBlankSortCellsAsZero { get; set; }
+
+        [JsonProperty]
+        public bool PushChangesToDorrilia { get; set; }
+
+        [JsonProperty]
+        public bool ClearCellBackground { get; set; }
+
+        [JsonProperty]
+        public bool ValidateDisabledCells { get; set; }
+
+        [JsonProperty]
+        public bool UseKeyColumnDataFormat { get; set; }
+
+        [JsonProperty]
+        public bool AggregateDuplicates { get; set; }
     }
 }

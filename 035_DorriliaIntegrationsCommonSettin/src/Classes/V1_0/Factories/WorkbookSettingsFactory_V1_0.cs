@@ -21,7 +21,23 @@ namespace Dorrilia.Integrations.Common.Settings.Classes.V1_0.Factories
 				PreserveExcelFormatting = workbookSettings.PreserveExcelFormatting,
 				ApplyDorriliaStyling = workbookSettings.ApplyDorriliaStyling,
 				DisplayConnectionDetails = workbookSettings.DisplayConnectionDetails,
-				InsertNewMembersOnRefresh = workbookSettings.InsertNewMembersOnRefresh
+				InsertNewMembersOnRefresh = workbookSettings.InsertNewMembersOnRefresh,
+				UseDefaultModuleFilterSwitches = workbookSettings.UseDefaultModuleFilterSwitches,
+				GroupByCode = workbookSettings.GroupByCode,
+				GroupByListName = workbookSettings.GroupByListName,
+				GroupByModuleName = workbookSettings.GroupByModuleName,
+				GroupByDimensionName = workbookSettings.GroupByDimensionName,
+				SuppressZeroes = workbookSettings.SuppressZeroes,
+				IgnoreDimensionOrder = workbookSettings.IgnoreDimensionOrder,
+				AscendingOrder = workbookSettings.AscendingOrder,
+				EnableColorCoding = workbookSettings.EnableColorCoding,
+				IdAndNameSelected = workbookSettings.IdAndNameSelected,
+				TreatBlankSortCellsAsZero = workbookSettings.TreatBlankSortCellsAsZero,
+				PushChangesToDorrilia = workbookSettings.PushChangesToDorrilia,
+				ClearCellBackground = workbookSettings.ClearCellBackground,
+				ValidateDisabledCells = workbookSettings.ValidateDisabledCells,
+				UseKeyColumnDataFormat = workbookSettings.UseKeyColumnDataFormat,
+				AggregateDuplicates = workbookSettings.AggregateDuplicates
 			};
 		}
 
@@ -36,7 +52,23 @@ namespace Dorrilia.Integrations.Common.Settings.Classes.V1_0.Factories
 				PreserveExcelFormatting = workbookSettings.PreserveExcelFormatting,
 				ApplyDorriliaStyling = workbookSettings.ApplyDorriliaStyling,
 				DisplayConnectionDetails = workbookSettings.DisplayConnectionDetails,
-				InsertNewMembersOnRefresh = workbookSettings.InsertNewMembersOnRefresh
+				InsertNewMembersOnRefresh = workbookSettings.InsertNewMembersOnRefresh,
+				UseDefaultModuleFilterSwitches = workbookSettings.UseDefaultModuleFilterSwitches,
+				GroupByCode = workbookSettings.GroupByCode,
+				GroupByListName = workbookSettings.GroupByListName,
+				GroupByModuleName = workbookSettings.GroupByModuleName,
+				GroupByDimensionName = workbookSettings.GroupByDimensionName,
+				SuppressZeroes = workbookSettings.SuppressZeroes,
+				IgnoreDimensionOrder = workbookSettings.IgnoreDimensionOrder,
+				AscendingOrder = workbookSettings.AscendingOrder,
+				EnableColorCoding = workbookSettings.EnableColorCoding,
+				IdAndNameSelected = workbookSettings.IdAndNameSelected,
+				TreatBlankSortCellsAsZero = workbookSettings.TreatBlankSortCellsAsZero,
+				PushChangesToDorrilia = workbookSettings.PushChangesToDorrilia,
+				ClearCellBackground = workbookSettings.ClearCellBackground,
+				ValidateDisabledCells = workbookSettings.ValidateDisabledCells,
+				UseKeyColumnDataFormat = workbookSettings.UseKeyColumnDataFormat,
+				AggregateDuplicates = workbookSettings.AggregateDuplicates
 			};
 		}
 	}
