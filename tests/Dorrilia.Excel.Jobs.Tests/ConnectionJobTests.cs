@@ -69,6 +69,41 @@ namespace Dorrilia.Excel.Jobs.Tests
             Assert.Equal(1140.0, Cell(3, 4)); // Revenue = Units * Price
         }
 
+        /// <summary>A module's view chosen in the wizard starts as the server serves it (Line Items on rows, Time on columns, Region on pages at
+        /// North); the page member ticked on its pivot step instead is the one written.</summary>
+        [Fact]
+        public async Task NewViewConnectionStartsFromTheServedViewLayout()
+        {
+            Assert.True(await Kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1"));
+            Kernel.Get<IWorkspaceAccessProvider>().SetWorkspaces((await Facade.FetchWorkspaceRepository().Read().ToList()).ToArray());
+            ((Application)ExcelDnaUtil.Application).Workbooks.Add();
+            var sheet = await Facade.SheetRepository.GetActiveSheet();
+            var settings = Kernel.Get<IApplicationSettings>().WorkbookSettings;
+            var vm = new CreateConnectionViewModel(Facade, Facade.QuatavioServer, ImmutableVector.Zero, settings, Kernel.Get<IExcelLimitsProvider>(),
+                Kernel.Get<IHelpUriProvider>(), Kernel.Get<IApplicationHostInformationProvider>(), Kernel.Get<IExcelStringProvider>(),
+                Kernel.Get<IReactiveMessageQueue>(), Kernel.Get<IWorkbookTracker>(), sheet.ID);
+            await JobSteps.Until(() => vm.Workspaces.Count > 0);
+            vm.SelectedWorkspace = vm.Workspaces[0];
+            await JobSteps.Until(() => vm.Models.Count > 0);
+            vm.SelectedModel = vm.Models[0];
+            await JobSteps.Until(() => vm.Modules.Count > 0);
+            vm.SelectedConnectionObject = vm.Modules.Where(m => m.Module.Name == "Revenue").ElementAt(1); // its view "Revenue by month"
+            await JobSteps.Until(() => vm.Connection != null);
+            var pivot = vm.PivotAndFilterVM;
+            Assert.Equal(new[] { "Line Items", "Time" }, pivot.Rows.Concat(pivot.Columns).Select(d => d.Name));
+            var region = pivot.Pages.Single();
+            Assert.Equal("North", vm.Connection.ActivePageMemberByDimID[region.ID].Name);
+            region.Filter = "South";
+            region.SelectAllCommand.Execute(null);
+            Assert.True(pivot.ValidateConnection(), pivot.ValidationMessage); // Finish
+            var create = new CreateProgressViewModel(sheet, vm.Connection, ImmutableVector.Zero, ProgressType.Create, settings, (d, r, c) => Task.FromResult(true),
+                1000, Facade, Kernel.Get<IExcelConnection>(), Kernel.Get<IReactiveMessageQueue>(), Kernel.Get<IConnectedWorkbooksRepository>(),
+                Kernel.Get<IConnectedWorksheetRepository>());
+            await create.PerformWrite(create.ConnectionData, ImmutableVector.Zero, default);
+            Assert.Equal(RefreshProgressState.Completed, create.ConnectionData.State);
+            Assert.Equal(110.0, Cell(2, 5)); // Units, Mar 24, South
+        }
+
         [Fact]
         public async Task RefreshWorksheetShowsAValueChangedOnTheServer()
         {

@@ -68,12 +68,11 @@ namespace Dorrilia.Excel.Jobs.Tests
             await Until(() => vm.Modules.Count > 0);
             vm.SelectedConnectionObject = vm.Modules.First(m => m.Module.Name == "Revenue");
             await Until(() => vm.Connection != null);
-            foreach (var member in vm.Connection.RowDimensions.Concat(vm.Connection.ColumnDimensions).SelectMany(d => d.Value)) member.IsSelected = true;
-            var time = vm.Connection.PageDimensions.Single();
-            var page = time.Value.First(m => m.Name == month);
-            page.IsSelected = true;
-            vm.Connection.ActivePageMemberByDimID[time.Key.ID] = page;
-            Assert.True(vm.PivotAndFilterVM.ValidateConnection(), vm.PivotAndFilterVM.ValidationMessage);
+            var pivot = vm.PivotAndFilterVM; // its pivot step: select all on rows and columns, the month searched and ticked on the page
+            foreach (var dimension in pivot.Rows.Concat(pivot.Columns)) dimension.SelectAllCommand.Execute(null);
+            pivot.Pages.Single().Filter = month;
+            pivot.Pages.Single().SelectAllCommand.Execute(null);
+            Assert.True(pivot.ValidateConnection(), pivot.ValidationMessage); // Finish
             var create = new CreateProgressViewModel(sheet, vm.Connection, ImmutableVector.Zero, ProgressType.Create, settings, (d, r, c) => Task.FromResult(true),
                 1000, facade, kernel.Get<IExcelConnection>(), queue, kernel.Get<IConnectedWorkbooksRepository>(), kernel.Get<IConnectedWorksheetRepository>());
             await create.PerformWrite(create.ConnectionData, ImmutableVector.Zero, default);

@@ -38,8 +38,8 @@ namespace Dorrilia.Excel.Jobs.Tests
         public PivotJobTests(KernelFixture fixture) => _fixture = fixture;
 
         /// <summary>PivotAndFilterAsync up to its dialog: its own GetActionData and SyncViewHeaders (AC.8, private; an AppController
-        /// with only its kernel facade, as its ctor can't run under Mono); returns the start cell and the dialog's clone.</summary>
-        private async Task<(ImmutableVector Start, DorriliaConnection Pivoted)> OpenDialog(ISheet sheet, DorriliaConnection connection, bool sync = true)
+        /// with only its kernel facade, as its ctor can't run under Mono), then the dialog's view model and its pivot surface.</summary>
+        private async Task<(ImmutableVector Start, RefreshPivotProgressViewModel Dialog)> OpenDialog(ISheet sheet, DorriliaConnection connection, bool sync = true)
         {
             var facade = Kernel.Get<IKernelFacade>();
             var start = await ConnectionHelper.DetermineStartingCellFromHeaders(connection, sheet, Kernel.Get<IExcelConnection>(), facade.NamedRangeRepository);
@@ -49,24 +49,41 @@ namespace Dorrilia.Excel.Jobs.Tests
             Assert.True(await (Task<bool>)typeof(AppController).GetMethod("GetActionData", flags)
                 .Invoke(controller, new object[] { connection, "Pivot", facade.CellFactory, facade.CellRepository, sync }));
             await (Task)typeof(AppController).GetMethod("SyncViewHeaders", flags).Invoke(controller, new object[] { connection, start, facade.CellRepository });
-            return (start, connection.CreateClone()); // RefreshPivotProgressViewModel's Connection
+            var s = Kernel.Get<IApplicationSettings>().WorkbookSettings;
+            var dialog = new RefreshPivotProgressViewModel(sheet, connection, start, true, s.UseDefaultModuleFilterSwitches, s.GroupByCode, s.GroupByListName,
+                s.GroupByModuleName, s.GroupByDimensionName, s.SuppressZeroes, s.IgnoreDimensionOrder, s.AscendingOrder, s.EnableColorCoding, s.IdAndNameSelected,
+                s.TreatBlankSortCellsAsZero, s.PushChangesToDorrilia, s.ClearCellBackground, s.ValidateDisabledCells, s.UseKeyColumnDataFormat, s.AggregateDuplicates,
+                (d, r, c) => Task.FromResult(true), facade, Kernel.Get<IExcelConnection>(), Kernel.Get<IReactiveMessageQueue>(), Kernel.Get<IConnectedWorkbooksRepository>(),
+                Kernel.Get<IConnectedWorksheetRepository>(), Kernel.Get<IWorkspaceAccessProvider>(), null, facade.ConnectionGroupTracker);
+            dialog.InitializeWebBrowser(null, null, null);
+            return (start, dialog);
         }
 
-        /// <summary>From the ribbon the connection is synced with the model first; from the refresh dialog's Pivot it is taken as refreshed.</summary>
+        /// <summary>In the dialog the user unticks every Region member (OK refused), ticks them again but South, moves Region from rows to columns and
+        /// Line Items to rows. From the ribbon the connection is synced with the model first; from the refresh dialog's Pivot it is taken as refreshed.</summary>
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public async Task PivotSwapsRowsAndColumnsOnTheSheet(bool sync)
+        public async Task PivotMovesRegionToColumnsWithoutTheUntickedMember(bool sync)
         {
             var (sheet, connection) = await CreateConnection(Kernel, "Mar 24");
             var facade = Kernel.Get<IKernelFacade>();
             var excel = Kernel.Get<IExcelConnection>();
             using (await excel.WithActiveWorkbook())
             {
-                var (start, pivoted) = await OpenDialog(sheet, connection, sync);
-                (pivoted.RowDimensions, pivoted.ColumnDimensions) = (pivoted.ColumnDimensions, pivoted.RowDimensions); // the user's move
-                var pivot = new PivotAndFilterViewModel(pivoted, new LimitsValueProvider(), true);
-                Assert.True(pivot.ValidateConnection(), pivot.ValidationMessage);
+                var (start, dialog) = await OpenDialog(sheet, connection, sync);
+                var pivot = dialog.Pivot;
+                var region = pivot.Rows.Single();
+                region.SelectAllCommand.Execute(null); // every member was ticked: select all unticks them
+                Assert.False(dialog.Confirm()); // OK refused
+                Assert.Equal(UIStrings.PivotFilterDlg_RowsMustHaveOneDim, pivot.ValidationMessage);
+                region.SelectAllCommand.Execute(null);
+                region.Filter = "South"; // searched and unticked
+                region.SelectAllCommand.Execute(null);
+                pivot.MoveToColumnsCommand.Execute(region);
+                pivot.MoveToRowsCommand.Execute(pivot.Columns.First()); // Line Items
+                Assert.True(dialog.Confirm(), pivot.ValidationMessage);
+                var pivoted = dialog.Connection;
                 Assert.True(pivoted.CheckIfPivotIsRequired(out _));
                 facade.ConnectionGroupTracker.AddOrUpdate(new SheetMetadata(sheet.ID, "Revenue", System.Drawing.Color.Green, sheet.Name), pivoted);
                 var write = new CreateProgressViewModel(sheet, pivoted, start, ProgressType.Pivot, Kernel.Get<IApplicationSettings>().WorkbookSettings,
@@ -76,8 +93,10 @@ namespace Dorrilia.Excel.Jobs.Tests
                 Assert.Same(written, await Task.WhenAny(written, Task.Delay(20000))); // hung while GetActionData wiped the synced members
                 Assert.Equal(RefreshProgressState.Completed, write.ConnectionData.State);
             }
-            Assert.Contains("North", (string)((Range)((Worksheet)((Application)ExcelDnaUtil.Application).ActiveWorkbook.Sheets[sheet.Name]).Cells[1, 3]).Formula);
+            Range Header(int column) => (Range)((Worksheet)((Application)ExcelDnaUtil.Application).ActiveWorkbook.Sheets[sheet.Name]).Cells[1, column];
+            Assert.Contains("North", (string)Header(3).Formula);
             Assert.Equal(150.0, JobSteps.Cell(sheet, 2, 3)); // Units row, North column, Mar 24
+            Assert.DoesNotContain("South", (string)Header(4).Formula);
         }
 
         /// <summary>Without a pivot (only the page member changed) the dialog's connection is flagged (SyncActionsOnly) and the sheet refreshed.</summary>
@@ -89,12 +108,14 @@ namespace Dorrilia.Excel.Jobs.Tests
             var tracker = (IConnectionSheetTracker)facade.ConnectionGroupTracker;
             using (await Kernel.Get<IExcelConnection>().WithActiveWorkbook())
             {
-                var (_, pivoted) = await OpenDialog(sheet, connection);
-                var time = pivoted.PageDimensions.Single();
-                var february = time.Value.First(m => m.Name == "Feb 24");
-                february.IsSelected = true;
-                pivoted.ActivePageMemberByDimID[time.Key.ID] = february;
-                Assert.True(new PivotAndFilterViewModel(pivoted, new LimitsValueProvider(), true).ValidateConnection());
+                var (_, dialog) = await OpenDialog(sheet, connection);
+                var time = dialog.Pivot.Pages.Single();
+                time.Filter = "Jan 24";
+                time.SelectAllCommand.Execute(null); // unticked
+                time.Filter = "Feb 24";
+                time.SelectAllCommand.Execute(null); // ticked
+                Assert.True(dialog.Confirm(), dialog.Pivot.ValidationMessage);
+                var pivoted = dialog.Connection;
                 Assert.False(pivoted.CheckIfPivotIsRequired(out _));
                 pivoted.NeedsRefresh = true; // SyncActionsOnly: the dialog's copy, its selections saved, becomes the sheet's connection
                 pivoted.SetPersistentData();

@@ -20,7 +20,7 @@ using ReactiveUI;
 namespace Dorrilia.Plugins.Excel.GUI.ViewModels
 {
     /// <summary>
-    /// Connection wizard: workspace -> model -> module, then pivot and filter. Creates a new connection, or remaps an
+    /// Connection wizard: workspace -> model -> module or one of its views, then pivot and filter. Creates a new connection, or remaps an
     /// existing one (and its multi-sheet group) onto the selected module.
     /// </summary>
     public class CreateConnectionViewModel : ReactiveObject, IDisposable
@@ -169,7 +169,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
             Modules.Clear();
             if (SelectedWorkspace == null || SelectedModel == null) return;
             var modules = await _kernelFacade.FetchModuleRepository().Read(SelectedWorkspace.ID, SelectedModel.ID, _cts.Token).ToList();
-            Replace(Modules, modules.Select(m => (IConnectionObject) new ModuleItem(m)));
+            Replace(Modules, modules.SelectMany(m => new IConnectionObject[] { new ModuleItem(m) }.Concat((m.Views ?? new ModuleView[0]).Select(v => new ModuleItem(m, v)))));
             if (_connectionToRemap != null)
             {
                 SelectedConnectionObject = Modules.FirstOrDefault(m => m.Module.ID == _connectionToRemap.ModuleID);
@@ -190,22 +190,38 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
 
             var dimensions = await ConnectionHelper.GetDimensionsAndMembersAsync(SelectedWorkspace.ID, SelectedModel.ID, module.ID, module, 0, null,
                 _kernelFacade.FetchDimensionRepository(), _kernelFacade.FetchDimensionMemberRepository(), _kernelFacade.FetchLineItemRepository(), _cts);
+            var view = (SelectedConnectionObject as ModuleItem)?.View;
+            if (view != null)
+            {
+                // A view starts as the server serves it: its axes, the members it shows ticked, its selected page members.
+                var definition = await _kernelFacade.FetchViewRepository().Read(SelectedWorkspace.ID, SelectedModel.ID, module.ID, view.ID, null, _cts.Token);
+                ConnectionHelper.PivotAccordingToView(definition, dimensions, out var viewPages, out var viewRows, out var viewColumns);
+                var shown = new[] { definition.Definition.RowAxis, definition.Definition.ColumnAxis }.Where(a => a?.DimensionMembersIDs != null)
+                    .SelectMany(a => a.DimensionMembersIDs.SelectMany(ids => ids)).ToList();
+                foreach (var member in viewRows.Concat(viewColumns).SelectMany(d => d.Value)) member.IsSelected = shown.Contains(member.ID);
+                SetConnection(new ViewConnection(SelectedWorkspace, SelectedModel, module, definition, viewPages, viewRows, viewColumns,
+                    ConnectionHelper.ReadDefaultPageMembersFromView(definition, viewPages)));
+                return;
+            }
+
             var pivotables = dimensions?.Keys.ToList() ?? new List<IPivotable>();
             // Default layout: first dimension on rows, last on columns, the others on pages (first member active).
             var rows = pivotables.Take(1).ToDictionary(p => p, p => dimensions[p]);
             var columns = pivotables.Skip(1).Reverse().Take(1).ToDictionary(p => p, p => dimensions[p]);
             var pages = pivotables.Skip(1).Reverse().Skip(1).Reverse().ToDictionary(p => p, p => dimensions[p]);
             var activePageMembers = pages.Where(p => p.Value.Any()).ToDictionary(p => p.Key, p => p.Value.FirstOrDefault(m => m.IsSelected) ?? p.Value.First());
-            var connection = new QueryConnection(SelectedWorkspace, SelectedModel, module, pages, rows, columns, activePageMembers)
-            {
-                QUATAVIOHash = _quatavioServer,
-                IsWritable = IsWritable,
-                SheetId = SheetId
-            };
+            SetConnection(new QueryConnection(SelectedWorkspace, SelectedModel, module, pages, rows, columns, activePageMembers));
+        });
+
+        private void SetConnection(DorriliaConnection connection)
+        {
+            connection.QUATAVIOHash = _quatavioServer;
+            connection.IsWritable = IsWritable;
+            connection.SheetId = SheetId;
             PivotAndFilterVM = new PivotAndFilterViewModel(connection, _limits, true);
             this.RaisePropertyChanged(nameof(Connection));
             this.RaisePropertyChanged(nameof(Name));
-        });
+        }
 
         private DorriliaConnection Remap(DorriliaConnection connection, Module module) =>
             connection.Remap(_quatavioServer, SelectedWorkspace.ID, SelectedWorkspace.Name, SelectedModel.ID, SelectedModel.Name,
@@ -224,9 +240,16 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         {
             private bool _isSelected;
 
-            public ModuleItem(Module module) => Module = module;
+            public ModuleItem(Module module, ModuleView view = null)
+            {
+                Module = module;
+                View = view;
+            }
 
             public Module Module { get; }
+            /// <summary>One of the module's views (a view connection), or null for the module itself.</summary>
+            public ModuleView View { get; }
+            public string Name => View == null ? Module.Name : Module.Name + " / " + View.Name;
             public bool IsAvailable => true;
             public bool IsSelected { get => _isSelected; set => this.RaiseAndSetIfChanged(ref _isSelected, value); }
             public bool IsChildSelected => false;

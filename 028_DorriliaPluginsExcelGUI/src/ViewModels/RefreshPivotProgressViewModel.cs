@@ -29,6 +29,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         private readonly IReactiveMessageQueue _messageQueue;
         private readonly ChangeLoggerFacade _changeLogger;
         private PivotAndFilterViewModel _pivot;
+        private object _view;
 
         public RefreshPivotProgressViewModel(ISheet sheet, DorriliaConnection connection, ImmutableVector startingCell, bool isNewOrPivoted,
             bool useDefaultModuleFilterSwitches, bool groupByCode, bool groupByListName, bool groupByModuleName, bool groupByDimensionName,
@@ -59,7 +60,8 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
 
         public PivotAndFilterViewModel Pivot { get => _pivot; private set => this.RaiseAndSetIfChanged(ref _pivot, value); }
 
-        public View View { get; } = new View();
+        /// <summary>The dialog's window, made when first asked for (a field of its WPF type would keep this view model from loading without WPF).</summary>
+        public View View => (View) (_view ??= new View());
 
         /// <summary>
         /// Prepares the pivot surface of the dialog. Environments and developer settings configure the web pivot page,
