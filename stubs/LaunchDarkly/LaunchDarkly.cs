@@ -1,12 +1,17 @@
 // Stand-in for the LaunchDarkly client SDK (LaunchDarkly.ClientSdk + LaunchDarkly.Logging.Log4net), which is not served.
-// LaunchDarkly is a remote flag service: this client never connects, stays uninitialized and offline, and answers every
-// flag with the caller's default ("not set"). Only the members 035's LaunchDarklyFeatureServiceRepository uses.
+// LaunchDarkly is a remote flag service: this client serves the flag values of the JSON file the LAUNCHDARKLY_FLAGS_FILE
+// environment variable names ({"flagValues": {"flag-key": value, ...}}, LaunchDarkly's flag-values format), read when the
+// client starts and when it identifies a user. Without that file it stays uninitialized, as a client that can't reach the
+// service; a flag the file lacks (or of another type) answers with the caller's default. Only the members 035's
+// LaunchDarklyFeatureServiceRepository uses.
 using System;
+using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using LaunchDarkly.Logging;
 using LaunchDarkly.Sdk.Client.Integrations;
 using LaunchDarkly.Sdk.Client.Interfaces;
+using Newtonsoft.Json.Linq;
 
 namespace LaunchDarkly.Logging
 {
@@ -40,7 +45,7 @@ namespace LaunchDarkly.Sdk
     public struct LdValue
     {
         private readonly string _json;
-        private LdValue(string json) { _json = json; }
+        internal LdValue(string json) { _json = json; }
         public static LdValue Null => new LdValue("null");
         public override string ToString() => _json ?? "null";
     }
@@ -101,15 +106,32 @@ namespace LaunchDarkly.Sdk.Client
 
     public class LdClient : ILdClient
     {
-        public bool Initialized => false;
-        public bool Offline => true;
+        private JObject _flags;
+
+        public bool Initialized => _flags != null;
+        public bool Offline => false;
         public FlagTracker FlagTracker { get; } = new FlagTracker();
 
-        public static Task<LdClient> InitAsync(Configuration configuration, User user) => Task.FromResult(new LdClient());
+        public static async Task<LdClient> InitAsync(Configuration configuration, User user)
+        {
+            var client = new LdClient();
+            await client.IdentifyAsync(user);
+            return client;
+        }
 
-        public Task<bool> IdentifyAsync(User user) => Task.FromResult(false);
-        public bool BoolVariation(string key, bool defaultValue) => defaultValue;
-        public LdValue JsonVariation(string key, LdValue defaultValue) => defaultValue;
+        public Task<bool> IdentifyAsync(User user)
+        {
+            var file = Environment.GetEnvironmentVariable("LAUNCHDARKLY_FLAGS_FILE");
+            _flags = File.Exists(file) ? (JObject)JObject.Parse(File.ReadAllText(file))["flagValues"] : null;
+            return Task.FromResult(Initialized);
+        }
+
+        public bool BoolVariation(string key, bool defaultValue) =>
+            _flags?[key]?.Type == JTokenType.Boolean ? (bool)_flags[key] : defaultValue;
+
+        public LdValue JsonVariation(string key, LdValue defaultValue) =>
+            _flags?[key] is JToken value ? new LdValue(value.ToString(Newtonsoft.Json.Formatting.None)) : defaultValue;
+
         public void Dispose() { }
     }
 }

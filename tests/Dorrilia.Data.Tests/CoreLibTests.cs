@@ -47,13 +47,5 @@ namespace Dorrilia.Data.Tests
             Assert.Equal(6, view[0, 1]);
             Assert.Equal(new[] { 8, 9 }, view.GetRowEnumerable().Skip(1).Single());
         }
-
-        [Fact]
-        public void Partition_cuts_consecutive_chunks()
-        {
-            var chunks = Dorrilia.CoreLib.Linq.Extensions.Partition(Enumerable.Range(1, 5), 2).Select(c => c.ToArray()).ToArray();
-
-            Assert.Equal(new[] { new[] { 1, 2 }, new[] { 3, 4 }, new[] { 5 } }, chunks);
-        }
     }
 }

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Dorrilia.CoreLib.Interfaces;
@@ -26,7 +29,6 @@ using Dorrilia.Spreadsheet.Interfaces;
 using Dorrilia.Spreadsheet.Repository;
 using ExcelDna.Integration;
 using Microsoft.Office.Interop.Excel;
-using Newtonsoft.Json.Linq;
 using Ninject;
 using Xunit;
 using static Dorrilia.Excel.Jobs.Tests.JobSteps;
@@ -61,6 +63,20 @@ namespace Dorrilia.Excel.Jobs.Tests
         }
 
         private Task<T> Next<T>() => Queue.MessageStream<T>().FirstAsync().ToTask();
+
+        /// <summary>Mono here opens no URL through a desktop handler: its Process.Start looks the URL up as a program on PATH. The page
+        /// is put there as a program that notes it was opened; returns the file it notes to.</summary>
+        private string Openable(string uri)
+        {
+            var bin = Path.Combine(_fixture.Root, "bin");
+            var page = Path.Combine(bin, uri.Replace("://", ":/"));
+            var opened = Path.Combine(_fixture.Root, "opened");
+            Directory.CreateDirectory(Path.GetDirectoryName(page));
+            File.WriteAllText(page, $"#!/bin/sh\necho \"$0\" >> '{opened}'\n");
+            Process.Start(new ProcessStartInfo("chmod", $"+x \"{page}\"") { UseShellExecute = false }).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+            return opened;
+        }
 
         [Fact]
         public async Task AboutDialogShowsTheAddInAndExcelVersions()
@@ -101,12 +117,19 @@ namespace Dorrilia.Excel.Jobs.Tests
             var button = Kernel.Get<WhatsNewButtonViewModelFactory>().Create();
             Assert.True(menu.HasNotification && menu.HasSubMenuItemNotification2);
 
-            var opened = Next<WhatsNewMessage>();
+            var opened = Openable(new LimitsValueProvider().WhatsNewUri);
+            var asked = Next<WhatsNewMessage>();
             ((ICommand)button.Command).Execute(null);
-            await Within(opened);
-            // As AppController.WhatsNew (after opening LimitsValueProvider.WhatsNewUri).
-            Kernel.Get<IApplicationSettingsRepository>().SaveHasWhatsNewNotificationSettings(false);
+            await Within(asked);
+            // AppController.2's handler of it runs WhatsNew (on an AppController given the fields it reads: its constructor can't run under Mono).
+            var controller = (AppController)FormatterServices.GetUninitializedObject(typeof(AppController));
+            foreach (var (field, value) in new (string, object)[] { ("_limitsValueProvider", new LimitsValueProvider()), ("_messageQueue", Queue),
+                ("_applicationSettingsRepository", Kernel.Get<IApplicationSettingsRepository>()) })
+                typeof(AppController).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, value);
+            controller.WhatsNew();
 
+            await Until(() => File.Exists(opened) && File.ReadAllText(opened).EndsWith("\n"));
+            Assert.EndsWith("/" + new LimitsValueProvider().WhatsNewUri, File.ReadAllText(opened).Trim());
             Assert.False(button.HasNotification || menu.HasNotification);
             Assert.False(Kernel.Get<IApplicationSettingsRepository>().LoadSettings().HasWhatsNewNotification);
         }
@@ -117,11 +140,11 @@ namespace Dorrilia.Excel.Jobs.Tests
             Kernel.Get<RibbonBuilder>().Build();
             var uris = new List<string>();
             using (Queue.MessageStream<OpenUriMessage>().Subscribe(m => uris.Add(m.Uri)))
-                foreach (var id in new[] { "obsazaBtn", "extensionsInfoBtn", "askTheCommunityBtn", "provideFeedbackBtn", "shareFeedbackBtn", "suggestIdeasBtn", "userResearchBtn" })
+                foreach (var id in new[] { "helpBtn", "obsazaBtn", "extensionsInfoBtn", "askTheCommunityBtn", "provideFeedbackBtn", "shareFeedbackBtn", "suggestIdeasBtn", "userResearchBtn" })
                     Assert.True(Kernel.Get<IRibbonAdapter>().TryOnAction(id));
 
             var links = new LimitsValueProvider();
-            Assert.Equal(new[] { links.OnlineHelpUri, links.ExtensionsInfoUri, links.AskTheCommunityUri, links.ShareFeedbackUri, links.ShareFeedbackUri, links.SuggestIdeasUri, links.UserResearchUri }, uris);
+            Assert.Equal(new[] { links.HelpUri, links.OnlineHelpUri, links.ExtensionsInfoUri, links.AskTheCommunityUri, links.ShareFeedbackUri, links.ShareFeedbackUri, links.SuggestIdeasUri, links.UserResearchUri }, uris);
         }
 
         [Fact]
@@ -160,11 +183,13 @@ namespace Dorrilia.Excel.Jobs.Tests
             File.WriteAllText(ini, $"[General]\nApplicationName=Dorrilia\nApplicationVersion=4.0.0\nDownloadsFolder={Path.Combine(_fixture.Root, "downloads")}\nURL=Dorrilia.4_1.GA.txt\n");
             File.WriteAllText(Path.Combine(bin, "Dorrilia.4_1.GA.txt"), "[Update]\nName=Dorrilia\nVersion=4.1.0\nServerFileName=Dorrilia.GA.msi\n");
             var version = typeof(Dorrilia.Integrations.Common.Ninject.IntegrationsCommonModule).Assembly.GetName().Version;
-            _fixture.Server.Data.Features["excelversionsupport.officeaddin.flag"].Value["eolVersions"] =
-                JArray.FromObject(new[] { new { version = version.ToString(), message = "No longer supported.", expires = "2026-11-30" } });
-            Kernel.Rebind<IFeatureServiceRepository>().To<FeatureServiceRepository>().InSingletonScope(); // the server's feature service (see JobTests)
+            var asked = Next<CheckApplicationVersionMessage>();
             var endOfLife = Next<ApplicationVersionEndOfLifeMessage>();
+            ServeFlags(Kernel, _fixture.Root, new Dictionary<string, object> { ["excelversionsupport.officeaddin.flag"] =
+                new { eolVersions = new[] { new { version = version.ToString(), message = "No longer supported.", expires = "2026-11-30" } } } });
+            Kernel.Get<IFeatureServiceRepository>(); // created eagerly, as the Bootstrapper does
             await Kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1");
+            await Within(asked); // the feature repository's, once the tenant's flags are in; AppController's handler runs the check:
             Kernel.Get<IApplicationVersionController>().CheckApplicationVersion();
             var m = await Within(endOfLife);
 

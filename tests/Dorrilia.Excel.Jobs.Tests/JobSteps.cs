@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using System.Threading;
 using System.Threading.Tasks;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.CoreLib.Maths2d;
+using Dorrilia.Integrations.Common.Settings.Extensions;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Integrations.Connection;
 using Dorrilia.Plugins.Business;
@@ -18,6 +21,7 @@ using Dorrilia.Spreadsheet.Models;
 using Dorrilia.Spreadsheet.Interfaces;
 using Dorrilia.Plugins.Data.Repositories;
 using Dorrilia.Plugins.Excel.GUI.Classes;
+using Dorrilia.Plugins.Excel.GUI.Classes.Settings;
 using Dorrilia.Plugins.Excel.GUI.Classes.Settings.Features;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
 using Dorrilia.Plugins.Excel.GUI.Models;
@@ -27,6 +31,7 @@ using Dorrilia.Spreadsheet.Excel.Connection;
 using Dorrilia.Spreadsheet.Sheet;
 using ExcelDna.Integration;
 using Microsoft.Office.Interop.Excel;
+using Newtonsoft.Json.Linq;
 using Ninject;
 using Xunit;
 
@@ -80,6 +85,18 @@ namespace Dorrilia.Excel.Jobs.Tests
             Assert.Equal(RefreshProgressState.Completed, create.ConnectionData.State);
             facade.ConnectionGroupTracker.TryAdd(new SheetMetadata(sheet.ID, "Revenue", System.Drawing.Color.Green, sheet.Name), vm.Connection);
             return (sheet, vm.Connection);
+        }
+
+        /// <summary>The flag values LaunchDarkly serves (its stand-in reads the file LAUNCHDARKLY_FLAGS_FILE names), and the selected data
+        /// source with a LaunchDarkly mobile key (as the built-in ones have), pushed as the data sources dialog does.</summary>
+        public static void ServeFlags(IKernel kernel, string folder, object flagValues)
+        {
+            var file = Path.Combine(folder, "flags.json");
+            File.WriteAllText(file, JObject.FromObject(new { flagValues }).ToString());
+            Environment.SetEnvironmentVariable("LAUNCHDARKLY_FLAGS_FILE", file);
+            var source = DataSourceViewModelFactory.Create(kernel.Get<IApplicationSettings>().GetSelectedDataSourceSettings());
+            source.LaunchDarklyMobileKey = "mob-jobs-test";
+            kernel.Get<ISubject<IDataSourceSettings>>().OnNext(source);
         }
     }
 }

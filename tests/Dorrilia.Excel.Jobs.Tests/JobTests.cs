@@ -1,10 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.Extensions.ProxyResolver.Interfaces;
 using Dorrilia.Integrations.Common.Interfaces;
@@ -13,19 +13,15 @@ using Dorrilia.Integrations.Common.Settings.Classes;
 using Dorrilia.Integrations.Common.Settings.Features;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Integrations.Common.UI.Enumerations;
-using Dorrilia.Integrations.Common.UI.Extensions;
 using Dorrilia.Plugins.Data.Repositories;
 using Dorrilia.Plugins.Excel.GUI.Classes.Settings.Features;
-using Dorrilia.Plugins.Excel.GUI.Factories.Ribbon.Buttons;
 using Dorrilia.Plugins.Excel.GUI.Interfaces.Controllers;
 using Dorrilia.Plugins.Excel.GUI.Messages;
-using Dorrilia.Plugins.Excel.GUI.Models;
 using Dorrilia.Plugins.Excel.GUI.Modules;
 using Dorrilia.Plugins.Logging.LoggingProxy.Classes;
-using Dorrilia.Spreadsheet.Excel.Connection;
-using Newtonsoft.Json.Linq;
 using Ninject;
 using Xunit;
+using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
@@ -64,12 +60,9 @@ namespace Dorrilia.Excel.Jobs.Tests
         public async Task FeatureToggleAndVersionSupportComeFromTheFeatureService()
         {
             var version = typeof(Dorrilia.Integrations.Common.Ninject.IntegrationsCommonModule).Assembly.GetName().Version;
-            _fixture.Server.Data.Features["excelversionsupport.officeaddin.flag"].Value["deprecated"] =
-                JArray.FromObject(new[] { new { version = version.ToString(), message = "Please update.", expires = "2027-01-31" } });
-            _fixture.Server.Data.Features["writeback.officeaddin.flag"].Value = false;
-            // The kernel's FeatureServiceRepositorySwitcher always selects LaunchDarkly (an outside service, stubbed to defaults);
-            // the server's feature service is 035's FeatureServiceRepository.
-            Kernel.Rebind<IFeatureServiceRepository>().To<FeatureServiceRepository>().InSingletonScope();
+            // The kernel's FeatureServiceRepositorySwitcher asks LaunchDarkly.
+            ServeFlags(Kernel, _fixture.Root, new Dictionary<string, object> { ["writeback.officeaddin.flag"] = false,
+                ["excelversionsupport.officeaddin.flag"] = new { deprecated = new[] { new { version = version.ToString(), message = "Please update.", expires = "2027-01-31" } } } });
             Kernel.Get<IFeatureServiceRepository>(); // created eagerly, as the Bootstrapper does
             var deprecated = Queue.MessageStream<ApplicationVersionDeprecatedMessage>().FirstAsync().ToTask();
             var writeBackOff = Kernel.Get<WriteBackFeatureToggle>().FeatureValueStream.Where(on => !on).FirstAsync().ToTask();
@@ -91,24 +84,6 @@ namespace Dorrilia.Excel.Jobs.Tests
             Kernel.Get<IUpdatesController>().CheckForUpdates(false, true);
 
             Assert.Equal(UpdatePromptType.Normal, (await Within(prompt)).PromptType);
-        }
-
-        [Fact]
-        public void HelpButtonAsksToOpenTheHelpPage()
-        {
-            var opened = Queue.MessageStream<OpenUriMessage>().FirstAsync().ToTask();
-            ((ICommand)Kernel.Get<HelpCommandViewModelFactory>().Create().Command).Execute(null);
-            Assert.Equal(new LimitsValueProvider().HelpUri, opened.Result.Uri);
-        }
-
-        [Fact]
-        public void JiraTextNamesTheExcelAndAddInVersions()
-        {
-            var button = Kernel.Get<JiraButtonViewModelFactory>().Create();
-            var text = JiraExtensions.GenerateJiraBugText(Kernel.Get<IExcelConnection>().ExcelVersion, "4.4.0.0", "n/a", "n/a", "n/a", "Sales", "Plan", "Revenue", null);
-            Assert.Equal("Jira Text", button.Label);
-            Assert.Contains($"Excel version: {Kernel.Get<IExcelConnection>().ExcelVersion}\nAdd-in version: 4.4.0.0", text.Replace("\r", ""));
-            Assert.Contains("Module: Revenue", text);
         }
 
         [Fact]

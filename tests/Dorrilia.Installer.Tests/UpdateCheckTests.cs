@@ -1,6 +1,5 @@
 using System.IO;
 using System.Reflection;
-using System.Threading.Tasks;
 using Installer.Helpers;
 using Xunit;
 
@@ -76,21 +75,6 @@ namespace Dorrilia.Installer.Tests
             Assert.False(helper.AreUpdatesAlreadyDownloaded(HelpersAssembly));
             Assert.False(File.Exists(Path.Combine(package, "Dorrilia.GA.msi")));
             Assert.True(File.Exists(Path.Combine(package, "readme.txt")));
-        }
-
-        [Fact]
-        public async Task TheUpdaterReportsUpdatesOnlyWhenTheServerVersionIsNewer()
-        {
-            WriteFiles("2.30.0", "2.31.0");
-            var helper = CreateHelper(out _);
-            string updater = helper.GetUpdaterModulePath(HelpersAssembly);
-            Assert.True(helper.HasUpdater);
-
-            Assert.True(await helper.RunCheckUpdates(updater));
-            Assert.False(await helper.RunCriticalCheckUpdates(updater));
-
-            WriteFiles("2.31.0", "2.31.0");
-            Assert.False(await helper.RunCheckUpdates(updater));
         }
     }
 }

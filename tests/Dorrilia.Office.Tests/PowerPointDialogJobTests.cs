@@ -90,17 +90,37 @@ namespace Dorrilia.Office.Tests
             Assert.Equal(new[] { "Sales:Revenue by month", "Costs:Cost centres" }, list.ConnectionsList.Select(c => c.ConnectionName + ":" + c.ViewName));
         }
 
+        /// <summary>The help, online guide, support mail, feedback and latest-version buttons (ApplicationViewModel's handlers) open their
+        /// pages. Mono here opens no URL through a desktop handler: its Process.Start looks the URL up as a program on PATH, so each page
+        /// is put there as a program that notes it was opened.</summary>
         [Fact]
-        public void Help_and_support_buttons_hand_on_absolute_uris_from_the_limits_provider()
+        public void Help_and_support_buttons_open_their_pages()
         {
             var kernel = new StandardKernel(new Dorrilia.PowerPointAddIn.NinjectBindings());
-            // The URIs the handlers (ShowHelp, ShowObsaza, ContactSupport, TalktoGuru, ClickUpdates) pass to Process.Start.
-            var uris = new[] { kernel.Get<IHelpUriProvider>().HelpUri, kernel.Get<IObsazaUriProvider>().ObsazaUri,
+            var pages = new[] { kernel.Get<IHelpUriProvider>().HelpUri, kernel.Get<IObsazaUriProvider>().ObsazaUri,
                 string.Format(kernel.Get<IEmailSupportAddressProvider>().MailtoAddress, ProductHelper.ProductDetails.ProductVersionDescription, string.Empty),
-                kernel.Get<IFeedbackUriProvider>().ShareFeedbackUri, kernel.Get<ILatestVersionInfoProvider>().LatestVersionInfoUri }.Select(u => new Uri(u)).ToList();
-            Assert.Equal(new[] { "https", "https", "mailto", "https", "https" }, uris.Select(u => u.Scheme));
-            Assert.Equal("support@vendor.example", uris[2].UserInfo + "@" + uris[2].Host);
-            Assert.Equal(new[] { "/t5/Extensions/ct-p/Extensions", "/obsaza/Content/Home.htm" }, uris.Take(2).Select(u => u.AbsolutePath));
+                kernel.Get<IFeedbackUriProvider>().ShareFeedbackUri, kernel.Get<ILatestVersionInfoProvider>().LatestVersionInfoUri };
+            var bin = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ppt-pages-" + Guid.NewGuid().ToString("N"))).FullName;
+            var opened = Path.Combine(bin, "opened");
+            foreach (var page in pages.Select(p => Path.Combine(bin, p.Replace("://", ":/"))))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(page));
+                File.WriteAllText(page, $"#!/bin/sh\necho \"$0\" >> '{opened}'\n");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("chmod", $"+x \"{page}\"") { UseShellExecute = false }).WaitForExit();
+            }
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+
+            var app = kernel.Get<Dorrilia.PowerPointAddIn.ApplicationViewModel>();
+            app.ShowHelp();
+            app.ShowObsaza();
+            app.ContactSupport();
+            app.TalktoGuru();
+            app.ClickUpdates();
+
+            for (var i = 0; i < 100 && (!File.Exists(opened) || File.ReadAllLines(opened).Length < pages.Length); i++) System.Threading.Thread.Sleep(100);
+            var openedPages = File.Exists(opened) ? File.ReadAllLines(opened) : new string[0];
+            Directory.Delete(bin, true);
+            Assert.Equal(pages.Select(p => bin + "/" + p).OrderBy(p => p), openedPages.OrderBy(p => p));
         }
     }
 }

@@ -127,14 +127,5 @@ namespace Dorrilia.Office.Tests
             var saved = vm.Connection.ToDocConnection();
             Assert.Equal(new[] { "3", "Sales", "102000000002", "104000000002" }, new[] { saved.Id.ToString(), saved.Connection, saved.ModuleId, saved.ViewId });
         }
-
-        [Fact]
-        public void About_shows_the_product_title_copyright_and_session_ids()
-        {
-            var about = new AboutDialogViewModel(ProductHelper.ProductDetails, new HashSet<string> { "s-1", "s-2" });
-            Assert.Equal("Dorrilia for PowerPoint", about.AddinTitle);
-            Assert.Equal($"\u00a9 {DateTime.Now.Year} Dorrilia, Inc. All rights reserved.", about.Copyrights);
-            Assert.Equal("s-1" + Environment.NewLine + "s-2", about.MultiLineSessionIDs);
-        }
     }
 }

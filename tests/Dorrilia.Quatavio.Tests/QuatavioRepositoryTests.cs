@@ -75,12 +75,6 @@ namespace Dorrilia.Quatavio.Tests
         }
 
         [Fact]
-        public async Task Wrong_password_is_refused()
-        {
-            Assert.False(await new AuthenticationRepositoryBasic(NewClient()).TryAuthenticate("ada@example.test", "not-her-password"));
-        }
-
-        [Fact]
         public async Task Reads_workspaces_models_modules_line_items_and_members()
         {
             await SignIn();

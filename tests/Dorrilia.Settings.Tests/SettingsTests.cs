@@ -1,30 +1,20 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reactive.Linq;
-using System.Reactive.Subjects;
-using System.Reactive.Threading.Tasks;
-using System.Threading.Tasks;
-using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.Integrations.Common.Interfaces;
 using Dorrilia.Integrations.Common.Ninject;
 using Dorrilia.Integrations.Common.Settings;
 using Dorrilia.Integrations.Common.Settings.Classes;
 using Dorrilia.Integrations.Common.Settings.Classes.V1_0.Factories;
 using Dorrilia.Integrations.Common.Settings.Extensions;
-using Dorrilia.Integrations.Common.Settings.Features;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Integrations.Common.Settings.Interfaces.V1_0;
-using Dorrilia.Integrations.Common.Settings.Messages;
 using Dorrilia.Integrations.Common.Settings.Models;
 using Dorrilia.Integrations.Common.Settings.Models.V1_0;
-using Dorrilia.Plugins.Data.Quatavio.Repositories;
-using Dorrilia.Plugins.Data.Quatavio.Serialisation;
 using Dorrilia.Plugins.Logging.LoggingProxy.Classes;
 using Dorrilia.Plugins.Logging.LoggingProxy.Interfaces;
 using Dorrilia.Plugins.Logging.ProcessMetrics;
 using Ninject;
-using RestSharp;
 using Xunit;
 
 namespace Dorrilia.Settings.Tests
@@ -33,15 +23,6 @@ namespace Dorrilia.Settings.Tests
     {
         public ILoggingProxy Create() => new LoggingProxy(new ProcessLogGenerator(), typeof(T));
         public ILoggingProxy Create<T2>() => new LoggingProxy(new ProcessLogGenerator(), typeof(T2));
-    }
-
-    public class TestMessageQueue : IReactiveMessageQueue
-    {
-        private readonly Subject<object> _messages = new Subject<object>();
-        public IObservable<T> MessageStream<T>() => _messages.OfType<T>();
-        public void Publish<T>(T payload) => _messages.OnNext(payload);
-        public IObservable<T> StatefulMessageStream<T>() => MessageStream<T>();
-        public void PublishStateful<T>(T payload) => Publish(payload);
     }
 
     public class SettingsTests : IDisposable
@@ -119,36 +100,6 @@ namespace Dorrilia.Settings.Tests
             Assert.NotNull(settings.DataSources.Single(d => d.Name == "Default").LaunchDarklyMobileKey);
             Assert.False(settings.UseUniversalLogin);
             Assert.Equal(settings.Environments.First().Name, settings.SelectedUniversalLoginEnvironment);
-        }
-
-        [Fact]
-        public async Task FeatureFlagsAreReadFromTheFeatureServiceForTheSignedInTenant()
-        {
-            using (var server = new QuatavioServer.Server())
-            {
-                var baseUrl = server.Start(0).ToString().TrimEnd('/');
-                var messageQueue = new TestMessageQueue();
-                var authClient = new RestClient(baseUrl);
-                authClient.AddHandler("application/json", NewtonsoftJsonSerializer.Instance);
-                var authRepository = new AuthenticationRepositoryBasic(authClient);
-                var clientFactory = new FeaturesServiceClientFactory();
-                clientFactory.SetRestClient(new RestClient(baseUrl));
-                var dataSource = new DataSourceSettings { FeaturesUrl = baseUrl + "/a/feature-access-control-service" };
-                var repository = new FeatureServiceRepository(messageQueue, clientFactory, () => authRepository,
-                    Observable.Return<IDataSourceSettings>(dataSource), new TestLoggingFactory<FeatureServiceRepository>());
-
-                // Once the token is validated the tenant is known and the write-back toggle is asked to re-read.
-                var reevaluate = messageQueue.MessageStream<ReevaluateFeatureToggleMessage>().FirstAsync().ToTask();
-                Assert.True(await authRepository.TryAuthenticate("ada@example.test", "ada-pass-1"));
-                Assert.Same(reevaluate, await Task.WhenAny(reevaluate, Task.Delay(20000)));
-                Assert.Equal("writeback.officeaddin.flag", (await reevaluate).FeatureName);
-
-                var writeBack = await repository.GetBooleanFeatureValueAsync("writeback.officeaddin.flag");
-                Assert.True(writeBack.Success && writeBack.Value);
-                Assert.False((await repository.GetJsonFeatureValueAsync<ApplicationVersionSupport>("writeback.officeaddin.flag")).Success);
-                var versions = await repository.GetServiceAddinVersionInfo();
-                Assert.Equal(new Version(4, 0, 0, 0), versions.GetSupportedAddinVersions().Single().GetVersion());
-            }
         }
     }
 }

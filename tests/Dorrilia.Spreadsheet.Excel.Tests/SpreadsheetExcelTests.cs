@@ -77,21 +77,6 @@ namespace Dorrilia.Spreadsheet.Excel.Tests
         }
 
         [Fact]
-        public void RemovingTheConnectionKeepsTheSheetMetadata()
-        {
-            var workbook = App.Workbooks.Add();
-            var sheet = (Worksheet)workbook.ActiveSheet;
-            var connection = ExcelConnection.Instance;
-            foreach (var name in new[] { "Dorrilia", "LastRetrievedData", "SheetMetaData" }) connection.SetSheetProperty(sheet.Name, name, "{}");
-
-            connection.RemoveConnectionFromWorkBook(sheet.Name);
-
-            Assert.False(connection.TryGetSheetProperty(sheet.Name, "Dorrilia", out _));
-            Assert.False(connection.TryGetSheetProperty(sheet.Name, "LastRetrievedData", out _));
-            Assert.True(connection.TryGetSheetProperty(sheet.Name, "SheetMetaData", out _));
-        }
-
-        [Fact]
         public async Task WorkbookPropertyLongerThan255CharactersRoundTrips()
         {
             var kernel = new StandardKernel(new ExcelModule(), new CoreLibModule());

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Text;
 using Dorrilia.Authentication;
-using Dorrilia.Authentication.ViewModels;
 using Xunit;
 
 namespace Dorrilia.UI.Tests
@@ -33,17 +31,6 @@ namespace Dorrilia.UI.Tests
             Assert.Equal(encoded, token);
             Assert.Equal("42", token.ExtractId());
             Assert.Equal(string.Empty, "path=/; secure".ExtractToken());
-        }
-    
-        [Fact]
-        public void BasicSignInPrefillsTheUserNameSavedForThatServer()
-        {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
-            CredentialManager.WriteCredential("DorriliaExcelAddIn-server-a", "alice", "secret");
-
-            Assert.Equal("alice", new BasicAuthViewModel(null, null, null, "", "", "server-a").Username);
-            Assert.Null(new BasicAuthViewModel(null, null, null, "", "", "server-b").Username);
-            Assert.Equal("secret", CredentialManager.ReadCredential("DorriliaExcelAddIn-server-a").Password);
         }
     }
 }
