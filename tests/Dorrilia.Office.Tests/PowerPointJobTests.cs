@@ -46,7 +46,7 @@ namespace Dorrilia.Office.Tests
             var url = server.Start(0).AbsoluteUri.TrimEnd('/');
             var kernel = new StandardKernel(new Dorrilia.CoreLib.CoreLibModule(), new Dorrilia.Plugins.Logging.LoggingProxy.Ninject.LoggingProxyModule(),
                 new Dorrilia.Integrations.Common.Settings.SettingsModule("PowerPointAddinTests"), new Dorrilia.Integrations.Common.Ninject.IntegrationsCommonModule(),
-                new Dorrilia.Extensions.ProxyResolver.ProxyResolverModule(), new Dorrilia.PowerPointAddIn.BindingModules.PPTQuatavioModule());
+                new Dorrilia.Extensions.ProxyResolver.ProxyResolverModule(), new Dorrilia.PowerPointAddIn.BindingModules.PPTQuatavioModule(), new NinjectBindings());
             kernel.Get<ISubject<IDataSourceSettings>>().OnNext(new DataSource { QuatavioServer = url });
             return kernel;
         }
@@ -59,9 +59,28 @@ namespace Dorrilia.Office.Tests
             Assert.False(kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "wrong").Result);
             Assert.True(kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1").Result);
             Assert.Equal("Ada", kernel.Get<IUserRepository>().Read(default).Result.Forename);
-            // Sign out: the module's TryLogoutMessage handler strips the token, so the next read is refused.
-            kernel.Get<Dorrilia.CoreLib.Interfaces.IReactiveMessageQueue>().Publish(default(Dorrilia.Plugins.Excel.GUI.Messages.TryLogoutMessage));
+            // Sign out (btnLogOut, with the kernel as PowerPointRibbon hands it on): the module's TryLogoutMessage handler strips the token, so the next read is refused.
+            var app = kernel.Get<ApplicationViewModel>();
+            app.SetFilthMerchant(kernel);
+            app.ProcessLogOut();
             Assert.IsType<UnauthorizedAccessException>(Assert.Throws<AggregateException>(() => kernel.Get<IUserRepository>().Read(default).Result).InnerException);
+        }
+
+        [Fact]
+        public void Presentation_opened_after_the_start_has_its_own_connections_read()
+        {
+            // The add-in started on a first presentation as the host starts it; a second one, stored with a connection, is opened later.
+            var powerPoint = new Application();
+            powerPoint.Presentations.Add().Slides.Add(1, PpSlideLayout.ppLayoutBlank);
+            new PowerPointAddIn.PowerPointAddin(powerPoint).Startup();
+            var second = powerPoint.Presentations.Add();
+            var stored = new DocumentCache();
+            stored.Connections.Add(new DocumentConnection { Id = 1, Connection = "Sales" });
+            CustomPartsController.AddCustomXmlPartToPresentation(second, SerialisationHelper.SerialiseToXml(stored));
+            second.Close();
+
+            powerPoint.Presentations.Open(second.FullName);
+            Assert.Equal("Sales", PowerPointConnectionHelper.Instance.DocumentCache.Connections.Single().Connection);
         }
 
         [Fact]

@@ -17,6 +17,11 @@ namespace Microsoft.Office.Interop.PowerPoint
     public enum XlAxisGroup { xlPrimary = 1, xlSecondary = 2 }
     public enum XlAxisCrosses { xlAxisCrossesAutomatic = -4105, xlAxisCrossesMaximum = 2, xlAxisCrossesMinimum = 4 }
 
+    public delegate void EApplication_WindowSelectionChangeEventHandler(Selection Sel);
+    public delegate void EApplication_PresentationOpenEventHandler(Presentation Pres);
+    public delegate void EApplication_WindowActivateEventHandler(Presentation Pres, DocumentWindow Wn);
+
+    /// <summary>Host actions (Presentations.Add/Open, Close, Selection.Select) raise the application events the add-in subscribes to.</summary>
     public class Application
     {
         public Application() { Presentations = new Presentations(this); }
@@ -25,11 +30,19 @@ namespace Microsoft.Office.Interop.PowerPoint
         public Presentation ActivePresentation => Presentations.Active;
         public DocumentWindow ActiveWindow => ActivePresentation?.Window;
         public Excel.ApplicationClass ChartDataExcel { get; } = new Excel.ApplicationClass();
+        public event EApplication_WindowSelectionChangeEventHandler WindowSelectionChange;
+        public event EApplication_PresentationOpenEventHandler PresentationOpen;
+        public event EApplication_WindowActivateEventHandler WindowActivate;
+        internal void OnWindowSelectionChange(Selection selection) => WindowSelectionChange?.Invoke(selection);
+        internal void OnPresentationOpen(Presentation presentation) => PresentationOpen?.Invoke(presentation);
+        internal void OnWindowActivate(Presentation presentation) => WindowActivate?.Invoke(presentation, presentation.Window);
     }
 
     public class Presentations : IEnumerable
     {
         private readonly List<Presentation> _items = new List<Presentation>();
+        /// <summary>The in-memory disk: presentations closed in this application, opened again by name.</summary>
+        private readonly List<Presentation> _closed = new List<Presentation>();
         internal Presentations(Application application) { Application = application; }
         public Application Application { get; }
         internal Presentation Active { get; set; }
@@ -39,10 +52,26 @@ namespace Microsoft.Office.Interop.PowerPoint
         {
             var presentation = new Presentation(Application) { Name = $"Presentation{_items.Count + 1}" };
             _items.Add(presentation);
-            Active = presentation;
+            Activate(presentation);
             return presentation;
         }
-        internal void Remove(Presentation presentation) { _items.Remove(presentation); if (Active == presentation) Active = _items.LastOrDefault(); }
+        /// <summary>Opens the presentation last closed under that name, else a new empty one named after the file.</summary>
+        public Presentation Open(string FileName, MsoTriState ReadOnly = MsoTriState.msoFalse, MsoTriState Untitled = MsoTriState.msoFalse, MsoTriState WithWindow = MsoTriState.msoTrue)
+        {
+            var presentation = _closed.LastOrDefault(p => p.FullName == FileName) ?? new Presentation(Application) { Name = FileName };
+            _closed.Remove(presentation);
+            _items.Add(presentation);
+            Application.OnPresentationOpen(presentation);
+            Activate(presentation);
+            return presentation;
+        }
+        internal void Remove(Presentation presentation)
+        {
+            _items.Remove(presentation);
+            _closed.Add(presentation);
+            if (Active == presentation) { Active = null; if (_items.Count > 0) Activate(_items.Last()); }
+        }
+        private void Activate(Presentation presentation) { Active = presentation; Application.OnWindowActivate(presentation); }
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
@@ -73,7 +102,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 
     public class DocumentWindow
     {
-        internal DocumentWindow(Presentation presentation) { Presentation = presentation; View = new View(presentation); Selection = new Selection(); }
+        internal DocumentWindow(Presentation presentation) { Presentation = presentation; View = new View(presentation); Selection = new Selection(presentation.Application); }
         public Presentation Presentation { get; }
         public View View { get; }
         public Selection Selection { get; }
@@ -91,6 +120,8 @@ namespace Microsoft.Office.Interop.PowerPoint
     /// <summary>The host sets what is selected (shapes or slides) through Select.</summary>
     public class Selection
     {
+        private readonly Application _application;
+        internal Selection(Application application) { _application = application; }
         public PpSelectionType Type { get; private set; }
         public ShapeRange ShapeRange { get; private set; } = new ShapeRange(new List<Shape>());
         public bool IsEmpty => Type == PpSelectionType.ppSelectionNone;
@@ -98,6 +129,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         {
             ShapeRange = new ShapeRange(shapes.ToList());
             Type = shapes.Length == 0 ? PpSelectionType.ppSelectionNone : PpSelectionType.ppSelectionShapes;
+            _application.OnWindowSelectionChange(this);
         }
         public void Unselect() => Select();
     }

@@ -27,6 +27,7 @@ using Dorrilia.Office.ClientLibrary.Helpers;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Excel.GUI.Classes.Settings;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
+using Dorrilia.Plugins.Excel.GUI.Messages;
 using Dorrilia.Plugins.Excel.GUI.ViewModels;
 using DataSourcesView = Dorrilia.Plugins.Excel.GUI.Views.DataSourcesView;
 using Dorrilia.PowerPointAddIn.BL.Helpers;
@@ -91,8 +92,7 @@ namespace Dorrilia.PowerPointAddIn
         public void ProcessLogin()
         {
             var authenticator = _kernel.Get<IAuthenticator>();
-            var settings = Settings;
-            var dataSource = settings.DataSources.FirstOrDefault(d => d.Name == settings.SelectedDataSourceName) as IDataSourceSettingsViewModel;
+            var dataSource = DataSourceViewModelFactory.Create(Settings.GetSelectedDataSourceSettings());
 
             if (authenticator.Authenticate(_kernel.Get<IAuthenticationView>() as DorriliaWindow, dataSource))
             {
@@ -105,7 +105,7 @@ namespace Dorrilia.PowerPointAddIn
 
         public void ProcessLogOut()
         {
-            _kernel.Get<IAuthenticator>().Logout();
+            _kernel.Get<IReactiveMessageQueue>().Publish(new TryLogoutMessage());
             User = null;
             _userSubject.OnNext(null);
             RaiseStateChanged();
@@ -139,15 +139,14 @@ namespace Dorrilia.PowerPointAddIn
             RaiseStateChanged();
         }
 
-        /// <summary>The connection manager edits the presentation's connections in its data model, which is then written to the custom XML part.</summary>
+        /// <summary>The connection manager edits the presentation's connections in its data model, which OK writes to the custom XML part.</summary>
         public void ManageConnections()
         {
             var dataSource = _kernel.Get<IDorriliaDataSource>();
             var viewModel = new ConnectionListViewModel(dataSource, PowerPointAddin.DocumentModel.DataModel, new QUATAVIOService(dataSource), PresentationHelper.GetAllDorriliaObjects());
             var dialog = new ConnectionManagerDialog(viewModel);
             viewModel.Parent = dialog;
-            dialog.ShowDialog();
-            PowerPointAddin.DocumentModel.CommitChanges();
+            if (dialog.ShowDialog() == true) PowerPointAddin.DocumentModel.CommitChanges();
             RaiseStateChanged();
         }
 

@@ -39,6 +39,9 @@ namespace Dorrilia.PowerPointAddIn
             _taskPaneController = new TaskPaneController(Application.ActiveWindow);
             LoadDocumentModel(Application.ActivePresentation);
             WindowSelectionChanged();
+            Application.WindowSelectionChange += selection => WindowSelectionChanged();
+            Application.PresentationOpen += LoadDocumentModel;
+            Application.WindowActivate += (presentation, window) => { LoadDocumentModel(presentation); WindowSelectionChanged(); };
         }
 
         /// <summary>Reads the presentation's data model and writes it back whenever it is committed.</summary>

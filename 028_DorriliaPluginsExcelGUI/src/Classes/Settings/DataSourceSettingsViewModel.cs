@@ -7,9 +7,9 @@ using Dorrilia.Plugins.Excel.GUI.Settings;
 namespace Dorrilia.Plugins.Excel.GUI.Classes.Settings
 {
     /// <summary>
-    /// One data source as the data-sources dialog edits it.
+    /// One data source as the data-sources dialog edits it (and as the PowerPoint add-in's sign-in takes it).
     /// </summary>
-    public class DataSourceSettingsViewModel : BaseViewModel, IDataSourceSettingsViewModel
+    public class DataSourceSettingsViewModel : BaseViewModel, IDataSourceSettingsViewModel, Authentication.Interfaces.IDataSourceSettingsViewModel
     {
         private string _name, _quatavioServer, _authServer, _authSsoServer, _passwordResetUrl, _endpoint, _featuresUrl;
         private bool _isSso, _isMock, _isReadOnly;
@@ -29,6 +29,9 @@ namespace Dorrilia.Plugins.Excel.GUI.Classes.Settings
         public string LaunchDarklyRelayProxyUrl { get; set; }
 
         public string FrontDoor => BuildFrontDoor(IsSso, AuthServer, AuthSsoServer);
+
+        /// <summary>The server address joined with the endpoint.</summary>
+        public string APIPath => $"{QuatavioServer?.TrimEnd('/')}/{Endpoint?.TrimStart('/')}";
 
         /// <summary>
         /// The first page of the SSO sign-in: the SSO server with the auth service parameter, or the auth server
@@ -52,6 +55,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Classes.Settings
             return other != null && Name == other.Name && QuatavioServer == other.QuatavioServer && AuthServer == other.AuthServer
                    && AuthSsoServer == other.AuthSsoServer && IsSso == other.IsSso;
         }
+
+        public bool Equals(Authentication.Interfaces.IDataSourceSettingsViewModel other) => Equals(other as IDataSourceSettingsViewModel);
 
         private void Set<T>(ref T field, T value, string propertyName)
         {
