@@ -14,6 +14,7 @@ namespace Dorrilia.PowerPointAddIn
     {
         private Bootstrapper _bootstrapper;
         private TaskPaneController _taskPaneController;
+        private PowerPointRibbon _ribbon;
 
         internal static DataModelDecorator DocumentModel { get; private set; }
 
@@ -30,7 +31,7 @@ namespace Dorrilia.PowerPointAddIn
         /// <summary>Called by the host before Startup, as VSTO does.</summary>
         public PowerPointRibbon CreateRibbonExtensibilityObject()
         {
-            return new PowerPointRibbon(_bootstrapper ?? (_bootstrapper = new Bootstrapper(Dispatcher.CurrentDispatcher)));
+            return _ribbon = new PowerPointRibbon(_bootstrapper ?? (_bootstrapper = new Bootstrapper(Dispatcher.CurrentDispatcher)));
         }
 
         public void Startup()
@@ -39,9 +40,9 @@ namespace Dorrilia.PowerPointAddIn
             _taskPaneController = new TaskPaneController(Application.ActiveWindow);
             LoadDocumentModel(Application.ActivePresentation);
             WindowSelectionChanged();
-            Application.WindowSelectionChange += selection => WindowSelectionChanged();
+            Application.WindowSelectionChange += selection => { WindowSelectionChanged(); _ribbon?.Invalidate(); };
             Application.PresentationOpen += LoadDocumentModel;
-            Application.WindowActivate += (presentation, window) => { LoadDocumentModel(presentation); WindowSelectionChanged(); };
+            Application.WindowActivate += (presentation, window) => { LoadDocumentModel(presentation); WindowSelectionChanged(); _ribbon?.Invalidate(); };
         }
 
         /// <summary>Reads the presentation's data model and writes it back whenever it is committed.</summary>

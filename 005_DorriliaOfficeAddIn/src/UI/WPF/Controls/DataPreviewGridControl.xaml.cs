@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -103,6 +104,17 @@ namespace Dorrilia.Office.AddIn.UI.WPF.Controls
         private void PreviewDataGrid_CurrentCellChanged(object sender, EventArgs e)
         {
             if (HasSelectableCells) ((DataGrid)sender).BeginEdit();
+        }
+
+        /// <summary>
+        /// No cell is edited: where cells are selectable, the clicked data cell is selected in the view model (the text
+        /// wizard inserts it as a field).
+        /// </summary>
+        private void PreviewDataGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        {
+            e.Cancel = true;
+            var cellDetails = HasSelectableCells && e.Row.Item is DataRowView row ? ViewModel?.CellDetails(row.Row, e.Column.Header?.ToString()) : null;
+            if (cellDetails != null) ViewModel.SelectCell(cellDetails);
         }
 
         public void ItemDeselected(SelectedCellDetailsViewModel cellDetails)

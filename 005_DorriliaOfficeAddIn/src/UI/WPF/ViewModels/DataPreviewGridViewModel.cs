@@ -100,6 +100,22 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
         }
 
         /// <summary>
+        /// The data cell of that table row under that column (its content and its row and column member ids); null for a
+        /// header row or a label column.
+        /// </summary>
+        public SelectedCellDetailsViewModel CellDetails(DataRow row, string columnName)
+        {
+            var column = DataColumns().FirstOrDefault(c => c.ColumnName == columnName);
+            if (column == null || _dataTable.Rows.IndexOf(row) < _headerRows) return null;
+            return new SelectedCellDetailsViewModel
+            {
+                CellContent = Convert.ToString(row[column]),
+                ColumnEntityLongIds = ColumnIds(column).ToList(),
+                RowEntityLongIds = RowIds(row).ToList()
+            };
+        }
+
+        /// <summary>
         /// Marks the cell as selected in the grid and tells the listeners.
         /// </summary>
         public void SelectCell(SelectedCellDetailsViewModel cellDetails)
