@@ -64,8 +64,8 @@ namespace Dorrilia.Excel.Jobs.Tests
                 new Dorrilia.Plugins.Logging.LoggingProxy.Ninject.LoggingProxyModule(), new SettingsModule(), new Module(),
                 new ProxyResolverModule(), new QuatavioModule(), new Dorrilia.Integrations.Common.Ninject.IntegrationsCommonModule());
             CultureInfo.CurrentCulture = current;
-            Kernel.Bind<IScheduler>().ToConstant(Scheduler.Immediate);
-            Kernel.Bind<ITaskScheduler>().ToConstant(new InlineTaskScheduler());
+            Kernel.Bind<IScheduler>().ToConstant(UiScheduler);
+            Kernel.Bind<ITaskScheduler>().ToConstant(UiTaskScheduler);
             var settings = Kernel.Get<IApplicationSettingsRepository>().LoadSettings();
             Kernel.Bind<IApplicationSettings>().ToConstant(settings);
             if (settings.ProxySettings != null)
@@ -76,6 +76,10 @@ namespace Dorrilia.Excel.Jobs.Tests
             Dorrilia.Plugins.Business.Models.MessageQueueSingleton.Queue = Kernel.Get<IReactiveMessageQueue>(); // as SingletonsProvider does
             Kernel.Get<ISubject<IDataSourceSettings>>().OnNext(settings.DataSources.FirstOrDefault(d => d.Name == settings.SelectedDataSourceName));
         }
+
+        /// <summary>What the Bootstrapper binds as IScheduler and ITaskScheduler (its dispatcher's); here inline.</summary>
+        protected virtual IScheduler UiScheduler => Scheduler.Immediate;
+        protected virtual ITaskScheduler UiTaskScheduler => new InlineTaskScheduler();
 
         public void Dispose()
         {
