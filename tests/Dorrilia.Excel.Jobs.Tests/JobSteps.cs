@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using System.Threading;
 using System.Threading.Tasks;
+using Dorrilia.Authentication.ViewModels;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.CoreLib.Maths2d;
+using Dorrilia.Integrations.Common.Settings.Extensions;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Integrations.Connection;
 using Dorrilia.Plugins.Business;
@@ -41,6 +44,21 @@ namespace Dorrilia.Excel.Jobs.Tests
             Assert.True(done());
         }
 
+        /// <summary>Basic sign-in (AppController.TryUserLogin): the data source pushed, the view model LoginView is given, the user's name
+        /// and password typed and Log in clicked.</summary>
+        public static async Task<BasicAuthViewModel> SignIn(IKernel kernel)
+        {
+            var source = kernel.Get<IApplicationSettings>().GetSelectedDataSourceSettings();
+            kernel.Get<ISubject<IDataSourceSettings>>().OnNext(source);
+            var facade = kernel.Get<IKernelFacade>();
+            var vm = new BasicAuthViewModel(facade.AuthenticationBasicRepository, facade.UserRepository, facade.FetchWorkspaceRepository(), source,
+                new LimitsValueProvider(), kernel.Get<IApplicationSettingsRepository>(), kernel.Get<IDataSourceHelper>(),
+                kernel.Get<IWorkspaceAccessProvider>()) { Username = "ada@example.test", Password = "ada-pass-1" };
+            vm.AttemptLoginCommand.Execute(null);
+            await Until(() => vm.User != null);
+            return vm;
+        }
+
         public static object Cell(ISheet sheet, int row, int column) =>
             ((Worksheet)((Application)ExcelDnaUtil.Application).ActiveWorkbook.Sheets[sheet.Name]).Cells[row, column].Value2;
 
@@ -51,8 +69,7 @@ namespace Dorrilia.Excel.Jobs.Tests
             bool writable = false)
         {
             var facade = kernel.Get<IKernelFacade>();
-            Assert.True(await kernel.Get<IAuthenticationBasicRepository>().TryAuthenticate("ada@example.test", "ada-pass-1"));
-            kernel.Get<IWorkspaceAccessProvider>().SetWorkspaces((await facade.FetchWorkspaceRepository().Read().ToList()).ToArray());
+            await SignIn(kernel);
             var excel = (Application)ExcelDnaUtil.Application;
             if (newWorkbook) excel.Workbooks.Add(); else excel.ActiveWorkbook.Worksheets.Add();
             var sheet = await facade.SheetRepository.GetActiveSheet();

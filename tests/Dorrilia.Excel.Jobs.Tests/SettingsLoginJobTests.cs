@@ -135,6 +135,16 @@ namespace Dorrilia.Excel.Jobs.Tests
             Assert.Equal(WebExceptionStatus.ConnectFailure.ToString(), vm.QUATAVIOServerTestMessage);
         }
 
+        /// <summary>AppController.TryUserLogin for a basic data source (JobSteps.SignIn, with which CreateConnection signs in): the view model
+        /// LoginView is given gives the user's workspaces to the access check refresh and pivot make (BaseProgressViewModel, AC.5).</summary>
+        [Fact]
+        public async Task BasicSignInGivesTheUserAccessToTheirWorkspaces()
+        {
+            var (_, connection) = await CreateConnection(Kernel);
+
+            Assert.True(Kernel.Get<IWorkspaceAccessProvider>().CheckUserAccess(connection));
+        }
+
         /// <summary>AppController.TryUserLogin for an SSO data source: the SSO window's browser ends on the page holding the token, which it hands to the view model.</summary>
         [Fact]
         public async Task SsoSignInTakesTheTokenFromTheBrowsersLastPage()

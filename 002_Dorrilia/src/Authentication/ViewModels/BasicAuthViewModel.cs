@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
@@ -27,6 +28,7 @@ namespace Dorrilia.Authentication.ViewModels {
 		private IUserRepository _userRepo;
 		private IWorkspaceRepository _workspaceRepo;
 		private IAuthenticationBasicRepository _authRepository;
+		private Dorrilia.Plugins.Business.Interfaces.IWorkspaceAccessProvider _workspaceAccessProvider;
 		private bool _hasFailedLoginAttempt;
 		private User _user;
 		private bool _isBusy;
@@ -163,13 +165,14 @@ namespace Dorrilia.Authentication.ViewModels {
 		}
 		
 		/// <summary>
-		/// Constructor from a data source (the Excel add-in's login): reset URL and server from its settings, as BasicAuthentication does.
-		/// The other arguments are not needed by basic login.
+		/// Constructor from a data source (the Excel add-in's login): reset URL and server from its settings, as BasicAuthentication does;
+		/// the signed-in user's workspaces go to the access provider. The other arguments are not needed by basic login.
 		/// </summary>
 		public BasicAuthViewModel(IAuthenticationBasicRepository authRepository, IUserRepository userRepo, IWorkspaceRepository workspaceRepo,
 			IDataSourceSettings dataSource, object limitsValueProvider, IApplicationSettingsRepository applicationSettingsRepository,
 			IDataSourceHelper dataSourceHelper, Dorrilia.Plugins.Business.Interfaces.IWorkspaceAccessProvider workspaceAccessProvider)
 			: this(authRepository, userRepo, workspaceRepo, dataSource.PasswordResetUrl, dataSource.AuthServer, dataSource.AuthServer) {
+			_workspaceAccessProvider = workspaceAccessProvider;
 		}
 
 		/// <summary>
@@ -230,6 +233,7 @@ namespace Dorrilia.Authentication.ViewModels {
 						return;
 					}
 
+					_workspaceAccessProvider?.SetWorkspaces(workspaceTask.Result?.ToArray());
 					User = user;
 					HasFailedLoginAttempt = false;
 
