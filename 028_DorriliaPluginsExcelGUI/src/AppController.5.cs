@@ -203,10 +203,12 @@ namespace Dorrilia.Plugins.Excel.GUI
             _log.LogAction(UserActions.DuplicateConnection, () =>
             {
                 // The sheet's link is removed and its metadata reset to just the sheet id before
-                // the data source dialog opens, so the sheet starts a new connection. The metadata
-                // goes first: saving it writes the sheet's cached connection back too.
+                // the data source dialog opens, so the sheet starts a new connection. Saving the
+                // metadata writes the sheet's cached connection back too, on the UI scheduler, so
+                // the link is removed through the same scheduler after it.
                 PersistSheetMetaData(sheet, new SheetMetadata(sheet.ID, null, default, null));
-                _excelConnection.RemoveConnectionFromWorkBook(sheet.Name);
+                if (_connectedWorksheetRepository.TryGetConnectedWorksheet(sheet.ID, out var worksheet))
+                    _connectedWorksheetRepository.DisconnectWorksheet(worksheet);
                 // A grouped connection is also taken out of its group, and the remaining groups
                 // are saved back to the workbook.
                 if (ActiveConnection.IsMultiSheet)
@@ -214,6 +216,8 @@ namespace Dorrilia.Plugins.Excel.GUI
                     _connectionTracker.TryRemoveConnectionFromGroup(ActiveConnection);
                     PersistConnectionGroups(sheet.WorkbookName, GetGroups());
                 }
+                _connectionTracker.TryRemoveConnectionFromSheet(ActiveConnection);
+                ActiveConnection = null;
                 // Pushes the stored selected data source back onto the stream before the dialog
                 // opens.
                 _dataSourceSettingStream.OnNext(_applicationSettingsRepository.LoadSettings().GetSelectedDataSourceSettings());

@@ -112,7 +112,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             yield return _messageQueue.MessageStream<ControlVisibilityChangedMessage>()
                 .Subscribe(m =>
                 {
-                    if (m.Id != viewModel.Id)
+                    // A new pane is reported hidden before it is first shown: only a shown panel's hiding is answered.
+                    if (m.Id != viewModel.Id || (!m.IsVisible && !viewModel.IsVisible))
                         return;
 
                     _scheduler.Schedule(() => viewModel.IsVisible = m.IsVisible);

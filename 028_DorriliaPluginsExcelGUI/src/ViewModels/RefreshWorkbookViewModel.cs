@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Threading;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Integrations.Connection;
@@ -26,6 +27,8 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         private readonly RemoveAutoFilterOnRefreshFeatureToggle _removeAutoFilterOnRefresh;
         private readonly bool _ignoreMajorChangesWarning;
         private readonly Dictionary<Guid, List<ConnectionChange>> _changesByConnection = new Dictionary<Guid, List<ConnectionChange>>();
+        // The view handles RefreshComplete on its own thread, the one this view model is made on; Start runs on the pool.
+        private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
 
         public event RefreshCompleteEventHandler RefreshComplete;
 
@@ -118,7 +121,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
             {
                 CallWriteComplete(state);
                 InProgress = false;
-                RefreshComplete?.Invoke(this);
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => RefreshComplete?.Invoke(this)));
             }
         }
     }
