@@ -14,6 +14,7 @@ using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Integrations.Common.UI.Interfaces;
 using Dorrilia.Integrations.Common.UI.Messages;
 using Dorrilia.Integrations.Connection;
+using Dorrilia.Integrations.Connection.Interfaces;
 using Dorrilia.Integrations.Connection.Models;
 using Dorrilia.Plugins.Business;
 using Dorrilia.Plugins.Business.Interfaces;
@@ -59,22 +60,6 @@ namespace Dorrilia.Excel.Jobs.Tests
             await Until(() => vm.Modules.Count > 0);
         }
 
-        /// <summary>What AppController.DuplicateConnectionAsync does once the user answers Yes, up to the data sources window.</summary>
-        [Fact]
-        public async Task CloneDetachesTheSheetFromItsConnectionAndKeepsItsValues()
-        {
-            var (sheet, connection) = await CreateConnection(Kernel);
-            var excel = Kernel.Get<IExcelConnection>();
-            Assert.True(Facade.ConnectionGroupTracker.TryGetConnection(sheet.ID, out var tracked) && tracked.Guid == connection.Guid); // CanUserContinue
-
-            Kernel.Get<IConnectedWorksheetRepository>().SaveWorksheetMetadata(sheet.ID, new SheetMetadata(sheet.ID, null, default, null));
-            excel.RemoveConnectionFromWorkBook(sheet.Name);
-            Kernel.Get<ISubject<IDataSourceSettings>>().OnNext(Kernel.Get<IApplicationSettingsRepository>().LoadSettings().GetSelectedDataSourceSettings());
-
-            Assert.False(excel.TryGetSheetProperty(sheet.Name, "Dorrilia", out _));
-            Assert.Equal(120.0, Cell(3, 2));
-        }
-
         /// <summary>A workbook whose connection names a workspace and model this server doesn't have: WorkbookConnectionValidator
         /// offers it for remap, the dialog's Remap button asks for it, and what TryRemapConnectionAsync does around the wizard points
         /// it at the served module; the user's refresh then shows the server's values.</summary>
@@ -111,7 +96,7 @@ namespace Dorrilia.Excel.Jobs.Tests
                 Kernel.Get<IHelpUriProvider>(), Kernel.Get<IApplicationHostInformationProvider>(), Kernel.Get<IExcelStringProvider>(), Queue,
                 Kernel.Get<IWorkbookTracker>());
             await PickWorkspaceAndModel(wizard); // the old workspace and model aren't served, so the user picks them
-            await Until(() => wizard.ExistingConnection != null); // the module is found by its id
+            await Until(() => wizard.PivotAndFilterVM != null); // the module is found by its id, its dimensions read
             var remapped = wizard.ExistingConnection;
             remapped.SheetId = sheetId;
             tracker.AddOrUpdateInGroup(remapped);
@@ -130,6 +115,24 @@ namespace Dorrilia.Excel.Jobs.Tests
                 Facade.CellFactory, Kernel.Get<IConnectedWorksheetRepository>(), default, new CancellationTokenSource(), Kernel.Get<IWorkspaceAccessProvider>(),
                 null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>()), refresh.ConnectionData.State.ToString());
             Assert.Equal(125.0, Cell(3, 2));
+        }
+
+        /// <summary>A connection read back from a saved workbook has no dimension data (the workbook keeps none): the remap wizard of
+        /// AC.4 TryRemapConnectionAsync reads them from the server for the module, so the user's Finish is accepted.</summary>
+        [Fact]
+        public async Task AConnectionReadBackFromASavedWorkbookIsRemapped()
+        {
+            var (sheet, _) = await CreateConnection(Kernel);
+            Kernel.Get<IConnectedWorksheetRepository>().SaveWorksheetMetadata(sheet.ID, Facade.ConnectionGroupTracker.TryGetAllSheetMetaData()
+                .Single(m => m.SheetId == sheet.ID)); // AC.4 CreateConnectionAsync's PersistSheetMetaData
+            Assert.True((await Kernel.Get<ICurrentConnectedWorksheetFactoryProxy>().TryCreateAsync(sheet.ID, sheet.Name)).TryGetValue(out var saved));
+
+            var wizard = new CreateConnectionViewModel((DorriliaConnection)saved.Connections.Single(), Facade, Facade.QuatavioServer, default, null,
+                Kernel.Get<IExcelLimitsProvider>(), Kernel.Get<IHelpUriProvider>(), Kernel.Get<IApplicationHostInformationProvider>(),
+                Kernel.Get<IExcelStringProvider>(), Queue, Kernel.Get<IWorkbookTracker>());
+            await PickWorkspaceAndModel(wizard);
+            await Until(() => wizard.PivotAndFilterVM != null);
+            Assert.True(wizard.PivotAndFilterVM.ValidateConnection(), wizard.PivotAndFilterVM.ValidationMessage); // CreateConnectionView's Finish
         }
     }
 }

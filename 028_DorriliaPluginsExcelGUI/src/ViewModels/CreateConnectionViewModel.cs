@@ -12,6 +12,7 @@ using Dorrilia.Integrations.Common.Interfaces;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Integrations.Connection;
 using Dorrilia.Plugins.Business;
+using Dorrilia.Plugins.Business.Repository;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Excel.GUI.Interfaces;
 using Dorrilia.Spreadsheet.Interfaces;
@@ -184,6 +185,12 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
             {
                 ExistingConnection = Remap(_connectionToRemap, module);
                 ExistingConnectionGroup = _groupToRemap.Where(c => c.Guid != _connectionToRemap.Guid).Select(c => Remap(c, module)).ToArray();
+                // A connection read back from a workbook has no dimension data: they are read from the server, as a refresh reads them.
+                await ConnectionHelper.SynchroniseConnectionWithQUATAVIO(ExistingConnection, _kernelFacade.FetchWorkspaceRepository(),
+                    _kernelFacade.FetchModelRepository().BindTo(ExistingConnection), _kernelFacade.FetchModuleRepository().BindTo(ExistingConnection),
+                    _kernelFacade.FetchDimensionRepository().BindTo(ExistingConnection), _kernelFacade.FetchDimensionMemberRepository().BindTo(ExistingConnection),
+                    _kernelFacade.FetchLineItemRepository().BindTo(ExistingConnection),
+                    ExistingConnection is ViewConnection view ? _kernelFacade.FetchViewRepository().BindTo(view) : null, false, false, _cts.Token);
                 PivotAndFilterVM = new PivotAndFilterViewModel(ExistingConnection, _limits, false);
                 return;
             }
