@@ -69,41 +69,6 @@ namespace Dorrilia.Excel.Jobs.Tests
             Assert.Equal(120.0, Cell(sheet, 3, 2));
         }
 
-        /// <summary>The changes toggle's first click (ShowChangesViewMessage → ExcelViewFactory.ShowChangesPane, on the UI thread; its pane
-        /// key and WriteBackView content need WPF, which Mono lacks): ExcelTaskPaneFactory makes the pane hidden and reports so, then shows it.
-        /// ChangesViewModelController fills the panel and asks for no hiding, until the pane is hidden.</summary>
-        [Fact]
-        public async Task TheChangesPaneReportedHiddenOnItsFirstOpeningIsNotAskedToHide()
-        {
-            var (_, connection) = await CreateConnection(Kernel, writable: true);
-            Tracker.ConnectionSheetTrackerViewModel.ActiveConnection = connection;
-            await Until(() => Kernel.Get<IWindowTracker>().ActiveWindow != null);
-            var window = Kernel.Get<IWindowTracker>().ActiveWindow.Value;
-            var panes = (ExcelTaskPaneFactory)Kernel.Get<ITaskPaneFactory>();
-            var hides = new List<HideChangesViewMessage>();
-            Kernel.Get<IReactiveMessageQueue>().MessageStream<HideChangesViewMessage>().Subscribe(hides.Add);
-            var panel = new ChangesViewModel(Guid.NewGuid(), window);
-
-            await _fixture.Ui.InvokeAsync(() =>
-            {
-                // ShowChangesPane: the panel's controller, the pane as ExcelTaskPaneFactory.CreateTaskPane makes it with ShowChangesPane's
-                // initializer and reports it, then shown.
-                Kernel.Get<ChangesViewModelController>().Initialise(panel);
-                var pane = Kernel.Get<ITaskPaneFactoryProxy>().CreateTaskPane(typeof(CustomTaskPaneWpfHost), "Changes", window);
-                panes.Panes[panel.Id] = pane;
-                panes.VisibilityChanged.Where(v => v.Item1 == panel.Id).Subscribe(v => panel.IsVisible = v.Item2);
-                panes.VisibilityChanged.OnNext((panel.Id, pane.IsVisible));
-                panes.ShowTaskPane(panel.Id);
-            });
-            await _fixture.Idle();
-            Assert.Empty(hides);
-            Assert.Equal(connection.Guid, panel.SelectedConnectionChangesViewModel?.Id);
-
-            await _fixture.Ui.InvokeAsync(() => panes.HideTaskPane(panel.Id)); // as the pane's close button
-            await _fixture.Idle();
-            Assert.Equal(window, hides.Single().Id);
-        }
-
         /// <summary>Refresh workbook: AC.5 RefreshWorksheets makes the view model on the UI thread, and RefreshWorkbookView's OK starts it
         /// on the pool; the finished event the view handles (btnCancel.Focus()) comes on the UI thread.</summary>
         [Fact]

@@ -112,8 +112,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             yield return _messageQueue.MessageStream<ControlVisibilityChangedMessage>()
                 .Subscribe(m =>
                 {
-                    // A new pane is reported hidden before it is first shown: only a shown panel's hiding is answered.
-                    if (m.Id != viewModel.Id || (!m.IsVisible && !viewModel.IsVisible))
+                    if (m.Id != viewModel.Id)
                         return;
 
                     _scheduler.Schedule(() => viewModel.IsVisible = m.IsVisible);

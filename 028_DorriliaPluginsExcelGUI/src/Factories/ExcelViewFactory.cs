@@ -93,8 +93,14 @@ namespace Dorrilia.Plugins.Excel.GUI.Factories
             {
                 var vm = new ChangesViewModel(key, windowId);
                 _changesController.Initialise(vm);
+                // The pane takes the factory's default layout (docked right, shown at once), so it is first reported visible: a pane
+                // reported hidden is answered with HideChangesViewMessage, which would hide it again once shown below.
                 _taskPaneFactory.CreateTaskPane(UIStrings.SendAndRefreshDlg_Changes, key, windowId, () => new WriteBackView { Id = key, DataContext = vm },
-                    pane => _taskPaneFactory.VisibilityChanged.Where(v => v.Item1 == key).Subscribe(v => vm.IsVisible = v.Item2));
+                    pane =>
+                    {
+                        ExcelTaskPaneFactory.DefaultTaskPaneInitializer(pane);
+                        _taskPaneFactory.VisibilityChanged.Where(v => v.Item1 == key).Subscribe(v => vm.IsVisible = v.Item2);
+                    });
             }
             _taskPaneFactory.ShowTaskPane(key);
             MessageQueue.Publish(new OnChangesPanelShownMessage(windowId));

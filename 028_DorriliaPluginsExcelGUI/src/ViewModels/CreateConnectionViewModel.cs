@@ -190,7 +190,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
                     _kernelFacade.FetchModelRepository().BindTo(ExistingConnection), _kernelFacade.FetchModuleRepository().BindTo(ExistingConnection),
                     _kernelFacade.FetchDimensionRepository().BindTo(ExistingConnection), _kernelFacade.FetchDimensionMemberRepository().BindTo(ExistingConnection),
                     _kernelFacade.FetchLineItemRepository().BindTo(ExistingConnection),
-                    ExistingConnection is ViewConnection view ? _kernelFacade.FetchViewRepository().BindTo(view) : null, false, false, _cts.Token);
+                    ExistingConnection is ViewConnection existingView ? _kernelFacade.FetchViewRepository().BindTo(existingView) : null, false, false, _cts.Token);
                 PivotAndFilterVM = new PivotAndFilterViewModel(ExistingConnection, _limits, false);
                 return;
             }
