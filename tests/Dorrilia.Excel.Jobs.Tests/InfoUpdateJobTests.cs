@@ -5,8 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
-using System.Reflection;
-using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Dorrilia.CoreLib.Interfaces;
@@ -122,10 +120,7 @@ namespace Dorrilia.Excel.Jobs.Tests
             ((ICommand)button.Command).Execute(null);
             await Within(asked);
             // AppController.2's handler of it runs WhatsNew (on an AppController given the fields it reads: its constructor can't run under Mono).
-            var controller = (AppController)FormatterServices.GetUninitializedObject(typeof(AppController));
-            foreach (var (field, value) in new (string, object)[] { ("_limitsValueProvider", new LimitsValueProvider()), ("_messageQueue", Queue),
-                ("_applicationSettingsRepository", Kernel.Get<IApplicationSettingsRepository>()) })
-                typeof(AppController).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, value);
+            var controller = Controller(Kernel, "_limitsValueProvider", "_messageQueue", "_applicationSettingsRepository");
             controller.WhatsNew();
 
             await Until(() => File.Exists(opened) && File.ReadAllText(opened).EndsWith("\n"));

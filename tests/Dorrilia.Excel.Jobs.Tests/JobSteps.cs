@@ -62,6 +62,16 @@ namespace Dorrilia.Excel.Jobs.Tests
             return vm;
         }
 
+        /// <summary>AppController as the kernel joins it, with the members the given handler step reads (its constructor needs WPF, which
+        /// Mono lacks).</summary>
+        public static AppController Controller(IKernel kernel, params string[] fields)
+        {
+            var controller = (AppController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AppController));
+            foreach (var field in fields.Select(f => typeof(AppController).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)))
+                field.SetValue(controller, kernel.Get(field.FieldType));
+            return controller;
+        }
+
         public static object Cell(ISheet sheet, int row, int column) =>
             ((Worksheet)((Application)ExcelDnaUtil.Application).ActiveWorkbook.Sheets[sheet.Name]).Cells[row, column].Value2;
 

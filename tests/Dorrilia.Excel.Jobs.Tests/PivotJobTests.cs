@@ -43,9 +43,8 @@ namespace Dorrilia.Excel.Jobs.Tests
         {
             var facade = Kernel.Get<IKernelFacade>();
             var start = await ConnectionHelper.DetermineStartingCellFromHeaders(connection, sheet, Kernel.Get<IExcelConnection>(), facade.NamedRangeRepository);
-            var controller = (AppController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AppController));
+            var controller = Controller(Kernel, "_kernelFacade");
             const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            typeof(AppController).GetField("_kernelFacade", flags).SetValue(controller, facade);
             Assert.True(await (Task<bool>)typeof(AppController).GetMethod("GetActionData", flags)
                 .Invoke(controller, new object[] { connection, "Pivot", facade.CellFactory, facade.CellRepository, sync }));
             await (Task)typeof(AppController).GetMethod("SyncViewHeaders", flags).Invoke(controller, new object[] { connection, start, facade.CellRepository });

@@ -35,15 +35,6 @@ namespace Dorrilia.Excel.Jobs.Tests
 
         public UiThreadJobTests(DispatcherKernelFixture fixture) => _fixture = fixture;
 
-        /// <summary>AppController as the kernel joins it, with the members the given handler step uses (its constructor needs WPF, which Mono lacks).</summary>
-        private AppController Controller(params string[] fields)
-        {
-            var controller = (AppController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AppController));
-            foreach (var field in fields.Select(f => typeof(AppController).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance)))
-                field.SetValue(controller, Kernel.Get(field.FieldType));
-            return controller;
-        }
-
         /// <summary>Clone (CloneConnectionMessage → AC.5 DuplicateConnectionAsync, on the UI thread): once the user answers Yes to its
         /// message box, its own step detaches the sheet and opens the data sources window (both windows are WPF, which Mono lacks).</summary>
         [Fact]
@@ -51,7 +42,7 @@ namespace Dorrilia.Excel.Jobs.Tests
         {
             var (sheet, connection) = await CreateConnection(Kernel);
             Tracker.ConnectionSheetTrackerViewModel.ActiveConnection = connection;
-            var controller = Controller("_messageQueue", "_kernelFacade", "_excelConnection", "_applicationSettingsRepository", "_dataSourceSettingStream",
+            var controller = Controller(Kernel, "_messageQueue", "_kernelFacade", "_excelConnection", "_applicationSettingsRepository", "_dataSourceSettingStream",
                 "_connectedWorkbooksRepository", "_connectedWorksheetRepository", "_excelToolbar", "_connectionTracker");
             var step = typeof(AppController).GetNestedTypes(BindingFlags.NonPublic).SelectMany(t => t.GetMethods(BindingFlags.NonPublic | BindingFlags.Instance))
                 .Single(m => m.Name.StartsWith("<DuplicateConnectionAsync>"));
