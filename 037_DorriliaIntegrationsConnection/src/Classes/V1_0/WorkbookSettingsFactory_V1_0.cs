@@ -5,7 +5,7 @@ using Dorrilia.Integrations.Connection.Models.V1_0;
 namespace Dorrilia.Integrations.Connection.Classes.V1_0
 {
     /// <summary>
-    /// Field-by-field copies of the five workbook flags. A new setting must be added to both
+    /// Field-by-field copies of the workbook flags. A new setting must be added to both
     /// methods, or it will silently reset when the workbook is saved and reloaded.
     /// </summary>
     internal class WorkbookSettingsFactory_V1_0 :

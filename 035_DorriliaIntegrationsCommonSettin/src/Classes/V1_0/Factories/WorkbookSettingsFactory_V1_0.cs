@@ -5,7 +5,7 @@ using Dorrilia.Integrations.Common.Settings.Models.V1_0;
 namespace Dorrilia.Integrations.Common.Settings.Classes.V1_0.Factories
 {
 	/// <summary>
-	/// Copies the five workbook options between runtime and stored form.
+	/// Copies the workbook options between runtime and stored form.
 	/// </summary>
 	internal static class WorkbookSettingsFactory_V1_0
 	{
