@@ -109,6 +109,8 @@ namespace QuatavioServer
             if (reply is Uri location) response.RedirectLocation = location.ToString();
             if (reply is string page) bytes = Encoding.UTF8.GetBytes(page);
             response.ContentType = reply is string ? "text/html" : "application/json";
+            // Each connection closes after its reply: no idle keep-alive socket is left open when the server stops.
+            response.KeepAlive = false;
             response.ContentLength64 = bytes.Length;
             response.OutputStream.Write(bytes, 0, bytes.Length);
             response.Close();
