@@ -1,6 +1,7 @@
 // Example host: does what PowerPoint does when it loads the add-in (create the add-in, ask it for the ribbon, GetCustomUI,
 // onLoad, Startup) against the in-memory PowerPoint stand-in, then reads typed control ids and calls the ribbon callbacks
-// named in the ribbon XML; `show` prints the slides and shapes.
+// named in the ribbon XML; `show` prints the slides and shapes. With --start-screen it starts with no presentation open, as
+// PowerPoint's start screen does; `new` adds a presentation.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,12 +29,12 @@ namespace PowerPointHost
         private static readonly AutoResetEvent Ready = new AutoResetEvent(false);
 
         [STAThread]
-        public static void Main()
+        public static void Main(string[] args)
         {
             ExcelHost.MonoDispatcher.Install();
             var dispatcher = Dispatcher.CurrentDispatcher;
             dispatcher.UnhandledException += (s, e) => { Console.WriteLine("! " + e.Exception.GetBaseException().Message); e.Handled = true; };
-            dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => Do(Start, false)));
+            dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => Do(() => Start(!args.Contains("--start-screen")), false)));
             new Thread(() =>
             {
                 string line;
@@ -48,10 +49,10 @@ namespace PowerPointHost
             Dispatcher.Run();
         }
 
-        private static void Start()
+        private static void Start(bool withPresentation)
         {
             _powerPoint = new Application();
-            _powerPoint.Presentations.Add().Slides.Add(1, PpSlideLayout.ppLayoutBlank);
+            if (withPresentation) NewPresentation();
             _addIn = new PowerPointAddin(_powerPoint);
             _ribbon = _addIn.CreateRibbonExtensibilityObject();
             var xml = _ribbon.GetCustomUI("Microsoft.PowerPoint.Presentation");
@@ -64,11 +65,14 @@ namespace PowerPointHost
         private static void Run(string line)
         {
             if (line == "show") { Show(); return; }
+            if (line == "new") { NewPresentation(); Console.WriteLine("new: {0} open", _powerPoint.ActivePresentation.Name); return; }
             var control = _controls.FirstOrDefault(c => (string)c.Attribute("id") == line);
             if (control?.Attribute("onAction") == null) { Console.WriteLine("? unknown command or control: " + line); return; }
             Call((string)control.Attribute("onAction"), new Control { Id = line });
             Console.WriteLine("{0}: {1} done", line, control.Attribute("onAction").Value);
         }
+
+        private static void NewPresentation() => _powerPoint.Presentations.Add().Slides.Add(1, PpSlideLayout.ppLayoutBlank);
 
         private static void Show()
         {

@@ -21,4 +21,4 @@ cat >"$XDG_DATA_HOME/Dorrilia/PowerPointAddin/3.4/Settings.xml" <<XML
   </DataSources>
 </DorriliaExcelAddInSettings>
 XML
-MONO_IOMAP=all mono -O=-inline examples/PowerPointHost/bin/Debug/net48/PowerPointHost.exe
+MONO_IOMAP=all mono -O=-inline examples/PowerPointHost/bin/Debug/net48/PowerPointHost.exe "$@"

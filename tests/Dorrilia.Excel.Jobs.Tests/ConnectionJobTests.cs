@@ -93,8 +93,11 @@ namespace Dorrilia.Excel.Jobs.Tests
             Assert.Equal(new[] { "Line Items", "Time" }, pivot.Rows.Concat(pivot.Columns).Select(d => d.Name));
             var region = pivot.Pages.Single();
             Assert.Equal("North", vm.Connection.ActivePageMemberByDimID[region.ID].Name);
-            region.Filter = "South";
-            region.SelectAllCommand.Execute(null);
+            foreach (var member in new[] { "North", "South" }) // the served member unticked, South ticked
+            {
+                region.Filter = member;
+                region.SelectAllCommand.Execute(null);
+            }
             Assert.True(pivot.ValidateConnection(), pivot.ValidationMessage); // Finish
             var create = new CreateProgressViewModel(sheet, vm.Connection, ImmutableVector.Zero, ProgressType.Create, settings, (d, r, c) => Task.FromResult(true),
                 1000, Facade, Kernel.Get<IExcelConnection>(), Kernel.Get<IReactiveMessageQueue>(), Kernel.Get<IConnectedWorkbooksRepository>(),

@@ -76,7 +76,7 @@ namespace Dorrilia.Excel.Jobs.Tests
             ((Worksheet)((Application)ExcelDnaUtil.Application).ActiveWorkbook.Sheets[sheet.Name]).Cells[row, column].Value2;
 
         /// <summary>What AppController.CreateConnectionAsync runs once the CreateConnectionView closes: the wizard's selection (the Revenue
-        /// module, every row and column member, page member <paramref name="month"/>), CreateProgressViewModel (PerformWrite; Start() can't
+        /// module, every row and column member, page member <paramref name="month"/>, or the page as it starts if null), CreateProgressViewModel (PerformWrite; Start() can't
         /// run under Mono) into a new sheet (of a new workbook), then AddConnectionToSheet.</summary>
         public static async Task<(ISheet Sheet, DorriliaConnection Connection)> CreateConnection(IKernel kernel, string month = "Jan 24", bool newWorkbook = true,
             bool writable = false)
@@ -98,10 +98,13 @@ namespace Dorrilia.Excel.Jobs.Tests
             await Until(() => vm.Modules.Count > 0);
             vm.SelectedConnectionObject = vm.Modules.First(m => m.Module.Name == "Revenue");
             await Until(() => vm.Connection != null);
-            var pivot = vm.PivotAndFilterVM; // its pivot step: select all on rows and columns, the month searched and ticked on the page
+            var pivot = vm.PivotAndFilterVM; // its pivot step: select all on rows and columns; on the page its start member (Q1 24) unticked, the month ticked
             foreach (var dimension in pivot.Rows.Concat(pivot.Columns)) dimension.SelectAllCommand.Execute(null);
-            pivot.Pages.Single().Filter = month;
-            pivot.Pages.Single().SelectAllCommand.Execute(null);
+            foreach (var filter in month == null ? new string[0] : new[] { "Q1 24", month })
+            {
+                pivot.Pages.Single().Filter = filter;
+                pivot.Pages.Single().SelectAllCommand.Execute(null);
+            }
             Assert.True(pivot.ValidateConnection(), pivot.ValidationMessage); // Finish
             var create = new CreateProgressViewModel(sheet, vm.Connection, ImmutableVector.Zero, ProgressType.Create, settings, (d, r, c) => Task.FromResult(true),
                 1000, facade, kernel.Get<IExcelConnection>(), queue, kernel.Get<IConnectedWorkbooksRepository>(), kernel.Get<IConnectedWorksheetRepository>());

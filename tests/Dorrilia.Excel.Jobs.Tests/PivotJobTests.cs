@@ -98,6 +98,34 @@ namespace Dorrilia.Excel.Jobs.Tests
             Assert.DoesNotContain("South", (string)Header(4).Formula);
         }
 
+        /// <summary>A connection made with its page left as the wizard starts it (Q1 24 active) refreshes, and opens in the dialog, whose OK
+        /// refuses the page once its member is unticked.</summary>
+        [Fact]
+        public async Task ConnectionMadeWithItsPageUntouchedIsRefreshedAndPivoted()
+        {
+            var (sheet, connection) = await CreateConnection(Kernel, null);
+            Assert.Equal(405.0, JobSteps.Cell(sheet, 3, 2)); // Units, North, Q1 24
+            var facade = Kernel.Get<IKernelFacade>();
+            var refresh = new RefreshProgressViewModel(sheet, connection, ProgressType.Refresh, Kernel.Get<IApplicationSettings>().WorkbookSettings, facade,
+                Kernel.Get<IExcelConnection>(), Kernel.Get<IReactiveMessageQueue>(), (d, r, c) => Task.FromResult(true), 1000,
+                Kernel.Get<IConnectedWorkbooksRepository>(), Kernel.Get<IConnectedWorksheetRepository>(), Kernel.Get<IWorkspaceAccessProvider>(), null,
+                Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>());
+            Assert.True(await refresh.PerformRefresh(refresh.ConnectionData, facade.NamedRangeRepository, facade.CellRepository, facade.SheetRepository,
+                facade.CellFactory, Kernel.Get<IConnectedWorksheetRepository>(), default, new CancellationTokenSource(), Kernel.Get<IWorkspaceAccessProvider>(),
+                null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>()), refresh.ConnectionData.State.ToString());
+            using (await Kernel.Get<IExcelConnection>().WithActiveWorkbook())
+            {
+                var (_, dialog) = await OpenDialog(sheet, connection);
+                var time = dialog.Pivot.Pages.Single();
+                time.Filter = "Q1 24";
+                time.SelectAllCommand.Execute(null); // unticked: no ticked member left on the page
+                Assert.False(dialog.Confirm());
+                Assert.Equal(UIStrings.PivotFilterDlg_Empty, dialog.Pivot.ValidationMessage);
+                time.SelectAllCommand.Execute(null);
+                Assert.True(dialog.Confirm(), dialog.Pivot.ValidationMessage);
+            }
+        }
+
         /// <summary>Without a pivot (only the page member changed) the dialog's connection is flagged (SyncActionsOnly) and the sheet refreshed.</summary>
         [Fact]
         public async Task PageMemberChosenInTheDialogIsShownAfterTheRefresh()

@@ -67,11 +67,10 @@ namespace Dorrilia.Office.Tests
         }
 
         [Fact]
-        public void Presentation_opened_after_the_start_has_its_own_connections_read()
+        public void Presentation_opened_after_a_start_with_none_open_has_its_own_connections_read()
         {
-            // The add-in started on a first presentation as the host starts it; a second one, stored with a connection, is opened later.
+            // The add-in started on PowerPoint's start screen (no presentation); one stored with a connection is opened later.
             var powerPoint = new Application();
-            powerPoint.Presentations.Add().Slides.Add(1, PpSlideLayout.ppLayoutBlank);
             new PowerPointAddIn.PowerPointAddin(powerPoint).Startup();
             var second = powerPoint.Presentations.Add();
             var stored = new DocumentCache();

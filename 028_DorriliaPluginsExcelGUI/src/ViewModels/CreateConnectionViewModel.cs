@@ -225,6 +225,8 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
             connection.QUATAVIOHash = _quatavioServer;
             connection.IsWritable = IsWritable;
             connection.SheetId = SheetId;
+            // An active page member is a ticked one, so pages left as they start pass Finish and the later pivot and refresh.
+            foreach (var member in connection.ActivePageMemberByDimID?.Values.Where(m => m != null) ?? Enumerable.Empty<IDimensionMetaData>()) member.IsSelected = true;
             PivotAndFilterVM = new PivotAndFilterViewModel(connection, _limits, true);
             this.RaisePropertyChanged(nameof(Connection));
             this.RaisePropertyChanged(nameof(Name));

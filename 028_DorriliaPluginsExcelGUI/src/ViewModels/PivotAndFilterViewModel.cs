@@ -66,7 +66,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         /// <summary>
         /// Puts the surface's axes on the connection (a page dimension keeps its active member while it is ticked, else takes
         /// its first ticked member). True when rows and columns each have 1..limit dimensions with a ticked member, every page
-        /// dimension has an active member and, for a multi-sheet connection, at least one page member combination is ticked.
+        /// dimension has a ticked member and, for a multi-sheet connection, at least one page member combination is ticked.
         /// Stores the multi-sheet choice on the connection.
         /// </summary>
         public bool ValidateConnection()
@@ -101,7 +101,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         }
 
         private static IDimensionMetaData ActivePageMember(IList<IDimensionMetaData> members, IDimensionMetaData active) =>
-            members?.FirstOrDefault(m => m.IsSelected && m.ID == active?.ID) ?? members?.FirstOrDefault(m => m.IsSelected) ?? active;
+            members?.FirstOrDefault(m => m.IsSelected && m.ID == active?.ID) ?? members?.FirstOrDefault(m => m.IsSelected);
 
         private ObservableCollection<PivotObjectViewModel> Axis(IDictionary<IPivotable, IList<IDimensionMetaData>> dimensions)
         {

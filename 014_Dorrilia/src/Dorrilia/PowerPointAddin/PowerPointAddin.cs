@@ -37,12 +37,14 @@ namespace Dorrilia.PowerPointAddIn
         public void Startup()
         {
             _bootstrapper = _bootstrapper ?? new Bootstrapper(Dispatcher.CurrentDispatcher);
-            _taskPaneController = new TaskPaneController(Application.ActiveWindow);
-            LoadDocumentModel(Application.ActivePresentation);
-            WindowSelectionChanged();
+            _taskPaneController = new TaskPaneController(null);
             Application.WindowSelectionChange += selection => { WindowSelectionChanged(); _ribbon?.Invalidate(); };
             Application.PresentationOpen += LoadDocumentModel;
             Application.WindowActivate += (presentation, window) => { LoadDocumentModel(presentation); WindowSelectionChanged(); _ribbon?.Invalidate(); };
+            // Started on PowerPoint's start screen there is no presentation (ActivePresentation throws): the events above read the first one opened.
+            if (Application.Presentations.Count == 0) return;
+            LoadDocumentModel(Application.ActivePresentation);
+            WindowSelectionChanged();
         }
 
         /// <summary>Reads the presentation's data model and writes it back whenever it is committed.</summary>
