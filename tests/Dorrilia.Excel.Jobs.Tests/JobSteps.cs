@@ -76,8 +76,8 @@ namespace Dorrilia.Excel.Jobs.Tests
             ((Worksheet)((Application)ExcelDnaUtil.Application).ActiveWorkbook.Sheets[sheet.Name]).Cells[row, column].Value2;
 
         /// <summary>What AppController.CreateConnectionAsync runs once the CreateConnectionView closes: the wizard's selection (the Revenue
-        /// module, every row and column member, page member <paramref name="month"/>, or the page as it starts if null), CreateProgressViewModel (PerformWrite; Start() can't
-        /// run under Mono) into a new sheet (of a new workbook), then AddConnectionToSheet.</summary>
+        /// module, every row and column member, page member <paramref name="month"/>, or the page as it starts if null), CreateProgressViewModel
+        /// (PerformWrite; Start() can't run under Mono) into a new sheet (of a new workbook), then AddConnectionToSheet.</summary>
         public static async Task<(ISheet Sheet, DorriliaConnection Connection)> CreateConnection(IKernel kernel, string month = "Jan 24", bool newWorkbook = true,
             bool writable = false)
         {
