@@ -58,18 +58,6 @@ namespace Dorrilia.Excel.Jobs.Tests
             return created;
         }
 
-        /// <summary>What AppController.RefreshWorksheetAsync runs below its progress view (RefreshWorksheetMessage).</summary>
-        private async Task<RefreshProgressState> Refresh(ISheet sheet, DorriliaConnection connection)
-        {
-            var refresh = new RefreshProgressViewModel(sheet, connection, ProgressType.Refresh, Kernel.Get<IApplicationSettings>().WorkbookSettings, Facade,
-                Kernel.Get<IExcelConnection>(), Queue, (d, r, c) => Task.FromResult(true), 1000, Kernel.Get<IConnectedWorkbooksRepository>(),
-                Kernel.Get<IConnectedWorksheetRepository>(), Kernel.Get<IWorkspaceAccessProvider>(), null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>());
-            await refresh.PerformRefresh(refresh.ConnectionData, Facade.NamedRangeRepository, Facade.CellRepository, Facade.SheetRepository,
-                Facade.CellFactory, Kernel.Get<IConnectedWorksheetRepository>(), default, new CancellationTokenSource(), Kernel.Get<IWorkspaceAccessProvider>(),
-                null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>());
-            return refresh.ConnectionData.State;
-        }
-
         [Fact]
         public async Task ChangesPanelShowsTheEditsOfTheWritableConnectionAndTheToggleFollowsIt()
         {
@@ -113,7 +101,7 @@ namespace Dorrilia.Excel.Jobs.Tests
             Queue.Publish(new SendAndRefreshMessage(new[] { connection.Guid }, cache.Items.Select(c => c.Change).ToList()));
             Assert.False((await complete).Success);
             await refresh;
-            Assert.Equal(RefreshProgressState.Completed, await Refresh(sheet, connection));
+            Assert.Equal(RefreshProgressState.Completed, (await Refresh(Kernel, sheet, connection)).State);
 
             var change = cache.Items.Single();
             await Until(() => change.HasError);
@@ -157,7 +145,7 @@ namespace Dorrilia.Excel.Jobs.Tests
             ((WorksheetClass)((Application)ExcelDnaUtil.Application).ActiveSheet).ProtectContents = true;
             Cells[4, 3].Value2 = 9.25;
             var refreshed = Queue.MessageStream<ActiveWorksheetOnRefreshedMessage>().FirstAsync().ToTask();
-            Assert.Equal(RefreshProgressState.WorkSheetLocked, await Refresh(sheet, connection));
+            Assert.Equal(RefreshProgressState.WorkSheetLocked, (await Refresh(Kernel, sheet, connection)).State);
             Assert.Equal("The refresh failed because the worksheet is protected.", (await refreshed).AdditionalInformation);
             Assert.Equal(9.25, Cells[4, 3].Value2);
         }

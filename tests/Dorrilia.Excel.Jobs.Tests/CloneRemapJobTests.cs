@@ -108,12 +108,8 @@ namespace Dorrilia.Excel.Jobs.Tests
 
             // The user refreshes the sheet.
             _fixture.Server.Data.Workspaces[0].Models[0].Modules[0].Cells["Units|North|Jan 24"] = 125;
-            var refresh = new RefreshProgressViewModel(sheet, remapped, ProgressType.Refresh, Kernel.Get<IApplicationSettings>().WorkbookSettings, Facade,
-                Kernel.Get<IExcelConnection>(), Queue, (d, r, c) => Task.FromResult(true), 1000, Kernel.Get<IConnectedWorkbooksRepository>(),
-                Kernel.Get<IConnectedWorksheetRepository>(), Kernel.Get<IWorkspaceAccessProvider>(), null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>());
-            Assert.True(await refresh.PerformRefresh(refresh.ConnectionData, Facade.NamedRangeRepository, Facade.CellRepository, Facade.SheetRepository,
-                Facade.CellFactory, Kernel.Get<IConnectedWorksheetRepository>(), default, new CancellationTokenSource(), Kernel.Get<IWorkspaceAccessProvider>(),
-                null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>()), refresh.ConnectionData.State.ToString());
+            var (refreshed, state) = await Refresh(Kernel, sheet, remapped);
+            Assert.True(refreshed, state.ToString());
             Assert.Equal(125.0, Cell(3, 2));
         }
 

@@ -112,12 +112,8 @@ namespace Dorrilia.Excel.Jobs.Tests
         {
             var (sheet, connection) = await CreateConnection(Kernel);
             Revenue.Cells["Units|South|Jan 24"] = 90;
-            var refresh = new RefreshProgressViewModel(sheet, connection, ProgressType.Refresh, Kernel.Get<IApplicationSettings>().WorkbookSettings, Facade,
-                Kernel.Get<IExcelConnection>(), Kernel.Get<IReactiveMessageQueue>(), (d, r, c) => Task.FromResult(true), 1000, Kernel.Get<IConnectedWorkbooksRepository>(),
-                Kernel.Get<IConnectedWorksheetRepository>(), Kernel.Get<IWorkspaceAccessProvider>(), null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>());
-            Assert.True(await refresh.PerformRefresh(refresh.ConnectionData, Facade.NamedRangeRepository, Facade.CellRepository, Facade.SheetRepository,
-                Facade.CellFactory, Kernel.Get<IConnectedWorksheetRepository>(), default, new CancellationTokenSource(), Kernel.Get<IWorkspaceAccessProvider>(),
-                null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>()), refresh.ConnectionData.State.ToString());
+            var (refreshed, state) = await Refresh(Kernel, sheet, connection);
+            Assert.True(refreshed, state.ToString());
             Assert.Equal(90.0, Cell(4, 2));
         }
     }

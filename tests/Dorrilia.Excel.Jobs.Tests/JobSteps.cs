@@ -114,6 +114,20 @@ namespace Dorrilia.Excel.Jobs.Tests
             return (sheet, vm.Connection);
         }
 
+        /// <summary>What AppController.RefreshWorksheetAsync runs below its progress view (RefreshWorksheetMessage): RefreshProgressViewModel and
+        /// Start()'s body (Start names PresentationCore). Whether it refreshed, and the state it ended in.</summary>
+        public static async Task<(bool Refreshed, RefreshProgressState State)> Refresh(IKernel kernel, ISheet sheet, DorriliaConnection connection)
+        {
+            var facade = kernel.Get<IKernelFacade>();
+            var refresh = new RefreshProgressViewModel(sheet, connection, ProgressType.Refresh, kernel.Get<IApplicationSettings>().WorkbookSettings, facade,
+                kernel.Get<IExcelConnection>(), kernel.Get<IReactiveMessageQueue>(), (d, r, c) => Task.FromResult(true), 1000, kernel.Get<IConnectedWorkbooksRepository>(),
+                kernel.Get<IConnectedWorksheetRepository>(), kernel.Get<IWorkspaceAccessProvider>(), null, kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>());
+            var refreshed = await refresh.PerformRefresh(refresh.ConnectionData, facade.NamedRangeRepository, facade.CellRepository, facade.SheetRepository,
+                facade.CellFactory, kernel.Get<IConnectedWorksheetRepository>(), default, new CancellationTokenSource(), kernel.Get<IWorkspaceAccessProvider>(),
+                null, kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>());
+            return (refreshed, refresh.ConnectionData.State);
+        }
+
         /// <summary>The flag values LaunchDarkly serves (its stand-in reads the file LAUNCHDARKLY_FLAGS_FILE names), and the selected data
         /// source with a LaunchDarkly mobile key (as the built-in ones have), pushed as the data sources dialog does.</summary>
         public static void ServeFlags(IKernel kernel, string folder, object flagValues)

@@ -105,14 +105,8 @@ namespace Dorrilia.Excel.Jobs.Tests
         {
             var (sheet, connection) = await CreateConnection(Kernel, null);
             Assert.Equal(405.0, JobSteps.Cell(sheet, 3, 2)); // Units, North, Q1 24
-            var facade = Kernel.Get<IKernelFacade>();
-            var refresh = new RefreshProgressViewModel(sheet, connection, ProgressType.Refresh, Kernel.Get<IApplicationSettings>().WorkbookSettings, facade,
-                Kernel.Get<IExcelConnection>(), Kernel.Get<IReactiveMessageQueue>(), (d, r, c) => Task.FromResult(true), 1000,
-                Kernel.Get<IConnectedWorkbooksRepository>(), Kernel.Get<IConnectedWorksheetRepository>(), Kernel.Get<IWorkspaceAccessProvider>(), null,
-                Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>());
-            Assert.True(await refresh.PerformRefresh(refresh.ConnectionData, facade.NamedRangeRepository, facade.CellRepository, facade.SheetRepository,
-                facade.CellFactory, Kernel.Get<IConnectedWorksheetRepository>(), default, new CancellationTokenSource(), Kernel.Get<IWorkspaceAccessProvider>(),
-                null, Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>()), refresh.ConnectionData.State.ToString());
+            var (refreshed, state) = await Refresh(Kernel, sheet, connection);
+            Assert.True(refreshed, state.ToString());
             using (await Kernel.Get<IExcelConnection>().WithActiveWorkbook())
             {
                 var (_, dialog) = await OpenDialog(sheet, connection);
@@ -148,14 +142,9 @@ namespace Dorrilia.Excel.Jobs.Tests
                 pivoted.SetPersistentData();
                 Assert.True(tracker.TryGetSheetMetaData(connection.Guid, out var metaData));
                 tracker.AddOrUpdate(metaData, pivoted);
-                Assert.True(tracker.TryGetConnection(sheet.ID, out var refreshed)); // RefreshWorksheetAsync(sheet)
-                var vm = new RefreshProgressViewModel(sheet, refreshed, ProgressType.Refresh, Kernel.Get<IApplicationSettings>().WorkbookSettings, facade,
-                    Kernel.Get<IExcelConnection>(), Kernel.Get<IReactiveMessageQueue>(), (d, r, c) => Task.FromResult(true), 1000,
-                    Kernel.Get<IConnectedWorkbooksRepository>(), Kernel.Get<IConnectedWorksheetRepository>(), Kernel.Get<IWorkspaceAccessProvider>(), null,
-                    Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>());
-                Assert.True(await vm.PerformRefresh(vm.ConnectionData, facade.NamedRangeRepository, facade.CellRepository, facade.SheetRepository, facade.CellFactory,
-                    Kernel.Get<IConnectedWorksheetRepository>(), default, new CancellationTokenSource(), Kernel.Get<IWorkspaceAccessProvider>(), null,
-                    Kernel.Get<RemoveAutoFilterOnRefreshFeatureToggle>()), vm.ConnectionData.State.ToString()); // Start()'s body
+                Assert.True(tracker.TryGetConnection(sheet.ID, out var sheetConnection)); // RefreshWorksheetAsync(sheet)
+                var (refreshed, state) = await Refresh(Kernel, sheet, sheetConnection);
+                Assert.True(refreshed, state.ToString());
             }
             Assert.Equal(135.0, JobSteps.Cell(sheet, 3, 2)); // Units, North, Feb 24
         }
