@@ -292,7 +292,7 @@ namespace Dorrilia.Addins.Excel.Classes
 		/// </summary>
 		private global::System.Collections.Generic.List<global::Dorrilia.Addins.Excel.Classes.PivotObjectItem> BuildFilteredChildrenList()
 		{
-			if (this.Filter == string.Empty || this.Filter.Length < 1)
+			if (string.IsNullOrEmpty(this.Filter))
 			{
 				return (global::System.Collections.Generic.List<global::Dorrilia.Addins.Excel.Classes.PivotObjectItem>) null;
 			}
