@@ -107,7 +107,7 @@ namespace Dorrilia.Addins.Excel.Classes
         private void SelectSelfAndChildren(bool selected)
         {
             Selected = selected;
-            Children.ForEach(x => x.SelectSelfAndChildren(selected));
+            Children?.ForEach(x => x.SelectSelfAndChildren(selected));
         }
 
         private bool CanExecute_SelectDeselectChildren(object obj)
