@@ -40,8 +40,9 @@ namespace Dorrilia.Addins.Excel.Connection {
 
             } else if (action is ReloadConnectionMembersAction rldCtnMbrAction) {
                 var connectionId = rldCtnMbrAction.ConnectionId;
-                // Throws if a stored connection has a null Id, since Equals is called on each Id.
-                var connection = newState.Connections.FirstOrDefault(c => c.Id.Equals(connectionId));
+                // Ids are compared with the static Equals, so a stored connection with a null Id
+                // does not throw.
+                var connection = newState.Connections.FirstOrDefault(c => object.Equals(c.Id, connectionId));
                 if (connection != null) {
                     var newConnection = new ConnectionModel(connection, new {
                         MembersByDimensionId = rldCtnMbrAction.MbrsByDimId,
@@ -55,7 +56,7 @@ namespace Dorrilia.Addins.Excel.Connection {
 
             } else if (action is ReloadConnectionDimensionsAction reDimAction) {
                 var connectionId = reDimAction.ConnectionId;
-                var connection = newState.Connections.FirstOrDefault(c => c.Id.Equals(connectionId));
+                var connection = newState.Connections.FirstOrDefault(c => object.Equals(c.Id, connectionId));
                 if (connection != null) {
                     // These assignments change the connection object that the previous state also
                     // holds, instead of copying it as the members reload does.
@@ -131,7 +132,7 @@ namespace Dorrilia.Addins.Excel.Connection {
                 foreach (var connection in lcAction.Connections) {
                     // Incoming connections whose Id is already present are skipped, so the ones
                     // already held win over the loaded ones.
-                    if (!connections.Any(c => c.Id.Equals(connection.Id))) {
+                    if (!connections.Any(c => object.Equals(c.Id, connection.Id))) {
                         connections.Add(connection);
                     }
                 }
