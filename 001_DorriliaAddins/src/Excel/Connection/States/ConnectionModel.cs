@@ -193,7 +193,9 @@ namespace Dorrilia.Addins.Excel.Connection.States
             ModuleId = connection.ModuleId;
             // Creates a new list that holds the same Dimension instances.
             RowDimensions = connection.RowDimensions.Select(x => x).ToList();
+            RowDimensionIds = RowDimensions.Select(x => x.Id).ToList();
             ColumnDimensions = connection.ColumnDimensions.Select(x => x).ToList();
+            ColumnDimensionIds = ColumnDimensions.Select(x => x.Id).ToList();
             PageDimensions = connection.PageDimensions.Select(x => x).ToList();
             Sheets = new List<string>();
             ServerUrl = connection.ServerUrl;
@@ -209,6 +211,8 @@ namespace Dorrilia.Addins.Excel.Connection.States
             {
                 SelectedMembersByDimensionId = connection.SelectedMembersByDimensionId
                                                .ToDictionary(kvp => kvp.Key, kvp => kvp.Value.Select(x => x).ToList());
+                SelectedMemberIdsByDimensionId = SelectedMembersByDimensionId
+                                                 .ToDictionary(kvp => kvp.Key, kvp => kvp.Value.Select(x => x.Id).ToList());
             }
             // When the source has no page selection, this model keeps its own selection and ids.
             if (!Equals(null, connection.SelectedPagesMemberByDimensionId))
