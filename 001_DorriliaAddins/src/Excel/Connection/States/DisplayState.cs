@@ -64,7 +64,7 @@ namespace Dorrilia.Addins.Excel.Connection.States
 				Sheets != null && Sheets.SequenceEqual(other.Sheets))
 			{
 				if (Ranges == other.Ranges ||
-					Ranges != null && Ranges.SequenceEqual(other.Ranges))
+					Ranges != null && other.Ranges != null && Ranges.SequenceEqual(other.Ranges))
 				{
 					// Page members are compared character by character, which is case-sensitive;
 					// null matches only null.
