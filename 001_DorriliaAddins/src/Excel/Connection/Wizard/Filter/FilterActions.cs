@@ -228,10 +228,9 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard.Filter
                     if (membersByDimensionId.ContainsKey(dimensionId))
                     {
                         // When the dimension's members were fetched, the placeholder is replaced
-                        // by the matching member. If the fetched list lacks that id,
-                        // FirstOrDefault yields null rather than the placeholder. The placeholder
-                        // survives only when the fetch failed entirely.
-                        selectedPageMember = membersByDimensionId[dimensionId].FirstOrDefault(m => m.Id == selectedPageMemberId);
+                        // by the matching member. If the fetched list lacks that id, the
+                        // placeholder is kept.
+                        selectedPageMember = membersByDimensionId[dimensionId].FirstOrDefault(m => m.Id == selectedPageMemberId) ?? selectedPageMember;
                     }
                     selectedMemberByPageDimensionId[dimensionId] = selectedPageMember;
                 }
