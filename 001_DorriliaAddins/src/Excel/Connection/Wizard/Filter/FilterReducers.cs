@@ -172,9 +172,8 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard.Filter
                     // result is an empty selection rather than the old one.
                     smbrsByDim[dimensionId] = new List<DimensionMember>();
 
-                    // When some dimensions are loaded but not this one, the indexer throws
-                    // KeyNotFoundException.
-                    if (mbrsByDim.Count > 0)
+                    // When this dimension has no loaded members, the cleared selection is kept.
+                    if (mbrsByDim.ContainsKey(dimensionId))
                         if (selected)
                         {
                             // Selecting all copies every loaded member into a new list, so later
