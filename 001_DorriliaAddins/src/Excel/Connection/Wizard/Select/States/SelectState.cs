@@ -58,21 +58,21 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard.Select.States {
             // A list matches when it is the same reference, including both null, or holds the same
             // elements in the same order. Reordering dimensions on an axis therefore counts as a
             // change.
-            return (RowDimensions == other.RowDimensions || (RowDimensions != null &&
+            return (RowDimensions == other.RowDimensions || (RowDimensions != null && other.RowDimensions != null &&
                                                              RowDimensions.Select(x => x)
                                                                  .SequenceEqual(other.RowDimensions.Select(x => x))))
                    &&
-                   (ColumnDimensions == other.ColumnDimensions || (ColumnDimensions != null &&
+                   (ColumnDimensions == other.ColumnDimensions || (ColumnDimensions != null && other.ColumnDimensions != null &&
                                                                    ColumnDimensions.Select(x => x)
                                                                        .SequenceEqual(other.ColumnDimensions.Select(x =>
                                                                            x))))
-                   && (PageDimensions == other.PageDimensions || (PageDimensions != null &&
+                   && (PageDimensions == other.PageDimensions || (PageDimensions != null && other.PageDimensions != null &&
                                                                   PageDimensions.Select(x => x)
                                                                       .SequenceEqual(other.PageDimensions.Select(
                                                                           x => x))))
                    && (Format == other.Format)
                    && (Formula == other.Formula)
-                   && (Sheets == other.Sheets || (Sheets != null &&
+                   && (Sheets == other.Sheets || (Sheets != null && other.Sheets != null &&
                                                   Sheets.SequenceEqual(other.Sheets)));
         }
 
