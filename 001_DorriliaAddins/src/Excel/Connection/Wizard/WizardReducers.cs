@@ -72,12 +72,11 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard
                 warningState = PivotWarningReducers.InitialWarningState;
             }
 
-            // Failure and module-success actions build on previousState, so they only set OnError;
-            // step changes and sub-reducer results from this action are dropped.
+            // Failure and module-success actions also set OnError alongside the sub-reducer results.
             return (action is GetWorkspacesFailedAction || action is GetModelsFailedAction || action is GetModuleFailedAction)
-                ? new WizardState(previousState, new {OnError = true})
+                ? new WizardState(state, new { Connect = connectState, Select = selectState, Filter = filterState, Warning = warningState, OnError = true })
                 : (action is GetModuleSuccessAction
-                    ? new WizardState(previousState, new { OnError = false })
+                    ? new WizardState(state, new { Connect = connectState, Select = selectState, Filter = filterState, Warning = warningState, OnError = false })
                 : new WizardState(state, new { Connect = connectState, Select = selectState, Filter = filterState, Warning = warningState }));
         });
 
