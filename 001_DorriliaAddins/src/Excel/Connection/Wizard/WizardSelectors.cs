@@ -28,10 +28,10 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard
             } else if (step == 2)
             {
                 var filterRowCount = SelectSelectors.SelectPageSelector(state.Wizard);
-                isFinishEnabled = filterRowCount.Item1;
-                // Item1 decides Finish; the over-limit text is shown only when Finish is off and
+                isFinishEnabled = !isBusy && filterRowCount.Item1;
+                // Item1 and the busy flag decide Finish; the over-limit text is shown only when Item1 is false and
                 // the count is at least 1,000,000. For example 1234567 is shown as "1,234,567".
-                if (!isFinishEnabled && filterRowCount.Item2 >= 1000000)
+                if (!filterRowCount.Item1 && filterRowCount.Item2 >= 1000000)
                 {
                     description =
                         string.Format("Your current selection will request {0:0,0} items, this exceeds the beta limit of 1,000,000. Please use the available filters to reduce your current selection before proceeding", filterRowCount.Item2);
