@@ -156,9 +156,10 @@ namespace Dorrilia.Addins.Excel.Dorrilia
                 else
                 {
                     dispatch(new GetDimensionsFailedAction(""));
+                    return null;
                 }
-                // On a failed status this still returns response.Item, so a caller can receive a
-                // non-null list after a failed action was dispatched.
+                // Only a successful status reaches this return; a failed status returns null
+                // after the failed action was dispatched.
                 return response.Item;
             }
             catch (Exception ex)
