@@ -37,7 +37,7 @@ namespace Dorrilia.Addins.Excel.Import.Actions
                 {
                     // The window is activated before interactivity is restored, so focus returns
                     // to the workbook.
-                    xlApp.ActiveWindow.Activate();
+                    xlApp.ActiveWindow?.Activate();
                     SynchronizeActions.SetExcelInteractivity(true);
                 }
             }
