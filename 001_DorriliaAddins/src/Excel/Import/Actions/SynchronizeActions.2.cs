@@ -139,6 +139,7 @@ namespace Dorrilia.Addins.Excel.Import.Actions
                 finally
                 {
                     Mouse.OverrideCursor = oldCursor;
+                    SheetManager.ActivateSheetListenerOn = true;
                 }
             });
         }
@@ -256,6 +257,7 @@ namespace Dorrilia.Addins.Excel.Import.Actions
                     // and end actions are still dispatched with nothing refreshed.
                     if (connectionsCount == 0 && !permissionGranted)
                     {
+                        SheetManager.ActivateSheetListenerOn = true;
                         DorriliaMessageBox.Show(null, "Permission denied");
                         return;
                     }
@@ -291,6 +293,7 @@ namespace Dorrilia.Addins.Excel.Import.Actions
                         }
                     }
 
+                    SheetManager.ActivateSheetListenerOn = true;
                     Store.Instance.Dispatch(ConnectionActions.SelectConnection(currentSheetConnectionId));
 
                     RefreshToolbar();
@@ -299,6 +302,11 @@ namespace Dorrilia.Addins.Excel.Import.Actions
                 catch (Exception e)
                 {
                     Logger.Error("An error occured while refreshig workbook connections", e);
+                    SheetManager.ActivateSheetListenerOn = true;
+                    Store.Instance.Dispatch(ConnectionActions.SelectConnection(currentSheetConnectionId));
+                    RefreshToolbar();
+                    Store.Instance.Dispatch(SynchronizeEnd());
+                    DorriliaMessageBox.Show(null, "An error occurred while refreshing workbook connections");
                 }
             });
         }
