@@ -34,6 +34,7 @@ namespace Dorrilia.Addins.Excel.Import.Conflict
 			}
 
 			return this.Conflicts == other.Conflicts || (this.Conflicts != null
+			                                             && other.Conflicts != null
 			                                             && this.Conflicts.SequenceEqual(other.Conflicts));
 		}
 
