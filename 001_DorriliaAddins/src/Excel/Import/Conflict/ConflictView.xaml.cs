@@ -19,9 +19,9 @@ namespace Dorrilia.Addins.Excel.Import.Conflict
 			Mine.Click += AcceptMine_Click;
 			Their.Click += AcceptTheir_Click;
 			Unloaded += Window_Unloaded;
-			// The view is rebuilt only when the Import slice changes, not on every store update.
+			// The view is rebuilt only when the Import or Connection slice changes, not on every store update.
 			_subscription = Store.Instance
-				.DistinctUntilChanged(state => new { state.Import })
+				.DistinctUntilChanged(state => new { state.Import, state.Connection })
 				.Select(ConflictSelectors.ConflictSelector.Invoke)
 				.Subscribe(Apply);
 		}
