@@ -57,10 +57,10 @@ namespace Dorrilia.Addins.Excel.Import.Middlewares.GridMiddleware
                 for (int i = 0; i < nbRows; i++)
                 {
                     DataRow row = _dataSet.Tables["Row"].Rows[i];
-                    // Rows with no Index attribute follow the previous one, so their ordinal is
-                    // used; Index is 1-based, hence the minus one.
+                    // Rows with no Index attribute follow the previous one, so they take the row
+                    // after it; Index is 1-based, hence the minus one.
                     int indexRow = _dataSet.Tables["Row"].Columns.Contains("Index")
-                        && !System.Convert.IsDBNull(row["Index"]) ? int.Parse((string)row["Index"]) - 1 : i;
+                        && !System.Convert.IsDBNull(row["Index"]) ? int.Parse((string)row["Index"]) - 1 : (i == 0 ? 0 : rowsIndexById[i - 1] + 1);
 
                     rowsIndexById.Add(i, indexRow);
                 }
@@ -85,7 +85,8 @@ namespace Dorrilia.Addins.Excel.Import.Middlewares.GridMiddleware
 
                     // A cell with no Index comes right after the previous cell in the row; with an
                     // Index it jumps to that 1-based column.
-                    index = System.Convert.IsDBNull(cell["Index"]) ? index : int.Parse((string)cell["Index"]) - 1;
+                    index = _dataSet.Tables["Cell"].Columns.Contains("Index")
+                        && !System.Convert.IsDBNull(cell["Index"]) ? int.Parse((string)cell["Index"]) - 1 : index;
 
                     // A cell that has no formula gets null.
                     formulas[actualRow + 1, index + 1] = isFormulaAvailable
