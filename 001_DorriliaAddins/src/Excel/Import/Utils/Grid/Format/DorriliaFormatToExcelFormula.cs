@@ -33,7 +33,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Format
             
             
             // Now the url
-            if (isMailFormat)
+            if (!isMailFormat)
             {
                 linkRef = containsText ? cellValue.Substring(lastBracket + 1) : cellValue;
                 linkRef = Uri.UnescapeDataString(linkRef);
