@@ -310,9 +310,8 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid
                     rangeName: columnLabelName);
 
                 store.Dispatch(DevToolsActions.ReportMetricStart("FORMAT_VISIBLE_ROW_AND_COL"));
-                // The (bool) cast throws when DisplayState is null, because the ?. yields a null
-                // bool?.
-                if ((bool)connection.DisplayState?.Format)
+                // A null DisplayState is treated as Format being false.
+                if (connection.DisplayState?.Format == true)
                 {
                     SheetManager.FillRange(currentSheet,
                         conWorker.ColumnOffset + columnLength + 1,
@@ -325,7 +324,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid
                 {
                     // This branch runs only when Format is false, so the style chosen here is
                     // always None.
-                    LineItemStyle style = (bool)connection.DisplayState?.Format ? LineItemStyle.Unchecked : LineItemStyle.None;
+                    LineItemStyle style = connection.DisplayState?.Format == true ? LineItemStyle.Unchecked : LineItemStyle.None;
                     SheetManager.FillRange(currentSheet,
                         conWorker.ColumnOffset + columnLength + 1,
                         conWorker.RowOffset + 1,
@@ -376,7 +375,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid
             var cellRow = selectCellUIState.Row;
             var cellColumn = selectCellUIState.Column;
             dynamic cell = SheetManager.GetRange(xlApp.ActiveSheet, cellColumn, cellRow, 1, 1);
-            if (cell.Value2 != value)
+            if (!object.Equals((object)cell.Value2, value))
             {
                 SheetManager.FillRange(xlApp.ActiveSheet, cellColumn, cellRow, 1, 1, new object[,] {{value}});
             }
