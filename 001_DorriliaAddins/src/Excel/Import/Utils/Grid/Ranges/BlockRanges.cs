@@ -67,25 +67,25 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges {
       // Lists count as equal when they are the same reference, including both null, or when they
       // hold equal ranges in the same order, judged by RangeProperty's own Equals. A null group
       // never matches a non-null one.
-      if (RowLabels == other.RowLabels || RowLabels != null && RowLabels.SequenceEqual(other.RowLabels)) {
+      if (RowLabels == other.RowLabels || RowLabels != null && other.RowLabels != null && RowLabels.SequenceEqual(other.RowLabels)) {
         if (RowLabelsIndented == other.RowLabelsIndented || RowLabelsIndented != null && 
-            RowLabelsIndented.SequenceEqual(other.RowLabelsIndented)) {
+            other.RowLabelsIndented != null && RowLabelsIndented.SequenceEqual(other.RowLabelsIndented)) {
           if (RowLabelsAggregate == other.RowLabelsAggregate || RowLabelsAggregate != null && 
-              RowLabelsAggregate.SequenceEqual(other.RowLabelsAggregate)) {
+              other.RowLabelsAggregate != null && RowLabelsAggregate.SequenceEqual(other.RowLabelsAggregate)) {
             if (ColumnLabels == other.ColumnLabels || ColumnLabels != null && 
-                ColumnLabels.SequenceEqual(other.ColumnLabels)) {
+                other.ColumnLabels != null && ColumnLabels.SequenceEqual(other.ColumnLabels)) {
               if (ColumnLabelsAggregate == other.ColumnLabelsAggregate || ColumnLabelsAggregate != null && 
-                  ColumnLabelsAggregate.SequenceEqual(other.ColumnLabelsAggregate)) {
+                  other.ColumnLabelsAggregate != null && ColumnLabelsAggregate.SequenceEqual(other.ColumnLabelsAggregate)) {
                 if (Values == other.Values || Values != null && 
-                    Values.SequenceEqual(other.Values)) {
+                    other.Values != null && Values.SequenceEqual(other.Values)) {
                   if (Writables == other.Writables || Writables != null && 
-                      Writables.SequenceEqual(other.Writables)) {
+                      other.Writables != null && Writables.SequenceEqual(other.Writables)) {
                     if (Formats == other.Formats || Formats != null && 
-                        Formats.SequenceEqual(other.Formats)) {
+                        other.Formats != null && Formats.SequenceEqual(other.Formats)) {
                       if (Conflicts == other.Conflicts || Conflicts != null && 
-                          Conflicts.SequenceEqual(other.Conflicts)) {
+                          other.Conflicts != null && Conflicts.SequenceEqual(other.Conflicts)) {
                         return LineItemStyles == other.LineItemStyles || LineItemStyles != null && 
-                        LineItemStyles.SequenceEqual(other.LineItemStyles);
+                        other.LineItemStyles != null && LineItemStyles.SequenceEqual(other.LineItemStyles);
                       }
                     }
                   }
