@@ -31,7 +31,10 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			unchecked
+			{
+				return (Row * 397) ^ Column;
+			}
 		}
 	}
 }
