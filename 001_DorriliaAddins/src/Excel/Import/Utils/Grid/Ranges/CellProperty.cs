@@ -48,7 +48,15 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			unchecked
+			{
+				int hash = 17;
+				hash = hash * 23 + (Value?.GetHashCode() ?? 0);
+				hash = hash * 23 + Writable.GetHashCode();
+				hash = hash * 23 + (Format?.GetHashCode() ?? 0);
+				hash = hash * 23 + (Type?.GetHashCode() ?? 0);
+				return hash;
+			}
 		}
 	}
 }
