@@ -184,7 +184,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges
             var displayFormula = conWorker.Connection.DisplayState?.Formula;
             // Formulas are read only when the display state asks for them; otherwise
             // visibleFormulas stays null and value detection works from values alone.
-            if (displayFormula.Value)
+            if (displayFormula == true)
             {
                 var wrapper = new XmlSpreadsheetWrapper(valuesRange);
                 visibleFormulas = wrapper.Formulas;
@@ -418,9 +418,9 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges
                 // inserted row or column labels; with none, no format ranges are returned. On a
                 // first import, or when formatting is off, all cells are processed with empty
                 // new-label lists.
-                if (displayFormat.Value && !firstImport)
+                if (displayFormat == true && !firstImport)
                 {
-                    if (cw.NewRowLabels.Any() || cw.NewColumnLabels.Any())
+                    if (cw.NewRowLabels != null && cw.NewRowLabels.Any() || cw.NewColumnLabels != null && cw.NewColumnLabels.Any())
                     {
                         return RangesDetection.GetFormatRanges(valuesRangeValue, rowLabelCombinations, cw.NewRowLabels,
                                         rowLabelWidth,
