@@ -201,9 +201,9 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges
       int row,
       int column)
     {
-      // Casting to string throws if a label cell holds a non-string value such as a number.
-      List<DimensionMember> list1 = Enumerable.Range(0, rowLabelWidth).Select<int, DimensionMember>((Func<int, DimensionMember>) (index => RangeBlockWalker.GetDimensionMember((string) cells[row, index + 1]))).ToList<DimensionMember>();
-      List<DimensionMember> list2 = Enumerable.Range(0, columnLabelHeight).Select<int, DimensionMember>((Func<int, DimensionMember>) (index => RangeBlockWalker.GetDimensionMember((string) cells[index + 1, column]))).ToList<DimensionMember>();
+      // Label cells are converted to text, so non-string values such as numbers are accepted.
+      List<DimensionMember> list1 = Enumerable.Range(0, rowLabelWidth).Select<int, DimensionMember>((Func<int, DimensionMember>) (index => RangeBlockWalker.GetDimensionMember(cells[row, index + 1]?.ToString()))).ToList<DimensionMember>();
+      List<DimensionMember> list2 = Enumerable.Range(0, columnLabelHeight).Select<int, DimensionMember>((Func<int, DimensionMember>) (index => RangeBlockWalker.GetDimensionMember(cells[index + 1, column]?.ToString()))).ToList<DimensionMember>();
       return Tuple.Create<MemberHashedValuesEnumerable, MemberHashedValuesEnumerable>(new MemberHashedValuesEnumerable((IEnumerable<DimensionMember>) list1), new MemberHashedValuesEnumerable((IEnumerable<DimensionMember>) list2));
     }
 
