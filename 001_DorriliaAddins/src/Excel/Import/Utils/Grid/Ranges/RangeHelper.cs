@@ -37,7 +37,9 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges
             // fail; it is wrapped in a [1,1] array instead.
             if (columnCount == 1 && rowCount == 1)
             {
-                return MonoCellNZBArray(range.Value2);
+                object[,] cell = MonoCellNZBArray();
+                cell[1, 1] = range.Value2;
+                return cell;
             }
             return (object[,]) range.Value2;
         }
