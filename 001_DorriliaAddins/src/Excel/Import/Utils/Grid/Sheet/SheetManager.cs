@@ -155,7 +155,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Sheet
             // Very hidden sheets can't be unhidden from the Excel UI, only through code such as
             // ShowHiddenSheets.
             clone.Visible = XlSheetVisibility.xlSheetVeryHidden;
-            clone.Name = $"[HIDDEN] {sheet.Name}";
+            clone.Name = $"(HIDDEN) {sheet.Name}";
 
             return clone;
         }
