@@ -57,6 +57,8 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Style
             for (int i = 1; i <= columnLabels.GetLength(0); i++)
             {
                 int counter = 1;
+                missingCells = 0;
+                prevName = (string)(columnLabels[i, 1]);
                 for (int j = 1; j <= columnLabels.GetLength(1); j++)
                 {
                     string currName = (string)columnLabels[i, j];
@@ -115,13 +117,15 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Style
         private static void RenderNestedRows(Worksheet sheet, int rowOffset, int columnOffset, object[,] rowLabels, int columnLabelHeigth)
         {
             int missingCells = 0;
-            // missingCells and prevName are declared outside the level loop, so their values carry
-            // from one level column into the next.
+            // missingCells and prevName are declared outside the level loop and reset at the start
+            // of each level column.
             string prevName = (string)(rowLabels[1, 1]);
 
             for (int i = 1; i <= rowLabels.GetLength(1); i++)
             {
                 int counter = 1;
+                missingCells = 0;
+                prevName = (string)(rowLabels[1, i]);
                 for (int j = 1; j <= rowLabels.GetLength(0); j++)
                 {
                     string currName = (string)rowLabels[j, i];
