@@ -12,6 +12,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils
     {
         public List<DimensionMember> Members { get; }
         private int Hash { get; }
+        private List<DimensionMember> SortedMembers { get; }
 
         /// <summary>
         /// Not part of equality, so rows at different positions can still be equal.
@@ -24,6 +25,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils
             // Computed once here, so changes to Members after construction do not change the hash
             // or equality.
             Hash = ComputeHash(members);
+            SortedMembers = members.OrderBy(x => x.Id).ToList();
         }
 
         public MemberHashedValuesEnumerable(IEnumerable<DimensionMember> members) : this(members.ToList())
@@ -44,7 +46,8 @@ namespace Dorrilia.Addins.Excel.Import.Utils
         public bool Equals(MemberHashedValuesEnumerable other)
         {
             // A null other gives false.
-            return Hash == other?.Hash;
+            return other != null && Hash == other.Hash
+                && SortedMembers.Select(x => x.Id).SequenceEqual(other.SortedMembers.Select(x => x.Id));
         }
 
         public override int GetHashCode()
