@@ -45,8 +45,11 @@ namespace Dorrilia.Addins.Excel.Import.Utils {
       var xlApplication = (Application)ExcelDnaUtil.Application;
       // Events are turned off so the undo does not trigger the sheet change handler again.
       xlApplication.EnableEvents = false;
-      xlApplication.Undo();
-      xlApplication.EnableEvents = true;
+      try {
+        xlApplication.Undo();
+      } finally {
+        xlApplication.EnableEvents = true;
+      }
     }
 
     /// <summary>
