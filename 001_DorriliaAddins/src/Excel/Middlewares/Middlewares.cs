@@ -83,7 +83,7 @@ namespace Dorrilia.Addins.Excel.Middlewares
 
                 // Looks the sheet up by name in the active workbook; the null check below guards
                 // the write.
-                Excel.Worksheet sheet = sheets[sheetName];
+                Excel.Worksheet sheet = sheets.OfType<Excel.Worksheet>().FirstOrDefault(s => string.Equals(s.Name, sheetName, StringComparison.OrdinalIgnoreCase));
                 if (sheet != null && connection != null)
                 {
                     var connectionList = new[] {connection}.ToList();
