@@ -817,8 +817,7 @@ namespace Dorrilia.Addins.Excel.Ribbon
           if (clientToken != null)
           {
             // Set TLS 1.1 and TLS 1.2 as default
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls
-                                                   | SecurityProtocolType.Tls11
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11
                                                    | SecurityProtocolType.Tls12;
 
             Store.NinjectKernel.Get<IQuatavioServiceClient>().SetAuthentication(clientToken.Token);
