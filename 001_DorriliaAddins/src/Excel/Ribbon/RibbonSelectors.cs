@@ -50,10 +50,10 @@ namespace Dorrilia.Addins.Excel.Ribbon
                 var showAbout = navigationState.ShowAbout;
                 var showPivotWarning = navigationState.ShowPivotWarning;
 
-                // Unlike hasSelectedConnection, this only rejects an empty string, so a null
-                // SelectedConnection still counts as selected here.
+                // Like hasSelectedConnection, this rejects both a null and an empty
+                // SelectedConnection.
                 var hasSelectedConnectionAndLoggedIn = connectionState != null &&
-                                                       connectionState.SelectedConnection != "" &&
+                                                       !string.IsNullOrEmpty(connectionState.SelectedConnection) &&
                                                        !string.IsNullOrEmpty(authState.User) &&
                                                        !string.IsNullOrEmpty(authState.Token);
                 // With a null connection state the comparison is against a null int, which yields
