@@ -19,6 +19,7 @@ namespace Dorrilia.Addins.UI.Connection.Wizard
     public partial class WizardView : Window
     {
         readonly IDisposable _subscription;
+        string _stepContent;
 
         public WizardView()
         {
@@ -72,8 +73,9 @@ namespace Dorrilia.Addins.UI.Connection.Wizard
 
                 Description.Text = model.Description;
 
-                if (!string.IsNullOrEmpty(model.StepContent))
+                if (!string.IsNullOrEmpty(model.StepContent) && model.StepContent != _stepContent)
                 {
+                    _stepContent = model.StepContent;
                     Frame.Navigate(
                         new Uri("pack://application:,,,/" + GetType().Assembly.GetName().Name + ";component"
                                                            + model.StepContent, UriKind.Absolute));
