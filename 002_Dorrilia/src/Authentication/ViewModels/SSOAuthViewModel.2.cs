@@ -3,6 +3,7 @@ using Dorrilia.Authentication.SSO;
 using Dorrilia.Logging.AddinLogger;
 using Dorrilia.Plugins.Data.Models;
 using Dorrilia.Plugins.Data.Repositories;
+using Dorrilia.WPF.UI.Commands;
 using Dorrilia.WPF.UI.ViewModels;
 using System;
 using System.Linq;
@@ -78,6 +79,7 @@ namespace Dorrilia.Authentication.ViewModels
         {
             Frontdoor = settings.Frontdoor;
             _ct = new CancellationTokenSource();
+            CancelLoginCommand = new RelayCommand((x) => CancelLogin(), (_) => true);
             _authRepository = authRepository;
             _userRepo = userRepo;
             _workspaceRepo = workspaceRepo;
@@ -139,6 +141,7 @@ namespace Dorrilia.Authentication.ViewModels
             catch (Exception ex)
             {
                 // Any failure leaves canClose false so the dialog stays open.
+                canClose = false;
                 Log.Error($"HandleExceptions()Exception: {ex.Message}");
             }
         }
