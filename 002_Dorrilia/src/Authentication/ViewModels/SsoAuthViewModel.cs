@@ -189,6 +189,7 @@ namespace Dorrilia.Authentication.ViewModels {
 				}
 			}
 			catch (Exception ex) {
+				canClose = false;
 				_log.Error((object)$"HandleExceptions()Exception: {ex.Message}");
 			}
 		}
