@@ -92,7 +92,17 @@ namespace Dorrilia.Plugins.Business
                     // again.
                     ShouldRefreshToken = false;
                     sessionSubscriptions.Dispose();
-                    if (!await authenticationRepo.RefreshAuthentication(token))
+                    bool refreshed;
+                    try
+                    {
+                        refreshed = await authenticationRepo.RefreshAuthentication(token);
+                    }
+                    catch (Exception)
+                    {
+                        refreshed = false;
+                    }
+
+                    if (!refreshed)
                     {
                         AuthenticationExpired();
                     }
