@@ -252,11 +252,11 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         {
             // The index is read before removal so the item now at that position becomes selected.
             // If the last item went, the new last item is selected. For example, removing index 2
-            // of 3 selects index 1. Reselection only happens while more than one source remains.
+            // of 3 selects index 1. Reselection only happens while a source remains.
             var dataSource = SelectedDataSource as DataSourceSettingsViewModel;
             var index = DataSources.IndexOf(dataSource);
             DataSources.Remove(dataSource);
-            if (DataSources.Count > 1)
+            if (DataSources.Count > 0 && index >= 0)
             {
                 if (index >= DataSources.Count)
                 {
@@ -272,35 +272,48 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         /// </summary>
         private async void ConnectionTest()
         {
+            if (SelectedDataSource == null)
+                return;
             _cts.Cancel();
             _cts = new CancellationTokenSource();
+            var cts = _cts;
 
             IsConnectionTestInProgress = true;
-            (IsQuatavioServerTestValid, QuatavioServerTestMessage) = await RequestResponseResult(SelectedDataSource.QuatavioServer);
+            var quatavioResult = await RequestResponseResult(SelectedDataSource.QuatavioServer);
             // Selection or server changes cancel the token during the await. The results are then
             // cleared instead of shown.
-            if (_cts.IsCancellationRequested)
+            if (cts.IsCancellationRequested)
             {
-                ResetTestProperties();
+                if (cts == _cts)
+                    ResetTestProperties();
                 return;
             }
+            (IsQuatavioServerTestValid, QuatavioServerTestMessage) = quatavioResult;
 
             // The front door is tested only when it differs from the QUATAVIO server and an SSO auth
             // server is set.
             if (SelectedDataSource.FrontDoor != SelectedDataSource.QuatavioServer && !string.IsNullOrEmpty(SelectedDataSource.AuthSsoServer))
             {
                 IsAuthConnectionTestInProgress = true;
-                (IsAuthServerTestValid, AuthServerTestMessage) = await RequestResponseResult(SelectedDataSource.FrontDoor);
+                var authResult = await RequestResponseResult(SelectedDataSource.FrontDoor);
+                if (cts.IsCancellationRequested)
+                {
+                    if (cts == _cts)
+                        ResetTestProperties();
+                    return;
+                }
+                (IsAuthServerTestValid, AuthServerTestMessage) = authResult;
             }
 
-            if (_cts.IsCancellationRequested)
+            if (cts.IsCancellationRequested)
             {
-                ResetTestProperties();
+                if (cts == _cts)
+                    ResetTestProperties();
                 return;
             }
 
-            // Reached only by runs that were not cancelled. Cancelled runs leave through
-            // ResetTestProperties instead.
+            // Reached only by runs that were not cancelled. Cancelled runs that are still current
+            // leave through ResetTestProperties instead.
             IsConnectionTestInProgress = false;
             IsAuthConnectionTestInProgress = false;
         }
@@ -308,7 +321,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         /// <summary>
         /// Returns validity and a message. Validity is null when the request is cancelled. The
         /// message is the HTTP status name or the WebExceptionStatus name. Other exception types
-        /// propagate to the caller.
+        /// give false validity and the exception message.
         /// </summary>
         private async Task<(bool?, string)> RequestResponseResult(string baseUrl)
         {
@@ -347,6 +360,10 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
                     isValid = true;
                 }
                 return (isValid, exc.Status.ToString());
+            }
+            catch (Exception exc)
+            {
+                return (false, exc.Message);
             }
         }
 
@@ -393,6 +410,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         private void ResetTestProperties()
         {
             IsConnectionTestInProgress = false;
+            IsAuthConnectionTestInProgress = false;
             IsAuthServerTestValid = null;
             IsQuatavioServerTestValid = null;
             AuthServerTestMessage = null;
