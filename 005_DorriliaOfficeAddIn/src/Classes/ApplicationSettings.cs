@@ -811,11 +811,12 @@ namespace Dorrilia.Office.AddIn.Classes
                 var powerPointNode = assemblySettings.SelectSingleNode($"{KEY_DORRILIA_SETTINGS}/{KEY_POWERPOINT}") as XmlElement;
                 
                 var serverSettings = assemblySettings.SelectSingleNode($"{KEY_DORRILIA_SETTINGS}/{KEY_SERVERSETTINGS}") as XmlElement;
-                // Without server settings the method returns early. The update delay, the
-                // selection, the encryption rewrite, IsUsingOverrideFile and Filename are all
-                // skipped, so Filename stays empty.
-                if (serverSettings == null || serverSettings.ChildNodes.Count == 0)
-                    return settings;
+                // Without server settings an empty section is read, so the update delay, the
+                // encryption rewrite and the file name below still apply; the selection is kept.
+                if (serverSettings == null)
+                {
+                    serverSettings = assemblySettings.CreateElement(KEY_SERVERSETTINGS);
+                }
 
                 foreach (XmlNode node in serverSettings.ChildNodes)
                 {
@@ -873,7 +874,10 @@ namespace Dorrilia.Office.AddIn.Classes
 
                 // Looks up the connection by the saved name. An empty or unknown name depends on
                 // how ServerConnectionSettings handles the lookup.
-                settings.SelectedServerSettings = settings.ServerConnections[selected];
+                if (serverSettings.ChildNodes.Count > 0)
+                {
+                    settings.SelectedServerSettings = settings.ServerConnections[selected];
+                }
 
                 // A plain-text file is rewritten in encrypted form at the same path. Override
                 // files are never rewritten.
