@@ -44,9 +44,8 @@ namespace Dorrilia.Office.AddIn.Classes
         public List<ModelCustomer> GetCustomerModels(Guid customerId)
         {
             // This relies on the customer map that GetWorkspaces fills. Before that it is empty
-            // and an empty list comes back. Every customer key is parsed as a Guid, so a non-Guid
-            // key such as the "unknown" customer throws FormatException.
-            var workspaceList = _custToWrkSpcDic.FirstOrDefault(x => Guid.Parse(x.Key.ID) == customerId).Value;
+            // and an empty list comes back. A customer key that is not a Guid never matches.
+            var workspaceList = _custToWrkSpcDic.FirstOrDefault(x => Guid.TryParse(x.Key.ID, out var keyId) && keyId == customerId).Value;
             if (workspaceList == null)
                 return new List<ModelCustomer>();
 
@@ -63,7 +62,7 @@ namespace Dorrilia.Office.AddIn.Classes
                     if (modelCustomerList.FirstOrDefault(x => x.ModelId == model.ID) == null)
                     {
                         modelCustomerList.Add(new ModelCustomer(this, workspace.ID.ToString(), model.ID.ToString(),
-                            model.Name, workspace.Customer.ID));
+                            model.Name, customerId.ToString()));
                     }
                 }
             }
@@ -108,7 +107,7 @@ namespace Dorrilia.Office.AddIn.Classes
                         if (modelCustomerList.FirstOrDefault(x => x.ModelId == model.ID) == null)
                         {
                             modelCustomerList.Add(new ModelCustomer(this, workspace.ID.ToString(), model.ID.ToString(),
-                                model.Name, workspace.Customer.ID));
+                                model.Name, customerWorkspaces.Key.ID));
                         }
                     }
                 }
@@ -201,7 +200,7 @@ namespace Dorrilia.Office.AddIn.Classes
         public List<Workspace> GetWorkspaces()
         {
             var workspaceList = _dataSource.GetWorkspaces(CancellationToken.None);
-            var unknownCustomer = new DataModels.Customer() { ID = "unknown", Name = "Unknown" };
+            var unknownCustomer = new DataModels.Customer() { ID = Guid.Empty.ToString(), Name = "Unknown" };
 
             if (workspaceList?.Any() ?? false)
             {
