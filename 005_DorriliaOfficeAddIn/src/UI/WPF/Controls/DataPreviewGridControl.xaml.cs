@@ -93,6 +93,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.Controls
                 {
                     var selectedCell = PreviewDataGrid.SelectedCells.ElementAt(0);
                     var cellContent = selectedCell.Column.GetCellContent(selectedCell.Item);
+                    if (cellContent == null) return;
                     var cell = (DataGridCell)cellContent.Parent;
                     cell.Style = (Style)FindResource("PreviewGridSelectedItem");
                     // Stored so the next MouseLeave restores the selected style instead of the
@@ -124,7 +125,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.Controls
             // Columns are matched by header text and rows by index from FindItemLocation; Item1
             // must lie within Items.
             var element = PreviewDataGrid.Columns.FirstOrDefault(x => x.Header.ToString() == location.Item2)
-                .GetCellContent(PreviewDataGrid.Items[location.Item1]);
+                ?.GetCellContent(PreviewDataGrid.Items[location.Item1]);
             if (element != null)
             {
                 var cell = (DataGridCell)element.Parent;
@@ -140,7 +141,8 @@ namespace Dorrilia.Office.AddIn.UI.WPF.Controls
             var column = PreviewDataGrid.Columns.FirstOrDefault(x => x.Header.ToString() == location.Item2);
             if (column != null)
             {
-                var cell = (DataGridCell)column.GetCellContent(PreviewDataGrid.Items[location.Item1]).Parent;
+                var cell = (DataGridCell)column.GetCellContent(PreviewDataGrid.Items[location.Item1])?.Parent;
+                if (cell == null) return;
                 cell.Style = (Style)FindResource("PreviewGridSelectedItem");
                 previousStyle = cell.Style;
             }
