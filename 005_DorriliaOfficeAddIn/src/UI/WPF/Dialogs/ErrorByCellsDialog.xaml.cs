@@ -142,7 +142,11 @@ namespace Dorrilia.Office.AddIn.UI.WPF.Dialogs
         private void CopyToClipboard_Click(object sender, RoutedEventArgs e)
         {
             // Called from the WPF click handler, which runs on the UI thread.
-            Clipboard.SetText(ReadListToString());
+            string text = ReadListToString();
+            if (!string.IsNullOrEmpty(text))
+            {
+                Clipboard.SetText(text);
+            }
         }
 
         /// <summary>
