@@ -93,11 +93,10 @@ namespace Dorrilia.Office.AddIn.UI.WPF.Helpers
             finally
             {
                 // Runs even when PreWorkMethod or the work throws. The exception then leaves the
-                // constructor and skips the close and the completion callback.
+                // constructor and skips the completion callback.
                 PostWorkMethod();
+                _progressDialog.Dispatcher.Invoke(new Action(() => _progressDialog.Close()));
             }
-
-            _progressDialog.Close();
 
             if (_workCompleted != null)
             {
