@@ -254,8 +254,6 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
             }
 
             SelectedDimensionChanged();
-
-            GetDataPreviewAsync(ViewDimensions);
         }
 
         public async Task<DataPreviewGridViewModel> LoadDimensions()
@@ -298,8 +296,9 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
             dimensionsWorker.RunWorkerCompleted += (sender, e) =>
             {
                 InfoIcon = NotificationTypes.Success;
+                IsLoading = false;
                 IsLoadingDimensions = false;
-                if (e.Result == null)
+                if (e.Error != null || e.Result == null)
                 {
                     _log.Info("Failed to get result data when loading dimensions");
                     InfoIcon = NotificationTypes.Error;
