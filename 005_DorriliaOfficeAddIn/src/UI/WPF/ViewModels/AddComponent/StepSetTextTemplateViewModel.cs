@@ -473,11 +473,15 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
         }
 
         /// <summary>
-        /// Unlike the other setup methods, this does not check for an existing key, so a repeated
-        /// instance id makes Add throw. It also throws if no field matches the reference.
+        /// Like the other setup methods, an instance id that is already tracked is skipped. It
+        /// throws if no field matches the reference.
         /// </summary>
         public void InsertCustomField(Guid instanceId, Guid customFieldId)
         {
+            if (_injectedCustomTextBlocks.ContainsKey(instanceId))
+            {
+                return;
+            }
             ICustomTextField customTextField = CustomTextFields.First(x => x.Reference == customFieldId);
             customTextField.TimesSelected++;
             _injectedCustomTextBlocks.Add(instanceId, customTextField);
