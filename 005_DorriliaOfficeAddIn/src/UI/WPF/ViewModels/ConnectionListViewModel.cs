@@ -148,10 +148,12 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
                     Parent.Opacity = 1;
                 }
             }
-
-            if (Parent != null)
+            finally
             {
-                Parent.Opacity = 1;
+                if (Parent != null)
+                {
+                    Parent.Opacity = 1;
+                }
             }
         }
 
@@ -190,6 +192,13 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
             catch (Exception e)
             {
                 _log.Error($"ShowEditConnectionDialog: {e.Message}");
+                if (Parent != null)
+                {
+                    Parent.Opacity = 1;
+                }
+            }
+            finally
+            {
                 if (Parent != null)
                 {
                     Parent.Opacity = 1;
