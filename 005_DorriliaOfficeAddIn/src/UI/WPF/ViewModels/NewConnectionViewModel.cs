@@ -205,9 +205,8 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
 
                 this._selModel = value;
                 this.RaisePropertyChangedEvent("SelectedModel");
-                // When the model is null but a workspace remains, Modules keeps its previous
-                // value; it is cleared only when both are null.
-                if (this._selWorkspace == null && this._selModel == null)
+                // Modules is cleared whenever the workspace or the model is null.
+                if (this._selWorkspace == null || this._selModel == null)
                 {
                     this.Modules = null;
                 }
