@@ -785,7 +785,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
                             : modelMap.Name));
                     }
                 }
-            });
+            }).ConfigureAwait(false);
             return models;
         }
 
@@ -832,12 +832,19 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
         /// </summary>
         private async void PopulateModels()
         {
-            if (SelectedCustomer == null)
+            var customer = SelectedCustomer;
+            if (customer == null)
             {
                 return;
             }
 
-            Models = CreateListItems(await GetAllCustomerModels(SelectedCustomer), DropdownType.Model);
+            var models = await GetAllCustomerModels(customer);
+            if (customer != SelectedCustomer)
+            {
+                return;
+            }
+
+            Models = CreateListItems(models, DropdownType.Model);
         }
 
         /// <summary>
