@@ -183,6 +183,7 @@ namespace Dorrilia.Office.AddIn.ViewModels
 
 		public PivotObjectViewModel(IPivotable pivotableObj, List<IDimensionMetaData> members) : this()
 		{
+			_dorriliaObj = pivotableObj;
 			// A null object or a module is shown under the fixed name "Line Items".
 			Name = pivotableObj is null || pivotableObj is Module ? "Line Items" : pivotableObj.Name;
 			ID = pivotableObj?.ID ?? -1;
@@ -220,7 +221,7 @@ namespace Dorrilia.Office.AddIn.ViewModels
 		#region Methods (public)
 		public IPivotable ToIPivotable()
 		{
-			return (Dimension) this;  // Left as is to keep consistency with the respective methods of other classes
+			return _dorriliaObj ?? (Dimension) this;  // Falls back to a Dimension built from this view model when no object is wrapped
 		}
 		#endregion
 
