@@ -2,6 +2,7 @@ namespace Dorrilia.Office.BusinessLibrary.Data.Models
 {
     using System;
     using System.Collections.ObjectModel;
+    using System.Globalization;
     using System.Xml.Serialization;
 
     /// <summary>
@@ -36,11 +37,11 @@ namespace Dorrilia.Office.BusinessLibrary.Data.Models
         public string LastRefreshedDateForXml
         {
             //the timestamp is converted between string and date offset
-            get { return LastRefreshedDate.ToString("yyyy-MM-ddTHH:mm:ss.fffffffzzz"); }
+            get { return LastRefreshedDate.ToString("yyyy-MM-ddTHH:mm:ss.fffffffzzz", CultureInfo.InvariantCulture); }
             // The getter writes the round-trip pattern with the offset, for example
             // "2020-01-02T03:04:05.0000000+01:00", and Parse reads that pattern back. Parse uses
-            // the current culture and throws on null or on malformed text.
-            set { LastRefreshedDate = DateTimeOffset.Parse(value); }
+            // the invariant culture and throws on null or on malformed text.
+            set { LastRefreshedDate = DateTimeOffset.Parse(value, CultureInfo.InvariantCulture); }
         }
 
         /// <summary>
