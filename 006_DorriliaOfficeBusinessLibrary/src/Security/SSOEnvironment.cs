@@ -79,15 +79,15 @@ namespace Dorrilia.Office.BusinessLibrary.Security
 
             var items = new List<SSOEnvironment>();
 
-            // Each non-comment line must hold at least three space-separated fields (name, API
-            // address, SSO pattern); a shorter line, including a blank one, makes the indexing
-            // below throw.
+            // Each non-comment, non-blank line must hold at least three space-separated fields
+            // (name, API address, SSO pattern); a shorter line makes the indexing below throw.
             foreach (var item in source.Split('\n'))
             {
+                if (string.IsNullOrWhiteSpace(item)) continue;
                 // The "#" test is done before trimming, so a comment line with leading spaces is
                 // parsed as data.
                 if (item.StartsWith("#")) continue;
-                var kvp = item.Trim().Split(' ');
+                var kvp = item.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 var name = kvp[0];
                 var api = kvp[1];
                 var sso = kvp[2];
