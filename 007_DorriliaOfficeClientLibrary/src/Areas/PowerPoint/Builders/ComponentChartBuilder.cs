@@ -751,6 +751,9 @@ namespace Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders
 				RemoveUnusedRowsAndColumns(destinationRange, originalRange);
 				_log.Info($"{nameof(Refresh)} called RemoveUnusedRowsAndColumns", false);
 
+				// Resizes the data sheet's list object to match the data frame
+				ResizeListObjects(myChart, destinationRange, dataSheet);
+
 				_log.Info($"{nameof(Refresh)} destination range is now  {destinationRange.AddressLocal[Type.Missing, Type.Missing, Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing]}", false);
 				_log.Info($"{nameof(Refresh)} originalRange is  now {originalRange.AddressLocal[Type.Missing, Type.Missing, Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing]}", false);
 
