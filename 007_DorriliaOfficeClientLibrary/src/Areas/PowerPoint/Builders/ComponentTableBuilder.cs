@@ -154,8 +154,8 @@ namespace Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders
             {
                 for (int col = 0; col < totalColumns; col++)
                 {
-                    // Reads the DataTable directly, not its DefaultView. Cell indices are 1-based.
-                    CurrentShape.Table.Cell(row + 1, col + 1).Shape.TextFrame.TextRange.Text = vdt.DataTable.Rows[row][col].ToString();
+                    // Reads through the DefaultView, so its sort and row filter apply. Cell indices are 1-based.
+                    CurrentShape.Table.Cell(row + 1, col + 1).Shape.TextFrame.TextRange.Text = vdt.DataTable.DefaultView[row][col].ToString();
                 }
             }
         }
@@ -350,13 +350,13 @@ namespace Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders
         /// <returns>The format type enum type determined or the given cell</returns>
         private CellFormatTypes GetCellFormatType(int col, int row, int numberOfListsOnColumns, int numberOfListsOnRows)
         {
-            // The column test runs first, so a cell in both header bands is a ColumnHeader.
-            if (col < numberOfListsOnColumns)
+            // The column header test runs first, so a cell in both header bands is a ColumnHeader.
+            if (row < numberOfListsOnColumns)
             {
                 return CellFormatTypes.ColumnHeader;
             }
 
-            if (row < numberOfListsOnRows)
+            if (col < numberOfListsOnRows)
             {
                 return CellFormatTypes.RowHeader;
             }
