@@ -157,7 +157,7 @@ namespace Dorrilia.Office.Utilities
                 {
                     string tempPath = string.Format("SOFTWARE\\Microsoft\\Office\\{0}\\Addins\\{1}", addinType, addinFullName);
                     Trace.WriteLine($"Checking registry key: {tempPath}");
-                    using (var restKey = theKey.OpenSubKey(tempPath, true))
+                    using (var restKey = theKey.OpenSubKey(tempPath, false))
                     {
                         if (restKey != null)
                             result = restKey.GetValue("Manifest") != null;
