@@ -189,7 +189,7 @@ namespace Dorrilia.Plugins.Data.Quatavio {
             // Nothing is requested until the first subscription. Publish with RefCount shares that
             // one request among concurrent subscribers, and disposing the subscription does not
             // cancel the call; only cancellationToken does.
-            return Observable.Create<T>(observer => {
+            var source = Observable.Create<T>(observer => {
                                     // Exactly one of the two continuations runs, depending on
                                     // whether acquiring the client succeeded.
                                     clientAcquisition.ContinueWith(anticedant =>
@@ -204,9 +204,21 @@ namespace Dorrilia.Plugins.Data.Quatavio {
                                                                    TaskContinuationOptions.NotOnRanToCompletion);
 
                                     return Disposable.Empty;
-                                })
-                             .Publish()
-                             .RefCount();
+                                });
+
+            var gate = new object();
+            IObservable<T> shared = null;
+            // Cleared before the end is passed on, so a subscriber that subscribes again from
+            // its own OnError or OnCompleted (a retry) already gets a new request.
+            Action reset = () => { lock(gate) { shared = null; } };
+
+            return Observable.Defer(() => {
+                lock(gate) {
+                    return shared ?? (shared = source.Do(_ => { }, _ => reset(), reset)
+                                                      .Publish()
+                                                      .RefCount());
+                }
+            });
         }
 
         private static void ClientAcquired<T>
