@@ -174,9 +174,8 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
             if (!m.Success) { return false; }
 
             var value = m.Groups[1].Value;
-            // Throws if the captured value is not an absolute URI.
-            uri = new Uri(value);
-            return true;
+            // Returns false if the captured value is not an absolute URI.
+            return Uri.TryCreate(value, UriKind.Absolute, out uri);
         }
 
         /// <summary>
