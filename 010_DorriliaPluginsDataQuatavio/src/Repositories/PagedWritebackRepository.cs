@@ -131,7 +131,11 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
                         var parallelRequest = new RestRequest(string.Format(url, workspaceID.ToString("N"), modelID.ToString("N").ToUpperInvariant(), moduleID, queryId), Method.POST);
                         parallelRequest.AddJsonBody(req);
                         var response = await (await WorkspaceClientFactory(workspaceID)).ExecuteTaskAsync<QueryResponse>(parallelRequest, cancellationToken);
-                        // Middle-page responses are collected but their status is not checked
+                        if (!response.IsOk(out var pageException, HttpStatusCode.OK))
+                        {
+                            throw pageException;
+                        }
+                        // Middle-page responses are collected after their status is checked
                         // here.
                         bag.Add(response);
                     }
