@@ -158,15 +158,19 @@ namespace Dorrilia.Plugins.PPTX.BindingModels
                 // LogKey.
                 tokenDisposable?.Dispose();
 
-                // Throws on a null data source or a relative server address, for example when no
-                // saved data source matched.
-                var serverUri = new Uri(o.DataSourceSettings.QuatavioServer);
-                var endPointUri = new Uri(serverUri, o.DataSourceSettings.Endpoint);
+                // Throws on a relative server address; with no data source, for example when no
+                // saved data source matched, remote logging is left unset.
+                Uri endPointUri = null;
+                if (o.DataSourceSettings != null)
+                {
+                    var serverUri = new Uri(o.DataSourceSettings.QuatavioServer);
+                    endPointUri = new Uri(serverUri, o.DataSourceSettings.Endpoint);
+                }
 
                 var settingsRepo = _kernel.Get<IApplicationSettingsRepository>();
 
 
-                if (o.User != null)
+                if (o.User != null && endPointUri != null)
                 {
                     var authRepo = _kernel.Get<IAuthenticationRepository>();
 
