@@ -48,6 +48,7 @@ namespace Dorrilia.PowerPointAddIn.BL.Helpers
                     {
                         IsLocked = false
                     };
+                    component.ShapeTag.ShapePages.Add(existingRecords);
                 }
 
                 // Overwrites the list and selected page ID on the record found for that list ID.
