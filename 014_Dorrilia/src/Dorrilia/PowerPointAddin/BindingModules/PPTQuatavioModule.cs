@@ -62,17 +62,24 @@ namespace Dorrilia.PowerPointAddIn.BindingModules
             Kernel.Rebind<IProxyResolverSettings>().ToMethod(context =>
                 initialSettings.ProxySettings ?? new ProxyResolverSettings());
 
-            // Null when no data source matches the selected name, which makes the login view
-            // binding below throw on resolve.
+            // Null when no data source matches the selected name; the basic login view is then
+            // used until a data source is published.
             var SelectedSettings = initialSettings.DataSources.FirstOrDefault(d => d.Name == initialSettings.SelectedDataSourceName);
+            Kernel.Get<IObservable<IDataSourceSettings>>().Subscribe(d =>
+            {
+                if (d != null)
+                {
+                    SelectedSettings = d;
+                }
+            });
             // Must run after the subject binding exists, since it resolves the observable from the
             // kernel.
             CreateRestClients();
             Bind<IAuthenticationView>().ToMethod(context =>
             {
-                // Decided from the data source selected at load time, not from one published
-                // later.
-                if (SelectedSettings.IsSso)
+                // Decided from the data source published most recently, or the one selected at
+                // load time.
+                if (SelectedSettings != null && SelectedSettings.IsSso)
                 {
                     return new SsoAuthView();
                 }
