@@ -23,7 +23,8 @@ namespace Dorrilia.PowerPointAddIn
                 ModelName = connection.Model,
                 ModuleId = long.Parse(connection.ModuleId),
                 ModuleName = connection.Module,
-                ViewId = long.Parse(connection.ViewId)
+                ViewId = long.Parse(connection.ViewId),
+                ViewName = connection.View
             };
         }
 
