@@ -322,11 +322,18 @@ namespace Dorrilia.PowerPointAddIn
                 }
                 else
                 {
-                    // Unlike the active-slide branch this is not wrapped in a try, so with no
-                    // active presentation or window it can throw into the host.
-                    DocumentWindow tmpWindow = Globals.PowerPointAddin.Application.ActivePresentation.Application.ActiveWindow;
+                    // As in the active-slide branch, having no active presentation or window is
+                    // treated as disabled.
+                    try
+                    {
+                        DocumentWindow tmpWindow = Globals.PowerPointAddin.Application.ActivePresentation.Application.ActiveWindow;
 
-                    enabled = enabled && tmpWindow.Presentation.Slides.Count > 0;
+                        enabled = enabled && tmpWindow.Presentation.Slides.Count > 0;
+                    }
+                    catch (Exception)
+                    {
+                        enabled = false;
+                    }
                 }
             }
 
