@@ -49,9 +49,9 @@ namespace Dorrilia.WPF.UI.Views {
         }
 
         protected override void OnClosed(EventArgs e) {
-            if(Instance != null) {
+            Instances.Remove(this);
+            if(Instance == this) {
 
-                Instances.Remove(Instance);
                 Instance = null;
             }
 
