@@ -1,5 +1,8 @@
+using System.Runtime.Serialization;
+
 namespace Quatavio.Service.Client.BModel.DerivedFormats
 {
+    [DataContract]
     public class NumberFormat : DerivedFormat
     {
         /// <summary>
@@ -65,16 +68,27 @@ namespace Quatavio.Service.Client.BModel.DerivedFormats
             ComparisonIncrease = comparisonIncrease;
         }
 
+        [DataMember]
         public int MinimumSignificantDigits { get; set; }
+        [DataMember]
         public int DecimalPlaces { get; set; }
+        [DataMember]
         public DecimalSeparator DecimalSeparator { get; set; }
+        [DataMember]
         public GroupingSeparator GroupingSeparator { get; set; }
+        [DataMember]
         public NegativeNumberNotation NegativeNumberNotation { get; set; }
+        [DataMember]
         public UnitsType UnitsType { get; set; }
+        [DataMember]
         public UnitsDisplayType UnitsDisplayType { get; set; }
+        [DataMember]
         public string CurrencyCode { get; set; }
+        [DataMember]
         public string CustomUnits { get; set; }
+        [DataMember]
         public ZeroFormat ZeroFormat { get; set; }
+        [DataMember]
         public ComparisonFavourability ComparisonIncrease { get; set; }
     }
 }
