@@ -21,7 +21,7 @@ namespace Quatavio.Service.Client.ClientModel.Data
         public int StatusCode { get; set; }
 
         public Int64 ReceivedTimestamp { get; set; }
-        public int ReturnedTimestamp { get; set; }
+        public long ReturnedTimestamp { get; set; }
         public long Deserialized { get; set; }
         public int Serialized { get; set; }
         public int CoreElapsedTime { get; set; }
