@@ -72,6 +72,7 @@ namespace Quatavio.Service.Client
             {
                 return false;
             }
+            this.serverAddresses = this.serverAddresses ?? new Dictionary<Guid, string>();
             if (serverAddresses.ContainsKey(workspaceID))
             {
                 return false;
