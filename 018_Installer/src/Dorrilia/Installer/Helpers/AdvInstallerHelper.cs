@@ -45,9 +45,9 @@ namespace Dorrilia.Installer.Helpers
                 // The token only stops a task that has not started yet; a running UpdatesCheck
                 // ignores it and keeps waiting on the updater process.
                 tokenSource.Cancel();
-                // Blocks until the updater process exits, so the real time spent can be far longer
-                // than the 3000 ms timeout.
-                task.Wait();
+                // The updater run is left to finish in the background; a fault it raises is
+                // observed there.
+                task.ContinueWith(t => { var ignored = t.Exception; }, TaskContinuationOptions.OnlyOnFaulted);
                 Log.Info(requestingMethod + " " + System.Reflection.MethodBase.GetCurrentMethod().Name + "  updates check timed out");
                 return false;
             }
@@ -73,7 +73,7 @@ namespace Dorrilia.Installer.Helpers
             else
             {
                 tokenSource.Cancel();
-                task.Wait();
+                task.ContinueWith(t => { var ignored = t.Exception; }, TaskContinuationOptions.OnlyOnFaulted);
                 Log.Info(requestingMethod + " " + System.Reflection.MethodBase.GetCurrentMethod().Name + " Critical updates check timed out");
                 return false;
             }
