@@ -28,7 +28,7 @@ namespace Dorrilia.Installer.Helpers
             {
                 // ToString throws when the value or key is missing; KeyExists relies on catching
                 // that.
-                Result = Registry.GetValue(Registry.CurrentUser + @"\" + keySoftware + @"\" + keyDorrilia + @"\" + keyApplication, ValueName, RegistryValueKind.String).ToString();
+                Result = Registry.GetValue(Registry.CurrentUser + @"\" + keySoftware + @"\" + keyDorrilia + @"\" + keyApplication, ValueName, null).ToString();
             }
             return Result;
         }
