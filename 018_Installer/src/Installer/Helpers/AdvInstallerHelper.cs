@@ -45,7 +45,7 @@ namespace Installer.Helpers
         #region Methods
         /// <summary>
         /// Returns the check result only when the check finishes within 3000 ms. After a timeout it
-        /// still waits for the task to end, but it always returns false.
+        /// returns false at once and leaves the task to end on its own.
         /// </summary>
         public async Task<bool> RunCheckUpdates(string updaterModulePath)
         {
@@ -62,7 +62,7 @@ namespace Installer.Helpers
             }
             // otherwise send cancel...
             tokenSource.Cancel();
-            task.Wait();
+            task.ContinueWith(t => t.Exception, TaskContinuationOptions.OnlyOnFaulted);
             // and log it
             _log.Info(MethodBase.GetCurrentMethod().Name + "  updates check timed out");
             return false;
@@ -85,7 +85,7 @@ namespace Installer.Helpers
             }
             // otherwise send cancel...
             tokenSource.Cancel();
-            task.Wait();
+            task.ContinueWith(t => t.Exception, TaskContinuationOptions.OnlyOnFaulted);
             // and log it
             _log.Info(MethodBase.GetCurrentMethod().Name + " Critical updates check timed out");
             return false;
