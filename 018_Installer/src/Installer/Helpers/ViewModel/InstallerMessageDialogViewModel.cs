@@ -80,7 +80,7 @@ namespace Installer.Helpers.ViewModel
             {
                 case MessageBoxButton.OKCancel:
                     IsCancelButtonVisible = true;
-                    IsYesButtonVisible = false;
+                    IsYesButtonVisible = true;
                     IsNoButtonVisible = false;
                     break;
                 case MessageBoxButton.YesNo:
