@@ -131,9 +131,9 @@ namespace Dorrilia.Plugins.Business
             }
             else if(valueArray.Any())
             {
-                // For a non-cartesian response the placeholder count follows the longest entry, so
+                // For a non-cartesian response the placeholder count follows the longest entry (at least one), so
                 // the placeholder block is as long as the widest real header would have been.
-                dummyRangeSize = valueArray.Max(v => v.Count());
+                dummyRangeSize = Math.Max(valueArray.Max(v => v.Count()), 1);
             }
             // Create a dummy row or column filled with null metadata for each
             // of the entries in the value array
