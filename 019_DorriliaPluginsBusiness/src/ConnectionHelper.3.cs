@@ -292,12 +292,14 @@ namespace Dorrilia.Plugins.Business
                     connection.ActivePageMemberByDimID[pcg.Key]?.ID : pcg.SelectedMemberId;
 
                 // Uses the preferred member only while it is still selected, otherwise the first
-                // selected member. If no member is selected, this is null and the next line
-                // throws.
+                // selected member. If no member is selected, this is null and no name is set.
                 var defaultMember = members.FirstOrDefault(x => x.ID == activePageMemberID && x.IsSelected)
                     ?? members.FirstOrDefault(x => x.IsSelected);
 
-                defaultMember.Name = pcg.SelectedMemberName;
+                if (defaultMember != null)
+                {
+                    defaultMember.Name = pcg.SelectedMemberName;
+                }
                 defaultPageMembers.Add(dimenensionID, defaultMember);
                 // A page dimension appearing twice among the groups makes Add throw.
                 pageDimensions.Add(new Dimension { ID = dimenensionID, Name = pcg.DimensionName }, members);
