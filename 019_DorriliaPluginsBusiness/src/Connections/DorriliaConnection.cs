@@ -506,10 +506,10 @@ namespace Dorrilia.Plugins.Business.Connections
                 List<PageConnectionGroup> pageData = new List<PageConnectionGroup>(this.PageDimensions.Count);
                 foreach (KeyValuePair<IPivotable, IList<IDimensionMetaData>> pageDim in this.PageDimensions)
                 {
-                    // First, not FirstOrDefault, is used here. When the active page dictionary is
-                    // non-null, it must hold an entry for every page dimension ID. Otherwise this
-                    // throws InvalidOperationException before the IsSelected fallback is reached.
-                    var selected = this.ActivePageMemberByDimID?.First(x => x.Key == pageDim.Key.ID).Value;
+                    // FirstOrDefault is used here. A page dimension ID with no entry in the active
+                    // page dictionary yields a null member, which reaches the IsSelected fallback
+                    // below.
+                    var selected = this.ActivePageMemberByDimID?.FirstOrDefault(x => x.Key == pageDim.Key.ID).Value;
 
                     // A null value in the active dictionary falls back to the first member flagged
                     // IsSelected.
