@@ -675,9 +675,15 @@ namespace Dorrilia.Plugins.Business.Connections
                 throw new ArgumentNullException(nameof(persistList));
             }
 
+            // The order check is skipped when a selected member ID appears more than once,
+            // as CompareMemberLists does.
+            if (quatavioList.Where(x => x.IsSelected).GroupBy(x => x.ID).Any(g => g.Count() > 1))
+            {
+                return;
+            }
+
             // Builds a map from member ID to its position among the selected members of the new
-            // list. Index 0 is the first selected member. ToDictionary throws if a selected ID
-            // appears twice.
+            // list. Index 0 is the first selected member. Selected IDs are unique here.
             var quatavioDictionary = quatavioList?
                 .Where(x => x.IsSelected)?
                 .Select((item, index) => (item, index))?
