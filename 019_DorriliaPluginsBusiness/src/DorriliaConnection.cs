@@ -162,7 +162,7 @@ namespace Dorrilia.Plugins.Business
                 {
                     // An active page member from ActivePageMemberByDimID wins. Otherwise the first
                     // selected member of the dimension is used.
-                    var activeMember = ActivePageMemberByDimID?.First(x => x.Key == pageDim.Key.ID).Value ?? pageDim.Value.FirstOrDefault(m => m.IsSelected);
+                    var activeMember = ActivePageMemberByDimID?.FirstOrDefault(x => x.Key == pageDim.Key.ID).Value ?? pageDim.Value.FirstOrDefault(m => m.IsSelected);
                     pageData.Add(new PageConnectionGroup(pageDim.Key.ID, pageDim.Key.Name, activeMember.ID, activeMember.Label ?? activeMember.Name, pageDim.Value?.Select(m => Tuple.Create(m.ID, m.IsSelected)).ToList()));
                 }
 
@@ -399,7 +399,7 @@ namespace Dorrilia.Plugins.Business
                             addedItems.Add(member);
                     }, colDim.Value, existingDimension);
 
-                    CheckMemberOrder(member => changes.Add(new ConnectionChange(connection.ID, ChangeType.MemberHasBeenMoved, colDim.Key.ID, colDim.Key.Name, member.ID, member)), existingDimension.Where(x => x.Item2).Select(x => x.Item1), colDim.Value.Where(x => !addedItems.Contains(x)));
+                    CheckMemberOrder(member => changes.Add(new ConnectionChange(connection.ID, ChangeType.MemberHasBeenMoved, colDim.Key.ID, colDim.Key.Name, member.ID, member)), existingDimension.Where(x => x.Item2).Select(x => x.Item1), colDim.Value?.Where(x => !addedItems.Contains(x)));
 
                     persistentColumnData.Remove(existingDimension);
                 }
