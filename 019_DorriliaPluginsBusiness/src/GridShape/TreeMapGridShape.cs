@@ -66,12 +66,12 @@ namespace Dorrilia.Plugins.Business.GridShape
 				yield break;
 			}
 
-			foreach (T rowMeta in RowMetaData[position.Y])
+			foreach (T rowMeta in RowMetaData.Any() ? RowMetaData[position.Y] : Enumerable.Empty<T>())
 			{
 				yield return (rowMeta, MetaDataPosition.Row);
 			}
 
-			foreach (T columnMeta in ColumnMetaData[position.X])
+			foreach (T columnMeta in ColumnMetaData.Any() ? ColumnMetaData[position.X] : Enumerable.Empty<T>())
 			{
 				yield return (columnMeta, MetaDataPosition.Column);
 			}
@@ -223,10 +223,10 @@ namespace Dorrilia.Plugins.Business.GridShape
 							{
 								//Change node into a leaf
 								IDictionary<T, TreeNode> childNodes = node.ChildNodes[orderedDataSet[i]].ChildNodes;
+								// This removes only the branch being replaced, not every node
+								// stored under this label.
+								AllNodes[orderedDataSet[i]].Remove(node.ChildNodes[orderedDataSet[i]]);
 								node.ChildNodes.Remove(orderedDataSet[i]);
-								// This removes every node stored under this label, not only the
-								// branch being replaced.
-								AllNodes.Remove(orderedDataSet[i]);
 								TreeNode newNode = node.AddLeaf(orderedDataSet[i], childNodes);
 								AllNodes.Add(newNode);
 							}
