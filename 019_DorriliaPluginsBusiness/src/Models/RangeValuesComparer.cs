@@ -115,10 +115,11 @@ namespace Dorrilia.Plugins.Business.Models
                 // At the moment we are not doing anything server side to round or parse this data until they are sent to the server, so we can't know if two shallow values are the same on sight so we need to compare against a threshold
                 // The thresholds will be system dependent but in testing the OX is a maximum of 2 significant figures more than the OA, so will state the OX has had it's precision "significantly" altered by parsing it if it disagrees with 16 sig figs, and leaves the rest under that to their system level precision when parsing themselves
                 var diff = Math.Abs(oldValue2 - newValue2);
-                // 0.1^16 is 1e-16, an absolute gap, not relative: 1e-17 apart counts equal, yet
-                // for values above about 1 any two distinct doubles differ by more than this.
+                // 0.1^16 is 1e-16, an absolute gap: 1e-17 apart counts equal. Larger values also
+                // count equal when they differ by no more than one unit in the last bit.
                 var threshold = Math.Pow(0.1, 16);
-                return diff < threshold;
+                var lastBit = Math.Max(Math.Abs(oldValue2), Math.Abs(newValue2)) * Math.Pow(2, -52);
+                return diff < threshold || diff <= lastBit;
             }
             
             // if one is null then not equal
