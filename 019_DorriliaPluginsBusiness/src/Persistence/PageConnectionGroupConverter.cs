@@ -59,8 +59,8 @@ namespace Dorrilia.Plugins.Business.Persistence
                 throw new ArgumentException($"{objectType.Name} is not a {nameof(PageConnectionGroup)}");
 
             // A JSON null or a payload that doesn't deserialize to KeyValuesGroup gives null here,
-            // and the call then throws NullReferenceException.
-            return (serializer.Deserialize(reader, typeof(KeyValuesGroup)) as KeyValuesGroup).ToPageConnectionGroup();
+            // and null is then returned.
+            return (serializer.Deserialize(reader, typeof(KeyValuesGroup)) as KeyValuesGroup)?.ToPageConnectionGroup();
         }
 
 
