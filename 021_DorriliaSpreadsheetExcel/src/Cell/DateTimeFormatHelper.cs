@@ -68,7 +68,8 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
     /// </summary>
     public static string GetMonthInQUATAVIOFormatFromPeriod(string monthPeriod)
     {
-      if (DateTime.TryParse(monthPeriod, EnglishCultureInfo, DateTimeStyles.None, out var date))
+      if (DateTime.TryParseExact(monthPeriod, "MMM yy", EnglishCultureInfo, DateTimeStyles.None, out var date)
+          || DateTime.TryParse(monthPeriod, EnglishCultureInfo, DateTimeStyles.None, out date))
       {
         return date.ToString("yyyy-MM");
       }
