@@ -9,10 +9,10 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
   public class EmailCell : ValueCellBase<string>, IFormulaCell
   {
     /// <summary>
-    /// Same layout as the link pattern, but the address must follow mailto: and the prefix is not
-    /// captured.
+    /// Same layout as the link pattern, but the target is either empty or mailto: followed by the
+    /// address, and the prefix is not captured.
     /// </summary>
-    private static Regex HyperlinkedEmailPattern = new Regex(@"=HYPERLINK\(\s*""mailto:(?<emailAddress>[^""]+)""(?:,\s*""(?<displayName>[^""]+)""\s*)?\s*\)",
+    private static Regex HyperlinkedEmailPattern = new Regex(@"=HYPERLINK\(\s*""(?:mailto:(?<emailAddress>[^""]+))?""(?:,\s*""(?<displayName>[^""]+)""\s*)?\s*\)",
             RegexOptions.IgnoreCase | RegexOptions.Compiled);
     /// <summary>
     /// Accepts either a bracketed display name alone, giving an empty address, or an optional
@@ -107,7 +107,9 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
       if (!match.Success) return false;
       string displayName = match.Groups["displayName"].Value;
       displayName = String.IsNullOrEmpty(displayName) ? string.Empty : $"[{FormulaCell.EscapeSquareBrackets(displayName)}]";
-      dorriliaValue = $@"{displayName}mailto:{match.Groups["emailAddress"].Value}";
+      dorriliaValue = string.IsNullOrEmpty(match.Groups["emailAddress"].Value) && !string.IsNullOrEmpty(displayName)
+        ? displayName
+        : $@"{displayName}mailto:{match.Groups["emailAddress"].Value}";
       return true;
     }
 
