@@ -15,6 +15,11 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
     private static readonly Regex HyperLinkFormulaLinkRegexp = new Regex(@"=HYPERLINK\(\s*""(?<linkAddress>[^""]+)""(?:,\s*""(?<displayName>[^""]+)""\s*)?\s*\)",
         RegexOptions.IgnoreCase | RegexOptions.Compiled);
     /// <summary>
+    /// Matches =HYPERLINK("", "name"), the formula of a cell written without an address.
+    /// </summary>
+    private static readonly Regex NoAddressHyperLinkFormulaRegexp = new Regex(@"^=HYPERLINK\(\s*""""\s*,\s*""(?<displayName>[^""]+)""\s*\)$",
+        RegexOptions.IgnoreCase | RegexOptions.Compiled);
+    /// <summary>
     /// A leading bracketed display name is optional; the rest of the text is the address, so this
     /// pattern matches almost any single-line text.
     /// </summary>
@@ -24,7 +29,7 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
     /// Only http, https or ftp with a dotted host, an optional port of up to five digits and simple
     /// path segments; a query with characters outside the set fails.
     /// </summary>
-    private static readonly Regex URLRegex = new Regex(@"^(?:https?|ftp)://(\w+\.?)+\w+(?::(\d){1,5})?(?:/[\w.%&=_\-?]+)*/?$",
+    private static readonly Regex URLRegex = new Regex(@"^(?:https?|ftp)://\w(?:\.?\w)+(?::(\d){1,5})?(?:/[\w.%&=_\-?]+)*/?$",
         RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
     protected const string _Format = "General";
@@ -135,6 +140,12 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
       }
 
       if (!excelFormula.StartsWith("=")) return false;
+      Match noAddress = NoAddressHyperLinkFormulaRegexp.Match(excelFormula);
+      if (noAddress.Success)
+      {
+        dorriliaValue = noAddress.Groups["displayName"].Value;
+        return true;
+      }
       Match match = HyperLinkFormulaLinkRegexp.Match((string)excelFormula);
       if (!match.Success) return false;
       if (!URLRegex.Match(match.Groups["linkAddress"].Value).Success) return false;
@@ -145,8 +156,8 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
     }
 
     /// <summary>
-    /// Display name and address are inserted without escaping, so a quote in either breaks the
-    /// produced formula.
+    /// Quotes in the display name are doubled; the address is inserted without escaping, so a quote
+    /// in it breaks the produced formula.
     /// </summary>
     private static string ToExcelHyperlink(string url, string displayName)
     {
@@ -156,7 +167,7 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
       }
       if (!string.IsNullOrEmpty(url) || !string.IsNullOrEmpty(displayName))
         return @"=HYPERLINK(""" + url + @"""" +
-               (string.IsNullOrEmpty(displayName) ? ")" : @", """ + displayName + @""")");
+               (string.IsNullOrEmpty(displayName) ? ")" : @", """ + displayName.Replace(@"""", @"""""") + @""")");
       return "";
     }
 
@@ -186,7 +197,7 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
 
     /// <summary>
     /// Built from the generated formula, so the service form round-trips through the same HYPERLINK
-    /// pattern as read cells.
+    /// pattern as read cells; a cell without an address gives its display name.
     /// </summary>
     public override object GetDorriliaValue() => ToDorriliaValue(Formula);
 
