@@ -60,7 +60,7 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
             // starting with a space. Every part is optional, so an empty string also matches.
             var numFormatPattern =
                 @"\(?" +
-                @"(?:\[[^\]+]\])?" +
+                @"(?:\[[^\]]+\])?" +
                 negativeSymbol + "?" + // negative
                 @"(?:""[^""]*(?<= )""" + // leading string
                     @"|" + String.Join("|", currencySymbols) + // leading symbol
@@ -481,6 +481,11 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
             }
             else
             {
+                if (!IsNumeric(value))
+                {
+                    return false;
+                }
+
                 cell = new NumberCell(sheet, Convert.ToDouble(value), format, isWritable);
             }
 
