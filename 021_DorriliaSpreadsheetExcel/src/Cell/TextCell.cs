@@ -21,13 +21,13 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
 
         static TextCell()
         {
-            // Escaped period names are compared by exact string, so a name containing regex
-            // metacharacters would no longer match its unescaped format.
+            // Period names are compared by exact string, unescaped, so each one matches its
+            // format as given.
             ValidFormats = new string[] { "__EMAIL__", "__URL__", _Format }
                 .Concat(
                     Enum.GetValues(typeof(TimespanType))
                         .Cast<Enum>()
-                        .Select(x => Regex.Escape(x.ToStringValue()))
+                        .Select(x => x.ToStringValue())
                 );
         }
 
