@@ -165,7 +165,17 @@ namespace Dorrilia.Spreadsheet.Excel.Classes
 
         private void OnWorkbookBeforeClose(Workbook wb, ref bool cancel)
         {
-            RemoveWorkbookAndChildWorksheetsAsync(wb.Name);
+            var workbookName = wb.Name;
+
+            // The save prompt may still keep the workbook open, so removal waits until Excel is
+            // idle and runs only if the workbook is gone.
+            ExcelAsyncUtil.QueueAsMacro(_ =>
+            {
+                if (GetWorkbook(workbookName) == null)
+                {
+                    RemoveWorkbookAndChildWorksheetsAsync(workbookName);
+                }
+            }, null);
         }
 
         private void OnSheetBeforeDelete(object sh)
