@@ -166,6 +166,9 @@ namespace Dorrilia.Spreadsheet.Excel.Classes
 
                 if (partsCount > 1)
                 {
+                    // A plain property with the same name would be found before the parts on read.
+                    TryDeleteWorkbookProperty(workbook, propertyName);
+
                     for (var i = 0; i < partsCount; ++i)
                     {
                         // Each part holds up to 255 characters and the last one holds the rest.
