@@ -51,9 +51,9 @@ namespace Dorrilia.Spreadsheet.Excel.Classes
             // subscriber does not block the host's stream.
             _excelApplicationProxy.OpenedWorkbookProxyStream.Subscribe(o => Task.Run(() => reactiveMessageQueue.Publish(new OnWorkbookOpenedMessage(o))));
 
-            // Recomputed on every collection change, both add and remove. Because it runs through
-            // Task.Run, values can arrive out of order when changes come quickly.
-            WorkbookProxies.CollectionChanged += (sender, args) => Task.Run(() => _isWorkbookAvailableStream.OnNext(WorkbookProxies.Any()));
+            // Recomputed on every collection change, both add and remove. It is published on the
+            // changing thread, so values arrive in the order of the changes.
+            WorkbookProxies.CollectionChanged += (sender, args) => _isWorkbookAvailableStream.OnNext(WorkbookProxies.Any());
 
             _excelApplicationProxy.ActiveWorkbookProxyStream.Subscribe(OnActiveWorkbookChanged);
 
@@ -82,7 +82,7 @@ namespace Dorrilia.Spreadsheet.Excel.Classes
                     });
         }
 
-        private void OnActiveWorkbookChanged(IWorkbookProxy w) => Task.Run(() => _activeWorkbookProxyStream.OnNext(w));
+        private void OnActiveWorkbookChanged(IWorkbookProxy w) => _activeWorkbookProxyStream.OnNext(w);
 
 
         public IObservable<IChangeSet<IWorkbookProxy, string>> GetWorkbookProxyCollectionChangesStream()
@@ -97,8 +97,14 @@ namespace Dorrilia.Spreadsheet.Excel.Classes
         {
             if(TryGetWorkbookProxy(workBookName, out var workbookProxy))
             {
-                // Single throws unless the workbook has exactly one window handle.
-                return _windowTracker.TryGetWindowId(workbookProxy.WindowHandles.Single(), out windowId);
+                // The first window handle known to the tracker gives the window id.
+                foreach (var windowHandle in workbookProxy.WindowHandles)
+                {
+                    if (_windowTracker.TryGetWindowId(windowHandle, out windowId))
+                    {
+                        return true;
+                    }
+                }
             }
 
             // On failure the out value is Guid.Empty.
