@@ -24,6 +24,6 @@ namespace Dorrilia.CoreLib.Collections.Generic
         /// <summary>
         /// The hash comes from the same key, keeping it consistent with Equals.
         /// </summary>
-        public int GetHashCode(T obj) => identitySelector.Invoke(obj).GetHashCode();
+        public int GetHashCode(T obj) => identitySelector.Invoke(obj)?.GetHashCode() ?? 0;
     }
 }
