@@ -194,7 +194,12 @@ namespace Dorrilia.CoreLib.Collections.Generic2d
         /// </summary>
         private (int, Node) AddRow(Node insertionPoint, [NotNull] IEnumerable<T> items, int expectedLineLength)
         {
-            var enumerator = items.GetEnumerator();
+            // The length is checked before any node is linked into the grid.
+            var buffered = items.ToList();
+            if (expectedLineLength > 0 && buffered.Count != expectedLineLength)
+                throw new ArgumentException($"{nameof(items)} must contain {expectedLineLength} elements");
+
+            var enumerator = buffered.GetEnumerator();
 
             // Need to have at least one value to create a row
             if (enumerator.MoveNext() == false)
@@ -330,7 +335,12 @@ namespace Dorrilia.CoreLib.Collections.Generic2d
         /// </summary>
         private (int, Node) AddColumn(Node insertionPoint, IEnumerable<T> items, int expectedLineLength)
         {
-            var enumerator = items.GetEnumerator();
+            // The length is checked before any node is linked into the grid.
+            var buffered = items.ToList();
+            if (expectedLineLength > 0 && buffered.Count != expectedLineLength)
+                throw new ArgumentException($"{nameof(items)} must contain {expectedLineLength} elements");
+
+            var enumerator = buffered.GetEnumerator();
 
             // Need to enumerate at least one value to add a column
             if (enumerator.MoveNext() == false)
@@ -620,7 +630,7 @@ namespace Dorrilia.CoreLib.Collections.Generic2d
             /// Starts one step back from StartingNode. The reversed walk therefore visits the same
             /// nodes as this line in opposite order, ending at StartingNode.
             /// </summary>
-            public IEnumerable<Node> Reverse() => new Line(Origin, ReverseIterator().Skip(1).First(), Orientation, Direction == IteratorDirection.Forwards ? IteratorDirection.Backwards : IteratorDirection.Forwards);
+            public IEnumerable<Node> Reverse() => new Line(Origin, ReverseIterator().Skip(1).DefaultIfEmpty(StartingNode).First(), Orientation, Direction == IteratorDirection.Forwards ? IteratorDirection.Backwards : IteratorDirection.Forwards);
 
             /// <summary>
             /// The last node is the one just before StartingNode in the ring.
@@ -685,7 +695,10 @@ namespace Dorrilia.CoreLib.Collections.Generic2d
                 {
                     // The check runs before each line is yielded. A modification made during
                     // enumeration throws when the next line is requested.
-                    if (Orientation == IteratorOrientation.Horizontal ? originVersion != Origin.colVersion : originVersion != Origin.rowVersion)
+                    // A starting node no longer linked into its ring means its line was removed.
+                    if (Orientation == IteratorOrientation.Horizontal
+                        ? originVersion != Origin.colVersion || AnchorLine.StartingNode.Up.Down != AnchorLine.StartingNode
+                        : originVersion != Origin.rowVersion || AnchorLine.StartingNode.Left.Right != AnchorLine.StartingNode)
                         throw new InvalidOperationException("Collection was modified");
 
                     yield return new Line(Origin, node, Orientation);
