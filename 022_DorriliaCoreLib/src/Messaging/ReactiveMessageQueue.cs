@@ -35,7 +35,7 @@ namespace Dorrilia.CoreLib.Messaging
             // The channel is seeded with null, which OfType drops, so a new subscriber receives
             // nothing until a first PublishStateful, then always the latest.
             behavior = new BehaviorSubject<object>(null);
-            _statefulChannel.TryAdd(type, behavior);
+            behavior = _statefulChannel.GetOrAdd(type, behavior);
 
             return behavior.OfType<TMessage>().AsObservable();
         }
@@ -46,7 +46,7 @@ namespace Dorrilia.CoreLib.Messaging
             if (!_statefulChannel.TryGetValue(type, out BehaviorSubject<object> behavior))
             {
                 behavior = new BehaviorSubject<object>(null);
-                _statefulChannel.TryAdd(type, behavior);
+                behavior = _statefulChannel.GetOrAdd(type, behavior);
             }
 
             behavior.OnNext(payload);
