@@ -22,11 +22,11 @@ namespace Dorrilia.CoreLib.Reactive
             var coldTasks = sequences.Select(x => x.ToColdTask()).ToArray();
             var options = new ParallelOptions { MaxDegreeOfParallelism = maxConcurrency };
 
-            Parallel.ForEach(coldTasks, options, async coldTask =>
+            Task.Run(() => Parallel.ForEach(coldTasks, options, coldTask =>
             {
                 coldTask.Start();
-                await coldTask;
-            });
+                try { coldTask.Wait(); } catch (AggregateException) { }
+            }));
 
             // WhenAll keeps the input order in its result array, whatever order the sequences
             // complete in.
