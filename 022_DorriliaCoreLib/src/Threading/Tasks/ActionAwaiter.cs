@@ -20,12 +20,14 @@ namespace Dorrilia.CoreLib.Threading.Tasks
         public ActionAwaiter(Task task)
         {
             this.task = task;
-            // Without a current context, continuations are posted to this thread's dispatcher,
-            // which run only while that thread pumps dispatcher messages.
+            // Without a current context, continuations are posted to this thread's dispatcher
+            // if it has one, otherwise to the thread pool.
             if (SynchronizationContext.Current == null)
             {
-                var dispatcher = Dispatcher.CurrentDispatcher;
-                context = new DispatcherSynchronizationContext(dispatcher);
+                var dispatcher = Dispatcher.FromThread(Thread.CurrentThread);
+                context = dispatcher != null
+                    ? new DispatcherSynchronizationContext(dispatcher)
+                    : new SynchronizationContext();
             }
             else
             {
@@ -53,20 +55,20 @@ namespace Dorrilia.CoreLib.Threading.Tasks
         /// </summary>
         public void OnCompleted(Action continuation)
         {
-            // On the captured context the continuation runs at once, before the task may have
-            // finished; GetResult then blocks until it does.
-            if (context == SynchronizationContext.Current)
+            // On the captured context the continuation runs at once if the task has already
+            // finished.
+            if (task.IsCompleted && context == SynchronizationContext.Current)
             {
                 continuation();
                 return;
             }
 
-            // Only a task that ran to completion posts the continuation to the captured context.
+            // Once the task finishes, in any state, the continuation is posted to the captured context.
             task.ContinueWith(task =>
                 {
                     context.Post(_ => continuation(), null);
                 },
-                TaskContinuationOptions.OnlyOnRanToCompletion)
+                TaskContinuationOptions.None)
                 .ContinueWith(task =>
                 {
                     if (task.Exception != null)
