@@ -34,8 +34,8 @@ namespace Dorrilia.CoreLib.Threading.Tasks
         /// </summary>
         public static IAwaitable<T> ContinueOnCurrentThread<T>(this Task<T> task)
         {
-            // The awaiter resumes on the synchronization context current at this call, or on this
-            // thread's dispatcher if there is none.
+            // The awaiter resumes on the synchronization context current at this call, or, if there
+            // is none, on this thread's dispatcher, or the thread pool if the thread has no dispatcher.
             return new FuncAwaiter<T>(task);
         }
 

@@ -20,12 +20,14 @@ namespace Dorrilia.CoreLib.Threading.Tasks
         public FuncAwaiter(Task<T> task)
         {
             this.task = task;
-            // Without a current context, continuations go to this thread's dispatcher, which must
-            // pump messages for them to run.
+            // Without a current context, continuations go to this thread's dispatcher if it has
+            // one, otherwise to the thread pool.
             if (SynchronizationContext.Current == null)
             {
-                var dispatcher = Dispatcher.CurrentDispatcher;
-                context = new DispatcherSynchronizationContext(dispatcher);
+                var dispatcher = Dispatcher.FromThread(Thread.CurrentThread);
+                context = dispatcher != null
+                    ? new DispatcherSynchronizationContext(dispatcher)
+                    : new SynchronizationContext();
             }
             else
             {
@@ -52,13 +54,13 @@ namespace Dorrilia.CoreLib.Threading.Tasks
         /// </summary>
         public void OnCompleted(Action continuation)
         {
-            // Always posts through the captured context, even when already on it, and only after
-            // the task ran to completion.
+            // Always posts through the captured context, even when already on it, once the task
+            // has finished.
             task.ContinueWith(task =>
                 {
                     context.Post(_ => continuation(), null);
                 },
-                TaskContinuationOptions.OnlyOnRanToCompletion)
+                TaskContinuationOptions.None)
                 .ContinueWith(task =>
                 {
                     if (task.Exception != null)
