@@ -79,8 +79,8 @@ namespace Dorrilia.Excel.AddIn
             // the latest one, so a burst of requests causes a single Invalidate instead of one
             // redraw per message.
             _refreshDisposable = _reactiveMessageQueue.MessageStream<RefreshRibbonMessage>()
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .Throttle(TimeSpan.FromMilliseconds(150)).Subscribe(o =>
+                .Throttle(TimeSpan.FromMilliseconds(150))
+                .ObserveOn(RxApp.MainThreadScheduler).Subscribe(o =>
                 {
                     // Refresh messages can keep arriving before OnConnection or after
                     // OnDisconnection; invalidating outside that window is skipped.
