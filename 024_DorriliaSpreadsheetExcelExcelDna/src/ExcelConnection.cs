@@ -37,12 +37,13 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
     [SuppressMessage("Maintainability", "CA1502:Avoid excessive complexity", Justification = "Requires expert team review")]
     public partial class ExcelConnection : IExcelConnection, IDisposable
     {
+        private static readonly Lazy<ExcelConnection> _instance = new Lazy<ExcelConnection>(() => new ExcelConnection());
+
         /// <summary>
-        /// Each read of Instance builds a new connection, and each one attaches its own event
-        /// handlers in the constructor, so callers that keep a single connection avoid getting
-        /// every event more than once.
+        /// Instance returns one shared connection, built on the first read, so the event
+        /// handlers attached in the constructor are attached only once.
         /// </summary>
-        public static IExcelConnection Instance => new ExcelConnection();
+        public static IExcelConnection Instance => _instance.Value;
 
         protected static Microsoft.Office.Interop.Excel.Application Application { get; private set; } =
                     (Microsoft.Office.Interop.Excel.Application)ExcelDnaUtil.Application;
@@ -57,7 +58,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
         /// </summary>
         protected ImmutableVector vstoSizeShift = new ImmutableVector(-1, -1);
 
-        private readonly SemaphoreSlim readLock = new SemaphoreSlim(1, 1);
+        private static readonly SemaphoreSlim readLock = new SemaphoreSlim(1, 1);
         private SemaphoreSlim _withoutInteractionLock = new SemaphoreSlim(1);
         private string supposedlyActiveWorkbookName;
         private Microsoft.Office.Interop.Excel.Workbook _closingWB;
@@ -1088,14 +1089,23 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
                 var remainder = (value.Length % 255 == 0) ? 0 : 1;
                 var count = quotientLength + remainder;
 
-                // Every existing property whose name contains propertyName is deleted before
-                // writing. This also removes unrelated properties whose names merely contain it.
+                // Every existing part (propertyName + "." + number) and the ".Count" property are
+                // collected first and then deleted before writing.
+                var propsToDelete = new List<dynamic>();
                 foreach (var prop in props)
                 {
-                    if (prop.Name.Contains(propertyName))
+                    string existingName = prop.Name;
+                    if (existingName == propertyName + ".Count" ||
+                        (existingName.StartsWith(propertyName + ".", StringComparison.Ordinal) &&
+                         existingName.Length > propertyName.Length + 1 &&
+                         existingName.Substring(propertyName.Length + 1).All(char.IsDigit)))
                     {
-                        prop.Delete();
+                        propsToDelete.Add(prop);
                     }
+                }
+                foreach (var prop in propsToDelete)
+                {
+                    prop.Delete();
                 }
 
                 for (var i = 0; i < count; i++)
@@ -1225,11 +1235,12 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
 
         public void Dispose()
         {
+            var processId = 0;
             try
             {
                 Application.Quit();
 
-                var processId = GetProcessID(Application);
+                processId = GetProcessID(Application);
                 Console.WriteLine($"Closing Excel Process {processId}");
 
                 // Ensure all references are released
@@ -1264,9 +1275,9 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
                 Console.WriteLine(e.Message);
             }
 
-            // Kills every EXCEL process with no main window title, not just the one this
-            // connection used.
-            var procsAfter = Process.GetProcessesByName("EXCEL").Where(process => process.MainWindowTitle.Length == 0);
+            // Kills the EXCEL process this connection used, if it is still running with no main
+            // window title.
+            var procsAfter = Process.GetProcessesByName("EXCEL").Where(process => process.Id == processId && process.MainWindowTitle.Length == 0);
             foreach (var xlProc in procsAfter)
             {
                 xlProc.Kill();
@@ -1440,10 +1451,8 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
         {
             var wb = Application.ActiveWorkbook;
             var sheets = wb.Worksheets.Cast<Microsoft.Office.Interop.Excel.Worksheet>().ToArray();
-            // With no index, the new sheet goes after the worksheet at Sheets.Count - 1. This
-            // counts all sheets but indexes an array of worksheets only, so it relies on the two
-            // counts matching.
-            var index = givenIndex ?? wb.Sheets.Count - 1;
+            // With no index, the new sheet goes after the last worksheet.
+            var index = givenIndex ?? sheets.Length - 1;
             var currentlyActiveSheet = sheets[index];
             ((Microsoft.Office.Interop.Excel.Worksheet)wb.Sheets.Add(Type.Missing, currentlyActiveSheet, Type.Missing, Type.Missing)).Name = sheetName;
 
@@ -1552,7 +1561,9 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
                         var sheetID = sheetPtr.ToInt64();
 
                         var filter = filterVeryHiddenSheets &&
-                            await GetVisibility(shortName) == ExcelVisibility.VeryHidden;
+                            (workbookName == null
+                                ? await GetVisibility(shortName) == ExcelVisibility.VeryHidden
+                                : ConvertVisibility(((Microsoft.Office.Interop.Excel.Worksheet)Application.Workbooks[workbookName].Worksheets[shortName]).Visible) == ExcelVisibility.VeryHidden);
                         if (!filter)
                         {
                             result.Add((sheetID, shortName));
@@ -1844,7 +1855,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
 
             return ExecuteAsync(() =>
             {
-                var excelReference = GetReference(sheetID, position, position);
+                var excelReference = GetReference(sheetID, position, new ImmutableVector(1, 1));
                 // GET.CELL type 7 returns the number format text. Adding xlIntl returns it in the
                 // user's locale.
                 return XlCall.Excel(XlCall.xlfGetCell + XlCall.xlIntl, 7, excelReference).ToString();
@@ -2102,7 +2113,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
 
             return ExecuteAsync(() =>
             {
-                var excelReference = GetReference(sheetID, position, position);
+                var excelReference = GetReference(sheetID, position, new ImmutableVector(1, 1));
                 return GetCellHasFormula(excelReference);
             });
         }
@@ -2116,7 +2127,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
 
             return ExecuteAsync(() =>
             {
-                var excelReference = GetReference(sheetID, position, position);
+                var excelReference = GetReference(sheetID, position, new ImmutableVector(1, 1));
                 return XlCall.Excel(XlCall.xlfGetFormula + XlCall.xlIntl, excelReference).ToString();
             });
         }
@@ -2236,7 +2247,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
                     // direction is cast to the shift argument that INSERT and EDIT.DELETE expect.
                     XlCall.Excel(XlCall.xlcInsert, (int)direction);
                 }
-            });
+            }).Unwrap();
             return true;
         }
 
@@ -2250,7 +2261,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
                     XlCall.Excel(XlCall.xlcSelect, excelRef);
                     XlCall.Excel(XlCall.xlcEditDelete, (int)direction);
                 }
-            });
+            }).Unwrap();
             return true;
         }
 
@@ -2466,7 +2477,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
                     try
                     {
                         // Alerts are turned off so that the replace does not prompt once per
-                        // sheet. They are turned back on further down, but only when no exception
+                        // sheet. They are turned back on afterwards, even when an exception
                         // occurs.
                         Application.DisplayAlerts = false;
                         var replaceAll = true;
@@ -2474,7 +2485,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
                         var originalActiveSheet = (Application.ActiveWorkbook as Microsoft.Office.Interop.Excel.Workbook)
                             .ActiveSheet as Microsoft.Office.Interop.Excel.Worksheet;
 
-                        foreach (Microsoft.Office.Interop.Excel.Worksheet sheet in (Application.ActiveWorkbook as Microsoft.Office.Interop.Excel.Workbook).Sheets)
+                        foreach (Microsoft.Office.Interop.Excel.Worksheet sheet in (Application.ActiveWorkbook as Microsoft.Office.Interop.Excel.Workbook).Worksheets)
                         {
                             (sheet as Microsoft.Office.Interop.Excel.Worksheet).Activate();
 
@@ -2495,6 +2506,10 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
                     {
                         _log.Error("ExcelConnection.ExcelDna SetSheetTabColor: failed to set the sheet tab colour");
                         return false;
+                    }
+                    finally
+                    {
+                        Application.DisplayAlerts = true;
                     }
                 }
             }).Unwrap();
