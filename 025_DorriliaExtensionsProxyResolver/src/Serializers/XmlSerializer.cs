@@ -8,14 +8,17 @@ namespace Dorrilia.Extensions.ProxyResolver.Serializers
 {
     public class XmlSerializer : IProxyResolverSettingsSerializer
     {
+        private static readonly System.Xml.Serialization.XmlSerializer CachedSerializer =
+            new System.Xml.Serialization.XmlSerializer(
+                typeof(ProxyResolverSettings), new[] { typeof(ProxySetting) });
+
         private System.Xml.Serialization.XmlSerializer Serializer
         {
             get
             {
-                // A new serializer is built on each access, with ProxySetting passed as an extra
+                // A single serializer is built once and reused, with ProxySetting passed as an extra
                 // known type.
-                return new System.Xml.Serialization.XmlSerializer(
-                    typeof(ProxyResolverSettings), new[] { typeof(ProxySetting) });
+                return CachedSerializer;
             }
         }
 
