@@ -40,6 +40,11 @@ namespace Dorrilia.Plugins.Logging.LoggingProxy.Ninject
                 return (Type)context.Parameters.Single(x => x.Name == "callingType").GetValue(context, null);
             }
 
+            if (context.Request.Target != null)
+            {
+                return context.Request.Target.Member.DeclaringType;
+            }
+
             // Falls back to the requested service type itself when it is not nested in another
             // type.
             return context.Request.Service.ReflectedType == null
