@@ -107,7 +107,7 @@ namespace Dorrilia.Plugins.Excel.GUI
 
                         // The sheet-activated handler is detached while connections are registered
                         // so that no sheet switch reads a half-filled tracker; every path below
-                        // that returns leaves it detached.
+                        // attaches it again.
                         _excelConnection.OnSheetActivated -= ExcelApp_OnActiveSheetChanged;
                         if (hasDuplicateConnections)
                         {
@@ -119,6 +119,7 @@ namespace Dorrilia.Plugins.Excel.GUI
                                 ActiveConnection = null;
                                 DorriliaMessageBox.Show(owner: null, caption: UIStrings.MessageDlg_DuplicateConnections);
                             });
+                            _excelConnection.OnSheetActivated += ExcelApp_OnActiveSheetChanged;
                             return;
                         }
 
@@ -274,7 +275,7 @@ namespace Dorrilia.Plugins.Excel.GUI
                 {
                     HandleExceptions(o.Exception.InnerExceptions);
                 }
-            }, TaskContinuationOptions.OnlyOnFaulted);
+            });
         }
 
         private static void HandleExceptions(IEnumerable<Exception> exceptions)
@@ -600,14 +601,14 @@ namespace Dorrilia.Plugins.Excel.GUI
                     {
                         // The basic dialog can ask to switch to single sign-on; this retries once
                         // with IsSso set, then restores the flag so the saved source stays on
-                        // basic login. The retry's outcome is not returned.
+                        // basic login. The retry's outcome is returned.
                         if (bVM.LogInViaSSO)
                         {
                             _currentDataSource.IsSso = true;
                             _dataSourceSettingStream.OnNext(_currentDataSource);
-                            TryUserLogin();
+                            var ssoResult = TryUserLogin();
                             _currentDataSource.IsSso = false;
-                            return false;
+                            return ssoResult;
                         }
                     }
 
