@@ -467,10 +467,12 @@ namespace Dorrilia.Plugins.Excel.GUI
                             throw new Exception(($"Could not set active sheet name to {validName}"));
                         }
                         bool? performWriteResult = false;
-                        // The write runs inside the logged action. The result is read straight
-                        // after the call, so the loop depends on LogAction running the delegate
-                        // through to its result before returning.
-                        _log.LogAction(UserActions.AddConnection, async () =>
+                        // The write starts inside the logged action, and its task is awaited
+                        // before the result is read.
+                        Task writeTask = Task.CompletedTask;
+                        _log.LogAction(UserActions.AddConnection, () =>
+                        {
+                            writeTask = ((Func<Task>)(async () =>
                         {
                             performWriteResult = await PerformWrite(sheet, connection, layoutPosition, workbookSettings, ProgressType.Create);
                             // Only a successful write records sheet metadata, shows the toolbar
@@ -483,7 +485,9 @@ namespace Dorrilia.Plugins.Excel.GUI
                                 ShowToolbar = true;
                                 ActiveConnection = connection;
                             }
+                        }))();
                         });
+                        await writeTask;
                         // The first failed write stops the creation of further sheets in the
                         // group. Sheets already written are kept.
                         if (performWriteResult != true)
