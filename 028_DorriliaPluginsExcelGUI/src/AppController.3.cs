@@ -250,7 +250,7 @@ namespace Dorrilia.Plugins.Excel.GUI
 
         private async void ExcelApp_OnWorkbookActivated(object sender, string workbookName)
         {
-            CheckIfWorkbookWasClosed();
+            await CheckIfWorkbookWasClosed().ContinueOnCurrentThread();
 
             var activeSheet = await _kernelFacade.SheetRepository.GetActiveSheet().ContinueOnCurrentThread();
             var sheetIds = await _excelConnection.GetSheets();

@@ -70,12 +70,16 @@ namespace Dorrilia.Plugins.Excel.GUI
             DorriliaConnection connection, ISheet sheet, IEnumerable<ISheet> groupSheets,
             List<ConnectionChange> changes = null, bool fromUi = true, bool ignorMajorChangesWarning = false)
         {
-            // The refresh work runs inside the logged action, and the method returns true as soon
-            // as LogAction returns; since Action is async void, the caller cannot await the
-            // refresh or observe its failures.
-            _log.LogAction(UserActions.PushToCloud, Action);
+            // The refresh work is started inside the logged action, and its task is awaited so
+            // the caller observes completion and failures of the refresh.
+            Task refreshTask = null;
+            _log.LogAction(UserActions.PushToCloud, () => { refreshTask = Action(); });
+            if (refreshTask != null)
+            {
+                await refreshTask;
+            }
 
-            async void Action()
+            async Task Action()
             {
                 string activeWorkbookName = _excelConnection.GetNameOfActiveWorkbook();
                 IWorkbookSettings connectedWorkbookSettings = this.FetchDefaultOrSavedWorkbookSettings(activeWorkbookName);
@@ -266,7 +270,7 @@ namespace Dorrilia.Plugins.Excel.GUI
         /// <returns>
         /// <c>true</c> if closed workbooks were found; otherwise <c>false</c>.
         /// </returns>
-        public bool CheckIfWorkbookWasClosed()
+        public async Task<bool> CheckIfWorkbookWasClosed()
         {
             if (supposedlyClosedWorkbooks.Any())
             {
@@ -276,11 +280,10 @@ namespace Dorrilia.Plugins.Excel.GUI
                 if (supposedlyClosedWorkbooks.Any())
                 {
                     // Run a cleanup operation if required
-                    var cleanupTask = Task.Factory.StartNew(CleanupConnectionSheetTracker);
-                    // StartNew with an async method yields a Task<Task<bool>>; WaitAll here waits
-                    // only until the cleanup method returns its inner task, which can happen at
-                    // its first await, not until every stale connection has been removed.
-                    Task.WaitAll(new[] { cleanupTask });
+                    // The cleanup is awaited, not waited on, so Excel's thread stays free for the
+                    // sheet reads it queues, and every stale connection is removed before the
+                    // close messages below are published.
+                    await CleanupConnectionSheetTracker().ContinueOnCurrentThread();
 
                     try
                     {
