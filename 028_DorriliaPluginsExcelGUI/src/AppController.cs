@@ -185,9 +185,16 @@ namespace Dorrilia.Plugins.Excel.GUI
 
         public bool TryGetWindowId(string workBookName, out Guid windowId)
         {
-            // Single() throws unless the workbook name maps to exactly one window handle.
-            var workbookHandle = _excelConnection.GetWorkbookWindowsHandle(workBookName).Single();
-            return _windowTracker.TryGetWindowId(workbookHandle, out windowId);
+            // A workbook may have several windows; the first handle known to the tracker is used.
+            foreach (var workbookHandle in _excelConnection.GetWorkbookWindowsHandle(workBookName))
+            {
+                if (_windowTracker.TryGetWindowId(workbookHandle, out windowId))
+                {
+                    return true;
+                }
+            }
+            windowId = Guid.Empty;
+            return false;
         }
 
         public DorriliaConnection ActiveConnection
