@@ -181,14 +181,14 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             ConnectionChangesViewModel selectedConnectionChangesViewModel, Guid? connectionId,
             Guid? connectionGroupId)
         {
-            // A selection with no group id never counts as the same group. A visible panel is
-            // therefore hidden on any sheet change while an ungrouped connection is selected.
+            // A selection with no group id counts as the same group only for the same connection.
+            // With nothing selected, any connection counts as the same group.
             if (selectedConnectionChangesViewModel?.GroupId != null)
             {
                 return selectedConnectionChangesViewModel.GroupId == connectionGroupId;
             }
 
-            return false;
+            return selectedConnectionChangesViewModel == null || selectedConnectionChangesViewModel.Id == connectionId;
         }
 
         internal virtual void OnWorkbookClosed(ChangesViewModel viewModel, Guid windowId)
