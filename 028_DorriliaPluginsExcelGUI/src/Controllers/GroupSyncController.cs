@@ -81,8 +81,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
                 var connectionSheet = existingSheets.FirstOrDefault(i => i.ID == sheetMetaData.SheetId);
                 if (connectionSheet == null)
                 {
-                    // A connection whose sheet is missing is still counted, so it affects when
-                    // groupStartingIndex is seeded.
+                    // A connection whose sheet is missing is still counted, but it does not seed
+                    // groupStartingIndex.
                     count++;
                     continue;
                 }
@@ -92,9 +92,9 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
                     syncedSelectedPageMembers);
 
                 int index = await _sheetRepository.GetSheetIndex(connectionSheet);
-                // The first counted connection seeds groupStartingIndex, and later sheets can only
+                // The first found sheet seeds groupStartingIndex, and later sheets can only
                 // lower it.
-                if (index < groupStartingIndex || count == 0)
+                if (index < groupStartingIndex || connectionGroupSheets.Count == 0)
                 {
                     groupStartingIndex = index;
                 }
@@ -134,14 +134,16 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             ImmutableVector startingCell, string workbookName, CancellationToken ct)
         {
             List<(ISheet, int)> connectionGroupSheets = new List<(ISheet, int)>();
+            var sheetNames = sheets.Select(x => x.Name).ToList();
 
             foreach (var pageMember in addedPageMembers)
             {
                 var addedSheet = new Sheet(
-                    ExcelHelper.GetValidSheetName(sheets.Select(x => x.Name).ToList(), data.Connection.ModuleName),
+                    ExcelHelper.GetValidSheetName(sheetNames, data.Connection.ModuleName),
                     workbookName);
 
                 await _sheetRepository.Create(addedSheet);
+                sheetNames.Add(addedSheet.Name);
 
                 var addedConnection = data.Connection.CreateCopy();
                 // The group id is set again on the copy so the new connection joins the same group
