@@ -25,6 +25,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
 
         protected virtual SingleAssignmentDisposable RemapConnectionsDialogDisposable { get; } = new SingleAssignmentDisposable();
         private readonly object _dialogDisposableLock = new object();
+        private SingleAssignmentDisposable _currentDialogDisposable;
 
 
         public WorkbookConnectionValidator(IObservable<User> userStream, IExcelConnection excelConnection, IConnectionSheetTracker connectionSheetTracker, IConnectionValidator connectionValidator, IReactiveMessageQueue messageQueue)
@@ -79,16 +80,22 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
                 {
                     // A dialog counts as open while a hide subscription is assigned and not yet
                     // disposed.
-                    if (RemapConnectionsDialogDisposable.Disposable == null || RemapConnectionsDialogDisposable.IsDisposed)
+                    var current = _currentDialogDisposable ?? RemapConnectionsDialogDisposable;
+                    if (current.Disposable == null || current.IsDisposed)
                     {
+                        if (current.IsDisposed)
+                        {
+                            current = new SingleAssignmentDisposable();
+                        }
+                        _currentDialogDisposable = current;
                         // Subscribes before publishing the show message so a hide message that
                         // arrives right away is not missed.
-                        RemapConnectionsDialogDisposable.Disposable = _messageQueue.MessageStream<HideRemapConnectionsDialogMessage>()
+                        current.Disposable = _messageQueue.MessageStream<HideRemapConnectionsDialogMessage>()
                             .Subscribe(m =>
                             {
                                 // Disposing ends the subscription and marks the dialog closed for
                                 // the check above.
-                                RemapConnectionsDialogDisposable.Dispose();
+                                current.Dispose();
                             });
 
                         _messageQueue.Publish(new ShowRemapConnectionsDialogMessage(_connectionValidator.GetUnmappedConnection(connections).Cast<IConnection>()));
