@@ -106,10 +106,10 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
                 // old value and its position, or disables it.
                 GetSourceCache(connectionId).Edit(o =>
                 {
-                    Parallel.ForEach(o.Items, c =>
+                    foreach (var c in o.Items.ToList())
                     {
                         o.AddOrUpdate(UpdateCacheValue(c, m.NewValues.Value.latestValues, errorDictionary));
-                    });
+                    }
                 });
             });
         }
@@ -364,6 +364,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
 
                 listViewModel
                     .WhenAnyValue(s => s.SelectedItem)
+                    .Skip(1)
                     .ObserveOn(_scheduler)
                     .Subscribe(s => change.NewValue = s);
 
