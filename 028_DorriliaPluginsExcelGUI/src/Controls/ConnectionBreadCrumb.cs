@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Windows;
@@ -182,8 +183,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Controls
     /// </summary>
     protected override Size MeasureOverride(Size constraint)
     {
-      Rect innerBnds = new(0, 0, constraint.Width - (this.Padding.Left + this.Padding.Right),
-          constraint.Height - (this.Padding.Top + this.Padding.Bottom));
+      Rect innerBnds = new(0, 0, Math.Max(0d, constraint.Width - (this.Padding.Left + this.Padding.Right)),
+          Math.Max(0d, constraint.Height - (this.Padding.Top + this.Padding.Bottom)));
 
       string text = this._breadcrumb = this.BuildBreadcrumb(innerBnds);
 
@@ -215,8 +216,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Controls
 
       try
       {
-        Rect innerBnds = new(0, 0, this.ActualWidth - (this.Padding.Left + this.Padding.Right),
-            this.ActualHeight - (this.Padding.Top + this.Padding.Bottom));
+        Rect innerBnds = new(this.Padding.Left, this.Padding.Top, Math.Max(0d, this.ActualWidth - (this.Padding.Left + this.Padding.Right)),
+            Math.Max(0d, this.ActualHeight - (this.Padding.Top + this.Padding.Bottom)));
 
         dc.PushClip(new RectangleGeometry(innerBnds));
         dc.DrawRectangle(this.Background, null, innerBnds); // Draw opaque background.
@@ -279,7 +280,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controls
       }
 
       offset = 0;
-      string truncatedModule = this.Module;
+      string truncatedModule = this.Module ?? string.Empty;
       while (truncatedModule.Length >= 2)
       {
         breadcrumb = hasView ? $".. / .. / {truncatedModule} / {this.View}" : $".. / .. / {truncatedModule}";
@@ -311,7 +312,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controls
       }
 
       offset = 0;
-      string truncatedModel = this.Model;
+      string truncatedModel = this.Model ?? string.Empty;
       while (truncatedModel.Length >= 2)
       {
         breadcrumb = hasView
@@ -342,7 +343,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controls
       }
 
       offset = 0;
-      string truncatedWorkspace = this.Workspace;
+      string truncatedWorkspace = this.Workspace ?? string.Empty;
       while (truncatedWorkspace.Length >= 2)
       {
         breadcrumb = hasView
