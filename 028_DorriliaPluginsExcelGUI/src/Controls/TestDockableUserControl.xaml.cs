@@ -27,7 +27,11 @@ namespace Dorrilia.Plugins.Excel.GUI.Controls
             typeof(TestDockableUserControl),
             new PropertyMetadata(Dorrilia.Integrations.Common.UI.Enumerations.DockPosition.Bottom));
 
-    public TestDockableUserControl() => this.InitializeComponent();
+    public TestDockableUserControl()
+    {
+      this.SetCurrentValue(IdProperty, Guid.NewGuid());
+      this.InitializeComponent();
+    }
 
     #region Implementation of IDockable
 
