@@ -102,7 +102,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Extenders
 
         public static void SetCanGrow(DependencyObject obj, string value)
         {
-            obj.SetValue(CanGrowProperty, value);
+            obj.SetValue(CanGrowProperty, bool.TryParse(value, out var canGrow) && canGrow);
         }
     }
 }
