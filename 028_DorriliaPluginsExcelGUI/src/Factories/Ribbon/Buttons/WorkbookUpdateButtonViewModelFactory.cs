@@ -55,13 +55,15 @@ namespace Dorrilia.Plugins.Excel.GUI.Factories.Ribbon.Buttons
                                                                                                                              viewModel.IsVisible = result;
                                                                                                                      });
             // An async void lambda: Subscribe does not await it, so several version checks can run
-            // at once when the active workbook changes quickly. Whichever check finishes last sets
-            // visibility, even if it belongs to an earlier workbook.
+            // at once when the active workbook changes quickly. Only the check for the most recent
+            // active workbook is allowed to set visibility and the command.
+            var latestCheck = 0;
             yield return _workbookTracker.ActiveWorkbookProxyStream.Subscribe(async o =>
                                                                               {
                                                                                   // Stays false for a null proxy, a missing detector
                                                                                   // or an undetectable version, so any of these hides
                                                                                   // the button.
+                                                                                  var check = System.Threading.Interlocked.Increment(ref latestCheck);
                                                                                   var isVisible = false;
                                                                                   if (o != null && _workbookVersionDetector != null)
                                                                                   {
@@ -75,6 +77,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Factories.Ribbon.Buttons
                                                                                   // scheduler.
                                                                                   _scheduler.Schedule(() =>
                                                                                                       {
+                                                                                                          if (check != System.Threading.Volatile.Read(ref latestCheck))
+                                                                                                              return;
                                                                                                           viewModel.IsVisible = isVisible;
                                                                                                           // The command captures this proxy, so the upgrade
                                                                                                           // message names the workbook that was checked. When
