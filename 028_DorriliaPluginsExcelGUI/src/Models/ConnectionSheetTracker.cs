@@ -210,8 +210,8 @@ public class ConnectionSheetTracker : IConnectionGroupTracker, IConnectionMetada
     }
 
     /// <summary>
-    /// Looks the group up through GetGroupedConnectionsById. If the group is unknown, the null it
-    /// returns is dereferenced and throws.
+    /// Looks the group up through GetGroupedConnectionsById. If the group is unknown, it returns
+    /// false.
     /// </summary>
     public bool TryAppendConnectionToGroup(DorriliaConnection connection)
     {
@@ -221,7 +221,9 @@ public class ConnectionSheetTracker : IConnectionGroupTracker, IConnectionMetada
         {
             var (group, _) = GetGroupedConnectionsById(connection.GroupId.Value);
 
-            return TryAppendConnection(group!, connection);
+            if (group == null) return false;
+
+            return TryAppendConnection(group, connection);
         }
     }
 
@@ -244,7 +246,7 @@ public class ConnectionSheetTracker : IConnectionGroupTracker, IConnectionMetada
     }
 
     /// <summary>
-    /// Like the append overload, this throws if the connection's group id is not registered.
+    /// If the connection's group id is not registered, it returns false.
     /// </summary>
     public bool TryRemoveConnectionFromGroup(DorriliaConnection connection)
     {
@@ -254,7 +256,9 @@ public class ConnectionSheetTracker : IConnectionGroupTracker, IConnectionMetada
         {
             var (group, _) = GetGroupedConnectionsById(connection.GroupId.Value);
 
-            return TryRemoveConnectionFromGroup(group!, connection);
+            if (group == null) return false;
+
+            return TryRemoveConnectionFromGroup(group, connection);
         }
     }
 
@@ -351,13 +355,13 @@ public class ConnectionSheetTracker : IConnectionGroupTracker, IConnectionMetada
     }
 
     /// <summary>
-    /// Evaluates eagerly. A group stored with a null connection set throws in Any.
+    /// Evaluates eagerly. A group stored with a null connection set counts as empty.
     /// </summary>
     public IEnumerable<IMultiSheetGrouping> GetNonEmptyGroups()
     {
         return ConnectionGroups.Where(kvp =>
                 _groupsAndConnections.ContainsKey(kvp.Key) &&
-                _groupsAndConnections[kvp.Key].Any())
+                _groupsAndConnections[kvp.Key]?.Any() == true)
             .Select(x => x.Value)
             .ToList();
     }
