@@ -829,11 +829,11 @@ namespace Dorrilia.Plugins.Excel.GUI.Settings
                 }
 
                 XmlElement dataSourceElement = document.SelectSingleNode($"{KEY_DORRILIA_SETTINGS}/{KEY_DATASOURCES}") as XmlElement;
-                // Files with no data sources return here, so their features, update delay and
-                // Filename are not read into the result.
-                if (dataSourceElement == null || dataSourceElement.ChildNodes.Count == 0)
+                // A file with no DataSources element is read as having an empty one, so its
+                // features, update delay and Filename are still read into the result.
+                if (dataSourceElement == null)
                 {
-                    return result;
+                    dataSourceElement = document.CreateElement(KEY_DATASOURCES);
                 }
 
                 foreach (XmlNode settings in dataSourceElement.ChildNodes)
@@ -878,14 +878,9 @@ namespace Dorrilia.Plugins.Excel.GUI.Settings
 
                 // The selection is looked up by name through the DataSources indexer. Assigning it
                 // goes through the setter, so OnDataSourceChanging subscribers can see it.
-                result.SelectedDataSource = result.DataSources[previouslySelected];
-
-                // A plain-text user file is rewritten in place with encryption. Override files are
-                // left as plain text. rememberFilename is false here, and Filename is set two
-                // lines below instead.
-                if (!isEncrypted && !isOverrideFile)
+                if (dataSourceElement.ChildNodes.Count > 0)
                 {
-                    result.Save(filename, false, true);
+                    result.SelectedDataSource = result.DataSources[previouslySelected];
                 }
 
                 result.IsUsingOverrideFile = isOverrideFile;
@@ -935,6 +930,14 @@ namespace Dorrilia.Plugins.Excel.GUI.Settings
                             KEY_UPDATE_DELAY_DURATION,
                             "",
                             decrypt: false));
+                }
+
+                // A plain-text user file is rewritten in place with encryption. Override files and
+                // the machine-wide file are left as plain text. rememberFilename is false here, and
+                // Filename is set above instead.
+                if (!isEncrypted && !isOverrideFile && !String.Equals(filename, ProgramDataFile, StringComparison.OrdinalIgnoreCase))
+                {
+                    result.Save(filename, false, true);
                 }
 
                 return result;
@@ -993,13 +996,15 @@ namespace Dorrilia.Plugins.Excel.GUI.Settings
                 {
                     UpdateUserSettings(result, previousSettings);
 
-                    if (previousSettings.HasProxySettings)
+                    IProxyResolverSettings previousProxySettings = LoadProxySettingsFromFile(previousSettings.Filename, logGenerator);
+                    if (previousProxySettings != null)
                     {
-                        result.ProxySettings = previousSettings.ProxySettings;
+                        result.ProxySettings = previousProxySettings;
                     }
                 }
                 // Saves the merged result as the user's current-version file, so this branch is
                 // not taken on the next start.
+                Directory.CreateDirectory(Path.GetDirectoryName(DefaultFilename));
                 result.Save(DefaultFilename, true);
             }
             else
