@@ -31,7 +31,9 @@ namespace Dorrilia.Plugins.Excel.GUI.Utils {
     }
 
     private void RefreshSettings() {
-      _settings = ApplicationSettings.LoadFromFile(_settings.Filename, _log, false);
+      ApplicationSettings loaded = ApplicationSettings.LoadFromFile(_settings.Filename, _log, false);
+      if (loaded != null)
+        _settings = loaded;
     }
 
     /// <summary>
