@@ -45,7 +45,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         public AboutViewModel(Guid guid, string plugginVersion, string sessionId)
             : base(guid)
         {
-            sessionId = $"{default(Guid)}, {default(Guid)}, {default(Guid)}, {default(Guid)}";
+            sessionId = sessionId ?? $"{default(Guid)}, {default(Guid)}, {default(Guid)}, {default(Guid)}";
             Version = plugginVersion;
             // The year comes from the local clock when the dialog is built.
             Copyright = string.Format("© {0} Dorrilia, Inc. All Rights Reserved.", DateTime.Now.Year);
