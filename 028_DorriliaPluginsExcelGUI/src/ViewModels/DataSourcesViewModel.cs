@@ -460,10 +460,11 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
             // The index is read before removal so the neighbour at the same position can be
             // selected afterwards.
             var index = DataSources.IndexOf(curDataSource);
+            if (index < 0) return;
             DataSources.Remove(curDataSource);
             
-            // With one or no data sources left, the selection is not changed here.
-            if (DataSources.Count > 1)
+            // With no data sources left, the selection is not changed here.
+            if (DataSources.Count > 0)
             {
                 // Removing the last item leaves the index one past the end, so step back to the
                 // new last item.
@@ -517,8 +518,8 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         }
 
         /// <summary>
-        /// Returns null validity with an empty message when cancelled. Only a WebException is
-        /// turned into a result; any other exception propagates to the caller.
+        /// Returns null validity with an empty message when cancelled. A WebException or an invalid
+        /// address is turned into a result; any other exception propagates to the caller.
         /// </summary>
         private async Task<(bool? IsValid, string Message)> RequestResponseResult(string baseUrl)
         {
@@ -541,6 +542,10 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
             catch (TaskCanceledException)
             {
                 return (null, "");
+            }
+            catch (Exception ex) when (ex is UriFormatException || ex is ArgumentException)
+            {
+                return (false, ex.Message);
             }
             catch (WebException ex)
             {
@@ -609,6 +614,7 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         private void ResetTestProperties()
         {
             IsConnectionTestInProgress = false;
+            IsAuthConnectionTestInProgress = false;
             IsAuthServerTestValid = null;
             IsQUATAVIOServerTestValid = null;
             AuthServerTestMessage = null;
