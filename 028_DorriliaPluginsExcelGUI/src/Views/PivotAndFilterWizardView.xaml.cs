@@ -39,12 +39,13 @@ namespace Dorrilia.Plugins.Excel.GUI.Views
             {
                 // ObserveOn moves delivery onto the given scheduler, since DialogResult must be
                 // set on the window's own thread.
-                messageQueue.MessageStream<ClosePivotAndFilterViewMessage>().ObserveOn(scheduler).Subscribe(
+                var subscription = messageQueue.MessageStream<ClosePivotAndFilterViewMessage>().ObserveOn(scheduler).Subscribe(
                                 _ =>
                                 {
                                     DialogResult = true;
                                 }
                            );
+                Closed += (s, e) => subscription.Dispose();
             }
         }
 
