@@ -13,8 +13,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Views
     public partial class WriteBackView : IDockableControl
     {
         /// <summary>
-        /// The default Guid is made once at registration, so every instance that never sets Id
-        /// shares the same value.
+        /// The default Guid is made once at registration; each instance sets its own Id in the
+        /// constructor.
         /// </summary>
         public static readonly DependencyProperty IdProperty =
             DependencyProperty.Register("Id", typeof(Guid), typeof(WriteBackView), new PropertyMetadata(Guid.NewGuid()));
@@ -29,6 +29,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Views
         public WriteBackView()
         {
             InitializeComponent();
+            Id = Guid.NewGuid();
         }
 
         /// <summary>
