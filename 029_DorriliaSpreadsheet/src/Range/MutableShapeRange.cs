@@ -316,10 +316,11 @@ namespace Dorrilia.Spreadsheet.Range
         internal Array2dView<ICell> ToArray2dView()
         {
             var rows = this.GetRowEnumerable().Select(x => x.ToArray()).ToArray();
+            var shape = Shape;
             // Rows are copied once up front. The lookup turns sheet coordinates back into array
             // indexes by subtracting the range origin, so it reflects the range as it was when the
             // view was made.
-            return new Array2dView<ICell>((absoluteY, absoluteX) => rows[absoluteY-Y][absoluteX-X].Cell, Shape);
+            return new Array2dView<ICell>((absoluteY, absoluteX) => rows[absoluteY-shape.Y][absoluteX-shape.X].Cell, shape);
         }
 
         private class ItemIterator : ICellLine
