@@ -41,34 +41,33 @@ namespace Dorrilia.Integrations.Common.Ninject
         public void Rebind<TInterface, TImplementation>(BindingParameters parameters)
             where TImplementation : TInterface
         {
-            // The result of the "as" cast is null when the builder is not an
-            // IBindingToSyntax<object>, and HandleBindingParameters then throws
-            // ArgumentNullException.
-            HandleBindingParameters<TImplementation>(_kernel.Rebind<TInterface>() as IBindingToSyntax<object>, parameters);
+            // The non-generic Type overload returns IBindingToSyntax<object>, so no cast is
+            // needed here.
+            HandleBindingParameters<TImplementation>(_kernel.Rebind(typeof(TInterface)), parameters);
         }
 
         public void Bind<TInterface, TImplementation>(BindingParameters parameters)
             where TImplementation : TInterface
         {
-            HandleBindingParameters<TImplementation>(_kernel.Bind<TInterface>() as IBindingToSyntax<object>, parameters);
+            HandleBindingParameters<TImplementation>(_kernel.Bind(typeof(TInterface)), parameters);
         }
 
         public void Bind<TInterface1, TInterface2, TImplementation>(BindingParameters parameters)
             where TImplementation : TInterface1, TInterface2
         {
-            HandleBindingParameters<TImplementation>(_kernel.Bind<TInterface1, TInterface2>() as IBindingToSyntax<object>, parameters);
+            HandleBindingParameters<TImplementation>(_kernel.Bind(typeof(TInterface1), typeof(TInterface2)), parameters);
         }
 
         public void Bind<TInterface1, TInterface2, TInterface3, TImplementation>(BindingParameters parameters)
             where TImplementation : TInterface1, TInterface2, TInterface3
         {
-            HandleBindingParameters<TImplementation>(_kernel.Bind<TInterface1, TInterface2, TInterface3>() as IBindingToSyntax<object>, parameters);
+            HandleBindingParameters<TImplementation>(_kernel.Bind(typeof(TInterface1), typeof(TInterface2), typeof(TInterface3)), parameters);
         }
 
         public void Bind<TInterface1, TInterface2, TInterface3, TInterface4, TImplementation>(BindingParameters parameters)
             where TImplementation : TInterface1, TInterface2, TInterface3, TInterface4
         {
-            HandleBindingParameters<TImplementation>(_kernel.Bind<TInterface1, TInterface2, TInterface3, TInterface4>() as IBindingToSyntax<object>, parameters);
+            HandleBindingParameters<TImplementation>(_kernel.Bind(typeof(TInterface1), typeof(TInterface2), typeof(TInterface3), typeof(TInterface4)), parameters);
         }
 
         public void Bind<TInterface1, TInterface2, TInterface3, TInterface4, TInterface5, TImplementation>(
