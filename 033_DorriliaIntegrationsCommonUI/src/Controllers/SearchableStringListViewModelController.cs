@@ -21,8 +21,14 @@ namespace Dorrilia.Integrations.Common.UI.Controllers
         /// copy is kept.
         /// </summary>
         public SearchableStringListViewModelController(IScheduler scheduler, ISharedStringProvider sharedStringProvider)
-            : base(scheduler, sharedStringProvider, (item, s) => string.IsNullOrWhiteSpace(s) || item.ToLowerInvariant().Contains(s.ToLowerInvariant().Trim()), () => new SourceCache<string, int>(s => s.GetHashCode()))
+            : base(scheduler, sharedStringProvider, (item, s) => string.IsNullOrWhiteSpace(s) || item.ToLowerInvariant().Contains(s.ToLowerInvariant().Trim()), CreateSharedCacheProvider())
         {
+        }
+
+        private static Func<SourceCache<string, int>> CreateSharedCacheProvider()
+        {
+            var cache = new SourceCache<string, int>(s => s.GetHashCode());
+            return () => cache;
         }
     }
 }
