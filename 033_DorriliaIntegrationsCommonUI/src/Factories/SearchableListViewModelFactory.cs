@@ -28,14 +28,14 @@ namespace Dorrilia.Integrations.Common.UI.Factories
 
         protected override IEnumerable<IDisposable> InitialiseSubscriptions(TList viewModel)
         {
-            // Blank or whitespace text is dropped, so clearing the box leaves the last filter in
-            // place rather than showing every item.
+            // Blank or whitespace text publishes a filter that lets every item through, so
+            // clearing the box shows the full list again.
             yield return viewModel.WhenAnyValue(o => o.SearchText)
-                .Where(s => !string.IsNullOrWhiteSpace(s))
+                .Select(s => string.IsNullOrWhiteSpace(s) ? null : s)
                 .Subscribe(s =>
                 {
                     viewModel.FilterPredicateStream.OnNext(
-                        o => viewModel.UserFilter(o, s));
+                        o => s == null || viewModel.UserFilter(o, s));
                 }, () =>
                 {
                     // Runs only when the search text stream completes, resetting the text.
