@@ -27,7 +27,7 @@ namespace Dorrilia.Integrations.Common.UI.Factories
                                         o.UserFilter = (item, searchString) => string.IsNullOrWhiteSpace(searchString) || item.ToLowerInvariant().Contains(searchString.ToLowerInvariant().Trim());
                                         // The caller's initializer runs after the filter is set,
                                         // so it can replace the filter.
-                                        preInitializer.Invoke(o);
+                                        preInitializer?.Invoke(o);
                                     });
         }
     }
