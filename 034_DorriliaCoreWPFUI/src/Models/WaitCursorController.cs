@@ -28,7 +28,7 @@ namespace Dorrilia.Core.WPF.UI.Models
             // Only the first of overlapping requests saves the cursor to restore. For example,
             // starts take the count to 1 then 2, stops to 1 then 0, and the cursor is restored
             // once.
-            if (Interlocked.Increment(ref _waitingCount) == 1)
+            if (Interlocked.Increment(ref _waitingCount) == 1 && Mouse.OverrideCursor != Cursors.Wait)
             {
                 _previousCursor = Mouse.OverrideCursor;
             }
