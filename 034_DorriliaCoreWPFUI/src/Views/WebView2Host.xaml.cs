@@ -55,6 +55,12 @@ namespace Dorrilia.Core.WPF.UI.Views
                 // Removes any control left from an earlier initialization before the new one is
                 // added.
                 WebView2HostGrid.Children.Clear();
+                if (_webView2 != null)
+                {
+                    _webView2.CoreWebView2InitializationCompleted -= WebView2_OnCoreWebView2InitializationCompleted;
+                    _webView2.WebMessageReceived -= WebView2OnWebMessageReceived;
+                    _webView2.Dispose();
+                }
 
                 _webView2 = new WebView2();
                 // Handlers are attached before EnsureCoreWebView2Async so the completion event is
