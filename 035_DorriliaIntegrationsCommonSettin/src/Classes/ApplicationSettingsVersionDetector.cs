@@ -34,7 +34,7 @@ namespace Dorrilia.Integrations.Common.Settings.Classes
             _fileIoProxy = fileIoProxy;
             // Accepts dotted numeric folder names such as "3.1". The unescaped dot matches any
             // character.
-            _versionRegex = new Regex(@"^((\d)+.){1,3}(\d)$");
+            _versionRegex = new Regex(@"^((\d)+.){1,3}(\d+)$");
             // The settings root is LocalApplicationData\Dorrilia\<application name>\ and ends in a
             // separator, so subfolder names can be cut off it directly.
             _folderName = $@"{Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)}{Path.DirectorySeparatorChar}Dorrilia{Path.DirectorySeparatorChar}{_applicationName}{Path.DirectorySeparatorChar}";
