@@ -34,7 +34,16 @@ namespace Dorrilia.Integrations.Common.Settings.Features.BaseClasses
                     return;
                 }
 
-                var featureValue = await ToggleValueProvider.EvaluateBooleanToggleValueAsync(this);
+                bool featureValue;
+                try
+                {
+                    featureValue = await ToggleValueProvider.EvaluateBooleanToggleValueAsync(this);
+                }
+                catch (Exception)
+                {
+                    // Keep the current state when the provider cannot be read.
+                    return;
+                }
                 // BehaviorSubject replays the latest value to new subscribers and pushes it even
                 // when unchanged.
                 _featureEnabledStream.OnNext(featureValue);
