@@ -57,7 +57,14 @@ namespace Dorrilia.Integrations.Common.Settings.Features.BaseClasses
                         return;
                     }
 
-                    await UpdateFeatureValue();
+                    try
+                    {
+                        await UpdateFeatureValue();
+                    }
+                    catch (Exception)
+                    {
+                        // The previous value is kept when evaluation fails.
+                    }
                 });
         }
 
