@@ -38,6 +38,11 @@ namespace Dorrilia.Integrations.Common.Settings.Features
         
         private string _mobileKey;
         private string _relayProxyUrl;
+        /// <summary>
+        /// Bumped by each client initialisation and each dispose, so an initialisation that
+        /// completes after a newer one or after a dispose discards its client.
+        /// </summary>
+        private static int _initGeneration;
 
         public LaunchDarklyFeatureServiceRepository(
             IReactiveMessageQueue messageQueue,
@@ -129,7 +134,16 @@ namespace Dorrilia.Integrations.Common.Settings.Features
 
                 // The user guid and change handler are set after InitAsync returns, and
                 // ClientInitialized is signalled only after that.
-                _ldClient = await LdClient.InitAsync(config.Build(), user);
+                var generation = Interlocked.Increment(ref _initGeneration);
+                var client = await LdClient.InitAsync(config.Build(), user);
+
+                if (generation != Volatile.Read(ref _initGeneration))
+                {
+                    client.Dispose();
+                    return false;
+                }
+
+                _ldClient = client;
 
                 _userGuid = userInfo.UserGuid;
 
@@ -176,6 +190,7 @@ namespace Dorrilia.Integrations.Common.Settings.Features
         
         private void DisposeLaunchDarklyClient()
         {
+            Interlocked.Increment(ref _initGeneration);
             _ldClient?.Dispose();
             _ldClient = null;
             _clientInitialized.Reset();
