@@ -57,7 +57,7 @@ namespace Dorrilia.Integrations.Connection.Classes.V1_0
             {
                 Id = sheetId,
                 Connections = dorriliaConnectionDataList.Select(c => _dorriliaConnectionDataFactory.Create(c, sheetId)),
-                SheetMetaData = _sheetMetadataFactory.Create(connectedWorksheet.Metadata, sheetId, sheetName),
+                SheetMetaData = connectedWorksheet.Metadata != null ? _sheetMetadataFactory.Create(connectedWorksheet.Metadata, sheetId, sheetName) : null,
                 LardValues = connectedWorksheet.LardValues?.Select(kvp => (kvp.Key, this._lardValuesFactory.Create(kvp.Value))).ToDictionary(kvp => kvp.Key, kvp => kvp.Item2),
             };
         }
