@@ -364,8 +364,8 @@ namespace Dorrilia.Integrations.Connection
             //This will be used when feeding the persistent data in this library.
             if (PageDimensions != null && RowDimensions != null && ColumnDimensions != null)
             {
-                // GetPageDataLists can throw NoDimensionMemberSelectedException or
-                // InvalidOperationException, and then nothing is persisted.
+                // GetPageDataLists can throw NoDimensionMemberSelectedException, and then nothing
+                // is persisted.
                 var pages = GetPageDataLists();
                 var rowData = RowDimensions.Select(
                      dim =>
@@ -407,10 +407,9 @@ namespace Dorrilia.Integrations.Connection
             var pageGroupCollection = new List<PageConnectionGroup>(PageDimensions.Count);
             foreach (var pageDim in PageDimensions)
             {
-                // When the map is set, it must hold an entry for every page dimension, or First
-                // throws InvalidOperationException. A null value in the map falls back to the
-                // first selected member.
-                var activePageMember = ActivePageMemberByDimID?.First(x => x.Key == pageDim.Key.ID).Value;
+                // A page dimension missing from the map, or mapped to a null value, falls back to
+                // the first selected member.
+                var activePageMember = ActivePageMemberByDimID?.FirstOrDefault(x => x.Key == pageDim.Key.ID).Value;
                 activePageMember ??= pageDim.Value.FirstOrDefault(m => m.IsSelected);
 
                 // A dimension with members but no active or selected member is an error. A
