@@ -76,10 +76,10 @@ namespace Dorrilia.Integrations.Connection.Persistence
             var keyedGroupType = typeof(KeyValuesGroup<,>).MakeGenericType(groupingType.GetGenericArguments());
             // The key and value types come from the matched IGrouping<,>, not from objectType, so
             // a concrete class and its interface read back into the same CoreLib.Grouping.
-            var keyedGroup = (serializer.Deserialize(reader, keyedGroupType) as KeyValuesGroup)!;
+            var keyedGroup = serializer.Deserialize(reader, keyedGroupType) as KeyValuesGroup;
 
             // and construct our grouping from that
-            return keyedGroup.ToIGrouping();
+            return keyedGroup?.ToIGrouping();
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
