@@ -76,10 +76,10 @@ namespace Dorrilia.Integrations.Connection.Persistence
 
             // Each member tuple inside Values is written by whichever converter the serializer has
             // registered for that tuple type.
-            var keyedGroup = (serializer.Deserialize(reader, typeof(KeyValuesGroup)) as KeyValuesGroup)!;
+            var keyedGroup = serializer.Deserialize(reader, typeof(KeyValuesGroup)) as KeyValuesGroup;
 
             // and construct our grouping from that
-            return keyedGroup.ToPageConnectionGroup();
+            return keyedGroup?.ToPageConnectionGroup();
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
