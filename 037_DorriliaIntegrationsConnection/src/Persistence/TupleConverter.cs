@@ -109,9 +109,8 @@ namespace Dorrilia.Integrations.Connection.Persistence
             // This finds the index of each '|' that does not follow a '\'. The ends are marked
             // with -1 and Length, so "5|T||7" gives -1,1,3,4,6 and the slices "5","T","","7".
             var breakPoints = tupleValue
-                .Skip(1)
-                .Zip(tupleValue, (@char, previousChar) => @char == Separator && previousChar != Escape)
-                .Select((isBreakPoint, index) => new { IsBreakPoint = isBreakPoint, Index = index + 1 })
+                .Zip(" " + tupleValue, (@char, previousChar) => @char == Separator && previousChar != Escape)
+                .Select((isBreakPoint, index) => new { IsBreakPoint = isBreakPoint, Index = index })
                 .Where(x => x.IsBreakPoint)
                 .Select(x => x.Index)
                 .Prepend(-1)
@@ -299,7 +298,7 @@ namespace Dorrilia.Integrations.Connection.Persistence
             /// Only the '|' character is escaped; a backslash that already precedes a '|' is not
             /// doubled when written.
             /// </summary>
-            public override string Serialise(object value) => ((string)value).Replace(Separator, Escaped);
+            public override string Serialise(object value) => ((string)value)?.Replace(Separator, Escaped);
 
             public override object Deserialise(string value) => value.Replace(Escaped, Separator);
         }
