@@ -622,7 +622,7 @@ namespace Dorrilia.Integrations.Connection
         {
             // Pages are filtered by the active member IDs across all dimensions. A member ID that
             // is active in one dimension also matches in any other dimension.
-            var selectedPageMemberIds = ActivePageMemberByDimID.Select(x => x.Value.ID);
+            var selectedPageMemberIds = ActivePageMemberByDimID.Where(x => x.Value != null).Select(x => x.Value.ID);
             return PageDimensions.GetMetaData(member => selectedPageMemberIds.Contains(member.ID));
         }
 
