@@ -334,7 +334,7 @@ namespace Dorrilia.Integrations.Connection
         /// </summary>
         public override DorriliaConnection Remap(string newQUATAVIOHash, Guid? newWorkspaceId, string newWorkspaceName, Guid? newModelId, string newModelName, long? newModuleId, string newModuleName, long? newViewId, string newViewName)
         {
-            return new ViewConnection(newWorkspaceId ?? WorkspaceID, newWorkspaceName ?? WorkSpaceName, newModelId ?? ModelID, newModelName ?? ModelName, newModuleId ?? ModuleID, newModuleName ?? ModuleName, newViewId ?? ViewID, newViewName ?? ViewName, Version,
+            return new ViewConnection(newWorkspaceId ?? WorkspaceID, newWorkspaceName ?? WorkSpaceName, newModelId ?? ModelID, newModelName ?? ModelName, newModuleId ?? ModuleID, newModuleName ?? ModuleName, newViewId ?? ViewID, newViewName ?? ViewName, ViewVersion,
                 RowVersion, ColumnVersion, PageVersion, PageDimensions, RowDimensions, ColumnDimensions, ActivePageMemberByDimID)
             {
                 ID = ID,
@@ -360,7 +360,7 @@ namespace Dorrilia.Integrations.Connection
         /// </summary>
         public override DorriliaConnection CreateCopy()
         {
-            return new ViewConnection(WorkspaceID, WorkSpaceName, ModelID, ModelName, ModuleID, ModuleName, ViewID, ViewName, Version,
+            return new ViewConnection(WorkspaceID, WorkSpaceName, ModelID, ModelName, ModuleID, ModuleName, ViewID, ViewName, ViewVersion,
                 RowVersion, ColumnVersion, PageVersion, PageDimensions, RowDimensions, ColumnDimensions, ActivePageMemberByDimID)
             {
                 Version = Version,
@@ -603,8 +603,8 @@ namespace Dorrilia.Integrations.Connection
 
             var activeRowDims = activeVD.Definition.RowAxis?.DimensionIDs;
 
-            // Assumes the active page axis is non-null. If it is null, this line throws.
-            var activePageDims = activeVD.Definition.PageAxis.Pages.Select(p => p.DimensionID);
+            // A missing active page axis counts as no page dimensions.
+            var activePageDims = activeVD.Definition.PageAxis?.Pages?.Select(p => p.DimensionID) ?? Enumerable.Empty<long>();
 
             persistDimColIds.ForEach(x =>
             {
@@ -694,7 +694,7 @@ namespace Dorrilia.Integrations.Connection
 
             var activeColDims = activeVD.Definition.ColumnAxis?.DimensionIDs;
 
-            var activePageDims = activeVD.Definition.PageAxis.Pages.Select(p => p.DimensionID);
+            var activePageDims = activeVD.Definition.PageAxis?.Pages?.Select(p => p.DimensionID) ?? Enumerable.Empty<long>();
 
             persistDimRowIds.ForEach(x =>
             {
