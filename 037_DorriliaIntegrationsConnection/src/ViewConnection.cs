@@ -270,9 +270,9 @@ namespace Dorrilia.Integrations.Connection
         public override IEnumerable<IEnumerable<IDimensionMetaData>> GetPagesMetaData()
         {
             var selectedPageMemberIds = ActivePageMemberByDimID
-                .Select(x => x.Value.ID);
+                .Where(x => x.Value != null).Select(x => x.Value.ID);
 
-            // Throws if ActivePageMemberByDimID holds a null value or is itself null.
+            // Throws if ActivePageMemberByDimID is itself null.
             return PageDimensions.GetMetaData(i => selectedPageMemberIds.Contains(i.ID));
         }
 
