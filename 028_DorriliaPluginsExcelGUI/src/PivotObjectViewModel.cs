@@ -309,8 +309,7 @@ namespace Dorrilia.Plugins.Excel.GUI
 
     private List<IPivotObjectItem> BuildFilteredChildrenList()
     {
-      // A null Filter passes the first test and then throws on Length.
-      if (Filter == string.Empty || Filter.Length < 1)
+      if (string.IsNullOrEmpty(Filter))
       {
         return null;
       }

@@ -273,7 +273,7 @@ namespace Dorrilia.Office.AddIn.ViewModels
 		{
 			// Null is returned when there is no search, as opposed to an empty list when nothing
 			// matches.
-			if (Filter == string.Empty || Filter.Length < 1)
+			if (string.IsNullOrEmpty(Filter))
 				return null;
 
 			if (Children == null)

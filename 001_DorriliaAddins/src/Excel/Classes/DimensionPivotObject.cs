@@ -294,7 +294,7 @@ namespace Dorrilia.Addins.Excel.Classes
         {
             // Returns null instead of an empty list when there is no filter text, so the view can
             // fall back to the full tree.
-            if (Filter == string.Empty || Filter.Length < 1) { return null; }
+            if (string.IsNullOrEmpty(Filter)) { return null; }
             if (Children == null) { return null; }
 
             List<PivotObjectItem> newFilteredChildren = new List<PivotObjectItem>();
