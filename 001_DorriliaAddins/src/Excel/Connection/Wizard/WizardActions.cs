@@ -84,7 +84,7 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard {
             // Otherwise, if it is an existing connection
             else {
                 // Retrieve the edited connection
-                var oldConnection = getState().Connection.Connections.FirstOrDefault(x => x.Id.Equals(wizardState.ConnectionId));
+                var oldConnection = getState().Connection.Connections.FirstOrDefault(x => object.Equals(x.Id, wizardState.ConnectionId));
                 // Call additional logic for checking changes in connection
                 return RunSecondaryImports(dispatch, createConnAction, oldConnection);
             }
@@ -121,7 +121,7 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard {
             if (string.IsNullOrEmpty(connectionId))
                 return WizardActions.RunInitialImport(dispatch, createConnAction);
             else {
-                var oldConnection = getState().Connection.Connections.FirstOrDefault(x => x.Id.Equals(connectionId));
+                var oldConnection = getState().Connection.Connections.FirstOrDefault(x => object.Equals(x.Id, connectionId));
                 return WizardActions.RunSecondaryImports(dispatch, createConnAction, oldConnection);
             }
         });

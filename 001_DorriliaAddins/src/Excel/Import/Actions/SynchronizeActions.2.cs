@@ -196,7 +196,7 @@ namespace Dorrilia.Addins.Excel.Import.Actions
 
                                 // The store's copy is preferred when one exists, since it can
                                 // carry edits not yet saved to the sheet.
-                                var distinctConnection = Store.Instance.GetState().Connection.Connections.Find((ConnectionModel connection) => connection.Id.Equals(worksheetConnection.Id));
+                                var distinctConnection = Store.Instance.GetState().Connection.Connections.Find((ConnectionModel connection) => object.Equals(connection.Id, worksheetConnection.Id));
                                 if (distinctConnection != null)
                                 {
                                     worksheetConnection = distinctConnection;

@@ -61,7 +61,7 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid
             // would then throw; the connection is expected to be in the store before the import
             // runs.
             var firstOrDefault = store.GetState().Connection.Connections.FirstOrDefault(
-                delegate(ConnectionModel x) { return x.Id.Equals(connectionId); });
+                delegate(ConnectionModel x) { return object.Equals(x.Id, connectionId); });
             if (firstOrDefault.Sheets == null) {
                 firstOrDefault.Sheets = new List<string>();
             }
