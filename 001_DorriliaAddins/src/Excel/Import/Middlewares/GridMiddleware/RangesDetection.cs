@@ -1173,9 +1173,7 @@ namespace Dorrilia.Addins.Excel.Import.Middlewares.GridMiddleware
             var members = new List<DimensionMember>();
             for (var i = 0; i < rowLabelWidth; i++)
             {
-                // The cast to string expects text or null in each label cell. A number there
-                // throws InvalidCastException.
-                var cell = (string) sheet[row, i + 1];
+                var cell = sheet[row, i + 1]?.ToString();
                 members.Add(GetDimensionMember(cell));
             }
 
