@@ -137,7 +137,8 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels {
                 }
             } catch (Exception e) {
                 // Every failure, including a failed cookie read or repository call, is logged and
-                // swallowed, leaving canClose false unless authentication had already set it.
+                // swallowed, leaving canClose false.
+                canClose = false;
                 _log.Error("HandleExceptions()Exception: " + e.Message);
             }
         }
