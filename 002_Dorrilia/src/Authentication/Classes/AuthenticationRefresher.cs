@@ -56,7 +56,15 @@ namespace Dorrilia.Authentication.Classes
                     // while this one runs.
                     sessionSubscriptions.Dispose();
 #pragma warning disable AddinTasks // Method execution contains call that will deadlock. (Test).
-                    var result = await authenticationRepo.RefreshAuthentication(token, CancellationToken.None);
+                    bool result;
+                    try
+                    {
+                        result = await authenticationRepo.RefreshAuthentication(token, CancellationToken.None);
+                    }
+                    catch (Exception)
+                    {
+                        result = false;
+                    }
 #pragma warning restore AddinTasks // Method execution contains call that will deadlock. (Test).
 
                     if (!result)
