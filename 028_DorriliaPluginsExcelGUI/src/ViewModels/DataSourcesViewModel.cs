@@ -479,21 +479,25 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
         /// </summary>
         private async void ConnectionTest()
         {
+            if (SelectedDataSource == null)
+                return;
             _cts.Cancel();
             _cts = new CancellationTokenSource();
+            var cts = _cts;
 
             IsConnectionTestInProgress = true;
 
-            (IsQUATAVIOServerTestValid, QUATAVIOServerTestMessage) =
-                await RequestResponseResult(SelectedDataSource.QuatavioServer);
+            var quatavioResult = await RequestResponseResult(SelectedDataSource.QuatavioServer);
 
             // Checked after each await. A newer test or a selection change may have cancelled this
             // one, and its results must then be cleared instead of shown.
-            if (_cts.IsCancellationRequested)
+            if (cts.IsCancellationRequested)
             {
-                ResetTestProperties();
+                if (cts == _cts)
+                    ResetTestProperties();
                 return;
             }
+            (IsQUATAVIOServerTestValid, QUATAVIOServerTestMessage) = quatavioResult;
 
             // The sign-in server is tested only when it differs from the QUATAVIO server and an SSO
             // address is set. Otherwise the auth results stay as they were.
@@ -503,13 +507,20 @@ namespace Dorrilia.Plugins.Excel.GUI.ViewModels
                 )
             {
                 IsAuthConnectionTestInProgress = true;
-                (IsAuthServerTestValid, AuthServerTestMessage) =
-                    await RequestResponseResult(SelectedDataSource.FrontDoor);
+                var authResult = await RequestResponseResult(SelectedDataSource.FrontDoor);
+                if (cts.IsCancellationRequested)
+                {
+                    if (cts == _cts)
+                        ResetTestProperties();
+                    return;
+                }
+                (IsAuthServerTestValid, AuthServerTestMessage) = authResult;
             }
 
-            if (_cts.IsCancellationRequested)
+            if (cts.IsCancellationRequested)
             {
-                ResetTestProperties();
+                if (cts == _cts)
+                    ResetTestProperties();
                 return;
             }
 
