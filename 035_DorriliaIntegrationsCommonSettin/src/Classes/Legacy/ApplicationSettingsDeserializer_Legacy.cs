@@ -94,11 +94,11 @@ namespace Dorrilia.Integrations.Common.Settings.Classes.Legacy
                 }
 
                 var dataSources = settingsFile.SelectSingleNode("DorriliaExcelAddInSettings/DataSources") as XmlElement;
-                // Returning here skips Features and UpdateDelay entirely, so those sections are
-                // read only when at least one data source exists.
+                // With no data sources an empty section is read, so Features and UpdateDelay below
+                // are still read.
                 if (dataSources == null || dataSources.ChildNodes.Count == 0)
                 {
-                    return true;
+                    dataSources = settingsFile.CreateElement("DataSources");
                 }
 
                 if (dataSources.ChildNodes.Count > 0)

@@ -79,13 +79,12 @@ namespace Dorrilia.Integrations.Common.Settings.Classes.Legacy
                 var dataSourceXmlNode =
                     applicationSettingsFile.SelectSingleNode($"{DorriliaSettingsXmlKey}/ServerSettings") as XmlElement;
 
-                //guard statement - no data sources defined, nothing to process, return as success.
+                //guard statement - no data sources defined, an empty section is read.
                 if (dataSourceXmlNode == null || dataSourceXmlNode.ChildNodes.Count == 0)
                 {
-                    // An empty or missing ServerSettings counts as success, but DataSources, the
-                    // selected name, features and the update delay are then left at their initial
-                    // values.
-                    return true;
+                    // DataSources and the selected name are then left at their initial values;
+                    // features and the update delay are still read.
+                    dataSourceXmlNode = applicationSettingsFile.CreateElement("ServerSettings");
                 }
 
                 //Data sources found
