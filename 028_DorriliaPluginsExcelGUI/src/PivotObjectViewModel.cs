@@ -208,6 +208,7 @@ namespace Dorrilia.Plugins.Excel.GUI
 
     public PivotObjectViewModel(IPivotable pivotableObj, List<IDimensionMetaData> members) : this()
     {
+      _dorriliaObj = pivotableObj;
       Name = (pivotableObj == null || pivotableObj is Module) ? "Line Items" : pivotableObj.Name;
       ID = (pivotableObj != null) ? pivotableObj.ID : -1;
       // Count stays 0 for a null pivotable even when members are given, yet SelectedCount is still
@@ -251,7 +252,7 @@ namespace Dorrilia.Plugins.Excel.GUI
 
     public IPivotable ToIPivotable()
     {
-      return (Dimension)this;
+      return _dorriliaObj ?? (Dimension)this;
     }
 
     public List<IDimensionMetaData> ChildrenAsMembers
