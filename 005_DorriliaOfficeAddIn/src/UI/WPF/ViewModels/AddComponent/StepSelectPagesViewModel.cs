@@ -678,7 +678,8 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
                         ModelName = ActiveConnection.ModelName,
                         ModuleId = long.Parse(ActiveConnection.ModuleId),
                         ModuleName = ActiveConnection.ModuleName,
-                        ViewId = long.Parse(ActiveConnection.ViewId)
+                        ViewId = long.Parse(ActiveConnection.ViewId),
+                        ViewName = ActiveConnection.ViewName
                     };
                 Dictionary<long, (Dimension, List<IDimensionMetaData>)> cachedDimensionsWithMembers =
                     locService.GetDimensionsAndMembers(workspaceId, modelId, moduleId, cts.Token);
