@@ -50,8 +50,9 @@ namespace Dorrilia.Plugins.Excel.GUI.Views
 
         protected override void OnClosed(EventArgs e)
         {
-            // Clears the shared reference so CloseIfOpen stops targeting a closed window.
-            if (Instance != null)
+            // Clears the shared reference so CloseIfOpen stops targeting a closed window; a newer
+            // window keeps it.
+            if (Instance == this)
                 Instance = null;
             base.OnClosed(e);
         }
