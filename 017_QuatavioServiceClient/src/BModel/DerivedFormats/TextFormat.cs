@@ -31,6 +31,7 @@ namespace Quatavio.Service.Client.BModel.DerivedFormats
             TextType = textType;
         }
 
+        [DataMember]
         public TextType TextType { get; set; }
     }
 }
