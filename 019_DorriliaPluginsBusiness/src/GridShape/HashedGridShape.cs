@@ -77,10 +77,10 @@ namespace Dorrilia.Plugins.Business.GridShape
 
             this.PageMetaData = pageMetaData ?? Enumerable.Empty<T>();
 
-            // Header width is the longest member list; with no rows at all one header cell is
-            // still kept.
-            var largestRowMetaData = this.RowMetaData.Any() ? this.RowMetaData.Max(x => x.Count()) : 1;
-            var largestColumnMetaData = this.ColumnMetaData.Any() ? this.ColumnMetaData.Max(x => x.Count()) : 1;
+            // Header width is the longest member list; with no rows at all, or only empty ones, one
+            // header cell is still kept.
+            var largestRowMetaData = this.RowMetaData.Any() ? Math.Max(this.RowMetaData.Max(x => x.Count()), 1) : 1;
+            var largestColumnMetaData = this.ColumnMetaData.Any() ? Math.Max(this.ColumnMetaData.Max(x => x.Count()), 1) : 1;
 
             // Arguments appear to be x, y, width, height: row headers sit left of the data, below
             // the column headers.
