@@ -523,6 +523,9 @@ namespace Dorrilia.Plugins.Business
             if (persistList == null)
                 throw new ArgumentNullException(nameof(persistList));
 
+            if (quatavioList.Where(x => x.IsSelected).GroupBy(x => x.ID).Any(g => g.Count() > 1))
+                return;
+
             var quatavio = quatavioList.Where(x => x.IsSelected).Select((item, index) => new { item, index }).ToDictionary(x => x.item.ID, x => (index: (long)x.index, x.item));
 
             var sequences = new System.Collections.Generic.LinkedList<System.Collections.Generic.LinkedList<(IDimensionMetaData, long)>>();

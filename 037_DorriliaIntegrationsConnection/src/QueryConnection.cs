@@ -333,9 +333,13 @@ namespace Dorrilia.Integrations.Connection
             if (persistList == null)
                 throw new ArgumentNullException(nameof(persistList));
 
+            // The order check is skipped when a selected member ID appears more than once, as
+            // CompareMemberLists does.
+            if (quatavioList.Where(x => x.IsSelected).GroupBy(x => x.ID).Any(g => g.Count() > 1))
+                return;
+
             // Only selected server members get an index, so positions count selected members only.
-            // With server order A, B(unselected), C, the indexes are A=0, C=1. A duplicate member
-            // ID makes ToDictionary throw here.
+            // With server order A, B(unselected), C, the indexes are A=0, C=1.
             var anaDimSearch = quatavioList.Where(x => x.IsSelected).Select((item, index) => new {item, index}).ToDictionary(x => x.item.ID, x => (Index: (long)x.index, Dimension: x.item));
 
             // Find all continuous groups of the underlying Dorrilia Dimension that match the sheet.
