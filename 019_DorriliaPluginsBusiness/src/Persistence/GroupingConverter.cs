@@ -70,7 +70,7 @@ namespace Dorrilia.Plugins.Business.Persistence
             var groupType = typeof(KeyValuesGroup<,>).MakeGenericType(groupingType.GetGenericArguments());
             // Reading always produces a Grouping of the matching key and element types, whatever
             // concrete type was requested.
-            return (serializer.Deserialize(reader, groupType) as KeyValuesGroup).ToIGrouping();
+            return (serializer.Deserialize(reader, groupType) as KeyValuesGroup)?.ToIGrouping();
         }
 
 
