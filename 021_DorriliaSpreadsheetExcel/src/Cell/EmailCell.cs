@@ -123,7 +123,7 @@ namespace Dorrilia.Spreadsheet.Excel.Cell
       // "name").
       if (!string.IsNullOrEmpty(address) || !string.IsNullOrEmpty(displayName))
         return @"=HYPERLINK(""" + (!string.IsNullOrEmpty(address) ? @"mailto:" : string.Empty) + address + @"""" +
-               (string.IsNullOrEmpty(displayName) ? ")" : @", """ + displayName + @""")");
+               (string.IsNullOrEmpty(displayName) ? ")" : @", """ + displayName.Replace(@"""", @"""""") + @""")");
       return "";
     }
 
