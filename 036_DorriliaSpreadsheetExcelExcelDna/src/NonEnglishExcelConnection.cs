@@ -11,10 +11,12 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna_NonEnglish
 {
     public class NonEnglishExcelConnection : Dorrilia.Spreadsheet.Excel.ExcelDna.ExcelConnection
     {
+	    private static readonly Lazy<NonEnglishExcelConnection> _instance = new Lazy<NonEnglishExcelConnection>(() => new NonEnglishExcelConnection());
+
 	    /// <summary>
-	    /// Each access builds a new connection rather than returning a shared one.
+	    /// Returns one shared connection, built on the first read, so its event handlers are attached only once.
 	    /// </summary>
-	    public static IExcelConnection Instance => new NonEnglishExcelConnection();
+	    public static IExcelConnection Instance => _instance.Value;
 
 	    private NonEnglishExcelConnection() { vstoSizeShift = new ImmutableVector(-1, -1); }
 
