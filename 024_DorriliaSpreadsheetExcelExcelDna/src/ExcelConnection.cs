@@ -2523,20 +2523,25 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
                 using (await WithoutScreenUpdates())
                 {
                     Application.DisplayAlerts = false;
-                    var replaceAll = true;
-
-                    replaceAll = await SetActiveSheet(sheet.FullName);
-
-                    // If the sheet could not be activated, the replace is skipped. Otherwise it
-                    // would run on whichever sheet happens to be active.
-                    if (replaceAll)
+                    try
                     {
-                        replaceAll = (XlCall.Excel(XlCall.xlcFormulaReplace, find, replace) as bool?).GetValueOrDefault();
+                        var replaceAll = true;
+
+                        replaceAll = await SetActiveSheet(sheet.FullName);
+
+                        // If the sheet could not be activated, the replace is skipped. Otherwise it
+                        // would run on whichever sheet happens to be active.
+                        if (replaceAll)
+                        {
+                            replaceAll = (XlCall.Excel(XlCall.xlcFormulaReplace, find, replace) as bool?).GetValueOrDefault();
+                        }
+
+                        return replaceAll;
                     }
-
-                    Application.DisplayAlerts = true;
-
-                    return replaceAll;
+                    finally
+                    {
+                        Application.DisplayAlerts = true;
+                    }
                 }
             }).Unwrap();
         }
