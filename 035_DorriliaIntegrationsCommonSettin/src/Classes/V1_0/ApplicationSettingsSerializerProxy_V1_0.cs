@@ -23,10 +23,12 @@ namespace Dorrilia.Integrations.Common.Settings.Classes.V1_0
 
         private readonly Func<string, TextWriter> _streamWriterConstructor;
 
+        private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(ApplicationSettings_V1_0), new XmlAttributeOverrides(),
+            Array.Empty<Type>(), new XmlRootAttribute("ApplicationSettings"), null);
+
         public ApplicationSettingsSerializerProxy_V1_0(IEncryptor encryptor)
             : this(encryptor,
-                () => new XmlSerializer(typeof(ApplicationSettings_V1_0), new XmlAttributeOverrides(), Array.Empty<Type>(),
-                    new XmlRootAttribute("ApplicationSettings"), null), s => new StreamReader(s), s => new StreamWriter(s))
+                () => Serializer, s => new StreamReader(s), s => new StreamWriter(s))
         {
         }
 

@@ -20,8 +20,10 @@ namespace Dorrilia.Integrations.Common.Settings.Classes.V1_1
             _encryptor = encryptor;
         }
 
-        private static XmlSerializer CreateSerializer() =>
+        private static readonly XmlSerializer Serializer =
             new XmlSerializer(typeof(ApplicationSettings_V1_1), new XmlAttributeOverrides(), Array.Empty<Type>(), new XmlRootAttribute("ApplicationSettings"), null);
+
+        private static XmlSerializer CreateSerializer() => Serializer;
 
         public bool TryDeserialize(string settingsFullFilename, out ApplicationSettings_V1_1 applicationSettings)
         {
