@@ -661,13 +661,20 @@ namespace Dorrilia.Plugins.Excel.GUI
             }
             else
             {
-                // The lambda is async, so this method returns true before the single sheet refresh
-                // finishes.
-                _log.LogAction(UserActions.RefreshConnection, async () =>
+                // The refresh is started inside the logged action, and its task is awaited so the
+                // caller observes completion and failures of the refresh.
+                Task refreshTask = null;
+                _log.LogAction(UserActions.RefreshConnection, () => { refreshTask = Refresh(); });
+                if (refreshTask != null)
+                {
+                    await refreshTask;
+                }
+
+                async Task Refresh()
                 {
                     var activeSheet = await _kernelFacade.SheetRepository.GetActiveSheet();
                     await RefreshWorksheetAsync(activeSheet);
-                });
+                }
             }
 
             _log.Info("RefreshWorksheet returned true");
