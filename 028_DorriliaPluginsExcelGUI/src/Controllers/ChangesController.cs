@@ -137,16 +137,15 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
 
                     void UpdateCache(ISourceUpdater<CellValueChangeViewModel, int> updater)
                     {
-                        // AddOrUpdate is called from several threads inside one Edit. The items
-                        // are copied to a list first so the source is not enumerated while it is
-                        // updated.
-                        Parallel.ForEach(updater.Items.ToList(), c =>
+                        // The items are copied to a list first so the source is not enumerated while
+                        // it is updated.
+                        foreach (var c in updater.Items.ToList())
                         {
                             updater.AddOrUpdate(UpdateCacheValue(
                                 c, 
                                 m.NewValues.Value.NewValues,
                                 errorDictionary));
-                        });
+                        }
                     }
                     
                     cacheEntry.Edit(UpdateCache);
