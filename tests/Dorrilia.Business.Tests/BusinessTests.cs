@@ -72,6 +72,13 @@ namespace Dorrilia.Business.Tests
             Assert.False(read.WorkbookSettings.ApplyDorriliaStyling);
             Assert.Equal(group, read.GroupedConnections.Single(g => g.IsSync).Id);
             Assert.Equal("\"1.0.0.0\"", (await kernel.Get<IWorkbookPropertyRepository<object>>().TryReadPropertyAsync(book, "WorkbookVersion")).Value);
+
+            // A property that grows past one part's 255 characters reads back whole, not as its old short value.
+            var properties = kernel.Get<IWorkbookPropertyRepository<object>>();
+            var longGroups = "[" + string.Join(",", Enumerable.Repeat("\"" + group + "\"", 10)) + "]";
+            await properties.CreateOrUpdatePropertyAsync(book, "DorriliaConnectionGroups", "[]");
+            await properties.CreateOrUpdatePropertyAsync(book, "DorriliaConnectionGroups", longGroups);
+            Assert.Equal(longGroups, (await properties.TryReadPropertyAsync(book, "DorriliaConnectionGroups")).Value);
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Dorrilia.CoreLib.Collections.Generic2d;
 using Dorrilia.CoreLib.Maths2d;
 using Dorrilia.CoreLib.Partitioning;
+using Dorrilia.CoreLib.Threading.Tasks;
 using Xunit;
 
 namespace Dorrilia.Data.Tests
@@ -24,6 +26,15 @@ namespace Dorrilia.Data.Tests
 
             Assert.Equal(Enumerable.Range(0, 7).Select(i => (long)i), all.Select(x => x.Index).OrderBy(x => x));
             Assert.Equal(new long[] { 2, 3, 4 }, all.Where(x => x.Value == null).Select(x => x.Index).OrderBy(x => x));
+        }
+
+        [Fact]
+        public async Task An_await_that_continues_on_the_current_thread_resumes_on_a_thread_without_a_dispatcher()
+        {
+            var awaited = Task.Run(async () => await Task.Delay(10).ContinueWith(_ => 1).ContinueOnCurrentThread());
+
+            Assert.Same(awaited, await Task.WhenAny(awaited, Task.Delay(10000)));
+            Assert.Equal(1, await awaited);
         }
 
         [Fact]

@@ -135,6 +135,12 @@ namespace Dorrilia.Excel.Jobs.Tests
             await Until(() => vm.IsQUATAVIOServerTestValid != null);
             Assert.False(vm.IsQUATAVIOServerTestValid);
             Assert.Equal(WebExceptionStatus.ConnectFailure.ToString(), vm.QUATAVIOServerTestMessage);
+
+            // An address left empty is a failed test too.
+            ((DataSourceSettingsViewModel)vm.SelectedDataSource).QuatavioServer = "";
+            vm.ConnectionTestCommand.Execute(null);
+            await Until(() => vm.IsQUATAVIOServerTestValid != null && !vm.IsConnectionTestInProgress);
+            Assert.False(vm.IsQUATAVIOServerTestValid);
         }
 
         /// <summary>AppController.TryUserLogin for a basic data source (JobSteps.SignIn, with which CreateConnection signs in): the view model

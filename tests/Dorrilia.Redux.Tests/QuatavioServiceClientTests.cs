@@ -61,6 +61,11 @@ namespace Dorrilia.Redux.Tests
             Assert.Equal(QueryCode.Success, response.Item.Status.Code);
             Assert.Equal(new[] { 0, 2 }, response.Item.Index);
             Assert.Equal(new object[] { 1.5, "x" }, response.Item.Values);
+
+            // The service's metric carries millisecond timestamps.
+            handler.Replies.Enqueue(Json($"{{\"queryId\":\"{Qid}\"}}"));
+            handler.Replies.Enqueue(Json("{\"status\":{\"code\":0,\"metric\":{\"receivedTimestamp\":1700000000000,\"returnedTimestamp\":1700000000250}},\"index\":[],\"values\":[]}"));
+            Assert.Equal(1700000000250, client.RunQuery(Ws, Md, 5, query).Item.Status.Metric.ReturnedTimestamp);
         }
 
         [Fact]

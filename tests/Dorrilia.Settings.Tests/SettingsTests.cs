@@ -85,6 +85,19 @@ namespace Dorrilia.Settings.Tests
         }
 
         [Fact]
+        public void LegacySettingsInATwoDigitVersionFolderWithNoDataSourcesKeepTheirFeatures()
+        {
+            var legacyFolder = Directory.CreateDirectory(Path.Combine(SettingsFolder, "3.10")).FullName;
+            File.WriteAllText(Path.Combine(legacyFolder, "Settings.xml"), @"<DorriliaExcelAddInSettings Encrypted=""false"">
+  <Features><Feature Name=""WriteBack"" Enabled=""False"" /></Features>
+</DorriliaExcelAddInSettings>");
+
+            var settings = _kernel.Get<IApplicationSettingsRepository>().LoadSettings();
+
+            Assert.False(settings.Features.Single(f => f.Name == "WriteBack").IsEnabled);
+        }
+
+        [Fact]
         public void Version1_0SettingsAreUpgradedToTheCurrentFormat()
         {
             var file = Path.Combine(Directory.CreateDirectory(_root).FullName, "Settings.xml");

@@ -54,6 +54,9 @@ namespace Dorrilia.Spreadsheet.Excel.Tests
             Assert.Equal(2.5, CellToQUATAVIOValueConverter.Convert((byte)CellType.Number, 2.5));
             Assert.Equal("42", CellToQUATAVIOValueConverter.Convert((byte)CellType.Text, 42));
             Assert.Equal("2024Q3", CellToQUATAVIOValueConverter.Convert((byte)CellType.PeriodQuarter, "Q3 2024"));
+            // Cells the add-in wrote without an address: =HYPERLINK("", "name").
+            Assert.Equal("[Bob]", CellToQUATAVIOValueConverter.Convert((byte)CellType.Email, "=HYPERLINK(\"\", \"Bob\")"));
+            Assert.Equal("Bob", CellToQUATAVIOValueConverter.Convert((byte)CellType.Link, "=HYPERLINK(\"\", \"Bob\")"));
             Assert.Throws<Exception>(() => CellToQUATAVIOValueConverter.Convert((byte)CellType.Formula, "=A1"));
         }
 
