@@ -2,7 +2,7 @@
 // LaunchDarkly is a remote flag service: this client serves the flag values of the JSON file the LAUNCHDARKLY_FLAGS_FILE
 // environment variable names ({"flagValues": {"flag-key": value, ...}}, LaunchDarkly's flag-values format), read when the
 // client starts and when it identifies a user. Without that file it stays uninitialized, as a client that can't reach the
-// service; a flag the file lacks (or of another type) answers with the caller's default. Only the members 035's
+// service; a flag the file lacks (or of another type) answers with the caller's default. Only the members Dorrilia.Integrations.Common.Settings's
 // LaunchDarklyFeatureServiceRepository uses.
 using System;
 using System.IO;

@@ -34,7 +34,7 @@ namespace Dorrilia.Excel.Jobs.Tests
     }
 
     /// <summary>
-    /// 028's DispatcherTaskScheduler under Mono, whose WindowsBase leaves Dispatcher.InvokeAsync(Action) unimplemented and has no
+    /// Dorrilia.Plugins.Excel.GUI's DispatcherTaskScheduler under Mono, whose WindowsBase leaves Dispatcher.InvokeAsync(Action) unimplemented and has no
     /// InvokeAsync&lt;T&gt;(Func&lt;T&gt;): these two queue the call on the same dispatcher, at the same (Normal) priority, through
     /// BeginInvoke(DispatcherPriority, Delegate).
     /// </summary>
@@ -60,7 +60,7 @@ namespace Dorrilia.Excel.Jobs.Tests
 
     /// <summary>
     /// The kernel with the Bootstrapper's schedulers on a dispatcher run by an STA thread (Excel's UI thread): DispatcherScheduler as
-    /// IScheduler, and 028's DispatcherTaskScheduler over it as ITaskScheduler.
+    /// IScheduler, and Dorrilia.Plugins.Excel.GUI's DispatcherTaskScheduler over it as ITaskScheduler.
     /// </summary>
     public class DispatcherKernelFixture : KernelFixture, IDisposable
     {

@@ -25,7 +25,7 @@ using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
-    /// <summary>One test per add-in job whose logic runs below a window, through the kernel 028's Bootstrapper builds.</summary>
+    /// <summary>One test per add-in job whose logic runs below a window, through the kernel Dorrilia.Plugins.Excel.GUI's Bootstrapper builds.</summary>
     [Collection("excel")]
     public class JobTests : IClassFixture<KernelFixture>
     {

@@ -30,7 +30,7 @@ namespace Dorrilia.Excel.Jobs.Tests
     }
 
     /// <summary>
-    /// The kernel of 028's Bootstrapper (RegisterModules + the non-WPF part of InitializeSingletons), on the in-memory
+    /// The kernel of Dorrilia.Plugins.Excel.GUI's Bootstrapper (RegisterModules + the non-WPF part of InitializeSingletons), on the in-memory
     /// Excel, with settings (XDG_DATA_HOME = Mono's LocalApplicationData) whose selected data source is the stand-in server.
     /// </summary>
     public class KernelFixture : IDisposable

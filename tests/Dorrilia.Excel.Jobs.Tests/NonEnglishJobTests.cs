@@ -11,7 +11,7 @@ using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
-    /// <summary>The kernel as 028's Module builds it on a German Windows.</summary>
+    /// <summary>The kernel as Dorrilia.Plugins.Excel.GUI's Module builds it on a German Windows.</summary>
     public class GermanKernelFixture : KernelFixture
     {
         public GermanKernelFixture() : base("", "de-DE") { }

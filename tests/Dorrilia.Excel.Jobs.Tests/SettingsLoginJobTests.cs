@@ -30,7 +30,7 @@ using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
-    /// <summary>The kernel with the Bootstrapper's authentication dialog module (030) as well.</summary>
+    /// <summary>The kernel with the Bootstrapper's authentication dialog module (Dorrilia.Integrations.Authentication.UI) as well.</summary>
     public class AuthKernelFixture : KernelFixture
     {
         public AuthKernelFixture() => Kernel.Load(new Dorrilia.Integrations.Authentication.UI.Module());

@@ -25,7 +25,7 @@ namespace Dorrilia.Office.Tests
 {
     /// <summary>
     /// The PowerPoint ribbon jobs whose window (WPF) can't open under Mono: each test does what ApplicationViewModel's handler
-    /// does around the window, with the classes the add-in's kernel (014 Bootstrapper's modules) creates.
+    /// does around the window, with the classes the add-in's kernel (Dorrilia.PowerPointAddIn Bootstrapper's modules) creates.
     /// </summary>
     [Collection("powerpoint")] // one PowerPoint application (Globals) for all
     public class PowerPointDialogJobTests

@@ -26,7 +26,7 @@ using Xunit;
 
 namespace Dorrilia.Office.Tests
 {
-    /// <summary>The PowerPoint add-in's kernel (modules as 014's Bootstrapper joins them) against the stand-in server.</summary>
+    /// <summary>The PowerPoint add-in's kernel (modules as Dorrilia.PowerPointAddIn's Bootstrapper joins them) against the stand-in server.</summary>
     [Collection("powerpoint")] // one PowerPoint application (Globals) for all
     public class PowerPointJobTests : IDisposable
     {

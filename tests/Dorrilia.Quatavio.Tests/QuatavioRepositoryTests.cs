@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Dorrilia.Quatavio.Tests
 {
-    /// <summary>The 010 repositories against the stand-in server (stubs/QuatavioServer) on a free loopback port.</summary>
+    /// <summary>The Dorrilia.Plugins.Data.Quatavio repositories against the stand-in server (stubs/QuatavioServer) on a free loopback port.</summary>
     public class QuatavioRepositoryTests : IDisposable
     {
         private static readonly Guid Workspace = Guid.Parse("a1b2c3d4e5f60718293a4b5c6d7e8f90"), Model = Guid.Parse("C0FFEE00112233445566778899AABBCC");

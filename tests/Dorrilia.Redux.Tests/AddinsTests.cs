@@ -19,7 +19,7 @@ using AppReducers = Dorrilia.Addins.Excel.Reducers.Reducers;
 
 namespace Dorrilia.Redux.Tests
 {
-    /// <summary>001's reducers (root, wizard, connection toggles) through its own store and actions.</summary>
+    /// <summary>Dorrilia.Addins.Excel's reducers (root, wizard, connection toggles) through its own store and actions.</summary>
     public class AddinsTests
     {
         static Dimension Dim(long id, string type) => new Dimension(id, "d" + id) { Type = type };

@@ -22,7 +22,7 @@ using Xunit;
 
 namespace Dorrilia.Redux.Tests
 {
-    /// <summary>001's import chain against the stand-in server, writing into the in-memory Excel.</summary>
+    /// <summary>Dorrilia.Addins.Excel's import chain against the stand-in server, writing into the in-memory Excel.</summary>
     public class ImportTests
     {
         const long Region = 101000000001, Time = 190000000001, Revenue = 102000000001;

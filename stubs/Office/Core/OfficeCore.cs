@@ -1,5 +1,5 @@
 // Stand-in for office.dll (Microsoft.Office.Core): the members the add-ins call, next to the project's own
-// embedded declarations joined from 001/014 (LanguageSettings, MsoLanguageID, IRibbonUI, ...).
+// embedded declarations joined from Dorrilia.Addins.Excel/Dorrilia.PowerPointAddIn (LanguageSettings, MsoLanguageID, IRibbonUI, ...).
 using System;
 using System.Collections;
 using System.Collections.Generic;

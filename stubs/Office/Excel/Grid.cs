@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.Office.Interop.Excel (continued): the formatting, names and row/column members the
-// 001 grid/import code calls. Formatting is kept per cell (CellData.Styles) so it reads back.
+// Dorrilia.Addins.Excel grid/import code calls. Formatting is kept per cell (CellData.Styles) so it reads back.
 using System;
 using System.Collections;
 using System.Collections.Generic;
