@@ -114,13 +114,13 @@ namespace Dorrilia.Excel.Jobs.Tests
         }
 
         /// <summary>A connection read back from a saved workbook has no dimension data (the workbook keeps none): the remap wizard of
-        /// AC.4 TryRemapConnectionAsync reads them from the server for the module, so the user's Finish is accepted.</summary>
+        /// AppController.TryRemapConnectionAsync reads them from the server for the module, so the user's Finish is accepted.</summary>
         [Fact]
         public async Task AConnectionReadBackFromASavedWorkbookIsRemapped()
         {
             var (sheet, _) = await CreateConnection(Kernel);
             Kernel.Get<IConnectedWorksheetRepository>().SaveWorksheetMetadata(sheet.ID, Facade.ConnectionGroupTracker.TryGetAllSheetMetaData()
-                .Single(m => m.SheetId == sheet.ID)); // AC.4 CreateConnectionAsync's PersistSheetMetaData
+                .Single(m => m.SheetId == sheet.ID)); // AppController.CreateConnectionAsync's PersistSheetMetaData
             Assert.True((await Kernel.Get<ICurrentConnectedWorksheetFactoryProxy>().TryCreateAsync(sheet.ID, sheet.Name)).TryGetValue(out var saved));
 
             var wizard = new CreateConnectionViewModel((DorriliaConnection)saved.Connections.Single(), Facade, Facade.QuatavioServer, default, null,

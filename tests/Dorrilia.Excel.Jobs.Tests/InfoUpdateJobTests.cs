@@ -119,7 +119,7 @@ namespace Dorrilia.Excel.Jobs.Tests
             var asked = Next<WhatsNewMessage>();
             ((ICommand)button.Command).Execute(null);
             await Within(asked);
-            // AppController.2's handler of it runs WhatsNew (on an AppController given the fields it reads: its constructor can't run under Mono).
+            // AppController's handler of it runs WhatsNew (on an AppController given the fields it reads: its constructor can't run under Mono).
             var controller = Controller(Kernel, "_limitsValueProvider", "_messageQueue", "_applicationSettingsRepository");
             controller.WhatsNew();
 

@@ -28,7 +28,7 @@ using static Dorrilia.Excel.Jobs.Tests.JobSteps;
 
 namespace Dorrilia.Excel.Jobs.Tests
 {
-    /// <summary>Pivot & filter below its window (AC.5 PivotAndFilterAsync; its dialog RefreshPivotProgressViewModel builds a WPF window).</summary>
+    /// <summary>Pivot & filter below its window (AppController.PivotAndFilterAsync; its dialog RefreshPivotProgressViewModel builds a WPF window).</summary>
     [Collection("excel")]
     public class PivotJobTests : IClassFixture<KernelFixture>
     {
@@ -37,7 +37,7 @@ namespace Dorrilia.Excel.Jobs.Tests
 
         public PivotJobTests(KernelFixture fixture) => _fixture = fixture;
 
-        /// <summary>PivotAndFilterAsync up to its dialog: its own GetActionData and SyncViewHeaders (AC.8, private; an AppController
+        /// <summary>PivotAndFilterAsync up to its dialog: its own GetActionData and SyncViewHeaders (AppController, private; an AppController
         /// with only its kernel facade, as its ctor can't run under Mono), then the dialog's view model and its pivot surface.</summary>
         private async Task<(ImmutableVector Start, RefreshPivotProgressViewModel Dialog)> OpenDialog(ISheet sheet, DorriliaConnection connection, bool sync = true)
         {

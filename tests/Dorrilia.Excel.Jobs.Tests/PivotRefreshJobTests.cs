@@ -45,7 +45,7 @@ namespace Dorrilia.Excel.Jobs.Tests
 
         public PivotRefreshJobTests(KernelFixture fixture) => _fixture = fixture;
 
-        /// <summary>Refresh workbook: RefreshWorksheetsMessage (every connection Guid) → AC.2 RefreshWorksheetsAsync → AC.5 RefreshWorksheets,
+        /// <summary>Refresh workbook: RefreshWorksheetsMessage (every connection Guid) → AppController.RefreshWorksheetsAsync → AppController.RefreshWorksheets,
         /// whose RefreshWorkbookView starts this view model when the user clicks OK.</summary>
         [Fact]
         public async Task RefreshWorkbookRefreshesEveryConnectedSheet()

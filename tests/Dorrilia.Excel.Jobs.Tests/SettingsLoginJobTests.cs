@@ -144,7 +144,7 @@ namespace Dorrilia.Excel.Jobs.Tests
         }
 
         /// <summary>AppController.TryUserLogin for a basic data source (JobSteps.SignIn, with which CreateConnection signs in): the view model
-        /// LoginView is given gives the user's workspaces to the access check refresh and pivot make (BaseProgressViewModel, AC.5).</summary>
+        /// LoginView is given gives the user's workspaces to the access check refresh and pivot make (BaseProgressViewModel, AppController).</summary>
         [Fact]
         public async Task BasicSignInGivesTheUserAccessToTheirWorkspaces()
         {

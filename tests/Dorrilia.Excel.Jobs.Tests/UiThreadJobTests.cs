@@ -35,7 +35,7 @@ namespace Dorrilia.Excel.Jobs.Tests
 
         public UiThreadJobTests(DispatcherKernelFixture fixture) => _fixture = fixture;
 
-        /// <summary>Clone (CloneConnectionMessage → AC.5 DuplicateConnectionAsync, on the UI thread): once the user answers Yes to its
+        /// <summary>Clone (CloneConnectionMessage → AppController.DuplicateConnectionAsync, on the UI thread): once the user answers Yes to its
         /// message box, its own step detaches the sheet and opens the data sources window (both windows are WPF, which Mono lacks).</summary>
         [Fact]
         public async Task CloneDetachesTheSheetFromItsConnectionAndKeepsItsValues()
@@ -60,7 +60,7 @@ namespace Dorrilia.Excel.Jobs.Tests
             Assert.Equal(120.0, Cell(sheet, 3, 2));
         }
 
-        /// <summary>Refresh workbook: AC.5 RefreshWorksheets makes the view model on the UI thread, and RefreshWorkbookView's OK starts it
+        /// <summary>Refresh workbook: AppController.RefreshWorksheets makes the view model on the UI thread, and RefreshWorkbookView's OK starts it
         /// on the pool; the finished event the view handles (btnCancel.Focus()) comes on the UI thread.</summary>
         [Fact]
         public async Task RefreshWorkbookRaisesItsFinishedEventOnTheUiThread()

@@ -1,20 +1,18 @@
-using Dorrilia.Plugins.Data;
-using Dorrilia.Plugins.Data.Models;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Dorrilia.Plugins.Business.Repository
-{
-    public interface IQSRRepository<T> : IPaginatedReader<Guid, T>
-    {
-        /// <summary>
-        /// Starts a query and returns its ID for status polling.
-        /// </summary>
+using Dorrilia.Plugins.Data;
+using Dorrilia.Plugins.Data.Models;
+
+namespace Dorrilia.Plugins.Business.Repository {
+	/// <summary>
+	/// Results are read page by page through the inherited reader, keyed by the Guid that Query
+	/// returns.
+	/// </summary>
+	public interface IQSRRepository : IPaginatedReader<Guid, CellData> {
         Task<Guid> Query(CancellationToken cancellationToken = default);
-        /// <summary>
-        /// Poll with the ID from Query until the status shows completion.
-        /// </summary>
+
         Task<QueryStatus> GetStatus(Guid queryID, CancellationToken cancellationToken = default);
     }
 }

@@ -6,7 +6,7 @@ using Dorrilia.Spreadsheet.Excel.Interfaces;
 namespace Dorrilia.Plugins.Excel.GUI.Classes
 {
     /// <summary>
-    /// The services and settings the pivot dialog's connection operations run with (AC.5 PivotAndFilterAsync builds it per dialog).
+    /// The services and settings the pivot dialog's connection operations run with (AppController.PivotAndFilterAsync builds it per dialog).
     /// </summary>
     public class ConnectionOperationProvider
     {

@@ -20,7 +20,7 @@ using ReactiveUI;
 namespace Dorrilia.Plugins.Excel.GUI.ViewModels
 {
     /// <summary>
-    /// Pivot and filter dialog (AC.5 PivotAndFilterAsync): the user pivots a clone of the connection (<see cref="Connection"/>),
+    /// Pivot and filter dialog (AppController.PivotAndFilterAsync): the user pivots a clone of the connection (<see cref="Connection"/>),
     /// so a cancel leaves the sheet's connection untouched. The layout switches of the workbook settings are those of the
     /// web pivot page; this plain dialog (<see cref="Views.View"/>) pivots through <see cref="PivotAndFilterViewModel"/> and does not use them.
     /// </summary>

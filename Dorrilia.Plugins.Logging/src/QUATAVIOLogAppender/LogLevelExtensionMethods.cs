@@ -1,23 +1,30 @@
 using log4net.Core;
-using QuatavioLogging = Dorrilia.Plugins.Logging.QUATAVIOLogAppender.DTO;
 
-namespace Dorrilia.Plugins.Logging.QUATAVIOLogAppender
+namespace Dorrilia.Plugins.Logging.QuatavioLogAppender
 {
-  public static class LogLevelExtensionMethods
-  {
-    // Original mapping
-    // DEBUG 30000
-    // INFO 40000
-    // WARN 60000
-    // ERROR 70000
-    public static QuatavioLogging.LogLevel ToLogLevel(this Level level)
+    public static class LogLevelExtensionMethods
     {
-      if (level.Value >= 30000 && level.Value < 40000) return QuatavioLogging.LogLevel.DEBUG;
-      if (level.Value >= 40000 && level.Value < 60000) return QuatavioLogging.LogLevel.INFO;
-      if (level.Value >= 60000 && level.Value < 70000) return QuatavioLogging.LogLevel.WARN;
-      if (level.Value >= 70000 && level.Value < int.MaxValue) return QuatavioLogging.LogLevel.ERROR;
-      // Values below 30000, and exactly int.MaxValue, map to TRACE.
-      return QuatavioLogging.LogLevel.TRACE;
+        public static Dorrilia.Plugins.Logging.QuatavioLogAppender.Dto.LogLevel ToLogLevel(this Level level)
+        {
+            // int.MaxValue is log4net's Off level, so it is excluded here. Off, and anything below
+            // Debug, maps to TRACE.
+            if (level.Value >= Level.Error.Value && level.Value < int.MaxValue)
+            {
+                return Dorrilia.Plugins.Logging.QuatavioLogAppender.Dto.LogLevel.ERROR;
+            }
+            if (level.Value >= Level.Warn.Value && level.Value < Level.Error.Value)
+            {
+                return Dorrilia.Plugins.Logging.QuatavioLogAppender.Dto.LogLevel.WARN;
+            }
+            if (level.Value >= Level.Info.Value && level.Value < Level.Warn.Value)
+            {
+                return Dorrilia.Plugins.Logging.QuatavioLogAppender.Dto.LogLevel.INFO;
+            }
+            if (level.Value >= Level.Debug.Value && level.Value < Level.Info.Value)
+            {
+                return Dorrilia.Plugins.Logging.QuatavioLogAppender.Dto.LogLevel.DEBUG;
+            }
+            return Dorrilia.Plugins.Logging.QuatavioLogAppender.Dto.LogLevel.TRACE;
+        }
     }
-  }
 }

@@ -1,60 +1,44 @@
-using System;
 using System.IO;
-using Dorrilia.Plugins.Logging.QUATAVIOLogAppender.DTO;
+using Dorrilia.Plugins.Logging.QuatavioLogAppender.Dto;
 using log4net;
 using log4net.Appender;
 using log4net.Core;
-using log4net.Layout;
-using RestSharp;
-using RestSharp.Serializers.Newtonsoft.Json;
 
-namespace Dorrilia.Plugins.Logging.QUATAVIOLogAppender
+namespace Dorrilia.Plugins.Logging.QuatavioLogAppender
 {
-  /// <summary>
-  /// Buffers entries until the LogBaseUrl and LogKey global properties are both set, then sends
-  /// them to the remote service.
-  /// </summary>
-  public class QuatavioLogAppender : AppenderSkeleton
-  {
-    private readonly FixedSizedQueue<LogEvent> _logEventQueue = new FixedSizedQueue<LogEvent>();
-
-    private QuatavioLoggingClient _client;
-
-    protected override void Append(LoggingEvent loggingEvent)
+    public class QuatavioLogAppender : AppenderSkeleton
     {
-      if (null == loggingEvent) return;
-      var logEvent = new LogEvent(loggingEvent, (_event) =>
-      {
-        var sw = new StringWriter();
-        this.Layout.Format(sw, _event);
-        return sw.ToString();
-      });
-      var url = GlobalContext.Properties["LogBaseUrl"];
-      var token = GlobalContext.Properties["LogKey"];
-      //Check here that the token hasn't changed.
-      if (_client != null && token != null && _client.Token.Equals((token.ToString()))) {
-        _client.Log(logEvent);
-      }
-      else {
-        _logEventQueue.Enqueue(logEvent);
+        private QuatavioLoggingClient _client;
+        private readonly FixedSizedQueue<LogEvent> _logEventQueue = new FixedSizedQueue<LogEvent>();
 
-        // Without both settings the entry stays buffered; the queue keeps at most its limit,
-        // dropping the oldest.
-        if (token == null || url == null) return;
-        var urlString = url.ToString();
-        var tokenString = token.ToString();
-        if (!string.IsNullOrWhiteSpace(tokenString) && !string.IsNullOrWhiteSpace(urlString))
+        protected override void Append(LoggingEvent loggingEvent)
         {
-          this._client = new QuatavioLoggingClient.Builder()
-              .SetKey(tokenString)
-              .SetUrl(urlString)
-              .Build();
-          // The current entry was enqueued above, so it goes out in this batch after any earlier
-          // buffered ones.
-          var events = _logEventQueue.DeQueueAll();
-          _client.Log(events);
+            if (loggingEvent is null) return;
+            var logEvent = new LogEvent(loggingEvent, _ => { var sw = new StringWriter(); Layout.Format(sw, _); return sw.ToString(); });
+            var url = GlobalContext.Properties["LogBaseUrl"]?.ToString();
+            var token = GlobalContext.Properties["LogKey"]?.ToString();
+            // A blank address or key drops the client, so entries are held in the queue again
+            // until both are set.
+            if (string.IsNullOrWhiteSpace(url) || string.IsNullOrWhiteSpace(token))
+            {
+                _client = null;
+            }
+            // A changed address or key also falls through here, so this entry is queued and a new
+            // client is built below.
+            if (_client != null && _client.Token == token && _client.Url == url)
+            {
+                _client.Log(logEvent);
+                return;
+            }
+            _logEventQueue.Enqueue(logEvent);
+            if (!string.IsNullOrWhiteSpace(token) && !string.IsNullOrWhiteSpace(url))
+            {
+                _client = new QuatavioLoggingClient(url, token);
+                // The current entry was queued first, so it goes out in the same batch as the held
+                // ones, in arrival order.
+                var events = _logEventQueue.DeQueueAll();
+                _client.Log(events);
+            }
         }
-      }
     }
-  }
 }

@@ -1,82 +1,72 @@
 using System;
 using System.Threading.Tasks;
+using Dorrilia.Plugins.Logging.QuatavioLogAppender.Dto;
 using RestSharp;
-using RestSharp.Serializers.Newtonsoft.Json;
+using RestSharp.Serialization.Json;
 
-namespace Dorrilia.Plugins.Logging.QUATAVIOLogAppender
+namespace Dorrilia.Plugins.Logging.QuatavioLogAppender
 {
-  public class QuatavioLoggingClient
-  {
-    private readonly string _token;
-    protected IRestClient Client { get; }
-    internal string Token { get { return _token; } }
-
-    internal QuatavioLoggingClient(IRestClient client, string token)
+    public class QuatavioLoggingClient
     {
-      this.Client = client;
-      this._token = token;
+        private readonly string _token;
+        protected IRestClient Client { get; }
+        internal string Token => _token;
+        internal string Url => Client?.BaseUrl?.AbsoluteUri;
+
+        internal QuatavioLoggingClient(IRestClient client, string token)
+        {
+            Client = client;
+            this._token = token;
+        }
+
+        internal QuatavioLoggingClient(string baseUrl, string token) : this(new RestClient(baseUrl), token)
+        {
+        }
+
+        /// <summary>
+        /// This checks only that a REST client exists, not that the address or key is usable.
+        /// </summary>
+        public bool CanLog => Client != null;
+
+        internal void Log(LogEvent[] events)
+        {
+            Post("/log/events", events);
+        }
+
+        internal void Log(LogEvent logEvent)
+        {
+            Post("/log/event", logEvent);
+        }
+
+        private void Post<T>(string uriResource, T data)
+        {
+            // Any error while building or starting the request is swallowed, so logging never
+            // throws into the application.
+            try
+            {
+                var request = new RestRequest(uriResource, Method.POST)
+                {
+                    RequestFormat = DataFormat.Json,
+                    JsonSerializer = new
+                        JsonSerializer() //can't use default serializer here until https://github.com/restsharp/RestSharp/issues/1221 is fixed
+                };
+                request.AddHeader("Authorization", $"DorriliaAuthToken {_token}");
+                request.AddHeader("cache-control", "no-cache");
+
+                request.AddJsonBody(data);
+                // The post runs on a pool thread and Log returns before it completes; a failure is
+                // seen only by the continuation, never by the caller.
+                Task.Run(() => Client.Post(request))
+                    .ContinueWith(taskResponse =>
+                    {
+                        // Runs only when the post faults or is cancelled; on cancel Exception is
+                        // null, so nothing is thrown.
+                        if (taskResponse.Exception != null) throw taskResponse.Exception;
+                    }, TaskContinuationOptions.NotOnRanToCompletion);
+            }
+            catch (Exception)
+            {
+            }
+        }
     }
-
-    public bool CanLog => this.Client != null;
-
-    internal void Log(DTO.LogEvent[] events) => Post("/log/events", events);
-    internal void Log(DTO.LogEvent logEvent) => Post("/log/event", logEvent);
-
-    /// <summary>
-    /// Sends on a background task and returns at once; failures of the request never reach the
-    /// caller.
-    /// </summary>
-    private void Post<T>(string uriResource, T data)
-    {
-      try
-      {
-        var restRequest = new RestRequest(uriResource, Method.POST);
-        restRequest.AddHeader("Authorization", $"DorriliaAuthToken {this._token}");
-        restRequest.AddHeader("cache-control", "no-cache");
-        restRequest.RequestFormat = DataFormat.Json;
-        restRequest.JsonSerializer = new NewtonsoftJsonSerializer();
-        restRequest.AddJsonBody(data);
-        // The continuation only runs when the post faulted or was cancelled; rethrowing there
-        // leaves a faulted task nobody awaits.
-        Task.Run(() => Client.Post(restRequest))
-          .ContinueWith(antecedant =>
-          {
-            
-            if (antecedant.Exception != null)
-              throw antecedant.Exception;
-          }, TaskContinuationOptions.NotOnRanToCompletion);
-      }
-      catch (Exception)
-      {
-        //It is a symptom of logging code that if logging drops out, boundabout error reporting isn't very effective.
-      }
-    }
-
-    /// <summary>
-    /// Build refuses a blank address or key, so a built client always has both.
-    /// </summary>
-    public class Builder
-    {
-      public string Url { get; set; }
-      public string Token { get; set; }
-
-      public Builder SetUrl(string url)
-      {
-        this.Url = url;
-        return this;
-      }
-      public Builder SetKey(string key)
-      {
-        this.Token = key;
-        return this;
-      }
-      public QuatavioLoggingClient Build()
-      {
-        if (string.IsNullOrWhiteSpace(this.Url)) throw new InvalidOperationException($@"Cannot Buils a {nameof(QuatavioLoggingClient)} without a valid {nameof(Url)}");
-        if (string.IsNullOrWhiteSpace(this.Token)) throw new InvalidOperationException($@"Cannot Buils a {nameof(QuatavioLoggingClient)} without a valid {nameof(Token)}");
-        // The address is the base; Post appends "/log/event" or "/log/events" to it.
-        return new QuatavioLoggingClient(new RestClient(Url), Token);
-      }
-    }
-  }
 }

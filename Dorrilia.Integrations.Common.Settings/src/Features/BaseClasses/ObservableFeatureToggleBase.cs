@@ -1,104 +1,64 @@
-using System;
-using System.Collections.Generic;
-using System.Reactive.Subjects;
-using System.Threading.Tasks;
 using Dorrilia.CoreLib.Interfaces;
 using Dorrilia.Integrations.Common.Settings.Interfaces;
 using Dorrilia.Integrations.Common.Settings.Messages;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
+using FeatureToggle.Core;
+using System;
+using System.Reactive.Subjects;
 
 namespace Dorrilia.Integrations.Common.Settings.Features.BaseClasses
 {
     /// <summary>
-    /// Pushes the current value of a named feature to subscribers, re-evaluating only when a
-    /// ReevaluateFeatureToggleMessage with a matching FeatureName arrives. Until then FeatureValue
-    /// holds the seeded value.
+    /// Base for switches whose on/off state is pushed to listeners and re-read from the provider
+    /// when a re-evaluation message names this switch.
     /// </summary>
-    public abstract class ObservableFeatureToggleBase<T> : IObservableFeatureToggle<T>, IFeatureToggle<T>
+    public abstract class ObservableFeatureToggleBase : IFeatureToggle, IObservableFeatureToggle
     {
-        private readonly BehaviorSubject<T> _featureValueStream = new BehaviorSubject<T>(default(T));
-
-        protected ObservableFeatureToggleBase(IAsyncFeatureToggleValueProvider<T> toggleValueProvider, IReactiveMessageQueue messageQueue)
-            : this(toggleValueProvider, messageQueue, default(T))
-        {
-        }
-
+        public abstract string FeatureName { get; }
+        
         /// <summary>
-        /// The chained constructor seeds default(T) first, so this OnNext replaces it and a late
-        /// subscriber sees defaultValue.
+        /// Starts as on, so FeatureEnabled reads true until the first re-evaluation message
+        /// arrives.
         /// </summary>
-        protected ObservableFeatureToggleBase(IAsyncFeatureToggleValueProvider<T> toggleValueProvider, IReactiveMessageQueue messageQueue, T defaultValue)
-            : this(toggleValueProvider, messageQueue, () => Task.FromResult(defaultValue))
+        private BehaviorSubject<bool> _featureEnabledStream = new(true);
+        
+        protected ObservableFeatureToggleBase(IAsyncBooleanToggleProvider toggleValueProvider, IReactiveMessageQueue messageQueue)
         {
-            _featureValueStream.OnNext(defaultValue);
-        }
-
-        protected ObservableFeatureToggleBase(IAsyncFeatureToggleValueProvider<T> toggleValueProvider, IReactiveMessageQueue messageQueue, Func<Task<T>> fallBackValueProvider)
-            : this(new[] { toggleValueProvider }, messageQueue, fallBackValueProvider)
-        {
-        }
-
-        protected ObservableFeatureToggleBase(IEnumerable<IAsyncFeatureToggleValueProvider<T>> toggleValueProviders, IReactiveMessageQueue messageQueue, Func<Task<T>> fallBackValueProvider)
-        {
-            FallBackValueProvider = fallBackValueProvider;
-
-            ToggleValueProviders = toggleValueProviders ?? throw new ArgumentNullException(nameof(toggleValueProviders));
-
-            // The subscription is never disposed, so the toggle stays subscribed to the queue for
-            // its lifetime.
-            messageQueue.MessageStream<ReevaluateFeatureToggleMessage>()
-                .Subscribe(async m =>
-                {
-                    // FeatureName is abstract and read per message, so it may be evaluated after
-                    // construction completes.
-                    if (m.FeatureName != FeatureName)
-                    {
-                        return;
-                    }
-
-                    try
-                    {
-                        await UpdateFeatureValue();
-                    }
-                    catch (Exception)
-                    {
-                        // The previous value is kept when evaluation fails.
-                    }
-                });
-        }
-
-        /// <summary>
-        /// Providers are asked in order and the first one that yields a value wins. The fallback is
-        /// consulted only when every provider declines, including when the list is empty.
-        /// </summary>
-        private async Task UpdateFeatureValue()
-        {
-            foreach (var provider in ToggleValueProviders)
+            ToggleValueProvider = toggleValueProvider ?? throw new ArgumentNullException(nameof(toggleValueProvider));
+            
+            messageQueue.MessageStream<ReevaluateFeatureToggleMessage>().Subscribe(async m =>
             {
-                var valueResult = await provider.EvaluateToggleValueAsync(this);
-                if (valueResult.TryGetValue(out T val))
+                // The queue delivers every re-evaluation message to every switch; only an exact,
+                // case-sensitive name match re-reads the state.
+                if (m.FeatureName != FeatureName)
                 {
-                    _featureValueStream.OnNext(val);
                     return;
                 }
-            }
 
-            var subject = _featureValueStream;
-            var currentValue = await FallBackValueProvider();
-            subject.OnNext(currentValue);
+                bool featureValue;
+                try
+                {
+                    featureValue = await ToggleValueProvider.EvaluateBooleanToggleValueAsync(this);
+                }
+                catch (Exception)
+                {
+                    // Keep the current state when the provider cannot be read.
+                    return;
+                }
+                // BehaviorSubject replays the latest value to new subscribers and pushes it even
+                // when unchanged.
+                _featureEnabledStream.OnNext(featureValue);
+            });
         }
 
-        public abstract string FeatureName { get; }
+        protected IAsyncBooleanToggleProvider ToggleValueProvider { get; set; }
 
-        protected Func<Task<T>> FallBackValueProvider { get; }
+        public virtual bool FeatureEnabled => _featureEnabledStream.Value;
 
-        protected IEnumerable<IAsyncFeatureToggleValueProvider<T>> ToggleValueProviders { get; set; }
+        public IObservable<bool> FeatureEnabledStream => _featureEnabledStream;
 
-        public T FeatureValue => _featureValueStream.Value;
-
-        public IObservable<T> FeatureValueStream => _featureValueStream;
-
-        public override string ToString() => GetType().Name;
+        public override string ToString()
+        {
+            return GetType().Name;
+        }
     }
 }

@@ -1,27 +1,34 @@
-using log4net.Core;
-using Newtonsoft.Json;
 using System;
 using System.Text.RegularExpressions;
+using log4net.Core;
+using Newtonsoft.Json;
 
-namespace Dorrilia.Plugins.Logging.QUATAVIOLogAppender.DTO
+namespace Dorrilia.Plugins.Logging.QuatavioLogAppender.Dto
 {
     public class LogEvent
     {
-        public LogEvent() { }
+        /// <summary>
+        /// The capture is the text between "sessionID = " and ";", so "sessionID = ab12;" gives
+        /// "ab12".
+        /// </summary>
+        private const string sessionIdPattern = @"sessionID = (?<sessionID>[\s\w-~]*);";
+
+        public LogEvent()
+        {
+        }
 
         public LogEvent(LoggingEvent loggingEvent, Func<LoggingEvent, string> format)
         {
-            // A null event leaves every property at its default.
-            if (null == loggingEvent) return;
-            this.Level = loggingEvent.Level.ToLogLevel();
-            // Ticks of the UTC time, in 100-nanosecond units counted from year 1.
-            this.Timestamp = loggingEvent.TimeStampUtc.Ticks;
-            this.Message = format(loggingEvent);
-            // Only the first match is used; "sessionID = ab-1;" gives "ab-1", and the text needs
-            // the spaces around "=" and the closing semicolon.
-            if (!string.IsNullOrWhiteSpace(this.Message) && Regex.IsMatch(this.Message , sessionIdPattern))
+            // With null input, every property keeps its default value.
+            if (loggingEvent is null) return;
+            Level = loggingEvent.Level.ToLogLevel();
+            // Ticks are 100-nanosecond units counted from the start of year 1 in UTC, not Unix
+            // time.
+            Timestamp = loggingEvent.TimeStampUtc.Ticks;
+            Message = format.Invoke(loggingEvent);
+            if (!string.IsNullOrWhiteSpace(Message) && Regex.IsMatch(Message, sessionIdPattern))
             {
-                this.SessionId = Regex.Match(this.Message, sessionIdPattern).Groups["sessionID"]?.Value;
+                SessionId = Regex.Match(Message, sessionIdPattern).Groups["sessionID"]?.Value;
             }
         }
 
@@ -35,8 +42,6 @@ namespace Dorrilia.Plugins.Logging.QUATAVIOLogAppender.DTO
         public string Message { get; set; }
 
         [JsonProperty("sessionId")]
-        public string SessionId { get; set; } = null;
-
-        private string sessionIdPattern = @"sessionID = (?<sessionID>[\s\w-~]*);";
+        public string SessionId { get; set; }
     }
 }

@@ -1,11 +1,14 @@
-namespace Dorrilia.Plugins.Logging.QUATAVIOLogAppender.DTO
+namespace Dorrilia.Plugins.Logging.QuatavioLogAppender.Dto
 {
-  /// <summary>
-  /// Declaration order sets the numeric values, ERROR 0 through TRACE 4, unless the serializer
-  /// writes names.
-  /// </summary>
-  public enum LogLevel
-  {
-    ERROR, WARN, DEBUG, INFO, TRACE
-  }
+    public enum LogLevel
+    {
+        ERROR = 0,
+        WARN = 1,
+        /// <summary>
+        /// The numbering does not follow severity: DEBUG is 2 and INFO is 3.
+        /// </summary>
+        DEBUG = 2,
+        INFO = 3,
+        TRACE = 4,
+    }
 }
