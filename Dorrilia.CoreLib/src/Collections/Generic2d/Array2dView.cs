@@ -151,7 +151,7 @@ namespace Dorrilia.CoreLib.Collections.Generic2d
             return result;
         }
 
-        protected virtual T GetItem(int absoluteX, int absoluteY)
+        protected virtual T GetItem(int absoluteY, int absoluteX)
         {
             throw new NotImplementedException("GetItem has not been set");
         }
