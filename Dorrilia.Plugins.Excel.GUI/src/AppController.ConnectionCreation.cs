@@ -470,9 +470,10 @@ namespace Dorrilia.Plugins.Excel.GUI
                         // The write starts inside the logged action, and its task is awaited
                         // before the result is read.
                         Task writeTask = Task.CompletedTask;
-                        _log.LogAction(UserActions.AddConnection, () =>
-                        {
-                            writeTask = ((Func<Task>)(async () =>
+                        _log.LogAction(UserActions.AddConnection, () => { writeTask = Write(); });
+                        await writeTask;
+
+                        async Task Write()
                         {
                             performWriteResult = await PerformWrite(sheet, connection, layoutPosition, workbookSettings, ProgressType.Create);
                             // Only a successful write records sheet metadata, shows the toolbar
@@ -485,9 +486,8 @@ namespace Dorrilia.Plugins.Excel.GUI
                                 ShowToolbar = true;
                                 ActiveConnection = connection;
                             }
-                        }))();
-                        });
-                        await writeTask;
+                        }
+
                         // The first failed write stops the creation of further sheets in the
                         // group. Sheets already written are kept.
                         if (performWriteResult != true)
