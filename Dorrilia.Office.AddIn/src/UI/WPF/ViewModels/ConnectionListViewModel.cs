@@ -143,10 +143,6 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
             catch (Exception e)
             {
                 _log.Error($"ShowAddConnection: {e.Message}");
-                if (Parent != null)
-                {
-                    Parent.Opacity = 1;
-                }
             }
             finally
             {
@@ -192,10 +188,6 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels
             catch (Exception e)
             {
                 _log.Error($"ShowEditConnectionDialog: {e.Message}");
-                if (Parent != null)
-                {
-                    Parent.Opacity = 1;
-                }
             }
             finally
             {
