@@ -65,14 +65,13 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             List<DorriliaConnection> connectionGroup, List<ISheet> existingSheets, ISheetMetadata parentMetaData)
         {
             var groupStartingIndex = 0;
-            var count = 0;
             List<(ISheet, int)> connectionGroupSheets = new List<(ISheet, int)>();
 
             foreach (var groupConnection in connectionGroup)
             {
                 _connectionTracker.TryGetSheetMetaData(groupConnection.Guid, out var sheetMetaData);
 
-                // A connection with no sheet metadata is skipped and is not counted.
+                // A connection with no sheet metadata is skipped.
                 if (sheetMetaData == null)
                 {
                     continue;
@@ -81,9 +80,8 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
                 var connectionSheet = existingSheets.FirstOrDefault(i => i.ID == sheetMetaData.SheetId);
                 if (connectionSheet == null)
                 {
-                    // A connection whose sheet is missing is still counted, but it does not seed
+                    // A connection whose sheet is missing is skipped; it does not seed
                     // groupStartingIndex.
-                    count++;
                     continue;
                 }
 
@@ -114,8 +112,6 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
                 // the sheet after restyling.
                 sheetMetaData.SheetName = connectionSheet.Name;
                 _connectedWorksheetRepository.SaveWorksheetMetadata(sheetMetaData.SheetId, sheetMetaData);
-
-                count++;
             }
 
             return ((IList<(ISheet, int)>)connectionGroupSheets, groupStartingIndex);
