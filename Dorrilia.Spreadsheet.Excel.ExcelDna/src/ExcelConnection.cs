@@ -2498,8 +2498,6 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
                             originalActiveSheet.Activate();
                         }
 
-                        Application.DisplayAlerts = true;
-
                         return replaceAll;
                     }
                     catch
@@ -2525,9 +2523,7 @@ namespace Dorrilia.Spreadsheet.Excel.ExcelDna
                     Application.DisplayAlerts = false;
                     try
                     {
-                        var replaceAll = true;
-
-                        replaceAll = await SetActiveSheet(sheet.FullName);
+                        var replaceAll = await SetActiveSheet(sheet.FullName);
 
                         // If the sheet could not be activated, the replace is skipped. Otherwise it
                         // would run on whichever sheet happens to be active.
