@@ -81,9 +81,7 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
 
             // Each workspace's data center is registered as it reaches the caller's subscription; a second
             // subscription of its own could complete the shared request before the caller subscribed, leaving the caller no items.
-            var retVal = base.Read(skip, take, cancellationToken).Do(RegisterServer);
-
-            return retVal;
+            return base.Read(skip, take, cancellationToken).Do(RegisterServer);
         }
 
         public async Task<IRestClient> GetWorkspaceClient(Guid workspaceID, CancellationToken cancellationToken = default)

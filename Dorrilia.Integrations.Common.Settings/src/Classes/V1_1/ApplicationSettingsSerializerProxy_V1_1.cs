@@ -23,8 +23,6 @@ namespace Dorrilia.Integrations.Common.Settings.Classes.V1_1
         private static readonly XmlSerializer Serializer =
             new XmlSerializer(typeof(ApplicationSettings_V1_1), new XmlAttributeOverrides(), Array.Empty<Type>(), new XmlRootAttribute("ApplicationSettings"), null);
 
-        private static XmlSerializer CreateSerializer() => Serializer;
-
         public bool TryDeserialize(string settingsFullFilename, out ApplicationSettings_V1_1 applicationSettings)
         {
             applicationSettings = null;
@@ -39,7 +37,7 @@ namespace Dorrilia.Integrations.Common.Settings.Classes.V1_1
                 // As in V1_0: XmlSerializer only reads lowercase booleans.
                 using (var reader = new StringReader(text.Replace("=\"True\"", "=\"true\"").Replace("=\"False\"", "=\"false\"")))
                 {
-                    applicationSettings = CreateSerializer().Deserialize(reader) as ApplicationSettings_V1_1;
+                    applicationSettings = Serializer.Deserialize(reader) as ApplicationSettings_V1_1;
                 }
 
                 ApplyEncryption(applicationSettings, _encryptor.DecryptToString);
@@ -62,7 +60,7 @@ namespace Dorrilia.Integrations.Common.Settings.Classes.V1_1
                 ApplyEncryption(settings, _encryptor.Encrypt);
                 using (var writer = new StreamWriter(settingsFullFilename))
                 {
-                    CreateSerializer().Serialize(writer, settings);
+                    Serializer.Serialize(writer, settings);
                 }
 
                 return true;
