@@ -51,7 +51,7 @@ namespace Dorrilia.Plugins.Business
         }
 
         /// <summary>
-        /// Register a cell type, getting precedence next time a QUATAVIO cell is needed.
+        /// Register a cell type for QUATAVIO cells; it is tried after the types registered before it.
         /// </summary>
         /// <typeparam name="TCell"></typeparam>
         /// <param name="parser"></param>
@@ -125,7 +125,7 @@ namespace Dorrilia.Plugins.Business
         }
 
         /// <summary>
-        /// If instantiated for ICell it will return the most recently registered cell that can handle the values.
+        /// If instantiated for ICell it will return the earliest registered cell that can handle the values.
         /// </summary>
         /// <param name="sheet"></param>
         /// <param name="value"></param>
@@ -210,7 +210,7 @@ namespace Dorrilia.Plugins.Business
         }
 
         /// <summary>
-        /// Register a cell type, getting precedence next time a Excel cell is needed.
+        /// Register a cell type for Excel cells; it is tried after the types registered before it.
         /// </summary>
         /// <typeparam name="TCell"></typeparam>
         /// <param name="parser"></param>
@@ -281,7 +281,7 @@ namespace Dorrilia.Plugins.Business
         }
 
         /// <summary>
-        /// If instantiated for ICell it will return the most recently registered cell that can handle the values.
+        /// If instantiated for ICell it will return the earliest registered cell that can handle the values.
         /// </summary>
         /// <param name="sheet"></param>
         /// <param name="value"></param>

@@ -43,8 +43,8 @@ namespace Dorrilia.Plugins.Data.Models
         public class Axis
         {
             /// <summary>
-            /// DimensionMembersIDs is indexed in step with DimensionIDs: entry i lists the members
-            /// of dimension i.
+            /// Each entry of DimensionMembersIDs is one row (or column) of the axis: a tuple of one
+            /// member ID per dimension, in DimensionIDs order.
             /// </summary>
             public virtual long [] DimensionIDs { get; set; }
 

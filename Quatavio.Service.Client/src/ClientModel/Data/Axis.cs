@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 namespace Quatavio.Service.Client.ClientModel.Data
 {
     /// <summary>
-    /// Dimension ids for one axis and the member tuples along it.
+    /// Dimension ids for one axis and, at the same index in Members, each dimension's member ids.
     /// </summary>
     public class Axis
     {

@@ -24,8 +24,8 @@ namespace Quatavio.Service.Client.ClientModel.Data
         }
 
         /// <summary>
-        /// One axis over several dimensions; each member array is a tuple across those ids in
-        /// order.
+        /// One axis over several dimensions; member array i lists the member ids of dimension
+        /// ids[i].
         /// </summary>
         public void AddAxes(string[] ids, List<string[]> members)
         {
@@ -38,8 +38,7 @@ namespace Quatavio.Service.Client.ClientModel.Data
         }
 
         /// <summary>
-        /// Single-dimension axis: each member becomes its own one-element tuple in a list holding
-        /// one array.
+        /// Single-dimension axis: the members form the one member array of that dimension.
         /// </summary>
         public void AddAxis(string id, List<string> membersList)
         {
