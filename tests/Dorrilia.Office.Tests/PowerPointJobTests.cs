@@ -61,7 +61,7 @@ namespace Dorrilia.Office.Tests
             Assert.Equal("Ada", kernel.Get<IUserRepository>().Read(default).Result.Forename);
             // Sign out (btnLogOut, with the kernel as PowerPointRibbon hands it on): the module's TryLogoutMessage handler strips the token, so the next read is refused.
             var app = kernel.Get<ApplicationViewModel>();
-            app.SetFilthMerchant(kernel);
+            app.SetKernel(kernel);
             app.ProcessLogOut();
             Assert.IsType<UnauthorizedAccessException>(Assert.Throws<AggregateException>(() => kernel.Get<IUserRepository>().Read(default).Result).InnerException);
         }

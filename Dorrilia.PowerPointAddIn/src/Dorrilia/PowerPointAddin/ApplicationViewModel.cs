@@ -69,7 +69,7 @@ namespace Dorrilia.PowerPointAddIn
         }
 
         /// <summary>The kernel the handlers resolve per-data-source services from (they are rebound on data source change).</summary>
-        public void SetFilthMerchant(StandardKernel kernel)
+        public void SetKernel(StandardKernel kernel)
         {
             _kernel = kernel;
         }

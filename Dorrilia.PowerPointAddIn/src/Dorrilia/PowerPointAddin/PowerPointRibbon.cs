@@ -52,8 +52,8 @@ namespace Dorrilia.PowerPointAddIn
             // OfficeVersion for the tab.
             ProductHelper.ProductType = Office.BusinessLibrary.Data.Enums.ProductType.PowerPoint;
 
-            _appVM = bootstrapper.FilthyGetMethodToStartThisWorkingAppVM();
-            _appVM.SetFilthMerchant(bootstrapper.FilthyGetMethodToStartThisWorkingKernelAccess());
+            _appVM = bootstrapper.GetApplicationViewModel();
+            _appVM.SetKernel(bootstrapper.GetKernel());
             // Subscribing here means state changes that arrive before Ribbon_Load are ignored by
             // the null checks in the handler rather than failing.
             _appVM.StateChanged += AppVM_StateChanged;

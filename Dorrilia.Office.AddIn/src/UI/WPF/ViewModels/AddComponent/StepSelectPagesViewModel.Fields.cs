@@ -66,7 +66,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
 
         public bool IsPreviewDataLoaded { get; set; }
 
-        public ViewDiemsnionsReturnObject ViewDimensionsDefinition { get; private set; }
+        public ViewDimensionsReturnObject ViewDimensionsDefinition { get; private set; }
 
         /// <summary>The dimensions with the pages they had when loaded, before the user changed any.</summary>
         public IList<SyncDimensionViewModel> OriginalDimensions { get; private set; }
@@ -76,7 +76,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
 
         public Dictionary<int, ExecutedDorriliaConnection> CachedConnectionData { get; } = new Dictionary<int, ExecutedDorriliaConnection>();
 
-        public Dictionary<int, ViewDiemsnionsReturnObject> CachedViewData { get; } = new Dictionary<int, ViewDiemsnionsReturnObject>();
+        public Dictionary<int, ViewDimensionsReturnObject> CachedViewData { get; } = new Dictionary<int, ViewDimensionsReturnObject>();
 
         public Dictionary<int, Tuple<ViewDataTable, DateTime>> CachedResultDictionary { get; } = new Dictionary<int, Tuple<ViewDataTable, DateTime>>();
 

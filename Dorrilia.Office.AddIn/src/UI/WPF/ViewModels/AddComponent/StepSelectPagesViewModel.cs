@@ -290,7 +290,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
             dimensionsWorker.DoWork += (sender, e) =>
             {
                 _log.Info("Starting background process to get view dimensions");
-                ViewDiemsnionsReturnObject result = GetViewDimensionsAsync();
+                ViewDimensionsReturnObject result = GetViewDimensions();
                 e.Result = result;
             };
             dimensionsWorker.RunWorkerCompleted += (sender, e) =>
@@ -308,7 +308,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
                     return;
                 }
 
-                ViewDiemsnionsReturnObject receivedData = (ViewDiemsnionsReturnObject)e.Result;
+                ViewDimensionsReturnObject receivedData = (ViewDimensionsReturnObject)e.Result;
 
                 ViewDimensionsDefinition = receivedData;
                 ObservableCollection<SyncDimensionViewModel> view = receivedData.Dimensions;
@@ -620,12 +620,12 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
             SelectedDimensionChanged();
         }
 
-        private ViewDiemsnionsReturnObject GetViewDimensionsAsync()
+        private ViewDimensionsReturnObject GetViewDimensions()
         {
-            return FetchViewDefination_QUATAVIOClient();
+            return FetchViewDefinition_QUATAVIOClient();
         }
 
-        private ViewDiemsnionsReturnObject FetchViewDefination_QUATAVIOClient()
+        private ViewDimensionsReturnObject FetchViewDefinition_QUATAVIOClient()
         {
             QUATAVIOService locService = _service as QUATAVIOService;
             if (locService == null)
@@ -694,7 +694,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
 
 
             ExecutedDorriliaConnection data = CachedConnectionData[ActiveConnection.Id];
-            ViewDiemsnionsReturnObject tmp = new ViewDiemsnionsReturnObject();
+            ViewDimensionsReturnObject tmp = new ViewDimensionsReturnObject();
             tmp.Dimensions = new ObservableCollection<SyncDimensionViewModel>();
             IEnumerable<ModelDimension> modelDimensions =
                 data.ViewDefinition.Definition.PageAxis.Pages.PageDimensionsAsModelDimensions(

@@ -226,17 +226,17 @@ namespace Dorrilia.Plugins.PPTX.BindingModels
         /// </summary>
         /// <returns>A read IApplicationSettings as per the connected logon</returns>
 
-        public IApplicationSettings FilthyGetMethodToStartThisWorkingSettings()
+        public IApplicationSettings GetApplicationSettings()
         {
             return _kernel.Get<IApplicationSettings>();
         }
 
-        public ApplicationViewModel FilthyGetMethodToStartThisWorkingAppVM()
+        public ApplicationViewModel GetApplicationViewModel()
         {
             return _kernel.Get<ApplicationViewModel>();
         }
 
-        public StandardKernel FilthyGetMethodToStartThisWorkingKernelAccess() 
+        public StandardKernel GetKernel() 
         {
             return _kernel;
         }

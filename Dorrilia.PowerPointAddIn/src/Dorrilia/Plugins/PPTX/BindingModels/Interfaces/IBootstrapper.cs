@@ -12,8 +12,8 @@ namespace Dorrilia.Plugins.PPTX.BindingModels.Interfaces
     {
         void Initialise();
         void BeginShutdown();
-        IApplicationSettings FilthyGetMethodToStartThisWorkingSettings();
-        ApplicationViewModel FilthyGetMethodToStartThisWorkingAppVM();
-        StandardKernel FilthyGetMethodToStartThisWorkingKernelAccess();
+        IApplicationSettings GetApplicationSettings();
+        ApplicationViewModel GetApplicationViewModel();
+        StandardKernel GetKernel();
     }
 }

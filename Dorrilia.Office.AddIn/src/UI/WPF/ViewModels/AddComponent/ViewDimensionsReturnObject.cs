@@ -7,7 +7,7 @@ namespace Dorrilia.Office.AddIn.UI.WPF.ViewModels.AddComponent
     /// Carries dimensions together with counts of nested, label, line item and aggregate entries
     /// for rows and columns. The nullable members may be left unset.
     /// </summary>
-    public class ViewDiemsnionsReturnObject
+    public class ViewDimensionsReturnObject
     {
         public ObservableCollection<SyncDimensionViewModel> Dimensions { get; set; }
 
