@@ -1,4 +1,4 @@
-// Namespaces the first-commit files import that no part defines any more (their types are not used).
+// Namespaces that files import but whose types are not in the tree (nothing from them is used).
 namespace Dorrilia.Office.ConcurrencyLibrary.Caching { }
 namespace Dorrilia.Office.ConcurrencyLibrary.Cancellation { }
 namespace Dorrilia.Office.ConcurrencyLibrary.Holders { }

@@ -4,7 +4,7 @@ using System.Resources;
 namespace Dorrilia.PowerPointAddIn.Ribbon
 {
     /// <summary>
-    /// The ribbon's image resources ("{RibbonImage}_{size}"); the first commit has no images, so every
+    /// The ribbon's image resources ("{RibbonImage}_{size}"); the project ships no ribbon images, so every
     /// lookup finds none and buttons fall back to Help_64, drawn here as a plain square.
     /// </summary>
     internal static class RibbonImages
