@@ -65,6 +65,8 @@ namespace Dorrilia.Redux.Tests
             state = FilterReducers.FilterReducer(state, new GetMembersSuccessAction(7, new List<DimensionMember> { new DimensionMember { Id = 72 } }));
             Assert.Equal(new long[] { 70, 71 }, state.SelectedMembersByDimensionId[7].Select(m => m.Id));
             Assert.Equal(72, state.MembersByDimensionId[7].Single().Id);
+            // Once every dimension's members are in, the wizard is no longer loading.
+            Assert.True(FilterReducers.FilterReducer(state, new GetAllMembersSuccessAction()).IsLoaded);
         }
 
         [Fact]

@@ -37,12 +37,12 @@ namespace Dorrilia.Addins.Excel.Connection.Wizard.Filter
                             a.externalDimensions,
                             ExternalMembersByDimensionId = new Dictionary<long, List<DimensionMember>>()
                         });
-                // The loading flag is raised here and lowered again only when a module is
-                // selected.
+                // The loading flag is lowered once every dimension's members have loaded, and
+                // again when a module is selected.
                 case GetAllMembersSuccessAction _:
                     return new FilterState(previousState, new
                     {
-                        isLoading = true
+                        isLoading = false
                     });
                 case SelectModuleAction _:
                     return new FilterState(previousState, new
