@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -88,6 +89,52 @@ namespace Dorrilia.Redux.Tests
             var range = Assert.Single(ranges);
             Assert.Equal((2, 3, 2, 4), (range.RangeStart.Row, range.RangeStart.Column, range.RangeEnd.Row, range.RangeEnd.Column));
             Assert.Equal(new object[,] { { 9.5, 9.75 } }, range.Value);
+        }
+
+        [Fact]
+        public void ValueRangesStayRectangularAroundAnExcludedCell()
+        {
+            var grid = (object[,])Array.CreateInstance(typeof(object), new[] { 3, 4 }, new[] { 1, 1 });
+            grid[1, 3] = Label(190000000102, "Jan 24"); grid[1, 4] = Label(190000000103, "Feb 24");
+            grid[2, 1] = Label(101000000011, "North"); grid[2, 2] = Label(103000000002, "Price");
+            grid[3, 1] = Label(101000000012, "South"); grid[3, 2] = Label(103000000002, "Price");
+            var api = new[,] { { new CellProperty(9.5), new CellProperty(9.75) }, { new CellProperty(9.0), new CellProperty(9.25) } };
+
+            // South's Feb cell (row 3, column 4) is left out, so South's row is shorter than North's.
+            var ranges = RangesDetection.GetValueRanges(grid, null,
+                new List<MemberHashedValuesEnumerable> { Labels(101000000011, 103000000002), Labels(101000000012, 103000000002) }, 2,
+                new List<MemberHashedValuesEnumerable> { Labels(190000000102), Labels(190000000103) }, 1, api,
+                new ConcurrentDictionary<MemberHashedValuesEnumerable, int>(), new ConcurrentDictionary<MemberHashedValuesEnumerable, int>(), CancellationToken.None,
+                new List<RangeProperty> { new RangeProperty(new Cell(3, 4), new Cell(3, 4)) });
+
+            Assert.Equal(new[] { (2, 3, 2, 4), (3, 3, 3, 3) }, ranges.Select(r => (r.RangeStart.Row, r.RangeStart.Column, r.RangeEnd.Row, r.RangeEnd.Column)));
+            Assert.Equal(new object[,] { { 9.5, 9.75 } }, ranges[0].Value);
+            Assert.Equal(new object[,] { { 9.0 } }, ranges[1].Value);
+        }
+
+        static MemberHashedValuesEnumerable Members(params DimensionMember[] members) => new MemberHashedValuesEnumerable(members.ToList());
+
+        [Fact]
+        public void AggregateAndIndentRangesCoverOnlyTheirDimensionsLabels()
+        {
+            DimensionMember north = new DimensionMember { Id = 101000000011, Leaf = true }, q1 = new DimensionMember { Id = 190000000101, Depth = 1 };
+            DimensionMember jan = new DimensionMember { Id = 190000000102, Leaf = true, Depth = 2 }, q2 = new DimensionMember { Id = 190000000104, Depth = 1 };
+            // Rows: North by Q1 and North by Jan; Time is the second row dimension.
+            var rows = (object[,])Array.CreateInstance(typeof(object), new[] { 2, 2 }, new[] { 1, 1 });
+            rows[1, 1] = rows[2, 1] = Label(north.Id, "North"); rows[1, 2] = Label(q1.Id, "Q1 24"); rows[2, 2] = Label(jan.Id, "Jan 24");
+            var rowMembers = new List<MemberHashedValuesEnumerable> { Members(north, q1), Members(north, jan) };
+
+            var aggregate = Assert.Single(RangesDetection.GetRowDimensionAggregateRanges(rows, rowMembers, 2, 1, CancellationToken.None));
+            Assert.Equal((1, 2, 1, 2), (aggregate.RangeStart.Row, aggregate.RangeStart.Column, aggregate.RangeEnd.Row, aggregate.RangeEnd.Column));
+            var indents = RangesDetection.GetRowDimensionHierachyIndentRanges(rows, rowMembers, 2, 1, CancellationToken.None);
+            Assert.Equal(new[] { (1, 2, 1, 2, 1), (2, 2, 2, 2, 2) }, indents.Select(r => (r.RangeStart.Row, r.RangeStart.Column, r.RangeEnd.Row, r.RangeEnd.Column, r.IndentLevel)));
+
+            // Columns: Q1 24, Q2 24 (both aggregates), then Jan 24: one block over the first two columns.
+            var columns = (object[,])Array.CreateInstance(typeof(object), new[] { 1, 3 }, new[] { 1, 1 });
+            columns[1, 1] = Label(q1.Id, "Q1 24"); columns[1, 2] = Label(q2.Id, "Q2 24"); columns[1, 3] = Label(jan.Id, "Jan 24");
+            var block = Assert.Single(RangesDetection.GetColumnDimensionAggregateRanges(columns,
+                new List<MemberHashedValuesEnumerable> { Members(q1), Members(q2), Members(jan) }, 1, 0, CancellationToken.None));
+            Assert.Equal((1, 1, 1, 2), (block.RangeStart.Row, block.RangeStart.Column, block.RangeEnd.Row, block.RangeEnd.Column));
         }
     }
 }

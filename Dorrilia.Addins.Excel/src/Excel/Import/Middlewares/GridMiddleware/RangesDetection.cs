@@ -235,7 +235,7 @@ namespace Dorrilia.Addins.Excel.Import.Middlewares.GridMiddleware
                             range.RangeStart.Column = range.RangeStart.Column + rowDimensionIndex;
                             range.RangeEnd = new Cell(
                                 range.RangeEnd.Row,
-                                range.RangeStart.Column + rowDimensionIndex);
+                                range.RangeStart.Column);
                             return range;
                         });
 
@@ -305,18 +305,18 @@ namespace Dorrilia.Addins.Excel.Import.Middlewares.GridMiddleware
                             range.RangeStart.Row = range.RangeStart.Row + columnDimensionIndex;
                             range.RangeEnd = new Cell(
                                 range.RangeEnd.Row + columnDimensionIndex,
-                                range.RangeStart.Column);
+                                range.RangeEnd.Column);
                             return range;
                         });
 
                     if (range != null)
                     {
-                        // Mark all rows in this block as visited
+                        // Mark all columns in this block as visited
                         var rangeStart = range.RangeStart;
                         var rangeEnd = range.RangeEnd;
-                        for (var row = rangeStart.Row; row <= rangeEnd.Row; row++)
+                        for (var column = rangeStart.Column; column <= rangeEnd.Column; column++)
                         {
-                            visitedLines.Add(Tuple.Create(row));
+                            visitedLines.Add(Tuple.Create(column));
                         }
 
                         ranges.Add(range);
@@ -388,7 +388,7 @@ namespace Dorrilia.Addins.Excel.Import.Middlewares.GridMiddleware
                             range.RangeStart.Column = range.RangeStart.Column + rowDimensionIndex;
                             range.RangeEnd = new Cell(
                                 range.RangeEnd.Row,
-                                range.RangeStart.Column + rowDimensionIndex);
+                                range.RangeStart.Column);
                             return range;
                         });
 

@@ -170,6 +170,10 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Ranges
             continue;
           }
         }
+        // A later row that ends short of the first row's width is left out, so the block ends
+        // with the full row above it.
+        if (cell.Row > startCell.Row && cell.Column < maxWith)
+          return new Cell(cell.Row - 1, maxWith);
         int num = cell.Row + 1;
         int index = startCell.Column;
         if (num <= length2)
