@@ -190,8 +190,8 @@ namespace Dorrilia.Addins.Excel.Import.Utils.Grid.Format
                         break;
                 }
 
-                // The comma is added only when the separator is not THOUSANDS. With the comma the
-                // mask is "#,##0"; without it, "###0".
+                // The comma is added for any grouping separator but None. With the comma the mask
+                // is "#,##0"; without it, "###0".
                 if (numberFormat.GroupingSeparator != GroupingSeparator.None)
                 {
                     grouping = "," ;
