@@ -23,11 +23,11 @@ namespace Dorrilia.Authentication.Classes
         {
             if (authenticationRepo == null) throw new ArgumentNullException(nameof(authenticationRepo));
             if (requestStream == null) throw new ArgumentNullException(nameof(requestStream));
-            // Explicit TimeSpans take precedence over the minute values; with defaults the session
-            // expires after 20 minutes and refreshing starts at 30, so expiry fires first unless
-            // the arguments change.
-            quatavioTimeout = quatavioTimeout ?? TimeSpan.FromMinutes(settingsTimeoutQUATAVIO);
-            refreshWindow = refreshWindow ?? TimeSpan.FromMinutes(settingsTimeoutWindow);
+            // Explicit TimeSpans take precedence over the minute values. The settings' window (30
+            // by default) is the session's length and their QUATAVIO timeout (20) the point where
+            // refreshing starts, so the refresh window opens before the session expires.
+            quatavioTimeout = quatavioTimeout ?? TimeSpan.FromMinutes(settingsTimeoutWindow);
+            refreshWindow = refreshWindow ?? TimeSpan.FromMinutes(settingsTimeoutQUATAVIO);
             // Before the first token arrives, refreshing is a no-op.
             RefreshAuthentication = () => Task.CompletedTask;
 
