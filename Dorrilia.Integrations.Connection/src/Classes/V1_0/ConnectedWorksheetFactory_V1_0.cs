@@ -45,18 +45,18 @@ namespace Dorrilia.Integrations.Connection.Classes.V1_0
         }
 
         /// <summary>
-        /// Sheet id and name are not stored in the V1_0 shape, so the caller supplies them. Stored
-        /// connections must not be null here, unlike stored values.
+        /// Sheet id and name are not stored in the V1_0 shape, so the caller supplies them. Null
+        /// stored connections or values stay null, as they were saved.
         /// </summary>
         public IConnectedWorksheet Create(ConnectedWorksheet_V1_0 connectedWorksheet, long sheetId, string sheetName)
         {
             // Materialised once so the stored sequence is enumerated a single time; the mapped
             // connections still run the factory on each enumeration.
-            var dorriliaConnectionDataList = connectedWorksheet.DorriliaConnectionData.ToList();
+            var dorriliaConnectionDataList = connectedWorksheet.DorriliaConnectionData?.ToList();
             return new ConnectedWorksheet
             {
                 Id = sheetId,
-                Connections = dorriliaConnectionDataList.Select(c => _dorriliaConnectionDataFactory.Create(c, sheetId)),
+                Connections = dorriliaConnectionDataList?.Select(c => _dorriliaConnectionDataFactory.Create(c, sheetId)),
                 SheetMetaData = connectedWorksheet.Metadata != null ? _sheetMetadataFactory.Create(connectedWorksheet.Metadata, sheetId, sheetName) : null,
                 LardValues = connectedWorksheet.LardValues?.Select(kvp => (kvp.Key, this._lardValuesFactory.Create(kvp.Value))).ToDictionary(kvp => kvp.Key, kvp => kvp.Item2),
             };
