@@ -79,6 +79,9 @@ namespace Dorrilia.Business.Tests
             await properties.CreateOrUpdatePropertyAsync(book, "DorriliaConnectionGroups", "[]");
             await properties.CreateOrUpdatePropertyAsync(book, "DorriliaConnectionGroups", longGroups);
             Assert.Equal(longGroups, (await properties.TryReadPropertyAsync(book, "DorriliaConnectionGroups")).Value);
+
+            // A worksheet saved with no connections reads back with none.
+            Assert.Null(kernel.Get<IConnectedWorksheetFactory_V1_0>().Create(new ConnectedWorksheet_V1_0(), 1, "Sheet1").Connections);
         }
 
         [Fact]
@@ -108,6 +111,10 @@ namespace Dorrilia.Business.Tests
             var shape = new TreeMapGridShape<long>(new[] { new[] { 1L }, new[] { 2L } }, new[] { new[] { 10L }, new[] { 11L }, new[] { 12L } }, 0L);
 
             Assert.Equal(new[] { 2L, 11L }, shape.GetMetaDataFromQuatavioIndex(4).OrderBy(x => x));
+
+            // A row count past the row label sets leaves the rows beyond them without row labels.
+            var counted = new TreeMapGridShape<long>(new[] { new[] { 1L } }, new[] { new[] { 10L } }, 0L, rowDimensionCount: 2);
+            Assert.Equal(new[] { 10L }, counted.GetMetaData(new Dorrilia.CoreLib.Maths2d.ImmutableVector(0, 1)).Select(x => x.Item1));
         }
 
         [Fact]

@@ -66,12 +66,12 @@ namespace Dorrilia.Plugins.Business.GridShape
 				yield break;
 			}
 
-			foreach (T rowMeta in RowMetaData.Any() ? RowMetaData[position.Y] : Enumerable.Empty<T>())
+			foreach (T rowMeta in position.Y < RowMetaData.Length ? RowMetaData[position.Y] : Enumerable.Empty<T>())
 			{
 				yield return (rowMeta, MetaDataPosition.Row);
 			}
 
-			foreach (T columnMeta in ColumnMetaData.Any() ? ColumnMetaData[position.X] : Enumerable.Empty<T>())
+			foreach (T columnMeta in position.X < ColumnMetaData.Length ? ColumnMetaData[position.X] : Enumerable.Empty<T>())
 			{
 				yield return (columnMeta, MetaDataPosition.Column);
 			}
@@ -100,16 +100,15 @@ namespace Dorrilia.Plugins.Business.GridShape
 					}
 					break;
 				case MetaDataPosition.Row:
-					// When a row count was passed to the constructor, the cell area can be
-					// non-empty while there are no row label sets, so the empty case is handled
-					// here.
-					foreach (T rowMeta in RowMetaData.Any() ? RowMetaData[position.Y] : Enumerable.Empty<T>())
+					// When a row count was passed to the constructor, the cell area can reach
+					// past the row label sets, so rows beyond them have no labels.
+					foreach (T rowMeta in position.Y < RowMetaData.Length ? RowMetaData[position.Y] : Enumerable.Empty<T>())
 					{
 						yield return (rowMeta, MetaDataPosition.Row);
 					}
 					break;
 				case MetaDataPosition.Column:
-					foreach (T columnMeta in ColumnMetaData.Any() ? ColumnMetaData[position.X] : Enumerable.Empty<T>())
+					foreach (T columnMeta in position.X < ColumnMetaData.Length ? ColumnMetaData[position.X] : Enumerable.Empty<T>())
 					{
 						yield return (columnMeta, MetaDataPosition.Column);
 					}
