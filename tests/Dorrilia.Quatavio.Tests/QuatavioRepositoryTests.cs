@@ -75,6 +75,19 @@ namespace Dorrilia.Quatavio.Tests
         }
 
         [Fact]
+        public async Task A_workspace_client_asked_for_while_the_listing_runs_is_its_data_centers()
+        {
+            server.Data.Workspaces[0].DataCenterInfo["serviceBaseUrl"] = server.BaseUri + "eu";
+            var repository = new WorkspaceClientRepository(client, url => NewClient(), await SignIn(), "/extensions/0/3/");
+
+            var first = repository.GetWorkspaceClient(Workspace);
+            var second = await repository.GetWorkspaceClient(Workspace);
+
+            Assert.NotSame(client, second);
+            Assert.Same(await first, second);
+        }
+
+        [Fact]
         public async Task Reads_workspaces_models_modules_line_items_and_members()
         {
             await SignIn();

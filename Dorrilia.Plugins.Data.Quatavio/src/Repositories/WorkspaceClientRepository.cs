@@ -31,6 +31,10 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
         /// listing.
         /// </summary>
         private bool hasRead;
+        /// <summary>
+        /// The listing started by the first GetWorkspaceClient call, which later calls wait for.
+        /// </summary>
+        private Task listing = Task.CompletedTask;
 
         /// <summary>Initialises a new instance of the <see cref="WorkspaceClientRepository"/>
         /// with the specified default rest client and client factory.</summary>
@@ -87,8 +91,9 @@ namespace Dorrilia.Plugins.Data.Quatavio.Repositories
         public async Task<IRestClient> GetWorkspaceClient(Guid workspaceID, CancellationToken cancellationToken = default)
         {
             // The first call waits for the whole listing, so routes are known before a client is
-            // chosen.
-            if (!hasRead) await Read(cancellationToken).ToTask();
+            // chosen. A call made while that listing runs waits for it to end, however it ends.
+            if (!hasRead) await (listing = Read(cancellationToken).ToTask());
+            else await Task.WhenAny(listing);
 
             // Unknown workspaces, or those without a data center URL, fall back to the default
             // client.
