@@ -114,12 +114,12 @@ namespace Dorrilia.Plugins.Business
 					)
 				);
 
-			// Runs the reads with at most 5 at once; the dictionary is built only on success, so
-			// on a fault or cancellation the returned task is cancelled rather than faulted.
+			// Runs the reads with at most 5 at once; a failed read's own exception reaches the
+			// caller.
 			return await dimensionMemberTasks.Append(lineItemTask).ToTask(5).ContinueWith
 			(
-				antecedant => antecedant.Result.ToDictionary(x => x.Key, x => (IList<IDimensionMetaData>) x.Value.ToList()),
-				TaskContinuationOptions.OnlyOnRanToCompletion
+				antecedant => antecedant.GetAwaiter().GetResult().ToDictionary(x => x.Key, x => (IList<IDimensionMetaData>) x.Value.ToList()),
+				TaskContinuationOptions.None
 			);
 		}
 
@@ -215,7 +215,7 @@ namespace Dorrilia.Plugins.Business
 			var completed = 0;
 			// With 25 or fewer chunks, progress is reported on every cell; above that, about 25
 			// times in total, e.g. 100 chunks gives an interval of 4.
-			var notificationInterval = pageData.cellCount <= 25 ? 1 : pageData.cellCount / 25;
+			var notificationInterval = pageData.cellTotalCount <= 25 ? 1 : pageData.cellTotalCount / 25;
 
 			pageData.data.ParallelSubscribeSafeIndexedInsertMissing
 			(

@@ -87,7 +87,7 @@ namespace Dorrilia.Plugins.Business.Repository
             var index = 0;
             // Progress is reported about 25 times in all. For 1000 cells that is every 40th item,
             // and with 25 or fewer cells it is every item.
-            var notificationInterval = cellDataReadRequest.cellTotalCount <= 25 ? 1 : cellDataReadRequest.cellTotalCount / 25;
+            var notificationInterval = cellDataReadRequest.cellCount <= 25 ? 1 : cellDataReadRequest.cellCount / 25;
 
             if (cellDataReadRequest.QueryCode != QueryCode.MutationResultAvailable)
             {
@@ -99,7 +99,7 @@ namespace Dorrilia.Plugins.Business.Repository
                             {
                                 reportProgress.Report(RefreshProgressState.RequestingMutationResult);
                             }
-                            resultSet.Add(cellData);
+                            lock (resultSet) resultSet.Add(cellData);
                         }, error =>
                         {
                             //if an error happens here we need to raise it so it can be caught

@@ -119,7 +119,7 @@ namespace Dorrilia.Plugins.Business.Repository
         /// <param name="cancellationToken"></param>
         /// <param name="recursionCounter">Used to ensure we don't fall into an infinite recursive loop when scripted actions are ongoing</param>
         /// <returns>A tuple containing the cell count and the cells themselves, if they exist</returns>
-        public static async Task<(long cellTotalCount, long cellCount, IObservable<IList<T>> data, QueryCode? QueryCode)> ReadParallel<T>(this IQSRRepository<T> repo, uint pageSize = 25_000, CancellationToken cancellationToken = default(CancellationToken), int recursionCounter = MaxRepeats)
+        public static async Task<(long cellCount, long cellTotalCount, IObservable<IList<T>> data, QueryCode? QueryCode)> ReadParallel<T>(this IQSRRepository<T> repo, uint pageSize = 25_000, CancellationToken cancellationToken = default(CancellationToken), int recursionCounter = MaxRepeats)
         {
             if (repo == null) { throw new ArgumentNullException(nameof(repo)); }
 
@@ -175,7 +175,7 @@ namespace Dorrilia.Plugins.Business.Repository
             var data = repo.ReadParallelUnorderedBlock(queryID, (uint)cellCount, pageSize, cancellationToken);
 
             // The first value is the CellErrorCount or CellDataCount and the second is
-            // CellTotalCount, though the tuple names them cellTotalCount and cellCount.
+            // CellTotalCount.
             return (cellCount, defaultStatus.CellTotalCount, data, defaultStatus.QueryCode);
         }
     } 
