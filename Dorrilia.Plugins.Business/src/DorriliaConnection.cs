@@ -161,9 +161,10 @@ namespace Dorrilia.Plugins.Business
                 foreach (var pageDim in PageDimensions)
                 {
                     // An active page member from ActivePageMemberByDimID wins. Otherwise the first
-                    // selected member of the dimension is used.
+                    // selected member of the dimension is used; a page with neither is left out.
                     var activeMember = ActivePageMemberByDimID?.FirstOrDefault(x => x.Key == pageDim.Key.ID).Value ?? pageDim.Value.FirstOrDefault(m => m.IsSelected);
-                    pageData.Add(new PageConnectionGroup(pageDim.Key.ID, pageDim.Key.Name, activeMember.ID, activeMember.Label ?? activeMember.Name, pageDim.Value?.Select(m => Tuple.Create(m.ID, m.IsSelected)).ToList()));
+                    if (activeMember != null)
+                        pageData.Add(new PageConnectionGroup(pageDim.Key.ID, pageDim.Key.Name, activeMember.ID, activeMember.Label ?? activeMember.Name, pageDim.Value?.Select(m => Tuple.Create(m.ID, m.IsSelected)).ToList()));
                 }
 
                 base.PersistentPageData = pageData;
