@@ -30,14 +30,14 @@ namespace Dorrilia.Office.AddIn.UI.WPF.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A null value gives the inactive style. Otherwise true maps to the inactive style and
-            // false to the active one.
+            // A null value gives the inactive style. Otherwise true maps to the active style and
+            // false to the inactive one.
             if (value == null)
             {
                 return InactiveStyle;
             }
             // Throws if the value is neither null nor a bool.
-            return (bool)value ? InactiveStyle : ActiveStyle;
+            return (bool)value ? ActiveStyle : InactiveStyle;
         }
     }
 }
