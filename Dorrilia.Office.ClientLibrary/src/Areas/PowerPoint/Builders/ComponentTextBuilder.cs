@@ -84,9 +84,9 @@ namespace Dorrilia.Office.ClientLibrary.Areas.PowerPoint.Builders
             if (selectedObject != null)  
             {
                 shape = (Microsoft.Office.Interop.PowerPoint.Shape)selectedObject.Shape;
-                // Formatting is applied before the text is replaced, and the range keeps it.
-                TextRangeHelper.ApplyFormattingFromFlowDocument(convertedRequest.TextRange, convertedRequest.Document);
+                // The text is replaced before the formatting is applied, so the new text keeps it.
                 convertedRequest.TextRange.Text = ParseTextTemplate(convertedRequest);
+                TextRangeHelper.ApplyFormattingFromFlowDocument(convertedRequest.TextRange, convertedRequest.Document);
             }
             else                
             {
