@@ -403,7 +403,7 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             // A null sheet is still passed on to the comparer below.
             var sheet = await _sheetRepository.Read(sheetId);
 
-            if (sheet == null)
+            if (sheet == null && System.Diagnostics.Debugger.IsAttached)
             {
                 System.Diagnostics.Debugger.Break();
 
