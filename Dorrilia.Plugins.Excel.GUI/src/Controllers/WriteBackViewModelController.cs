@@ -351,22 +351,28 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
         }
 
         /// <summary>
-        /// CanReApplyChanges is set false only after ReApplyChangesAsync completes. If the read or
-        /// the re-apply throws, neither flag is reset and the pane stays busy.
+        /// CanReApplyChanges is set false only after ReApplyChangesAsync completes. The busy flag
+        /// is reset even when the read or the re-apply throws.
         /// </summary>
         public async Task ExecuteReApplyChangesAsync(WriteBackViewModel viewModel)
         {
             // Set busy flag
             viewModel.IsReApplyingChanges = true;
 
-            // Load the sheet that we will change
-            ISheet sheet = await _sheetRepository.Read(viewModel.SheetId);
-            // Re-Apply the changes to the sheet
-            await _cellRepository.ReApplyChangesAsync(sheet, viewModel.Changes);
-            // Clear the flag to re-apply changes
-            viewModel.CanReApplyChanges = false;
-            // Clearing this flag drops IsBusy and re-enables the other commands.
-            viewModel.IsReApplyingChanges = false;
+            try
+            {
+                // Load the sheet that we will change
+                ISheet sheet = await _sheetRepository.Read(viewModel.SheetId);
+                // Re-Apply the changes to the sheet
+                await _cellRepository.ReApplyChangesAsync(sheet, viewModel.Changes);
+                // Clear the flag to re-apply changes
+                viewModel.CanReApplyChanges = false;
+            }
+            finally
+            {
+                // Clearing this flag drops IsBusy and re-enables the other commands.
+                viewModel.IsReApplyingChanges = false;
+            }
         }
 
         #endregion
@@ -388,14 +394,20 @@ namespace Dorrilia.Plugins.Excel.GUI.Controllers
             // Set busy flag
             viewModel.IsDiscardingChanges = true;
 
-            // Load the sheet that we will change
-            ISheet sheet = await _sheetRepository.Read(viewModel.SheetId);
-            // First discard any changes
-            await _cellRepository.DiscardChangesAsync(sheet, viewModel.Changes);
+            try
+            {
+                // Load the sheet that we will change
+                ISheet sheet = await _sheetRepository.Read(viewModel.SheetId);
+                // First discard any changes
+                await _cellRepository.DiscardChangesAsync(sheet, viewModel.Changes);
 
-            viewModel.Cache.Clear();
-            // We are now no longer discarding any changes
-            viewModel.IsDiscardingChanges = false;
+                viewModel.Cache.Clear();
+            }
+            finally
+            {
+                // We are now no longer discarding any changes
+                viewModel.IsDiscardingChanges = false;
+            }
         }
 
         #endregion
