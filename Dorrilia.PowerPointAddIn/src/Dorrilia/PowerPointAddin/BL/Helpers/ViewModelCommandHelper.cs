@@ -235,7 +235,7 @@ namespace Dorrilia.PowerPointAddIn.BL.Helpers
             {
                 try
                 {
-                    excelToClose[0].Close();
+                    excelToClose[0].Kill();
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
                 }
