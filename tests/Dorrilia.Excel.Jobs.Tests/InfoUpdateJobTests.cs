@@ -173,7 +173,7 @@ namespace Dorrilia.Excel.Jobs.Tests
         [Fact]
         public async Task EndOfLifeVersionPromptsAnUpdateThatTheUpdaterInstallsWhenExcelCloses()
         {
-            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            var bin = Path.GetDirectoryName(typeof(InfoUpdateJobTests).Assembly.Location);
             var ini = Path.Combine(bin, "updater.ini");
             File.WriteAllText(ini, $"[General]\nApplicationName=Dorrilia\nApplicationVersion=4.0.0\nDownloadsFolder={Path.Combine(_fixture.Root, "downloads")}\nURL=Dorrilia.4_1.GA.txt\n");
             File.WriteAllText(Path.Combine(bin, "Dorrilia.4_1.GA.txt"), "[Update]\nName=Dorrilia\nVersion=4.1.0\nServerFileName=Dorrilia.GA.msi\n");

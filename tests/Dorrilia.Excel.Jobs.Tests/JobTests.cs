@@ -46,7 +46,7 @@ namespace Dorrilia.Excel.Jobs.Tests
         [Fact]
         public async Task LogEntriesReachTheServerLogEndpointAfterSignIn()
         {
-            var file = new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config"));
+            var file = new FileInfo(Path.Combine(Path.GetDirectoryName(typeof(JobTests).Assembly.Location), "log4net.config"));
             var log = new LoggingFactory<JobTests>().Create();
             log.TrySetProperty("AppName", "ExcelAddIn");
             Log4NetConfigurator.Configure(file);
@@ -76,7 +76,7 @@ namespace Dorrilia.Excel.Jobs.Tests
         [Fact]
         public async Task CheckForUpdatesAsksTheUpdaterAndPromptsWhenANewerVersionIsOut()
         {
-            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            var bin = Path.GetDirectoryName(typeof(JobTests).Assembly.Location);
             File.WriteAllText(Path.Combine(bin, "updater.ini"), $"[General]\nApplicationName=Dorrilia\nApplicationVersion=4.0.0\nDownloadsFolder={Path.Combine(_fixture.Root, "downloads")}\nURL=Dorrilia.4_1.GA.txt\n");
             File.WriteAllText(Path.Combine(bin, "Dorrilia.4_1.GA.txt"), "[Update]\nName=Dorrilia\nVersion=4.1.0\nServerFileName=Dorrilia.GA.msi\n");
             var prompt = Queue.MessageStream<ShowUpdateAvailablePromptMessage>().FirstAsync().ToTask();
